@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ITakeAngle : MonoBehaviour
+{
+    public ITakeAngle()
+    {
+    }
+
+    public virtual void GatherCurve()
+    { }
+}

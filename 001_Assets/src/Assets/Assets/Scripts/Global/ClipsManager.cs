@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class ClipsManager : Singleton<ClipsManager>
+{
+	public AudioClip OperatorMode;
+
+	public AudioClip DriveMode;
+
+	public AudioClip NewObjective;
+}

@@ -1,0 +1,12 @@
+public class SmallDescription
+{
+	public int Cash;
+
+	public int DayCount;
+
+	public int Owned;
+
+	public float Oz;
+
+	public int Rented;
+}

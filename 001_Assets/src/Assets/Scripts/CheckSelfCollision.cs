@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class CheckSelfCollision : MonoBehaviour
+{
+    public bool IsColliding = false;
+
+    void OnTriggerEnter()
+    {
+        IsColliding = true;
+    }
+    void OnTriggerExit()
+    {
+        IsColliding = false;
+    }
+}

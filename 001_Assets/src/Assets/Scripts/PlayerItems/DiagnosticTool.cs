@@ -1,0 +1,6 @@
+using UnityEngine;
+using GoldDigger;
+
+public class DiagnosticTool : PlayerTool
+{
+}

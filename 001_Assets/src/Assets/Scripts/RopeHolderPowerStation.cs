@@ -1,0 +1,9 @@
+using UnityEngine;
+namespace GoldDigger
+{
+    public class RopeHolderPowerStation : RopeHolder {
+
+        public int SwitchId;
+
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+using SaveSystem;
+
+public class ForceShopSave : MonoBehaviour
+{
+    public SaveMe SaveToForce;
+
+    void Awake()
+    {
+        SaveToForce.Awake();
+        Destroy(this);
+    }
+
+}

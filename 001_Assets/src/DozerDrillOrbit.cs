@@ -1,0 +1,6 @@
+namespace GoldDigger {
+	public class DozerDrillOrbit : DozerOrbit {
+
+	}
+
+}

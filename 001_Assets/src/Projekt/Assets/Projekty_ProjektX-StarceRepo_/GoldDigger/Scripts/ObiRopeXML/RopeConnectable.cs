@@ -1,0 +1,10 @@
+using UnityEngine;
+
+
+namespace GoldDigger
+{
+	public class PowerType : MonoBehaviour
+	{
+		public RopeConnectable.RopeConnectedTo MyPowerType;
+	}
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+namespace GoldDigger
+{
+	public class LaptopStart : LaptopWindow
+	{
+		// Use this for initialization
+		void Start()
+		{
+
+		}
+
+		// Update is called once per frame
+		void Update()
+		{
+
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace GoldDigger
+{
+	public class LaptopStock : LaptopWindow
+	{
+	}
+}

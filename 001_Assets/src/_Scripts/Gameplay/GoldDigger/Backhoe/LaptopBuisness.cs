@@ -1,0 +1,9 @@
+namespace GoldDigger
+{
+    public class LaptopBuisness : LaptopWindow
+    {
+        public LaptopBuisness()
+        {
+        }
+    }
+}

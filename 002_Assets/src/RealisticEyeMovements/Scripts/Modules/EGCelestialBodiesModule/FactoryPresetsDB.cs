@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace DalvoDor.EGSystem
+{
+    [System.Serializable]
+    public class FactoryPresetsDB : EGDatabase<EGPreset>
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace DalvoDor.EGSystem
+{
+    public class EGModuleTemplate : EGModule
+    {
+        public EGModuleTemplate ()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace TerrainUtils
+{
+    [System.Serializable]
+    public class XmlTerrainData
+    {
+        public float[,] TerrainData;
+    }
+}
