@@ -83,7 +83,7 @@ public class AnimArmLink2 : ITakeAngle
         }
         var _old = SaveSystem.SaveManager.EncryptFiles;
         SaveSystem.SaveManager.EncryptFiles = false;
-        var list = SaveSystem.SaveManager.LoadBytes<List<XmlVector3>>(curve.bytes);
+        var list = GoldDiggerS.SaveManager.LoadBytes<List<XmlVector3>>(curve.bytes);
         SaveSystem.SaveManager.EncryptFiles = _old;
         ACurve1.preWrapMode = WrapMode.ClampForever;
         ACurve2.preWrapMode = WrapMode.ClampForever;

@@ -77,6 +77,7 @@ namespace GoldDigger
         GlacierCreek,
         DeRocker,
         GravelPump,
+        Building,
             Planter
         }
 

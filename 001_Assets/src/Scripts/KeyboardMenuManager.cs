@@ -162,7 +162,7 @@ public class KeyboardMenuManager : MenuObject
         _allSchemes.Add(DumpTruck.StaticGetAllControlSchemesDumpTruck(ForPad));
         _allSchemes.Add(Doozer_D6H.StaticGetAllControlSchemes(ForPad));
         _allSchemes.Add(Doozer_D6H_Drill.StaticGetAllControlSchemes(ForPad));
-        _allSchemes.Add(RigidbodyFPSWalker.GoldPanControls(ForPad));
+        _allSchemes.Add(RigidbodyFPSWalker.GoldPanControls(ForPad, false));
         _allSchemes.Add(RigidbodyFPSWalker.GoldPanControls(ForPad, true));
         _allSchemes.Add(FrankensteinExcavator.StaticGetAllControlSchemes(false, !ForPad));
         _allSchemes.Add(FrankensteinExcavator.StaticGetAllControlSchemes(true, !ForPad));

@@ -131,36 +131,36 @@ namespace GoldDigger
             
         private void SRCheats_OnValueChanged(SROptions.EValueType arg1, object arg2)
         {
-            if (arg1 == SROptions.EValueType.SnowLevel)
+            if (arg1 == SROptions.EValueType.SNOWONMAP)
             {
                 SnowOnMap = (float)arg2;
             }
 
-            if (arg1 == SROptions.EValueType.RainLevel)
+            if (arg1 == SROptions.EValueType.RAINONMAP)
             {
                 RainOnMap = (float)arg2;
             }
 
-            if (arg1 == SROptions.EValueType.Temperature)
+            if (arg1 == SROptions.EValueType.TEMPERATURE)
             {
                 Engine.WeatherModule._temperatureNow = (float)arg2;
 
             }
-            if (arg1 == SROptions.EValueType.TimeOfDay)
+            if (arg1 == SROptions.EValueType.HOUR)
             {
                 Engine.LoadedPreset.CycleStartTime = (float)arg2;
                 Engine.InitLogics();
             }
-            if(arg1 == SROptions.EValueType.WheaterTypes)
+            if(arg1 == SROptions.EValueType.WEATHERSTATUS)
             {
                 Engine.LoadedPreset.WeatherNow = Engine.LoadedPreset.CustomWeatherConditions[(int)arg2];
             }
-            if (arg1 == SROptions.EValueType.UpdateTimePMatreials)
+            if (arg1 == SROptions.EValueType.PROCEDURAL_TEXTURES_REBUIILD_DELAY)
             {
                 RefreshMaterialsTime = (float)arg2;
             }
 
-            if (arg1 == SROptions.EValueType.UpdatePerHit)
+            if (arg1 == SROptions.EValueType.PROCEDURAL_TEXTURE_REBUILD_IN_ONE_TIME)
             {
                 MaterialsCountRebuildInOneTime = (int)arg2;
             }

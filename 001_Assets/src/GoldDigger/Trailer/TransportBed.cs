@@ -52,6 +52,22 @@ namespace GoldDigger
 			FreezeNow();
 		}
 
+		// Fixes every saved object lying on the bed to the vehicle with a joint.
+		public void FreezeNow()
+		{
+			foreach (SaveSystem.SaveMe saveMe in ObjectsOnBedD.Keys)
+			{
+				Rigidbody body = saveMe.GetComponent<Rigidbody>();
+				if (body == null || Joints.ContainsKey(body))
+					continue;
+				FixedJoint joint = body.gameObject.AddComponent<FixedJoint>();
+				joint.connectedBody = MyRigidbody;
+				Joints.Add(body, joint);
+				GameObjects.Add(body.gameObject);
+			}
+			ObjectsFreezed = Joints.Count > 0;
+		}
+
 		public void FreezeObjetcs()
 		{
 			StartCoroutine(FreezeObjectsCorutine());

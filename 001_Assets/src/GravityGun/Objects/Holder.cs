@@ -174,6 +174,12 @@ namespace GoldDigger
             return allkeys;
         }
 
+        public virtual void Deserialize(List<SaveSystem.XmlKey> data)
+        {
+            SaveSystem.XmlKey key = data.Find(k => k.Key == "ObjectInHolder");
+            Tmp = key != null ? key.Value as GameObject : null;
+        }
+
         public virtual void AfterDeserialize()
         {
             if (this.Tmp)

@@ -54,6 +54,8 @@ public class InterpolatedShifter : Shifter
         }
     }
 
+	public void Set(float pct) { Set(pct, Time.deltaTime); }
+
 	public virtual void Set(float pct, float delta)
 	{
         if (ShifterTransform == null)

@@ -444,7 +444,7 @@ namespace GoldDigger
                             Singleton<GameStatistics>.Instance.AddGold(closestLot, _LastHitObject.GetComponent<PanningVolume>().GoldVolume);
                         }
 
-                        PayAndTerrain findTerrain = Singleton<Finance>.Instance.FindNearestTerrain(Singleton<Player>.Instance.transform);
+                        GoldTerrainDigger findTerrain = Singleton<Finance>.Instance.FindNearestTerrain(Singleton<Player>.Instance.transform);
 
                         Singleton<Finance>.Instance.AddGold(findTerrain, _LastHitObject.GetComponent<PanningVolume>().GoldVolume);
 

@@ -248,12 +248,12 @@ public class DiggingController : Controller
 	{
 		if (!(MyMachineController == null) && MyMachineController.IsControlled())
 		{
-			if (arg1 == SROptions.EValueType.Dirt)
+			if (arg1 == SROptions.EValueType.SHOVELVOLUME)
 			{
 				_currShovelTotalVolume = (float)arg2 * 0.01f * _maxShovelVolume;
 				AddToShovel(0f);
 			}
-			if (arg1 == SROptions.EValueType.Gold)
+			if (arg1 == SROptions.EValueType.GOLDVOLUME)
 			{
 				_currGold = (float)arg2 * 0.01f * _currShovelTotalVolume;
 			}
@@ -693,6 +693,9 @@ public class DiggingController : Controller
 			collider.enabled = !v;
 		}
 	}
+
+	// Drops the scene references ([XmlIgnore]) of a copy read back from a save.
+	public void ClearIgnores() { foreach (var f in GetType().GetFields()) if (!f.FieldType.IsValueType && f.IsDefined(typeof(XmlIgnoreAttribute), true)) f.SetValue(this, null); }
 
 	public void RefreshDirt()
 	{

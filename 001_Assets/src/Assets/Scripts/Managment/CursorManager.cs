@@ -71,7 +71,7 @@ public class CursorManager : Singleton<CursorManager>
 
 	public void Refresh()
 	{
-		Cursor.visible = InputManager.GetDevice() == ControllerType.Keyboard && (!DisableCursor || Menu || LaptopEnabled || SRBugReport || SRDebugerVisible || ((bool)enviromantgatorGUI && enviromantgatorGUI.isGuiOn));
+		Cursor.visible = InputManager.GetDevice() == InputDevice.Keyboard && (!DisableCursor || Menu || LaptopEnabled || SRBugReport || SRDebugerVisible || ((bool)enviromantgatorGUI && enviromantgatorGUI.isGuiOn));
 		if (!Cursor.visible)
 		{
 			Cursor.lockState = CursorLockMode.Locked;

@@ -127,7 +127,7 @@ namespace GoldDigger
 
         public void SaveGame()
         {
-            SaveSystem.SaveManager.Instance.QuickSave();
+            SaveSystem.Singleton<SaveSystem.CheckPointManagerBase>.Instance.QuickSave();
             BackToGame();
         }
         public void LoadGame()

@@ -3,9 +3,9 @@ using UnityEngine;
 
 public class PDAManager : Singleton<PDAManager> {
 
-	public PDAMessage MessagePrefab;
+	public PDAMessageView MessagePrefab;
 	public Transform MessagesParent;
-	public System.Collections.Generic.List<PDAMessage> MyMessages = new System.Collections.Generic.List<PDAMessage>();
+	public System.Collections.Generic.List<PDAMessageView> MyMessages = new System.Collections.Generic.List<PDAMessageView>();
 	public System.Collections.Generic.List<DiaryMessage> DiaryMessages = new System.Collections.Generic.List<DiaryMessage>();
 
 	private void Update() {
@@ -16,19 +16,19 @@ public class PDAManager : Singleton<PDAManager> {
 
 	public void Show(LocalizationKey title, LocalizationKey summary, LocalizationKey objectiveLine, AudioClip voiceover) {
 		if(summary != null && !string.IsNullOrEmpty(summary.GetKey())) {
-			PDAMessage message = Instantiate(this.MessagePrefab).GetComponent<PDAMessage>();
+			PDAMessageView message = Instantiate(this.MessagePrefab).GetComponent<PDAMessageView>();
 			message.transform.SetParent(this.MessagesParent);
 			message.transform.localScale = Vector3.one;
 			message.IsMainQuest = true;
-			foreach(PDAMessage previous in this.MyMessages) {
+			foreach(PDAMessageView previous in this.MyMessages) {
 				if(previous.IsMainQuest) {
 					StartCoroutine(this.HideMessage(previous, 0f));
 				}
 			}
 			this.MyMessages.Add(message);
-			message.Set(objectiveLine.GetKey(), objectiveLine.GetKey(), PDAMessage.IconColor.Yellow, summary != null, string.Empty);
+			message.Set(objectiveLine.GetKey(), objectiveLine.GetKey(), PDAMessageView.IconColor.Yellow, summary != null, string.Empty);
 		} else {
-			foreach(PDAMessage message in this.MyMessages) {
+			foreach(PDAMessageView message in this.MyMessages) {
 				if(message.IsMainQuest) {
 					message.SwitchText(objectiveLine.GetKey());
 				}
@@ -41,28 +41,28 @@ public class PDAManager : Singleton<PDAManager> {
 		}
 	}
 
-	public void AddMessage(string title, string info, PDAMessage.IconColor color = PDAMessage.IconColor.Blue, float duration = 5f) {
+	public void AddMessage(string title, string info, PDAMessageView.IconColor color = PDAMessageView.IconColor.Blue, float duration = 5f) {
 		string localInfo = LocaleManager.GetValue(info);
 
-		foreach(PDAMessage m in MyMessages) {
+		foreach(PDAMessageView m in MyMessages) {
 			if(m.Body.text == localInfo)
 				return;
 		}
 
-		PDAMessage NewMessage = Instantiate(MessagePrefab).GetComponent<PDAMessage>();
+		PDAMessageView NewMessage = Instantiate(MessagePrefab).GetComponent<PDAMessageView>();
 		NewMessage.transform.SetParent(MessagesParent);
 		NewMessage.transform.localScale = Vector3.one;
 		MyMessages.Add(NewMessage);
-		NewMessage.Set(title, info, PDAMessage.IconColor.Yellow, false, null);
+		NewMessage.Set(title, info, PDAMessageView.IconColor.Yellow, false, null);
 		StartCoroutine(HideMessage(NewMessage, duration));
 	}
 
-	private System.Collections.IEnumerator HideMessage(PDAMessage MessageToHide, float time) {
+	private System.Collections.IEnumerator HideMessage(PDAMessageView MessageToHide, float time) {
 		yield return new WaitForSeconds(time);
 		this.HideMessage(MessageToHide);
 	}
 
-	public void HideMessage(PDAMessage MessageToHide) {
+	public void HideMessage(PDAMessageView MessageToHide) {
 		StartCoroutine(MessageToHide.PlayBackAnim());
 	}
 

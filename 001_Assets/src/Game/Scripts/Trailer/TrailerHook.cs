@@ -56,6 +56,16 @@ namespace GoldDigger
 			return list;
 		}
 
+		public void Deserialize(List<XmlKey> data)
+		{
+			foreach (XmlKey key in data)
+			{
+				if (key.Key == "PickupCanConnect") PickupCanConnect = key.Value as Pickup;
+				else if (key.Key == "IsConnected") IsConnected = key.GetBool();
+				else if (key.Key == "OnCanConnect") OnCanConnect.SetActive(key.GetBool());
+			}
+		}
+
 		public void AfterDeserialize()
 		{
 		}

@@ -37,7 +37,7 @@ namespace GoldDigger
 
     void fileExistDelegate(SaveManager.EXISTRETURN ret)
     {
-      if (ret != SaveManager.EXISTRETURN.OK)
+      if (ret != SaveManager.EXISTRETURN.FILE_EXIST)
         if (LoadButton)
           LoadButton.interactable = false;
     }
@@ -51,10 +51,10 @@ namespace GoldDigger
     void Update()
     {
       if (AsyncLoading != null && Singleton<MenuManager>.IsInstanced() && Singleton<MenuManager>.Instance.MyMenuLoading && !Singleton<MenuManager>.Instance.MyMenuLoading.IsOpen)
-        Singleton<MenuManager>.Instance.MyMenuLoading.Show();
+        Singleton<MenuManager>.Instance.MyMenuLoading.Show(false);
 
       if (LoadingScreen)
-        LoadingScreen.Show();
+        LoadingScreen.Show(false);
 
       if (AsyncLoading != null && AsyncLoading.isDone)
       {

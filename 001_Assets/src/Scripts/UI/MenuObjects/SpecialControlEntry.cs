@@ -18,7 +18,7 @@ public class SpecialControlEntry : MonoBehaviour {
 
   public Sprite GetSprite(ControlEntry o)
   {
-    if (InputManager.GetDevice() == InputManager.DEVICE.MOUSE_KEYBOARD) {
+    if (InputManager.GetDevice() == InputDevice.Keyboard) {
       if (o.KeyboardKey != KeyCode.None) {
         return Singleton<ButtonsManager>.Instance.GetButton(o.KeyboardKey);
       } else {

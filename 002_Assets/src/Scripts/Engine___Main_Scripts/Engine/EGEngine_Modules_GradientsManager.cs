@@ -172,7 +172,7 @@ namespace DalvoDor.EGSystem
 		private void Weather()
 		{
 			if( MLoadedPreset.FogColorExperimental == false ){
-				if( MLoadedPreset.FogColorMode == EGEnumerations.FogColorModes.Gradient )
+				if( MLoadedPreset.FogColorMode == EGEnumerations.FogColorModes.FogGradient )
 				{
 					RenderSettings.fogColor = MLoadedPreset.FogColor.Evaluate( Owner.TimeModule.TimeRampModifierUniversal );					
 				}
@@ -204,7 +204,7 @@ namespace DalvoDor.EGSystem
 					fogColSaturationModifier = Mathf.Lerp( fogColSaturationModifier, 0.0f, 0.5f * Time.deltaTime );
 				}
 				
-				if( MLoadedPreset.FogColorMode == EGEnumerations.FogColorModes.Gradient )
+				if( MLoadedPreset.FogColorMode == EGEnumerations.FogColorModes.FogGradient )
 				{
 					ConvertFogColToHSV( MLoadedPreset.FogColor.Evaluate( Owner.TimeModule.TimeRampModifierUniversal ));				
 				}

@@ -199,7 +199,7 @@ public class HUD : Singleton<HUD>
         }
     }
 
-    public void SetMarker(Transform target, Transform distanceMeter)
+    public void SetMarker(Transform target, Transform distanceMeter = null)
     {
         MyMarkerPanel.SetTarget(target, distanceMeter);
         SetMarkerFill(0f);
@@ -358,12 +358,12 @@ public class HUD : Singleton<HUD>
 
     public void ShowHint(string details, float duration = 5f, string header = "")
     {
-        Singleton<GoldDigger.PDAManager>.Instance.AddMessage(header, details, PDAMessage.IconColor.Blue, duration);
+        Singleton<PDAManager>.Instance.AddMessage(header, details, PDAMessageView.IconColor.Blue, duration);
     }
 
     public void ShowHint(string details, string header)
     {
-        Singleton<GoldDigger.PDAManager>.Instance.AddMessage(header, details, PDAMessage.IconColor.Blue, 5f);
+        Singleton<PDAManager>.Instance.AddMessage(header, details, PDAMessageView.IconColor.Blue, 5f);
     }
 
     public void HideHint()

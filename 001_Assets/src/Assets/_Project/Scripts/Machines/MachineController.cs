@@ -951,6 +951,32 @@ public class MachineController : MonoBehaviour, ISerializableComponent
         return keys;
     }
 
+    public virtual void Deserialize(List<XmlKey> data)
+    {
+        foreach (XmlKey key in data)
+        {
+            switch (key.Key)
+            {
+                case "IsEngineStarted": IsEngineStarted = key.GetBool(); break;
+                case "Gear": Gear = key.GetInt(); break;
+                case "HandbrakeOn": HandbrakeOn = key.GetBool(); break;
+                case "SteeringMode": MySteeringMode = (SteeringMode)key.GetInt(); break;
+                case "DifferentialOn": DifferentialOn = key.GetBool(); break;
+                case "Controlled": Controlled = key.GetBool(); break;
+                case "IsDriven": IsDriven = key.GetBool(); break;
+                case "IsOperated": IsOperated = key.GetBool(); break;
+                case "IsTryingToReverse": IsTryingToReverse = key.GetBool(); break;
+                case "IsBreaking": IsBreaking = key.GetBool(); break;
+                case "RepairMode": RepairMode = key.GetBool(); break;
+            }
+        }
+        EnterVehicle.Deserialize(data);
+        Pressure.Deserialize(data);
+        Fuel.Deserialize(data);
+        Lights.Deserialize(data);
+        Fault.Deserialize(data);
+    }
+
     public virtual void AfterDeserialize()
     {
         if (Singleton<Player>.Instance.GetControlledMachine() != this)

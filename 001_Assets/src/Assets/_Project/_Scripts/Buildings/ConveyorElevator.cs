@@ -246,6 +246,18 @@ namespace GoldDigger
                 data.Add(new XmlKey("CurrentAnimPoint" + id_str, CurrentAnimPoint));
                 return data;
             }
+
+            public void Deserialize(List<XmlKey> data, string idSuffix)
+            {
+                foreach (XmlKey key in data)
+                {
+                    if (key.Key == "Dirt" + idSuffix) Dirt = key.GetFloat();
+                    else if (key.Key == "Gold" + idSuffix) Gold = key.GetFloat();
+                    else if (key.Key == "Magnetite" + idSuffix) Magnetite = key.GetFloat();
+                    else if (key.Key == "MyAmimTime" + idSuffix) MyAmimTime = key.GetFloat();
+                    else if (key.Key == "CurrentAnimPoint" + idSuffix) CurrentAnimPoint = key.GetInt();
+                }
+            }
         }
 
         public List<XmlKey> Serialize()

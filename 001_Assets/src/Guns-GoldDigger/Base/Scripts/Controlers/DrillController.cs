@@ -546,5 +546,16 @@ namespace GoldDigger
 
             return keys;
         }
+
+        public void Deserialize(List<SaveSystem.XmlKey> data)
+        {
+            foreach (SaveSystem.XmlKey key in data)
+            {
+                if (key.Key == "PistonOffset") _PistonOffset = key.GetFloat();
+                else if (key.Key == "DrillOffset") SetNormalizedDrillPos(key.GetFloat());
+                else if (key.Key == "trackNumberOffset") _trackNumberOffset = key.GetInt();
+                else if (key.Key == "tracksOffsetPct") _trackOffsetPct = key.GetFloat();
+            }
+        }
     }
 }

@@ -153,7 +153,7 @@ namespace DalvoDor.EGSystem
                 {
                     for (int i = 0; i < PSystems.Count; i++)
                     {
-                        if (PSystems[i].GetComponent<GElement>().Type != EGEnumerations.GElementType.Fx && PSystems[i].GetComponent<GElement>().State == EGEnumerations.GElementState.Active)
+                        if (PSystems[i].GetComponent<GElement>().Type != EGEnumerations.GElementType.Fx && PSystems[i].GetComponent<GElement>().State == EGEnumerations.GElementStates.Enabled)
                         {
                             CurrentPrecipitation = PSystems[i].GetComponent<GElement>().CheckPrecipitationState();
                             EGEvents.Instance.TrigSetCurrentPrecipitation(CurrentPrecipitation);

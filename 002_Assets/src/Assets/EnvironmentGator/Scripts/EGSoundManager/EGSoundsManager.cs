@@ -133,7 +133,7 @@ public class EGSoundsManager : MonoBehaviour
 			
 			if(debugAudio){Debug.Log("isFirstRun = " + isFirstRun);}
 
-			if(preStartTimer > 1.0f && accessEnvGatorScript._tod != EnvironmentGator.TimeOfDay.PreSunset)
+			if(preStartTimer > 1.0f && accessEnvGatorScript._tod != EnvironmentGator.TimeOfDay.Idle)
 			{
 				if(initIsNeeded)
 				{
@@ -490,7 +490,7 @@ public class EGSoundsManager : MonoBehaviour
 	
 	private bool CheckNoPrecipitations()
 	{
-		if(accessAtmosGatorScript.WeatherNow == AtmosGator.WeatherStatuses.clearSky || 
+		if(accessAtmosGatorScript.WeatherNow == AtmosGator.WeatherStatuses.clear || 
 		   accessAtmosGatorScript.WeatherNow == AtmosGator.WeatherStatuses.partlyCloudy || 
 		   accessAtmosGatorScript.WeatherNow == AtmosGator.WeatherStatuses.overcast)
 		{
@@ -505,7 +505,7 @@ public class EGSoundsManager : MonoBehaviour
 
 	private bool CheckNoForecastPrecipitations()
 	{
-		if(accessAtmosGatorScript.WeatherForecast == AtmosGator.WeatherStatuses.clearSky || 
+		if(accessAtmosGatorScript.WeatherForecast == AtmosGator.WeatherStatuses.clear || 
 		   accessAtmosGatorScript.WeatherForecast == AtmosGator.WeatherStatuses.partlyCloudy || 
 		   accessAtmosGatorScript.WeatherForecast == AtmosGator.WeatherStatuses.overcast)
 		{

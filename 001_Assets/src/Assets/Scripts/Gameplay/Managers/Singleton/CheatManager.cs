@@ -12,6 +12,7 @@ using SRF.Service;
 using TMPro;
 
 public class CheatManager : Singleton<CheatManager> {
+    public enum ControllerType { Fuel, Battery, Pressure }
     public AudioClip AccessGrantedClip;
 
     private MachineController[] AllMachineControllers;

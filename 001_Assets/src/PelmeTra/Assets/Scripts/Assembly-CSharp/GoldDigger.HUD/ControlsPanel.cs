@@ -157,7 +157,7 @@ using Rewired;
 	public Sprite GetSprite(ControlEntry o)
 	{
 		Sprite sprite;
-		if (InputManager.GetDevice() == InputManager.eDevice.KEYBOARD)
+		if (InputManager.GetDevice() == InputDevice.Keyboard)
 		{
 			if (o.KeyboardKey != KeyCode.None)
 				sprite = Singleton<ButtonsManager>.Instance.GetButton(o.KeyboardKey);

@@ -207,7 +207,7 @@ namespace DalvoDor.EGSystem
         {
 
 
-            if (MLoadedPreset.WeatherSimulationType == EGPreset.WeatherSimulationTypes.Random)
+            if (MLoadedPreset.WeatherSimulationType == EGPreset.WeatherSimulationTypes.Dynamic)
             {
 
 

@@ -231,7 +231,7 @@ namespace DalvoDor.EGSystem
                 {
                     TimeBarReadOnly.fillRect.GetComponent<Image>().color = Color.grey;
                 }
-                else if (PanelEditorScript.LayoutMode == EGGuiPanelEditor.LayoutModes.Edit)
+                else if (PanelEditorScript.LayoutMode == EGGuiPanelEditor.LayoutModes.EditMode)
                 {
                     TimeBarReadOnly.fillRect.GetComponent<Image>().color = Color.red;
                 }

@@ -8,6 +8,7 @@ public class EGClouds : MonoBehaviour {
         Base,
         Volumetric,
         PerlinDomeCloud,
+        FlatCloudGradient3x3,
     }
 
     public enum ColorModes
@@ -58,6 +59,7 @@ public class EGClouds : MonoBehaviour {
         OverCastL1,
         OverCastL2,
         SpecPoweredL3,
+        None,
     }
 	public InGameCloudsFunctions CloudPurpose;
 
@@ -1217,7 +1219,7 @@ public class EGClouds : MonoBehaviour {
 		}
 		else
 		{
-			if(accessAtmosGat.WeatherNow == AtmosGator.Weather.Clear)
+			if(accessAtmosGat.WeatherNow == AtmosGator.WeatherStatuses.clear)
 			{
 				specPowTemp = specPowTemp / 1.5f;
 			}

@@ -40,6 +40,9 @@ public class JointsController : Controller
         }
     }
 
+    // Drops the scene references ([XmlIgnore]) of a copy read back from a save.
+    public void ClearIgnores() { foreach (var f in GetType().GetFields()) if (!f.FieldType.IsValueType && f.IsDefined(typeof(XmlIgnoreAttribute), true)) f.SetValue(this, null); }
+
     public void SetupVirtual()
     {
         if (!VirtualReference)

@@ -113,7 +113,7 @@ namespace DalvoDor.EGSystem
         // Update the Material the represents this object
         private void UpdateMaterial(bool pInit)
         {
-            if (type == EGEnumerations.GSphereTypes.Clouds)
+            if (type == EGEnumerations.GSphereTypes.Cloud)
             {
                 UpdateCloudsByType(pInit);
             }
@@ -280,13 +280,13 @@ namespace DalvoDor.EGSystem
                 GSMaterial = new Material(GetComponent<Renderer>().sharedMaterial);
             }
 
-            if (type == EGEnumerations.GSphereTypes.Clouds)
+            if (type == EGEnumerations.GSphereTypes.Cloud)
             {
                 if (subType == EGEnumerations.GSphereSubTypes.Overcast)
                 {
                     GSMaterial.SetTexture("_Tex", EGCS.GS1Texture);
 
-                    if (_colorMode == EGEnumerations.GSColorModes.Manual)
+                    if (_colorMode == EGEnumerations.GSColorModes.Fix)
                         GSMaterial.SetColor("_Tint", EGCS.GS1Color);
 
                     IsActive = EGCS.GS1IsActive;
@@ -318,7 +318,7 @@ namespace DalvoDor.EGSystem
                         GSMaterial.shader = Shader.Find("EnvironmentGator/Clouds/GSphere_Perlin_Darker");
                     }
 
-                    if (_colorMode == EGEnumerations.GSColorModes.Manual)
+                    if (_colorMode == EGEnumerations.GSColorModes.Fix)
                         GSMaterial.SetColor("_Tint", EGCS.GS2Color);
 
                     IsActive = EGCS.GS2IsActive;
@@ -334,7 +334,7 @@ namespace DalvoDor.EGSystem
                     GSMaterial.SetFloat("_Brightness", EGCS.GS3MaxBrightness);
                     GSMaterial.SetColor("_Tint", EGCS.GS3Color);
 
-                    if (_colorMode == EGEnumerations.GSColorModes.Manual)
+                    if (_colorMode == EGEnumerations.GSColorModes.Fix)
                         GSMaterial.SetColor("_Tint", EGCS.GS3Color);
 
 

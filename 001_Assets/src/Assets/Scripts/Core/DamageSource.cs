@@ -1,0 +1,7 @@
+public enum DamageSource
+{
+	Fall,
+	Electro,
+	Radiation,
+	Fire
+}

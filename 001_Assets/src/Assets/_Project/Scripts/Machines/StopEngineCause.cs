@@ -1,0 +1,7 @@
+public enum StopEngineCause
+{
+	Operator,
+	NoFuel,
+	FuseBlown,
+	BatteryDown
+}

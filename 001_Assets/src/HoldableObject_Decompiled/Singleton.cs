@@ -1,0 +1,7 @@
+namespace GoldDigger
+{
+	// Same store as the global Singleton<T>: the static members are inherited from it.
+	public class Singleton<T> : global::Singleton<T> where T : global::Singleton<T>
+	{
+	}
+}

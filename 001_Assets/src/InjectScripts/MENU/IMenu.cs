@@ -1,0 +1,7 @@
+namespace GoldDigger
+{
+    // Marks a menu screen (MenuObject).
+    public interface IMenu
+    {
+    }
+}

@@ -1,0 +1,7 @@
+// The in-mission menus of InGameMenuManager.
+public enum InGameMenuType
+{
+    Failed,
+    Complete,
+    Pause
+}

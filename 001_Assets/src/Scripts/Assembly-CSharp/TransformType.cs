@@ -1,0 +1,6 @@
+// What a shifter moves: its transform's position or its rotation.
+public enum TransformType
+{
+	Position,
+	Rotation
+}

@@ -1,0 +1,5 @@
+public enum Fade
+{
+	In,
+	Out
+}

@@ -1,0 +1,10 @@
+namespace SaveSystem
+{
+	// A component saved as one XmlBase (XmlGameObject.BaseComponents).
+	public interface ISerializableComponentToBase
+	{
+		XmlBase SerializeToXmlBase();
+
+		void DeserializeToBase(XmlBase data);
+	}
+}
