@@ -110,7 +110,7 @@ namespace GoldDigger {
             } else if (SelectedID >= 0 && SelectedID < _slotsData.Count) {
                 SaveSystem.SaveManager.SetCurrentSlot(_slotsData[SelectedID].SlotName);
             }
-            SaveSystem.CheckPointManager.Instance.QuickSave();
+            SaveSystem.CheckPointManagerBase.Instance.QuickSave();
             Back();
             MenuManager.Instance.Close();
         }
@@ -131,12 +131,12 @@ namespace GoldDigger {
             if (IsLoad) {
                 SaveSystem.SaveManager.SetCurrentSlot(name);
 
-                SaveSystem.CheckPointManagerBase chkPointManager = SaveSystem.CheckPointManager.Instance;
+                SaveSystem.CheckPointManagerBase chkPointManager = SaveSystem.CheckPointManagerBase.Instance;
                 CheckpointManager cm = chkPointManager as CheckpointManager;
                 cm.RequestLoad();
             } else {
                 SaveSystem.SaveManager.SetCurrentSlot(name);
-                SaveSystem.CheckPointManager.Instance.QuickSave();
+                SaveSystem.CheckPointManagerBase.Instance.QuickSave();
             }
             if (MenuManager.Instance.InGameMenu) {
                 Back();

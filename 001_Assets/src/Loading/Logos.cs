@@ -79,7 +79,7 @@ public class Logos : MonoBehaviour
 			AllowCancel = false;
 			ShouldLoadMainMenu = false;
 
-			Singleton<GameStateManager>.Instance.LoadMainMenu(false);
+			Singleton<MissionLoadingManager>.Instance.LoadMainMenu(false);
 		}
 	}
 

@@ -1,3 +1,4 @@
+using static EnterVehicleController;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,3 +1,4 @@
+using VehiclePhysics;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -19,6 +19,7 @@ namespace UnityEngine
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
         public Component GetComponent(string type) { return gameObject.GetComponent(type); }
+        public bool TryGetComponent<T>(out T component) { return gameObject.TryGetComponent(out component); }
         public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
         public void GetComponents<T>(List<T> results) { gameObject.GetComponents(results); }
         public Component[] GetComponents(Type type) { return gameObject.GetComponents(type); }

@@ -94,6 +94,7 @@ namespace UnityEngine
             foreach (var c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
             return null;
         }
+        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public Component GetComponent(string type)
         {
             foreach (var c in components)

@@ -1,3 +1,4 @@
+using VehiclePhysics;
 using SaveSystem;
 using System.Collections.Generic;
 using TerrainUtils;

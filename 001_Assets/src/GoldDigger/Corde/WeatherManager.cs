@@ -1,3 +1,4 @@
+using VehiclePhysics;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,3 +1,4 @@
+using SaveSystem;
 using System.Collections;
 using UnityEngine;
 

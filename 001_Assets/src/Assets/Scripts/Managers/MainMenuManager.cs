@@ -95,13 +95,13 @@ public class MainMenuManager : Singleton<MainMenuManager>
 
     void Start()
     {
-        if (GameStateManager.Instance.AfterMissionComplete)
+        if (MissionLoadingManager.Instance.AfterMissionComplete)
         {
-            GameStateManager.Instance.AfterMissionComplete = false;
+            MissionLoadingManager.Instance.AfterMissionComplete = false;
             Continue();
         }
 
-        if (GameStateManager.Instance.ShouldLoadCredits())
+        if (MissionLoadingManager.Instance.ShouldLoadCredits())
         {
             SkipNextCameraTransition = true;
             Credits();

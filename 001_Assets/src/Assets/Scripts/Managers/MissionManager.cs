@@ -167,10 +167,10 @@ public class MissionManager : Singleton<MissionManager>, ISerializableComponent
 
     private MissionNumber GetMissionToLoad()
     {
-        if (GameStateManager.Instance.GetMissionToLoad() == MissionNumber.Undefined)
+        if (MissionLoadingManager.Instance.GetMissionToLoad() == MissionNumber.Undefined)
             return ForceMission;
 
-        return GameStateManager.Instance.GetMissionToLoad();
+        return MissionLoadingManager.Instance.GetMissionToLoad();
     }
 
     void Start()

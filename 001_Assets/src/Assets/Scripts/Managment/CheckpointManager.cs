@@ -380,9 +380,9 @@ public class CheckpointManager : CheckPointManagerBase
 			{
 				Singleton<MenuManager>.Instance.MyMenuLoading.HideDelay(2f, 0);
 			}
-			if (Singleton<GameStateManager>.IsInstanced())
+			if (Singleton<MissionLoadingManager>.IsInstanced())
 			{
-				Singleton<GameStateManager>.Instance.NotifyReadyToPlay();
+				Singleton<MissionLoadingManager>.Instance.NotifyReadyToPlay();
 			}
 			if ((bool)LoadingScreen)
 			{

@@ -123,7 +123,7 @@ public class MissionMenuManager : Singleton<MissionMenuManager> {
 	}
 
 	public void SetMissionDetails(MissionNumber missionNumber) {
-		MissionImage.sprite = Singleton<GameStateManager>.Instance.GetScreenFor(missionNumber);
+		MissionImage.sprite = Singleton<MissionLoadingManager>.Instance.GetScreenFor(missionNumber);
 		MissionDescriptionLocationTitle.text = new LocalizationKey("MISSION_HUD_LOCATION").GetLocalized() + ":";
 		MissionDescriptionLocation.text = GetMissionLocationName(missionNumber).GetLocalized();
 		MissionDescriptionObjectiveTitle.text = new LocalizationKey("MISSION_HUD_OBJECTIVE").GetLocalized() + ":";
@@ -137,7 +137,7 @@ public class MissionMenuManager : Singleton<MissionMenuManager> {
 
 	public void Play() {
 		if(!PlayPressed) {
-			Singleton<GameStateManager>.Instance.LoadMission(SelectedMissionNumber, false);
+			Singleton<MissionLoadingManager>.Instance.LoadMission(SelectedMissionNumber, false);
 			PlayPressed = true;
 		}
 	}

@@ -34,8 +34,8 @@ public class InGameMenuManager : Singleton<InGameMenuManager> {
 	}
 
 	public void Continue () {
-		GameStateManager.Instance.AfterMissionComplete = true;
-		GameStateManager.Instance.LoadMainMenu ();
+		MissionLoadingManager.Instance.AfterMissionComplete = true;
+		MissionLoadingManager.Instance.LoadMainMenu ();
 		HideAll ();
 	}
 
@@ -64,12 +64,12 @@ public class InGameMenuManager : Singleton<InGameMenuManager> {
 
 	public void RestartLevel () {
 		HideAll ();
-		GameStateManager.Instance.LoadMission (MissionManager.Instance.GetCurrentMissionNumber ());
+		MissionLoadingManager.Instance.LoadMission (MissionManager.Instance.GetCurrentMissionNumber ());
 	}
 
 	public void NextMission () {
 		HideAll ();
-		GameStateManager.Instance.LoadMission (MissionManager.Instance.GetCurrentMissionNumber () + 1);
+		MissionLoadingManager.Instance.LoadMission (MissionManager.Instance.GetCurrentMissionNumber () + 1);
 	}
 
 	public void Options () {
@@ -79,7 +79,7 @@ public class InGameMenuManager : Singleton<InGameMenuManager> {
 
 	public void MainMenu () {
 		HideAll ();
-		GameStateManager.Instance.LoadMainMenu ();
+		MissionLoadingManager.Instance.LoadMainMenu ();
 	}
 
 	public void ExitGame () {

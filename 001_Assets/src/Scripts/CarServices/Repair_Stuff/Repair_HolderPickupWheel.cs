@@ -1,3 +1,4 @@
+using VehiclePhysics;
 using UnityEngine;
 
 namespace GoldDigger

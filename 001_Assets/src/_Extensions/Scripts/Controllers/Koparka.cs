@@ -1,3 +1,4 @@
+using static EnterVehicleController;
 using UnityEngine;
 using System.Collections.Generic;
 using Rewired;

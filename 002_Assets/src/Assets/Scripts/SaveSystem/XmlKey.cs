@@ -43,14 +43,15 @@ namespace SaveSystem
 				return;
 			}
 			_value = value;
-			GameObject go = (value is Component) ? ((Component)value).gameObject : value as GameObject;
+			Component component = value as Component;
+			GameObject go = (component != null) ? component.gameObject : value as GameObject;
 			if (go != null)
 			{
 				_isReference = true;
 				_refChild = string.Empty;
 				_refId = XmlGameObject.GetReferenceID(go, ref _refChild);
 				_refPath = Utils.GetTransformPath(null, go.transform);
-				if (value is Component)
+				if (component != null)
 				{
 					_refComponent = value.GetType().FullName;
 					_refIndex = Array.IndexOf(go.GetComponents(value.GetType()), value);

@@ -1,3 +1,4 @@
+using static EnterVehicleController;
 using System.Collections.Generic;
 using Rewired;
 using SaveSystem;

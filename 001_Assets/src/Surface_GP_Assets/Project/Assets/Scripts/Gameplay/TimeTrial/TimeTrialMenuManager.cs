@@ -51,7 +51,7 @@ public class TimeTrialMenuManager : Singleton<TimeTrialMenuManager> {
   }
 
   public void Play(int missionNumber) {
-    Singleton<GameStateManager>.Instance.LoadMission(TimeTrialData.Records[missionNumber].Mission, true);
+    Singleton<MissionLoadingManager>.Instance.LoadMission(TimeTrialData.Records[missionNumber].Mission, true);
   }
 
   public void Back() {

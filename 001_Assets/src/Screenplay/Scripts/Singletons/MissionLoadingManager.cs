@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
-public class GameStateManager : Singleton<GameStateManager> {
+public class MissionLoadingManager : Singleton<MissionLoadingManager> {
     [Header ("Canvases:")]
     public CanvasGroup LoadingScreenGroup;
     public CanvasGroup FadeGroup;
