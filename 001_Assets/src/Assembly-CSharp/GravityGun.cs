@@ -362,7 +362,7 @@ public class GravityGun : Singleton<GravityGun>, SaveSystem.ISerializableCompone
 		Singleton<MissionManager>.instance.OnGameplayEvent(GameplayEvent.ObjectPicked, base.gameObject, _PickedObject, new object[0]);
 	}
 
-	public void DropObject(bool setToKinematic)
+	public void DropObject(bool setToKinematic = false)
 	{
 		if (_PickedObject == null)
 		{

@@ -542,7 +542,7 @@ public class KeyboardMenuManager : MenuObject
 
     public static ControlScheme GetDefaultControls(bool isPad = false)
     {
-        ControlScheme result = new ControlScheme();
+        ControlScheme result = new ControlScheme(null);
         Singleton<InputManager>.Instance.CurrentMapName = "Default";
         result.AddEntry("CONTROLS_PANEL_SHOW", "Objective");
         result.AddEntry("CONTROLS_QUICK_LOAD", "QuickLoad");

@@ -42,7 +42,7 @@ public class InputManager : Singleton<InputManager>
     internal string CurrentMapName = string.Empty;
     private bool FromMouseToKeyboard;
     public ControllerType LastWithMouse;
-    public Controller prev_controller;
+    public Rewired.Controller prev_controller;
 
     public event OnUsedControllerChange onUsedControllerChange;
     public event OnUsedControllerChange onMouseToKeyboard;

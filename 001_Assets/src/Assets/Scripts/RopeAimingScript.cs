@@ -37,7 +37,7 @@ public class RopeController : Controller
         {
             if (NewJoint)
             {
-                Destroy(NewJoint);
+                UnityEngine.Object.Destroy(NewJoint);
                 NewJoint = null;
                 return;
             }
@@ -56,7 +56,7 @@ public class RopeController : Controller
         {
             if (!RopeParent.PickedObject)
             {
-                Destroy(NewJoint);
+                UnityEngine.Object.Destroy(NewJoint);
                 NewJoint = null;
                 return;
             }
@@ -90,7 +90,7 @@ public class RopeController : Controller
             if (_myRope)
             {
 
-                Destroy(_myRope.gameObject);
+                UnityEngine.Object.Destroy(_myRope.gameObject);
                 _myRope = null;
                 if (RopeAnchors)
                 {
@@ -150,7 +150,7 @@ public class RopeController : Controller
         newJoint.enableCollision = true;
         newJoint.breakForce = 100000;
 
-        _myRope = Instantiate(RopeParent.RopePrefab).transform;
+        _myRope = UnityEngine.Object.Instantiate(RopeParent.RopePrefab).transform;
         _myRope.parent = pickedObject.transform;
 
         _ropeDown = _myRope.Find("Rope Point Down");

@@ -1,3 +1,4 @@
+using SaveMe = SaveSystem.SaveMe;
 using System.Collections.Generic;
 using GoldDigger;
 using GoldDigger.Transport;

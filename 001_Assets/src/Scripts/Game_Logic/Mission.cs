@@ -79,12 +79,12 @@ public class Mission : MonoBehaviour
 
     protected void AddPrimeObjective(LocalizationKey message)
     {
-        Objectives.Add(new PrimeObjective(this, StagesCounter++, new PDAMessage(message, audioClip: GetVoiceoverForMessage(message))));
+        Objectives.Add(new PrimeObjective(this, StagesCounter++, new PDAMessage(message, null, GetVoiceoverForMessage(message))));
     }
 
     protected void AddFinalObjective(LocalizationKey message, LocalizationKey completeText, FullScreenMoviePlayer moviePlayer = null)
     {
-        Objectives.Add(new FinalObjective(this, StagesCounter++, new PDAMessage(message, audioClip: GetVoiceoverForMessage(message)), completeText, moviePlayer));
+        Objectives.Add(new FinalObjective(this, StagesCounter++, new PDAMessage(message, null, GetVoiceoverForMessage(message)), completeText, moviePlayer));
     }
 
 	protected void AddFadeObjective(int fromMarkerId, int toMarkerId, Action offScreenAction)
@@ -95,13 +95,13 @@ public class Mission : MonoBehaviour
 
 	protected Objective AddPickObjective(int markerId, LocalizationKey message, LocalizationKey objective, GameObject objectToPick, float timeDelay = 1f, string objectiveAppend = "")
     {
-        Objectives.Add(new PickObjective(this, StagesCounter++, markerId, new PDAMessage(message, content: objective, audioClip: GetVoiceoverForMessage(message)), objectToPick, content: objective, objectiveAppend: objectiveAppend, timeDelay: timeDelay));
+        Objectives.Add(new PickObjective(this, StagesCounter++, markerId, new PDAMessage(message, objective, GetVoiceoverForMessage(message)), objectToPick, false, objective, objectiveAppend, timeDelay));
         return Objectives.Last();
     }
 
 	protected Objective AddFlatbedObjective(int markerId, LocalizationKey message, LocalizationKey objective, GameObject objectToPick, float timeDelay = 1f, string objectiveAppend = "")
 	{
-		Objectives.Add(new FlatbedObjective(this, StagesCounter++, markerId, new PDAMessage(message, content: objective, audioClip: GetVoiceoverForMessage(message)), objectToPick, content: objective, objectiveAppend: objectiveAppend, timeDelay: timeDelay));
+		Objectives.Add(new FlatbedObjective(this, StagesCounter++, markerId, new PDAMessage(message, objective, GetVoiceoverForMessage(message)), objectToPick, false, objective, objectiveAppend, timeDelay));
 		return Objectives.Last();
 	}
 

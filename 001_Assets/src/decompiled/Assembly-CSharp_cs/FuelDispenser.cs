@@ -159,7 +159,7 @@ public class FuelDispenser : MonoBehaviour
 			this.Fueling = true;
 			this.FuelingSource.clip = this.FuelingIdleClip;
 			this.FuelingSource.Play();
-			this.Valve.Set(state: true, this);
+			this.Valve.Set(true, this);
 			return true;
 		}
 		return false;
@@ -174,7 +174,7 @@ public class FuelDispenser : MonoBehaviour
 		this.Fueling = false;
 		this.FuelingSource.Stop();
 		this.FuelingSource.PlayOneShot(this.FuelingEndClip);
-		this.Valve.Set(state: false, this);
+		this.Valve.Set(false, this);
 		return true;
 	}
 }

@@ -37,7 +37,7 @@ public class FuelHolder : MonoBehaviour
 		FuelDispenser component = collider.gameObject.GetComponent<FuelDispenser>();
 		if (component != null)
 		{
-			Singleton<GravityGun>.Instance.DropObject(isDelete: false);
+			Singleton<GravityGun>.Instance.DropObject(false);
 			component.Attach(this);
 		}
 	}

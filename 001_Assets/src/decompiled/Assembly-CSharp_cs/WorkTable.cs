@@ -144,7 +144,7 @@ public class WorkTable : MonoBehaviour
 			{
 				fixIcons[i].CrossFadeAlpha(1f, 0.5f, ignoreTimeScale: false);
 			}
-			Singleton<GravityGun>.Instance.DropObject(isDelete: false);
+			Singleton<GravityGun>.Instance.DropObject(false);
 			this.BrokenPart = objectToAtach.gameObject;
 			this.BrokenPart.GetComponent<Rigidbody>().isKinematic = true;
 			this.BrokenPart.transform.SetParent(this.FixedPartPrefab.transform.parent);

@@ -29,7 +29,7 @@ public class MissionManager : Singleton<MissionManager>, ISerializableComponent
         if (MissionManager.Instance.TimeTrial)
         {
             TimeTrialLimit time = new TimeTrialLimit(MissionManager.Instance.ElapsedTime);
-            string missionId = TimeTrialData.GetMissionId(missionNumber);
+            int missionId = TimeTrialData.GetMissionId(missionNumber);
             string key = "TIME_TRIAL_" + missionId;
             bool elapsedTimeBetter = false;
 

@@ -35,9 +35,9 @@ namespace GoldDigger
             OnePromo.SetValue(0);
             ShowFPS.SetValue(0);
             Units.SetValue(0);
-            (SaveSystem.SaveManager.Instance as CheckpointManager).AutosaveEvery = 6;
-            (SaveSystem.SaveManager.Instance as CheckpointManager).UseAutosave = true;
-            (SaveSystem.SaveManager.Instance as CheckpointManager).ResfreshNextAutosave();
+            (SaveSystem.CheckPointManagerBase.Instance as CheckpointManager).AutosaveEvery = 6;
+            (SaveSystem.CheckPointManagerBase.Instance as CheckpointManager).UseAutosave = true;
+            (SaveSystem.CheckPointManagerBase.Instance as CheckpointManager).ResfreshNextAutosave();
         }
 
         public override void Apply()
@@ -60,27 +60,27 @@ namespace GoldDigger
             {
                 SaveSystem.SaveManager.GetSettingsData().SetInt("AUTOSAVE", Autosave.GetValueInt());
 
-                (SaveSystem.SaveManager.Instance as CheckpointManager).UseAutosave = (Autosave.GetValueInt() != 0);
+                (SaveSystem.CheckPointManagerBase.Instance as CheckpointManager).UseAutosave = (Autosave.GetValueInt() != 0);
                 switch (Autosave.GetValueInt())
                 {
                     case 1:
-                        (SaveSystem.SaveManager.Instance as CheckpointManager).AutosaveEvery = 6;
+                        (SaveSystem.CheckPointManagerBase.Instance as CheckpointManager).AutosaveEvery = 6;
                         break;
                     case 2:
-                        (SaveSystem.SaveManager.Instance as CheckpointManager).AutosaveEvery = 12;
+                        (SaveSystem.CheckPointManagerBase.Instance as CheckpointManager).AutosaveEvery = 12;
                         break;
                     case 3:
-                        (SaveSystem.SaveManager.Instance as CheckpointManager).AutosaveEvery = 18;
+                        (SaveSystem.CheckPointManagerBase.Instance as CheckpointManager).AutosaveEvery = 18;
                         break;
                     case 4:
-                        (SaveSystem.SaveManager.Instance as CheckpointManager).AutosaveEvery = 24;
+                        (SaveSystem.CheckPointManagerBase.Instance as CheckpointManager).AutosaveEvery = 24;
                         break;
                     default:
-                        (SaveSystem.SaveManager.Instance as CheckpointManager).AutosaveEvery = 6;
+                        (SaveSystem.CheckPointManagerBase.Instance as CheckpointManager).AutosaveEvery = 6;
                         break;
                 }
 
-                (SaveSystem.SaveManager.Instance as CheckpointManager).ResfreshNextAutosave();
+                (SaveSystem.CheckPointManagerBase.Instance as CheckpointManager).ResfreshNextAutosave();
             }
 
             Changed = false;

@@ -132,7 +132,7 @@ namespace GoldDigger
         }
         public void LoadGame()
         {
-            (SaveSystem.SaveManager.Instance as CheckpointManager).RequestLoad();
+            (SaveSystem.CheckPointManagerBase.Instance as CheckpointManager).RequestLoad();
             BackToGame();
         }
 

@@ -1,3 +1,4 @@
+using SaveMe = SaveSystem.SaveMe;
 using MeshCombiner;
 using GoldDiggerS;
 using SaveSystem;

@@ -5,7 +5,7 @@ using Rewired;
 using SaveSystem;
 using System.Linq;
 using UnityEngine.UI;
-using GoldDigger.CircleMenu;
+using static GoldDigger.CircleMenu;
 
 /// <summary>
 ///  PC_Koparka - Hitachi_EX400LC

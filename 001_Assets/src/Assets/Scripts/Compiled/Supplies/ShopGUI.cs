@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using System.Collections;
 using GoldDigger;
 using System.Collections.Generic;
-using GoldDigger.MenuObject;
+using static GoldDigger.MenuObject;
 using UnityStandardAssets.ImageEffects;
 
 public class ShopGUI : MonoBehaviour

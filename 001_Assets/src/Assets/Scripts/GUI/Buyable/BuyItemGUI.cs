@@ -161,7 +161,7 @@ public class BuyItemGUI : ShopGUI
 		Blur.enabled = true;
 		Blur.iterations = 0;
 		PauseManager.Instance.SetGamePaused(pause: true, "ShopGUI");
-		InputManager.SetPauseMenuBlocked(blocked: true, "Sklep");
+		InputManager.SetPauseMenuBlocked(true, "Sklep");
 		MyCanvasGroup.alpha = 1f;
 		PreBuyGUI.HideFast();
 		time = 0f;
@@ -172,7 +172,7 @@ public class BuyItemGUI : ShopGUI
 			Blur.iterations = Mathf.RoundToInt(time * 10f);
 		}
 		MyCanvasGroup.interactable = true;
-		CursorManager.Instance.SetCursorMenu(state: true);
+		CursorManager.Instance.SetCursorMenu(true);
 	}
 
 	public override IEnumerator HideBlur()
@@ -189,9 +189,9 @@ public class BuyItemGUI : ShopGUI
 		MyCanvasGroup.interactable = false;
 		MyCanvasGroup.blocksRaycasts = false;
 		Blur.enabled = false;
-		CursorManager.Instance.SetCursorMenu(state: false);
+		CursorManager.Instance.SetCursorMenu(false);
 		InputManager.UpdatePlayerState();
-		InputManager.SetPauseMenuBlocked(blocked: false, "Sklep");
+		InputManager.SetPauseMenuBlocked(false, "Sklep");
 		PauseManager.Instance.SetGamePaused(pause: false, "ShopGUI");
 		IsShowed = false;
 		base.gameObject.SetActive(value: false);

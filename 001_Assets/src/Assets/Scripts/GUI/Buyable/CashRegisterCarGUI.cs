@@ -141,7 +141,7 @@ public class CashRegisterCarGUI : ShopGUI, ISerializableComponent
 	{
 		yield return new WaitForSeconds(delay);
 		GameObject gameObject = Object.Instantiate(p.MyDescriptor.ItemPrefab);
-		MyDepot.Teleport(gameObject.GetComponent<SellableObject>(), moveTransform: false);
+		MyDepot.Teleport(gameObject.GetComponent<SellableObject>(), false);
 		LaptopGlobalManager.Instance.FindClosestClaim(gameObject.transform.position).ObjectsInClaim.Add(gameObject.GetComponent<SellableObject>());
 	}
 

@@ -1,3 +1,4 @@
+using SaveMe = SaveSystem.SaveMe;
 using GoldDiggerS;
 using SaveSystem;
 using System;

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GoldDigger;
-using GoldDigger.CircleMenu;
+using static GoldDigger.CircleMenu;
 using Rewired;
 using SaveSystem;
 using UnityEngine;
