@@ -22,6 +22,7 @@ namespace Host
         static void World()
         {
             WorldCore();
+            WorldMenu();
             WorldSave();
             WorldEconomy();
             WorldMissions();
@@ -30,6 +31,7 @@ namespace Host
         }
 
         static partial void WorldCore();
+        static partial void WorldMenu();
         static partial void WorldSave();
         static partial void WorldEconomy();
         static partial void WorldMissions();
