@@ -143,7 +143,7 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool any = false;
-            foreach (var c in components.ToArray())
+            if (activeInHierarchy) foreach (var c in components.ToArray())
                 if (c is MonoBehaviour mb && !c.destroyed) any |= Messages.Send(mb, methodName, value, true);
             if (!any && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
