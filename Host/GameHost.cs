@@ -30,6 +30,11 @@ namespace Host
             Directory.CreateDirectory(Application.persistentDataPath);
             Engine.Reset();
             Rewired.InputState.Reset();
+            // A new host is a new game process: the save manager's static state starts anew.
+            typeof(SaveSystem.SaveManager).GetField("DataLoaded", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            typeof(SaveSystem.SaveManager).GetField("_savingThread", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(SaveSystem.SaveManager).GetField("SlotName", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, "Default");
+            MissionDemo.ShouldRunDemo = true;
             if (!registered)
             {
                 Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
@@ -74,7 +79,7 @@ namespace Host
                 case "frames": Engine.Frames(int.Parse(arg)); break;
                 case "wait": Engine.Wait(float.Parse(arg, CultureInfo.InvariantCulture)); break;
                 case "key": Press(arg); Engine.Frame(); Release(arg); Engine.Frame(); break;
-                case "action": Press(arg); Engine.Frame(); Release(arg); Engine.Frame(); break;
+                case "action": Rewired.InputState.Press(arg); Engine.Frame(); Rewired.InputState.Release(arg); Engine.Frame(); break;
                 case "hold": Press(arg); Engine.Frame(); break;
                 case "release": Release(arg); Engine.Frame(); break;
                 case "axis": { var a = SplitLast(arg); Axis(a[0], float.Parse(a[1], CultureInfo.InvariantCulture)); Engine.Frame(); break; }

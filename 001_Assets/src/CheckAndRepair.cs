@@ -280,7 +280,7 @@ public class CheckAndRepair : MonoBehaviour, IPutBack, ISerializableComponent
 
 	public void UpdateDurability(float deltaT, EWearConditions reason)
 	{
-
+		SetCurrLifetime(CurrLifetime - deltaT);
 	}
 
 	private void UpdateToolTip()

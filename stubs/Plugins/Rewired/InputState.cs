@@ -70,6 +70,7 @@ namespace Rewired
         {
             s_Cur.Clear(); s_Prev.Clear(); s_ElCur.Clear(); s_ElPrev.Clear(); s_Recent.Clear();
             Store.Reset();
+            ReInput.ClearEvents();
             lastActive = Store.keyboard;
         }
 

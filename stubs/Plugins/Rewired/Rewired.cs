@@ -250,6 +250,8 @@ namespace Rewired
         public static event Action<ControllerStatusChangedEventArgs> ControllerConnectedEvent;
         public static event Action<ControllerStatusChangedEventArgs> ControllerDisconnectedEvent;
 
+        internal static void ClearEvents() { ControllerConnectedEvent = null; ControllerDisconnectedEvent = null; }
+
         internal static void RaiseConnected(Controller c, bool connected)
         {
             var args = new ControllerStatusChangedEventArgs { name = c.name, controllerId = c.id, controllerType = c.type };

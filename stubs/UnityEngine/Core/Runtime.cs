@@ -177,11 +177,11 @@ namespace UnityEngine
             else { obj.destroyed = true; assets.Remove(obj); }
         }
 
-        static void DestroyComponent(Component c)
+        static void DestroyComponent(Component c, bool disable = true)
         {
             if (c is MonoBehaviour mb)
             {
-                if (mb.awoken && mb.enabledField && mb.gameObject.activeInHierarchy) Messages.Send(mb, "OnDisable", null, false);
+                if (disable && mb.awoken && mb.enabledField && mb.gameObject.activeInHierarchy) Messages.Send(mb, "OnDisable", null, false);
                 if (mb.awoken) Messages.Send(mb, "OnDestroy", null, false);
                 Coroutines.StopAll(mb);
                 CancelInvoke(mb, null);
@@ -192,7 +192,9 @@ namespace UnityEngine
         static void DestroyGameObject(GameObject go, bool detach)
         {
             if (go.destroyed) return;
-            foreach (var c in go.components.ToArray()) if (!(c is Transform)) DestroyComponent(c);
+            // As Unity: every OnDisable of the object runs before any of its components is gone.
+            foreach (var c in go.components.ToArray()) if (c is MonoBehaviour mb && mb.awoken && mb.enabledField && go.activeInHierarchy) Messages.Send(mb, "OnDisable", null, false);
+            foreach (var c in go.components.ToArray()) if (!(c is Transform)) DestroyComponent(c, false);
             foreach (var child in go.transform.children.ToArray()) DestroyGameObject(child.gameObject, false);
             go.transform.destroyed = true;
             go.destroyed = true;

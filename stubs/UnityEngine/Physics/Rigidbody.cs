@@ -1,4 +1,4 @@
-// Stand-in for Unity's Rigidbody: kept state; PhysicsWorld moves it by its velocity each fixed step (no gravity, no collision response).
+// Stand-in for Unity's Rigidbody: kept state; PhysicsWorld moves it by its velocity each fixed step (no gravity; the only collision response: a body moving down comes to rest on a static collider below it).
 using System;
 
 namespace UnityEngine
@@ -102,6 +102,25 @@ namespace UnityEngine
             }
         }
 
+        // Support from below: cast down from the lowest point of the body's own solid colliders (up to a 0.25 step) over this step's fall.
+        Vector3 Land(Vector3 v, float dt)
+        {
+            float bottom = float.MaxValue; var at = Vector3.zero;
+            foreach (var c in GetComponentsInChildren<Collider>())
+                if (c.Live && c.Solid && !c.isTrigger && c.attachedRigidbody == this) { var b = c.bounds; if (b.min.y < bottom) { bottom = b.min.y; at = b.center; } }
+            if (bottom == float.MaxValue) return v;
+            const float step = 0.25f;
+            foreach (var h in PhysicsWorld.Cast(new Ray(new Vector3(at.x, bottom + step, at.z), Vector3.down), step - v.y * dt, Physics.AllLayers, QueryTriggerInteraction.Ignore, 0f))
+            {
+                var o = h.collider.attachedRigidbody;
+                if (o == this || (o && !o.isKinematic)) continue;
+                transform.position += Vector3.up * (h.point.y - bottom);
+                v.y = 0f;
+                break;
+            }
+            return v;
+        }
+
         internal void Step(float dt)
         {
             if (isKinematic) { dv = dw = Vector3.zero; return; }
@@ -116,6 +135,7 @@ namespace UnityEngine
             if ((c & RigidbodyConstraints.FreezeRotationY) != 0) w.y = 0;
             if ((c & RigidbodyConstraints.FreezeRotationZ) != 0) w.z = 0;
             if (w.magnitude > maxAngularVelocity) w = w.normalized * maxAngularVelocity;
+            if (v.y < 0f && detectCollisions) v = Land(v, dt);
             velocity = v;
             angularVelocity = w;
             if (v != Vector3.zero) transform.position += v * dt;

@@ -248,7 +248,7 @@ namespace GoldDigger
             sunProjected = Sun.forward;
             Vector3 shift = sunProjected * Utils.ShadowCullingRange * Vector3.ProjectOnPlane(sunProjected, Vector3.up).magnitude;
             float widthY = shift.magnitude / 2f;
-            if (mr != null && mr.Length < 0)
+            if (mr != null && mr.Length > 0)
             {
                 if (boundingSphereShadow == null)
                 {

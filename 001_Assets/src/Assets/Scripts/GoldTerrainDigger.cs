@@ -1670,6 +1670,24 @@ public class GoldTerrainDigger : TerrainDeformer
         return retval;
     }
 
+    public override void Deserialize(List<XmlKey> data)
+    {
+        base.Deserialize(data);
+        XmlKey k;
+        if ((k = data.GetXmlKey("IsOwner")) != null) IsOwner = k.GetBool();
+        if ((k = data.GetXmlKey("SoftDirt")) != null) _softDirt = Utils.DeserializeFromBinaryString<float[,]>(k.GetString());
+        _geologicalGoldDataString = data.GetXmlKey("GeologicalGoldData")?.GetString();
+        if ((k = data.GetXmlKey("PackedAlphas")) != null)
+        {
+            float[,,] map = _terrainData.GetAlphamaps(0, 0, _alphamapWidth, _alphamapHeight);
+            UnpackAlphas(Utils.DeserializeFromBinaryString<byte[,]>(k.GetString()), ref map);
+            _terrainData.SetAlphamaps(0, 0, map);
+        }
+        GoldDrillPoints.Clear();
+        for (int i = 0; (k = data.GetXmlKey("GoldDrillPoints" + i)) != null; i++)
+            GoldDrillPoints.Add(JsonUtility.FromJson<GoldDrillData>(k.GetString()));
+    }
+
     public override void AfterDeserialize()
     {
         base.AfterDeserialize();

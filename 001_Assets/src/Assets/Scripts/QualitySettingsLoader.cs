@@ -425,7 +425,7 @@ namespace GoldDigger
             to.SetInt("OPTIONS_QualityLevel", from.GetInt("OPTIONS_QualityLevel"));
             to.SetInt("OPTIONS_Water", from.GetInt("OPTIONS_QualityLevel"));
             to.SetInt("OPTIONS_Foliage", from.GetInt("OPTIONS_QualityLevel"));
-            to.SetInt("OPTIONS_WIND_QUALITY", from.GetInt("OPTIONS_WIND_QUALITY"));
+            to.SetInt("OPTIONS_WIND_QUALITY", from.GetInt("OPTIONS_QualityLevel"));
 
         }
         else

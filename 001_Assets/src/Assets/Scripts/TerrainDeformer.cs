@@ -14,6 +14,12 @@ public class TerrainDeformer : TerrainDeformerBase
 
     protected virtual void Update()
     {
+        if (_heightsChanged)
+        {
+            SetAreaHeights(_tAreaX, _tAreaZ, _tAreaW, _tAreaH, _heights);
+            _heightsChanged = false;
+            _ShouldSaveHeights = _ShouldSaveAlphas = true;
+        }
     }
 
     public bool CalculateBox(Vector3 hitPoint, Vector3 forward, Vector3 right, float force, float halfsize, float depthScale)

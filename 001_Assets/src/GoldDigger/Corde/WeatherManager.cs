@@ -130,6 +130,12 @@ namespace GoldDigger
 
         }
             
+        private void OnDestroy()
+        {
+            SROptions.Current.OnWeatherTypeChange -= Current_OnWeatherTypeChange;
+            SROptions.Current.OnValueChanged -= SRCheats_OnValueChanged;
+        }
+
         private void SRCheats_OnValueChanged(SROptions.EValueType arg1, object arg2)
         {
             if (arg1 == SROptions.EValueType.SNOWONMAP)

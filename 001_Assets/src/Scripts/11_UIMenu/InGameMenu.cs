@@ -11,7 +11,6 @@ namespace GoldDigger
 		{
 			InputManager.SetAllInputBlocked(false);
 			base.Back(escape);
-			MenuManager.Instance.LastOpenMenu = null;
 			MenuManager.Instance.SetBackgroundVisible(false);
 			InputManager.UpdatePlayerState();
             CursorManager.Instance.SetCursorMenu(false);

@@ -169,7 +169,7 @@ public class Mission : MonoBehaviour
         if (timeDelay > 0)
             yield return new WaitForSeconds(timeDelay);
 
-        ApplyStage(stage, false);
+        ApplyStage(stage, shouldSave);
     }
 
     protected virtual void ApplyStage(int stage, bool shouldSave)

@@ -76,7 +76,7 @@ namespace GoldDigger
 				StringReader reader = new StringReader (femalesNames.text);
 				int count = int.Parse (reader.ReadLine ());
 				int randomLine = Random.Range (0, count);
-				for (int i = 0; i < randomLine - 1; i++) {
+				for (int i = 0; i < randomLine; i++) {
 					reader.ReadLine ();
 				}
 				firstName = reader.ReadLine ();
@@ -85,7 +85,7 @@ namespace GoldDigger
 				StringReader reader = new StringReader (malesNames.text);
 				int count = int.Parse (reader.ReadLine ());
 				int randomLine = Random.Range (0, count);
-				for (int i = 0; i < randomLine - 1; i++) {
+				for (int i = 0; i < randomLine; i++) {
 					reader.ReadLine ();
 				}
 				firstName = reader.ReadLine ();
@@ -94,7 +94,7 @@ namespace GoldDigger
 			StringReader lastNamesReader = new StringReader (lastNames.text);
 			int countLast = int.Parse (lastNamesReader.ReadLine ());
 			int randomLastLine = Random.Range (0, countLast);
-			for (int i = 0; i < randomLastLine - 1; i++) {
+			for (int i = 0; i < randomLastLine; i++) {
 				lastNamesReader.ReadLine ();
 			}
 			Worker newWorker = new Worker ();

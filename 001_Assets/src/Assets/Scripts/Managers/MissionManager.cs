@@ -152,6 +152,7 @@ public class MissionManager : Singleton<MissionManager>, ISerializableComponent
     public override void Awake()
     {
         base.Awake();
+        MyMission = FindObjectOfType<Mission>();
     }
 
     public MissionNumber GetCurrentMissionNumber()

@@ -119,6 +119,7 @@ public class MissionMenuManager : Singleton<MissionMenuManager> {
 	public bool IsMissionUnlocked(MissionNumber missionNumber) {
 		if(missionNumber == MissionNumber.Undefined)
 			return false;
+		if(missionNumber - 1 == MissionNumber.Undefined) return true;
 		return MissionManager.IsMissionComplete(missionNumber) || MissionManager.IsMissionComplete(missionNumber - 1);
 	}
 

@@ -53,7 +53,7 @@ public class PDAManager : Singleton<PDAManager> {
 		NewMessage.transform.SetParent(MessagesParent);
 		NewMessage.transform.localScale = Vector3.one;
 		MyMessages.Add(NewMessage);
-		NewMessage.Set(title, info, PDAMessageView.IconColor.Yellow, false, null);
+		NewMessage.Set(title, info, color, false, null);
 		StartCoroutine(HideMessage(NewMessage, duration));
 	}
 

@@ -42,6 +42,7 @@ public class MissionLoadingManager : Singleton<MissionLoadingManager> {
         base.Awake ();
 
         transform.parent = null;
+        DontDestroyOnLoad (gameObject);
         MySource = GetComponent<AudioSource> ();
     }
 
@@ -186,7 +187,7 @@ public class MissionLoadingManager : Singleton<MissionLoadingManager> {
         PreFadeToMission ();
     }
 
-    private bool AllRadioSongsUnloaded = false;
+    private bool AllRadioSongsUnloaded = true;
     private void PreFadeToMission () {
         if (DebugStates)
             Debug.Log ("PreFadeToMission");

@@ -113,6 +113,7 @@ namespace GoldDigger
 			{
 				if (WindowType == BuyableWindowType.Blueprint)
 				{
+					Singleton<GameStateManager>.Instance.Cash -= ItemToBuy.MyData.Price * Count;
 					Blueprint dataToAdd = ItemToBuy.MyData.PartPrefab.GetComponent<Blueprint>();
 					if (Singleton<Player>.Instance.Blueprints.Count == 0 ||
 					    (Singleton<Player>.Instance.Blueprints.LastIndexOf(dataToAdd) == -1 && dataToAdd != null))

@@ -302,13 +302,13 @@ public class EGWindZone : MonoBehaviour
 	private void SetWindZoneValue (string MemberName, object[] args)
 	{
 		m_WindzoneType.InvokeMember (MemberName,
-			System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.InvokeMethod, null, m_WindzoneComponent, args);
+			System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.InvokeMethod, null, m_WindzoneComponent, args);
 	}
 	
 	private object GetWindZoneValue (string MemberName)
 	{
 		return m_WindzoneType.InvokeMember (MemberName,
-			System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.InvokeMethod, null, m_WindzoneComponent, null);
+			System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.InvokeMethod, null, m_WindzoneComponent, null);
 	}
 	#endregion
 }

@@ -157,7 +157,7 @@ namespace DalvoDor.EGSystem
                 _inGameClockHour++;
             }
 
-            if ( _inGameClockHour > 24f ) // Midnight
+            if ( _inGameClockHour >= 24f ) // Midnight
             {
                 _inGameClockHour -= 24;
                 _daysCount++;

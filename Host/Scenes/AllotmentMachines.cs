@@ -1,0 +1,343 @@
+// Builder of the machines of ALLOTMENT I (helper "machines"): pickup with transport bed, trailer, excavator, drilling dozer,
+// Frankenstein excavator with its belt, dredge bucket chain; their controllers, cameras, door, battery (blank placeholders for art).
+using System.Collections.Generic;
+using FMODUnity;
+using GoldDigger;
+using UnityEngine;
+using UnityEngine.UI;
+using VehiclePhysics;
+
+namespace Host
+{
+    public static partial class Scenes
+    {
+        static partial void AllotmentMachines()
+        {
+            var cam = Camera.main; // the cabin muffles sound through the main camera's low-pass filter (EnterVehicleController)
+            if (cam && !cam.GetComponent<AudioLowPassFilter>()) cam.gameObject.AddComponent<AudioLowPassFilter>();
+            var circle = Obj("CircleMenu");
+            circle.AddComponent<Canvas>();
+            circle.AddComponent<CanvasGroup>();
+            circle.AddComponent<CircleMenu>();
+            Obj("HydraulicsManager").AddComponent<HydraulicsManager>();
+            Obj("RoadSurfaceManager").AddComponent<RoadSurfaceManager>();
+            var pad = Obj("MachineYard");
+            pad.transform.position = new Vector3(40f, -0.5f, 40f);
+            pad.AddComponent<BoxCollider>().size = new Vector3(60f, 1f, 60f);
+
+            // the diggers stand on the claim's terrain (built just before by AllotmentGold), the rest beside it
+            var claim = GameObject.FindWithTag("DynamicTerrain");
+            var c = claim ? claim.transform.position + new Vector3(claim.GetComponent<Terrain>().terrainData.size.x / 2f, 10.6f, claim.GetComponent<Terrain>().terrainData.size.z / 2f) : new Vector3(0f, 0.6f, 0f);
+            float outside = claim ? claim.transform.position.x - 15f : -50f;
+            var pickup = MBody<Pickup>("Pickup", new Vector3(30f, 0.6f, 30f));
+            pickup.Type = MachineType.Pickup;
+            pickup.OutlineOnCanConnect = Obj("OutlineOnCanConnect", pickup.transform);
+            var ball = Obj("PickupHook", pickup.transform);
+            ball.transform.localPosition = new Vector3(0f, -0.2f, -2.2f);
+            MTrigger(ball, 0.4f).AddComponent<PickupHook>();
+
+            var koparka = MBody<Koparka>("Koparka", c + new Vector3(-10f, 0f, -10f));
+            koparka.HasOperatorMode = true;
+            Transform link = koparka.transform;
+            var arms = new List<Backhoe>();
+            foreach (var (part, axis) in new[] { ("Swing", "Machine Axis 3"), ("Boom", "Machine Axis 2"), ("Stick", "Machine Axis 1"), ("Bucket", "Machine Axis 4") })
+            {
+                var arm = Obj(part, link);
+                arm.transform.localPosition = new Vector3(0f, part == "Swing" ? 1f : 0f, part == "Swing" ? 0f : 2f);
+                arm.AddComponent<Rigidbody>();
+                var joint = arm.AddComponent<ConfigurableJoint>();
+                joint.connectedBody = link.GetComponent<Rigidbody>();
+                joint.xMotion = joint.yMotion = joint.zMotion = ConfigurableJointMotion.Locked;
+                arms.Add(new Backhoe { Arm = arm, Axis = axis, AngularSpeed = 20f });
+                link = arm.transform;
+            }
+            koparka.ControledJoints.Arms = arms.ToArray();
+            koparka.ControledJoints.Enabled = koparka.Digging.Enabled = true;
+            var blades = Obj("Blades", link);
+            blades.transform.localPosition = new Vector3(0f, -2f, 0.5f);
+            koparka.Digging.BladesBoxCollider = MTrigger(blades, 0.5f).GetComponent<BoxCollider>();
+            blades.AddComponent<ContactForwarder>();
+            var shovelBox = Obj("ShovelBox", link);
+            shovelBox.transform.localPosition = new Vector3(0f, -1.5f, 0f);
+            koparka.Digging.ShovelBoxCollider = MTrigger(shovelBox, 0.8f).GetComponent<BoxCollider>();
+            shovelBox.AddComponent<ContactForwarder>();
+            koparka.Digging._maxShovelVolume = 2f;
+            koparka.LeftJoystick = Obj("LeftJoystick", koparka.transform).transform;
+            koparka.RightJoystick = Obj("RightJoystick", koparka.transform).transform;
+            koparka.LeftPedal = Obj("LeftPedal", koparka.transform).transform;
+            koparka.RightPedal = Obj("RightPedal", koparka.transform).transform;
+
+            var dozer = MBody<Doozer_D6H_Drill>("Dozer", c + new Vector3(10f, 0f, -10f));
+            dozer.LeftJoystick = Obj("LeftJoystick", dozer.transform).transform;
+            dozer.RightJoystick = Obj("RightJoystick", dozer.transform).transform;
+            dozer.LeftPedal = Obj("LeftPedal", dozer.transform).transform;
+            dozer.RightPedal = Obj("RightPedal", dozer.transform).transform;
+            var mast = Obj("DrillMast", dozer.transform);
+            mast.transform.localPosition = new Vector3(0f, 0f, -2.5f);
+            mast.transform.localRotation = Quaternion.Euler(-90f, 0f, 0f); // the drill runs down the mast's z
+            var drill = dozer.Drill;
+            drill.Enabled = true;
+            drill.DrillSystem = Obj("DrillSystem", mast.transform).transform;
+            drill.DrillSystem.localPosition = new Vector3(0f, 0f, drill.DrillMaxUpDownPos);
+            drill.DrillBit = Obj("DrillBit", drill.DrillSystem).transform;
+            drill.DrillBox = MTrigger(drill.DrillBit.gameObject, 0.3f).GetComponent<BoxCollider>();
+            drill.DrillBit.gameObject.AddComponent<ContactForwarder>();
+            drill.Drill_Piston_Up = Obj("Drill_Piston_Up", mast.transform).transform;
+            drill.TapeAxis = "Machine Axis 1";
+            drill.DrillUp = "event:/Vehicles/Drill/Up"; drill.DrillDown = "event:/Vehicles/Drill/Down"; drill.Piston = "event:/Vehicles/Drill/Piston";
+            drill.DrillUpDownSpeed = drill.PistonSpeed = 1f;
+            drill.DrillRotationSpeed = 360f;
+            drill._PistonOffset = 1f; // stowed for driving
+
+            var fr = MBody<FrankensteinExcavator>("Frankenstein", new Vector3(outside, 0.6f, 0f));
+            fr.Part1 = Obj("Part1", fr.transform).transform;
+            fr.Part1.localPosition = new Vector3(0f, 4f, 0f);
+            fr.Part2 = Obj("Part2", fr.Part1).transform;
+            fr.Part1Contact = MTrigger(Obj("Part1Contact", fr.Part1), 0.3f).AddComponent<ContactForwarder>();
+            fr.Part2Contact = MTrigger(Obj("Part2Contact", fr.Part2), 0.3f).AddComponent<ContactForwarder>();
+            fr.SoundPart1 = fr.Part1.gameObject.AddComponent<StudioEventEmitter>();
+            fr.SoundPart2 = fr.Part2.gameObject.AddComponent<StudioEventEmitter>();
+            fr.ControledJoints.Enabled = true;
+            var belt = Obj("Belt", fr.transform).AddComponent<FrankensteinBelt>();
+            var hopper = Obj("Hopper", belt.transform);
+            hopper.transform.localPosition = new Vector3(0f, 2f, 3f);
+            belt.VolumeBox = MTrigger(hopper, 1.5f).AddComponent<ContactForwarder>();
+            belt.Part1Transforms = new List<Transform> { Obj("P1a", fr.Part1).transform, Obj("P1b", fr.Part1).transform };
+            belt.Part2Transforms = new List<Transform> { Obj("P2a", fr.Part2).transform, Obj("P2b", fr.Part2).transform };
+            belt.Part1Transforms[1].localPosition = belt.Part2Transforms[1].localPosition = Vector3.up * 3f;
+            belt.BucketFill = MIndicator(Obj("BucketFill", belt.transform));
+            belt.Part1VFX = Obj("Part1VFX", belt.transform);
+            belt.Part2VFX = Obj("Part2VFX", belt.transform);
+            belt.BeltSound = belt.gameObject.AddComponent<StudioEventEmitter>();
+            belt.EngineSound = belt.gameObject.AddComponent<StudioEventEmitter>();
+            belt.DirtInSound = hopper.AddComponent<StudioEventEmitter>();
+            belt.MyFuel = Obj("FuelTank", belt.transform).AddComponent<FuelStationController>();
+            belt.BeltMaterial = new Material(Shader.Find("Standard"));
+            foreach (var n in new[] { "Belt1", "Belt2" })
+            {
+                var r = Obj(n, belt.transform).AddComponent<MeshRenderer>();
+                r.sharedMaterials = new[] { belt.BeltMaterial, belt.BeltMaterial };
+                if (n == "Belt1") belt.Belt1Renderer = r; else belt.Belt2Renderer = r;
+            }
+            belt.ObjectPrefabs = new List<GameObject> { UnityEngine.Engine.CreatePrefab("BeltLump") };
+            belt.VirtualVolumePrefab = Resources.Load<GameObject>("Prefabs/VolumeDirt");
+            belt.SpawnInterval = new Vector2(0.1f, 0.2f);
+
+            var truck = MBody<DumpTruck>("DumpTruck", new Vector3(20f, 0.6f, 45f));
+            truck.GetComponent<VPVehicleController>().centerOfMass = Obj("CenterOfMass", truck.transform).transform;
+            truck.SteeringJoint = Obj("FrontSteer", truck.transform).AddComponent<AnimatedJoint>();
+            truck.BackSteeringJoint = Obj("BackSteer", truck.transform).AddComponent<AnimatedJoint>();
+            truck.SteeringJoint.RotateAxis = truck.BackSteeringJoint.RotateAxis = Vector3.up;
+            (truck.FrontAxlePivot = Obj("FrontAxlePivot", truck.transform).transform).localPosition = Vector3.forward * 1.4f;
+            (truck.BackAxlePivot = Obj("BackAxlePivot", truck.transform).transform).localPosition = Vector3.back * 1.4f;
+            truck.WheelAxle = Obj("WheelAxle", truck.transform).transform;
+            truck.BackWheelAxle = Obj("BackWheelAxle", truck.transform).transform;
+            truck.SteeringToSpeed = new AnimationCurve();
+            truck.BedTrunk = Obj("BedTrunk", truck.transform).transform;
+            var bedT = Obj("Bed", truck.transform);
+            bedT.transform.localPosition = new Vector3(0f, 1f, -1.5f); // hinged at the back
+            var bedJoint = bedT.AddComponent<AnimatedJoint>();
+            bedJoint.RotateAxis = Vector3.right;
+            bedJoint.UseLimits = true;
+            bedJoint.Min = -50f;
+            truck.Bed = bedT.transform;
+            truck.ControledJoints.Enabled = truck.Digging.Enabled = true;
+            truck.ControledJoints.Arms = new[] { new Backhoe { Arm = bedT, Axis = "Machine Axis 1", AngularSpeed = 20f } };
+            var bedBox = Obj("BedBox", bedT.transform);
+            bedBox.transform.localPosition = new Vector3(0f, 0.5f, 1.5f);
+            var box3 = MTrigger(bedBox, 1f).GetComponent<BoxCollider>();
+            box3.size = new Vector3(2f, 1f, 3f);
+            var forward = bedBox.AddComponent<ContactForwarder>();
+            truck.Digging.ShovelBoxCollider = truck.Digging.BladesBoxCollider = box3;
+            truck.Digging._maxShovelVolume = 4f;
+            truck.Digging.ShovelEmitterThrow = bedBox.AddComponent<StudioEventEmitter>();
+            var dirt = Obj("BedDirt", bedT.transform).AddComponent<DumpTruckDirt>();
+            dirt.MyVehicleRigidbody = truck.MyRigidbody;
+            dirt.BoxContactForwarder = forward;
+            (dirt.FrontBed = Obj("FrontBed", bedT.transform).transform).localPosition = Vector3.forward * 3f;
+            dirt.BackBed = Obj("BackBed", bedT.transform).transform;
+            dirt.CollisionMesh = Obj("DirtCollision", dirt.transform).AddComponent<SkinnedCollisionHelper>();
+            dirt.ThrowSpeedByPctAngle = AnimationCurve.Linear(0f, 1f, 1f, 1f);
+            dirt.Sound = dirt.gameObject.AddComponent<StudioEventEmitter>();
+            dirt.Bed = bedJoint;
+            truck.Dirt = dirt;
+            truck.Digging.Dirt = dirt;
+
+            var rig = Obj("DredgeRig");
+            rig.transform.position = c + new Vector3(0f, -0.6f, 12f);
+            var chain = Obj("BucketChain", rig.transform);
+            chain.AddComponent<Rigidbody>();
+            chain.AddComponent<HingeJoint>();
+            chain.AddComponent<ParticleSystem>();
+            var dredge = chain.AddComponent<DredgeBucket>();
+            dredge.particleDirt = chain.GetComponent<ParticleSystem>();
+            var lump = UnityEngine.Engine.CreatePrefab("DredgeDirt");
+            lump.AddComponent<DirtBase>();
+            dredge.DirtPrefab = lump;
+            int count = 4;
+            dredge.Buckets = new Transform[count];
+            dredge.MyBoxColliders = new BoxCollider[count];
+            dredge.MyDiggings = new DiggingController[count];
+            for (int k = 0; k < count; k++)
+            {
+                var bucket = Obj("Bucket" + k, chain.transform);
+                bucket.transform.localPosition = new Vector3(0f, -0.5f, k * 1f); // the chain's loop, its lower run in the ground
+                dredge.Buckets[k] = bucket.transform;
+                dredge.MyBoxColliders[k] = MTrigger(bucket, 0.6f).GetComponent<BoxCollider>();
+                bucket.AddComponent<ContactForwarder>();
+                dredge.MyDiggings[k] = new DiggingController { DirtPartice = new ParticleSystem[0], DigDirtPartice = new ParticleSystem[0], CollidersToIgnoreWhenFull = new Collider[0], _maxShovelVolume = 10f };
+            }
+            dredge.Wheels = new[] { Obj("Wheel", chain.transform).transform };
+            foreach (var (lever, call) in new[] { ("OnOffLever", "OnOffSwitch"), ("UpLever", "UpSwitch"), ("DownLever", "DownSwitch") })
+            {
+                var l = Obj(lever, rig.transform);
+                l.layer = LayerMask.NameToLayer("Usable");
+                l.transform.localPosition = new Vector3(lever == "OnOffLever" ? -3f : lever == "UpLever" ? -5f : -7f, 0f, -3f);
+                var box = l.AddComponent<BoxCollider>();
+                box.center = Vector3.up;
+                box.size = new Vector3(0.4f, 2f, 0.4f);
+                var use = l.AddComponent<UseAction>();
+                use.UseFunctionName = call;
+                use.GameObjectReference = chain;
+            }
+
+            var bed = Obj("TransportBed", pickup.transform);
+            bed.transform.localPosition = new Vector3(0f, 0.6f, -1.2f);
+            MTrigger(bed, 1.2f).AddComponent<TransportBed>();
+            var crate = Obj("Crate"); // cargo lying on the pickup's bed
+            crate.layer = LayerMask.NameToLayer("Pickable");
+            crate.transform.position = bed.transform.position;
+            crate.AddComponent<Rigidbody>();
+            crate.AddComponent<BoxCollider>().size = Vector3.one * 0.5f;
+            crate.AddComponent<GoldDiggerS.SaveMe>();
+
+            var trailer = Obj("Trailer");
+            trailer.transform.position = new Vector3(30f, 0.6f, 25.2f);
+            trailer.AddComponent<Rigidbody>();
+            trailer.AddComponent<BoxCollider>().size = new Vector3(2f, 0.8f, 3f);
+            trailer.AddComponent<SimpleTrailerController>();
+            trailer.AddComponent<SellableObject>();
+            trailer.AddComponent<Trailer>();
+            var hook = Obj("Hook", trailer.transform);
+            hook.transform.localPosition = new Vector3(0f, -0.2f, 2.6f);
+            MTrigger(hook, 0.6f).AddComponent<TrailerHook>().OnCanConnect = Obj("OnCanConnect", hook.transform);
+            var drawbar = Obj("Drawbar", trailer.transform);
+            drawbar.layer = LayerMask.NameToLayer("Usable");
+            drawbar.transform.localPosition = new Vector3(0.8f, -0.6f, 2f);
+            var barBox = drawbar.AddComponent<BoxCollider>();
+            barBox.center = Vector3.up;
+            barBox.size = new Vector3(0.4f, 2f, 0.4f);
+            var connect = drawbar.AddComponent<UseAction>();
+            connect.UseFunctionName = "ConnectToPickup";
+            connect.GameObjectReference = trailer;
+        }
+
+        // A machine body: rigidbody, bounds, vehicle physics, four wheels, door (Usable, enters on Action), cameras, battery, dashboard, lights.
+        static T MBody<T>(string name, Vector3 pos) where T : MachineController
+        {
+            var root = Obj(name);
+            root.transform.position = pos;
+            var body = root.AddComponent<Rigidbody>();
+            var box = root.AddComponent<BoxCollider>();
+            box.size = new Vector3(2f, 1f, 4f);
+            root.AddComponent<VPVehicleController>();
+            root.AddComponent<SellableObject>();
+            var m = root.AddComponent<T>();
+            m.MyRigidbody = body;
+            m.MyBoundsBox = box;
+            int i = 0;
+            foreach (var w in new[] { "Wheel_FL", "Wheel_FR", "Wheel_RL", "Wheel_RR" })
+            {
+                var wheel = Obj(w, root.transform);
+                wheel.transform.localPosition = new Vector3(i % 2 == 0 ? -0.9f : 0.9f, -0.3f, i++ < 2 ? 1.4f : -1.4f);
+                wheel.AddComponent<VPWheelCollider>().suspensionDistance = 0.3f;
+            }
+
+            var door = Obj("Door", root.transform);
+            door.layer = LayerMask.NameToLayer("Usable");
+            door.transform.localPosition = new Vector3(-1.1f, -0.6f, 0.5f);
+            var doorBox = door.AddComponent<BoxCollider>();
+            doorBox.center = Vector3.up;
+            doorBox.size = new Vector3(0.2f, 2f, 1.2f);
+            var use = door.AddComponent<UseAction>();
+            use.Label = PromptLabel.Open;
+            use.UseFunctionName = "EnterToVehicle";
+            use.GameObjectReference = root;
+
+            var cabin = Obj("CabinCamera", root.transform);
+            cabin.transform.localPosition = new Vector3(-0.4f, 1.2f, 0.3f);
+            cabin.AddComponent<CabinMouseLook>();
+            var orbit = Obj("OrbitCamera", root.transform);
+            var orbitLook = orbit.AddComponent<MouseOrbit>();
+            orbitLook.TargetPoints = new[] { Obj("OrbitTarget", root.transform).transform, Obj("OrbitTarget2", root.transform).transform };
+            var drive = Obj("DriveCamera", root.transform);
+            drive.AddComponent<SmoothFollowDriver>().Target = root.transform;
+            var exit = Obj("PlayerExitPoint", root.transform);
+            exit.transform.localPosition = new Vector3(-2.5f, 0f, 0.5f);
+            m.EnterVehicle = new EnterVehicleController(m, true)
+            {
+                CabinCamera = cabin, OrbitCamera = orbit, DriveCamera = drive, PlayerExitPoint = exit.transform,
+                Door = new PingPongShifter(), PassengerDoor = new PingPongShifter(), OperatorDoor = new PingPongShifter(),
+                SourcesToFadeWhenInCabin = new List<AudioSource>()
+            };
+
+            var battery = Obj("Battery", root.transform);
+            battery.layer = LayerMask.NameToLayer("Usable");
+            battery.transform.localPosition = new Vector3(0f, 0.6f, 1.6f);
+            battery.AddComponent<BoxCollider>().size = new Vector3(0.4f, 0.3f, 0.3f);
+            battery.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Standard"));
+            battery.AddComponent<CheckAndRepair>().WearingCondition = CheckAndRepair.EWearConditions.Discharging;
+            battery.AddComponent<RepairHoldable>();
+            var filter = Obj("FuelFilter", root.transform);
+            filter.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Standard"));
+            var wear = filter.AddComponent<CheckAndRepair>();
+            wear.WearingCondition = CheckAndRepair.EWearConditions.EngineWorking;
+            wear.DestroyedType = CheckAndRepair.EDestroyedType.EngineStop;
+            m.Battery.Enabled = m.Fuel.Enabled = m.Repair.Enabled = m.Lights.Enabled = m.Shifters.Enabled = m.Display.Enabled = true;
+
+            var light = Obj("HeadLight", root.transform);
+            m.Lights.Lights = new[] { light.AddComponent<Light>() };
+            var dash = Obj("Dashboard", root.transform);
+            dash.AddComponent<Canvas>();
+            m.Display.Display = dash;
+            m.Display.GearText = Obj("Gear", dash.transform).AddComponent<Text>();
+            m.Display.VelocityText = Obj("Velocity", dash.transform).AddComponent<Text>();
+            m.Display.RpmImage = Obj("Rpm", dash.transform).AddComponent<Image>();
+            m.Display.HandbrakeImage = Obj("Handbrake", dash.transform).AddComponent<Image>();
+            m.Display.FuelSlider = MSlider(dash.transform, "Fuel");
+            m.Display.BatterySlider = MSlider(dash.transform, "Battery");
+            return m;
+        }
+
+        static GameObject MTrigger(GameObject go, float size)
+        {
+            var box = go.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.size = Vector3.one * size;
+            return go;
+        }
+
+        static Indicator MIndicator(GameObject go)
+        {
+            go.SetActive(false);
+            var ind = go.AddComponent<Indicator>();
+            foreach (var n in new[] { "White", "Gray", "Green", "Red" })
+            {
+                var light = Obj(n, go.transform);
+                light.AddComponent<MeshFilter>();
+                light.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Standard"));
+                typeof(Indicator).GetField(n).SetValue(ind, light);
+            }
+            Obj("Text", ind.Green.transform).AddComponent<TextMesh>();
+            go.SetActive(true);
+            return ind;
+        }
+
+        static Slider MSlider(Transform parent, string name)
+        {
+            var s = Obj(name, parent);
+            Obj("Label", s.transform).AddComponent<Text>();
+            return s.AddComponent<Slider>();
+        }
+    }
+}

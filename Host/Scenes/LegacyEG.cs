@@ -1,0 +1,66 @@
+// Builder of EnvironmentGatorDemo (helper "env"): the legacy Environment Gator v1 demo scene with AtmosGator, the
+// global ElementsGator (rain, snow, mist, thunder, wind zone), clouds, its GUI and sounds.
+using UnityEngine;
+
+namespace Host
+{
+    public static partial class Scenes
+    {
+        static partial void LegacyEnvironmentGator()
+        {
+            var camera = Obj("Main Camera");
+            camera.tag = "MainCamera";
+            camera.AddComponent<Camera>();
+            camera.AddComponent<AudioListener>();
+            RenderSettings.skybox = Mat();
+
+            var elements = Obj("ElementsGator");
+            elements.tag = "ElementsG";
+            elements.SetActive(false);
+            Obj("EGTLSystem", elements.transform).AddComponent<EGTLSystem>();
+            foreach (var name in new[] { "PS_Rain", "PS_Snow", "PS_MistP", "Fluffy_Snow", "Fast_Snow" })
+            {
+                var ps = Obj(name, elements.transform);
+                ps.AddComponent<ParticleSystem>();
+                ps.AddComponent<ParticleSystemRenderer>().sharedMaterial = Mat();
+                if (name == "PS_MistP")
+                {
+                    var mist = Obj("GroundMist", ps.transform);
+                    mist.AddComponent<ParticleSystem>();
+                    mist.AddComponent<ParticleSystemRenderer>().sharedMaterial = Mat();
+                }
+            }
+            var wind = Obj("EGWindZone", elements.transform);
+            wind.AddComponent<WindZone>();
+            wind.AddComponent<EGWindZone>();
+            elements.AddComponent<ElementsGator>();
+
+            var eg = Obj("EnvironmentGator");
+            eg.SetActive(false);
+            var geo = Obj("Geo", eg.transform);
+            foreach (var name in new[] { "SOP", "Sky", "Ground" }) Obj(name, geo.transform);
+            foreach (var name in new[] { "StarsGator", "EGLandScape", "EGGUI", "FPSHUD" }) Obj(name, eg.transform);
+            eg.transform.Find("StarsGator").gameObject.AddComponent<StarsGator>();
+            foreach (var name in new[] { "EnvG_AudioSource_A", "EnvG_AudioSource_B" }) Obj(name, eg.transform).AddComponent<AudioSource>();
+            var sats = new Transform[2];
+            for (int i = 0; i < 2; i++)
+            {
+                var sat = Obj(i == 0 ? "Sun" : "Moon", geo.transform.Find("SOP"));
+                sat.AddComponent<Light>().type = LightType.Directional;
+                sat.AddComponent<Satellite>().cType = i == 0 ? Satellite.CelestialTypes.TheSun : Satellite.CelestialTypes.TheMoon;
+                sats[i] = sat.transform;
+            }
+            eg.AddComponent<AtmosGator>();
+            eg.AddComponent<AmbienceAudioGator>();
+            var gator = eg.AddComponent<EnvironmentGator>();
+            gator.GameWorldName = "Geo";
+            gator.wexType = AtmosGator.WeatherEngineTypes.Dyn; gator.Variability = AtmosGator.WexChangeProbabilities.Always;
+            gator.Satellites = sats;
+            gator.KGActiveGradients = new bool[7]; gator.KGActiveCurves = new bool[4]; gator.EGProModulesState = new bool[1];
+            eg.AddComponent<EnvG_GUI>();
+            eg.AddComponent<EGSoundsManager>();
+            elements.SetActive(true);
+            eg.SetActive(true);
+        }
+    }
+}

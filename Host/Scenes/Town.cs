@@ -1,0 +1,231 @@
+// Builder of Town (helper "economy"), 600 m north of the start claim: laptop (bank, exchange, shop, parts, workers), smith, town shop with cash register, bed, hotel.
+using GoldDigger;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public static partial class Scenes
+    {
+        static partial void Town()
+        {
+            var laptop = Usable("Laptop", new Vector3(5f, 1f, 5f));
+            var use = laptop.AddComponent<UseLaptop>();
+            use.LaptopCamera = Obj("LaptopCamera", laptop.transform).transform;
+            var screen = Obj("LaptopScreen", laptop.transform);
+            use.MainCanvas = screen.AddComponent<Canvas>();
+            screen.AddComponent<CanvasGroup>();
+            var lm = screen.AddComponent<LaptopManager>();
+            lm.MyLaptopObject = laptop;
+            lm.MainWindow = Obj("MainWindow", screen.transform);
+            EcoButton("Exit", lm.MainWindow.transform, lm.OnExit);
+
+            var bank = TabWindow("Bank", screen.transform);
+            var ore = Tab<OreSaleGUI>(bank, "OreSale");
+            EcoButton("Sell", ore.transform, ore.Submit);
+            var loan = Tab<BankLoanGUI>(bank, "Loan");
+            loan.SubmitButton.GetComponent<Button>().onClick.AddListener(loan.TakeLoan);
+            loan.PayOutLoan.GetComponent<Button>().onClick.AddListener(loan.PayLoan);
+            var parcels = Tab<BankParcelGUI>(bank, "Parcels");
+            parcels.BuyButton.GetComponent<Button>().onClick.AddListener(parcels.Buy);
+            parcels.RentButton.GetComponent<Button>().onClick.AddListener(parcels.Rent);
+            var stock = Tab<BankStockGUI>(bank, "Stock");
+            Obj("Value", stock.CurrentValueLine.transform).AddComponent<Text>();
+            stock.MinValue = ChartLine("MinLine", stock.transform);
+            stock.MaxValue = ChartLine("MaxLine", stock.transform);
+            stock.VerticalLineStart = ChartLine("VerticalLineStart", stock.transform).transform.parent.gameObject;
+            stock.VerticalLineEnd = ChartLine("VerticalLineEnd", stock.transform).transform.parent.gameObject;
+            LaptopTab(lm, bank, "BankButton", PromptUnlockLaptopTab.LaptopTabType.Bank, 0);
+
+            var exchange = Window<ShopGUI>("Exchange", screen.transform);
+            var sell = Page<LaptopGoldSell>(exchange, "GoldSell");
+            sell.GoldSlider.maxValue = 0f;
+            EcoButton("SellGold", sell.transform, sell.SellGold);
+            var price = Page<LaptopGoldPrice>(exchange, "GoldPrice");
+            price.sliderVal = 1f;
+            LaptopTab(lm, exchange, "ExchangeButton", PromptUnlockLaptopTab.LaptopTabType.Bank, 0);
+
+            var workers = Window<ShopGUI>("Workers", screen.transform);
+            Page<LaptopWorkersHire>(workers, "Hire");
+            var manage = Page<LaptopWorkersManage>(workers, "Manage");
+            manage.Laptop = lm;
+            manage.WorkersContent.gameObject.AddComponent<RectTransform>();
+            manage.WorkerPrefab.SetActive(false);
+            foreach (var n in new[] { "Name", "Claim", "UsedObject" }) Obj(n, manage.WorkerPrefab.transform).AddComponent<Text>();
+            foreach (var n in new[] { "Edit", "Remove" }) EcoButton(n, manage.WorkerPrefab.transform);
+            LaptopTab(lm, workers, "WorkersButton", PromptUnlockLaptopTab.LaptopTabType.Workers, 3000);
+
+            var forge = Page<LaptopForge>(exchange, "Forge");
+            EcoButton("MakeGoldBars", forge.transform, forge.MakeGoldBars);
+            forge.GoldBarSlider.wholeNumbers = true; forge.GoldBarSlider.maxValue = 100f; forge.GoldBarSlider.minValue = 1f;
+
+            var shop = Page<LaptopShop>(exchange, "Shop");
+            shop.SpawningPoint = Obj("MachineSpawn").transform;
+            shop.SpawningPoint.position = new Vector3(12f, 2f, 612f);
+            shop.MenuItemPrefab = ListRow(shop.ItemsContent);
+            EcoButton("BuyItem", shop.transform, shop.BuyItem);
+            shop.QuantitySlider.wholeNumbers = true; shop.QuantitySlider.maxValue = 10f; shop.QuantitySlider.minValue = 1f;
+            for (int c = 1; c <= 3; c++) { int cat = c; EcoButton(((ItemDescriptor.EItemCategory)c) + "Category", shop.transform, () => shop.CategoryTabClick(cat)); }
+            lm.ItemsList = new[] {
+                Item("UI_MACHINE_EXCAVATOR", ItemDescriptor.EItemCategory.MACHINE, 8000, true),
+                Item("Bucket", ItemDescriptor.EItemCategory.TOOLS, 50, false) };
+            var sellPage = Page<LaptopSell>(exchange, "Sell");
+            sellPage.SellItemPrefab = ListRow(sellPage.SellContent);
+            EcoButton("SellItem", sellPage.transform, sellPage.SellItem);
+
+            var parts = Page<LaptopRepairParts>(exchange, "Parts");
+            parts.MyItemPrefab = Engine.CreatePrefab("PartItem");
+            EcoButton("PartButton", parts.MyItemPrefab.transform);
+            var blueprints = Page<LaptopRepairParts>(exchange, "Blueprints");
+            blueprints.WindowType = LaptopRepairParts.BuyableWindowType.Blueprint;
+            blueprints.MyItemPrefab = parts.MyItemPrefab;
+            var delivery = Page<LaptopDelivery>(exchange, "Delivery");
+            var order = delivery.TransactionPrefab = Engine.CreatePrefab("Order");
+            foreach (var n in new[] { "NumText", "NameText", "CountText", "PriceText", "ProgressText", "PlaceText" }) Obj(n, order.transform).AddComponent<Text>();
+            foreach (var n in new[] { "Accept", "Discard", "NextPlace", "PrevPlace" }) EcoButton(n, order.transform);
+
+            var townCanvas = Obj("TownCanvas").transform;
+            var smith = TabWindow("Smith", townCanvas);
+            Usable("Blacksmith", new Vector3(-5f, 1f, -5f)).AddComponent<ShopUseAction>().GameObjectReference = smith.gameObject;
+            var craft = Tab<BlacksmithCraftGUI>(smith, "Craft");
+            craft.SubmitButton.GetComponent<Button>().onClick.AddListener(craft.Submit);
+            var bar = craft.GoldBarPrefab = Engine.CreatePrefab("GoldBar");
+            bar.layer = LayerMask.NameToLayer("Pickable");
+            bar.AddComponent<MeshRenderer>(); bar.AddComponent<Rigidbody>(); bar.AddComponent<BoxCollider>();
+            bar.AddComponent<GoldBar>();
+            Tab<BlacksmithInfoGUI>(smith, "Info");
+            EcoButton("Back", smith.transform.GetChild(0), smith.Back);
+
+            var register = Window<CashRegisterGUI>("CashRegister", townCanvas);
+            EcoFill(register, register.transform.GetChild(0));
+            register.BuyButton.onClick.AddListener(register.Submit);
+            register.ContentTransform.gameObject.AddComponent<RectTransform>();
+            register.CollisionCheck.transform.position = new Vector3(0f, 1f, 620f);
+            register.CollisionCheck.size = new Vector3(4f, 2f, 2f);
+            var regItem = register.ItemPrefab = Engine.CreatePrefab("CartItem");
+            EcoFill(regItem.AddComponent<CashRegisterItem>(), null);
+            Usable("Register", new Vector3(0f, 1f, 10f)).AddComponent<ShopUseAction>().GameObjectReference = register.gameObject;
+            var buy = Window<BuyItemGUI>("BuyItem", townCanvas);
+            var preBuy = Window<PreBuyItemGUI>("PreBuy", townCanvas);
+            EcoFill(buy, buy.transform.GetChild(0));
+            EcoFill(preBuy, preBuy.transform.GetChild(0));
+            buy.Cash = register; buy.PreBuyGUI = preBuy; preBuy.BuyItem = buy;
+            buy.Plus.onClick.AddListener(buy.IncreaseCount);
+            buy.Buy.onClick.AddListener(buy.Submit);
+            var shovel = Item("UI_SHOP_SHOVEL", ItemDescriptor.EItemCategory.TOOLS, 40, false);
+            var forSale = Engine.CreatePrefab("ShovelForSale").AddComponent<SellableObject>();
+            forSale.MyDescriptor = shovel;
+            forSale.MyBounds = new Bounds(Vector3.zero, Vector3.one * 0.5f);
+            var shelf = Usable("ShelfShovel", new Vector3(5f, 1f, 15f));
+            shelf.AddComponent<OutlineData>();
+            var buyable = shelf.AddComponent<BuyableObject>();
+            buyable.BuyItem = buy; buyable.PreBuyItem = preBuy; buyable.SellPrefab = forSale;
+
+            var tank = Usable("StationTank", new Vector3(10f, 1f, -5f));
+            var station = tank.AddComponent<FuelStationController>();
+            station.IsInfinitySource = false; station.CurrentCapacity = 2000f;
+            var fuel = Window<FuelStationStationaryGUI>("FuelOrder", townCanvas);
+            EcoFill(fuel, fuel.transform.GetChild(0));
+            fuel.MyFuelStation = station;
+            tank.AddComponent<ShopUseAction>().GameObjectReference = fuel.gameObject;
+            EcoButton("OrderFuel", fuel.transform.GetChild(0), fuel.Submit);
+            EcoButton("Back", fuel.transform.GetChild(0), fuel.Back);
+
+            var bed = Usable("Bed", new Vector3(-5f, 1f, 5f));
+            var sleep = Window<SleepGUI>("Sleep", townCanvas);
+            bed.AddComponent<ShopUseAction>().GameObjectReference = sleep.gameObject;
+            EcoButton("SleepHour", sleep.transform.GetChild(0), sleep.Submit);
+            EcoButton("SleepTillMorning", sleep.transform.GetChild(0), sleep.Morning);
+
+            var hotel = Window<HotelGUI>("Hotel", townCanvas);
+            EcoFill(hotel, hotel.transform.GetChild(0));
+            Usable("HotelDesk", new Vector3(-10f, 1f, 0f)).AddComponent<ShopUseAction>().GameObjectReference = hotel.gameObject;
+            EcoButton("NextSeason", hotel.Season2.transform, hotel.Submit);
+            EcoButton("Leave", hotel.Season3.transform, hotel.SubmitSeason3);
+        }
+
+        // The row prefab of a laptop list.
+        static GameObject ListRow(Transform content)
+        {
+            var row = Engine.CreatePrefab("Row");
+            row.AddComponent<RectTransform>();
+            Obj("ItemlName", row.transform).AddComponent<Text>();
+            var image = Obj("ItemImage", row.transform);
+            image.AddComponent<Image>();
+            image.AddComponent<Button>();
+            return row;
+        }
+
+        static ItemDescriptor Item(string name, ItemDescriptor.EItemCategory category, int price, bool machine)
+        {
+            var prefab = Engine.CreatePrefab(name);
+            prefab.AddComponent<Rigidbody>();
+            prefab.AddComponent<BoxCollider>();
+            if (!machine) prefab.layer = LayerMask.NameToLayer("Pickable");
+            return new ItemDescriptor { ItemPrefab = prefab, ItemName = name, ItemDescription = name, price = price, ItemCategory = category };
+        }
+
+        // A laptop page (LaptopWindow) in a window's body, opened by a button of the same name.
+        static T Page<T>(ShopGUI window, string name) where T : LaptopWindow
+        {
+            var page = Obj(name, window.transform.GetChild(0)).AddComponent<T>();
+            EcoFill(page, null);
+            EcoButton(name + "Page", window.transform.GetChild(0), page.Show);
+            return page;
+        }
+
+        static GameObject Usable(string name, Vector3 at)
+        {
+            var go = Obj(name);
+            go.transform.position = at + new Vector3(0f, 0f, 600f); // the town area lies 600 m north of the start claim
+            go.layer = LayerMask.NameToLayer("Usable");
+            go.AddComponent<BoxCollider>().size = new Vector3(1f, 6f, 1f); // a tall placeholder: caught by a level look at any eye height
+            return go;
+        }
+
+        // A tabbed window: TabGUI takes its parent's CanvasGroup (GetComponentInParent while inactive).
+        static TabGUI TabWindow(string name, Transform parent)
+        {
+            var group = Obj(name + "Group", parent);
+            group.AddComponent<CanvasGroup>();
+            var go = Obj(name, group.transform);
+            Obj("Body", go.transform);
+            return go.AddComponent<TabGUI>();
+        }
+
+        static Text ChartLine(string name, Transform parent)
+        {
+            var line = Obj(name, parent);
+            line.AddComponent<RectTransform>();
+            return Obj("Value", line.transform).AddComponent<Text>();
+        }
+
+        static T Tab<T>(TabGUI gui, string name) where T : TabWindowGUI
+        {
+            var tab = Obj(name, gui.transform.GetChild(0)).AddComponent<T>();
+            EcoFill(tab, null);
+            gui.MyButtons.Add(new TabGUI.TabGUIButton { Btn = EcoButton(name + "Tab", gui.transform.GetChild(0)), TabWindow = tab });
+            return tab;
+        }
+
+        static LaptopBuyableTab LaptopTab(LaptopManager lm, ShopGUI window, string name, PromptUnlockLaptopTab.LaptopTabType type, int price)
+        {
+            lm.LaptopWindows.Add(window);
+            EcoButton("Back", window.transform.GetChild(0), window.Back);
+            var tab = EcoButton(name, lm.MainWindow.transform).gameObject.AddComponent<LaptopBuyableTab>();
+            tab.MyType = type;
+            tab.MyShop = window;
+            tab.Price = price;
+            tab.BoldImage = tab.GetComponent<BoldTextButton>();
+            EcoFill(tab, null);
+            var prompt = tab.MyBuyPrompt = Obj(name + "Prompt", lm.MainWindow.transform.parent).AddComponent<PromptUnlockLaptopTab>();
+            EcoFill(prompt, null);
+            prompt.ObjectToDisable = lm.MainWindow;
+            prompt.gameObject.SetActive(false);
+            EcoButton("Unlock", prompt.transform, prompt.BuyMe);
+            EcoButton("Cancel", prompt.transform, prompt.Cancel);
+            tab.NoMoney.DisableObject = prompt.gameObject;
+            return tab;
+        }
+    }
+}

@@ -1,0 +1,54 @@
+// Builder part of Build_Stream_Main: the in-game (pause) menu and the front-end managers of the world.
+using GoldDigger;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public static partial class Scenes
+    {
+        static partial void WorldMenu()
+        {
+            Obj("LocaleManager").AddComponent<LocaleManager>();
+            FeManagers(true);
+            var canvas = Obj("MenuCanvas");
+            canvas.AddComponent<Canvas>();
+            var mm = FeMenuManager(canvas.transform, true);
+            var root = mm.transform;
+            var top = FeMenu<MenuObject>(root, "PauseMenu", null);
+            mm.Menu = top; mm.MenuMap = FeMenu<MenuObject>(root, "MenuMap", null);
+            var game = FeMenu<GoldDigger.InGameMenu>(root, "Game", mm.MenuMap); // Back (leaving the menu) shows its previous menu
+            var options = FeMenu<MenuObject>(root, "Options", game);
+            var diary = FeMenu<MenuDiary>(root, "Diary", game);
+            var tube = FeMenu<Notebook>(root, "DigTube", game);
+            var help = FeMenu<MenuHelp>(root, "Help", game);
+            mm.MenuShowedOnStart = mm.MapMenuOnStart = mm.LastOpenMenu = game;
+            mm.FristMenus.Add(game);
+            var loading = Obj("LoadingCanvas"); // outside the menu, which turns itself off when closed
+            loading.AddComponent<Canvas>();
+            // the loading screen is up when the world comes through LevelLoadingManager (new game, load), not on a direct start
+            mm.MyMenuLoading = FeLoading(loading.transform, LevelLoadingManager.IsInstanced() && LevelLoadingManager.Instance.IsLoading());
+            var exit = FePopUp<MenuPopUpExit>(root, "ExitPopUp", "MENU_EXIT_QUESTION");
+            exit.NewGameScreen = mm.MyMenuLoading;
+            foreach (var b in new[] { FeButton(top, "GameButton", "MENU_GAME", () => game.Show(true)), FeButton(top, "OptionsButton", "MENU_OPTIONS", () => options.Show(true)),
+                FeButton(top, "DiaryButton", "MENU_DIARY", () => diary.Show(true)), FeButton(top, "DigTubeButton", "MENU_DIGTUBE", mm.ShowDigTube), FeButton(top, "HelpButton", "MENU_HELP", () => help.Show(true)) })
+                mm.UpMenuObject.Add(b);
+            FeButton(game, "Continue", "MENU_CONTINUE", mm.ClickedBack);
+            FeButton(game, "ExitToMenu", "MENU_EXIT_TO_MENU", () => exit.ShowPopUp());
+            FeButton(game, "Quit", "MENU_QUIT", mm.ForceExit);
+            FeOptions(mm, options);
+            diary.DiaryTexts = Obj("DiaryTexts", diary.transform).AddComponent<RectTransform>().gameObject.AddComponent<Text>();
+            diary.Slider = diary.gameObject.AddComponent<ScrollRect>();
+            foreach (var f in new[] { "ImageWhenNothing", "ImageDigTube", "VideoImage", "InstallMedia" })
+                typeof(Notebook).GetField(f).SetValue(tube, Obj(f, tube.transform));
+            tube.UpText = Obj("UpText", tube.transform).AddComponent<Text>();
+            tube.HelpMenuText = Obj("HelpMenuText", tube.transform).AddComponent<Text>();
+            tube.SubtitlesText = Obj("Subtitles", tube.transform).AddComponent<Text>();
+            tube.Texture = new RenderTexture(640, 360, 0);
+            FeButton(tube, "Movie1", "DIGTUBE_MOVIE_1", () => tube.Play("/DigTube/Movie1.mp4", "DIGTUBE_MOVIE_1"));
+            FeButton(help, "Guide", "MENU_GUIDE", help.OpenGUIDE);
+            FeButton(help, "Discord", "MENU_DISCORD", help.OpenDiscord);
+            foreach (var m in new MenuObject[] { diary, tube, help }) FeButton(m, "Back", "MENU_BUTTON_BACK", mm.ClickedBack);
+        }
+    }
+}

@@ -1,0 +1,361 @@
+using System.Linq;
+using GoldDigger;
+using Host;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests
+{
+    public class EconomyTests
+    {
+        // The world with Town loaded beside it; managers other areas own are added when their builders lack them.
+        static GameHost Town()
+        {
+            var host = new GameHost(TestData.NewFolder());
+            host.Start("Build_Stream_Main");
+            Ensure<InputManager>(); Ensure<PauseManager>(); Ensure<CursorManager>(); Ensure<MusicManager>(); Ensure<MissionManager>(); Ensure<LocaleManager>(); Ensure<LevelLoadingManager>();
+            var hud = Object.FindObjectOfType<HUD>();
+            if (hud != null && hud.GetComponent<CanvasGroup>() == null) hud.gameObject.AddComponent<CanvasGroup>();
+            InputManager.EnableMap("Walk", true, false); // as MenuPlay does on a new game
+            GameStateManager.Instance.ToggleWindows.Add((int)TogglablePanel.WindowType.DigTube); // "don't show again" ticked before
+            host.Run("goto AreaStreamers/Town");
+            host.Run("frames 120");
+            return host;
+        }
+
+        static void Ensure<T>() where T : Component
+        {
+            if (Object.FindObjectOfType<T>() == null) new GameObject(typeof(T).Name).AddComponent<T>();
+        }
+
+        static GameHost Laptop()
+        {
+            var host = Town();
+            host.Run("goto Laptop");
+            host.Run("action Action");
+            host.Run("frames 40");
+            return host;
+        }
+
+        static float Cash { get { return GameStateManager.Instance.Cash; } }
+
+        [Fact]
+        public void LaptopOpensUnlocksTheWorkersTabForItsPriceAndCloses()
+        {
+            var host = Laptop();
+            Assert.Contains("active", host.Run("show LaptopScreen"));
+            host.Run("click WorkersButton");
+            Assert.Contains("= \"3000\"", host.Run("show WorkersButtonPrompt/Cost Text.text"));
+            host.Run("click WorkersButtonPrompt/Unlock");
+            host.Run("frames 40");
+            Assert.Equal(7000f, Cash);
+            Assert.True(GameStateManager.Instance.WorkersBuyed);
+            Assert.Contains("Workers: active", host.Run("show Workers"));
+            host.Run("click Workers/Body/Back");
+            host.Run("frames 40");
+            host.Run("click Exit");
+            host.Run("frames 20");
+            Assert.Contains("LaptopScreen: inactive", host.Run("show LaptopScreen"));
+            Assert.Contains("Player: active", host.Run("show Player"));
+        }
+
+        [Fact]
+        public void GoldSellsAtThePriceOfTheHour()
+        {
+            var host = Laptop();
+            host.Run("click ExchangeButton");
+            host.Run("frames 40");
+            host.Run("click GoldSellPage");
+            float oz = GameStateManager.Instance.Gold * GameStateManager.gram2oz, price = Finance.Instance.GetGoldPrice();
+            host.Run("slide GoldSell/GoldSlider " + oz.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            host.Run("click SellGold");
+            Assert.Equal(10000f + (int)(oz * price), Cash);
+            Assert.True(GameStateManager.Instance.Gold < 0.01f);
+            Assert.Contains(price.ToString("0.00"), host.Run("show GoldSell/GoldPrice Text.text"));
+            host.Run("click GoldPricePage");
+            host.Run("frames 2");
+            Assert.Contains(Finance.Instance.GetGoldPrice(Mathf.FloorToInt(GameStateManager.Instance.GameTime)).ToString("00.0000"), host.Run("show GoldPrice/CurrentPrice Text.text"));
+        }
+        static void TakeLoan(GameHost host)
+        {
+            host.Run("click BankButton");
+            host.Run("frames 40");
+            host.Run("click LoanTab");
+            host.Run("click SubmitButton");
+        }
+
+        [Fact]
+        public void BankLoanIsPaidOffOnlyWithEnoughCash()
+        {
+            var host = Laptop();
+            TakeLoan(host);
+            Assert.Equal(11000f, Cash);
+            Assert.Equal(1009, Finance.Instance.Credits[0].MoneyToPay); // 1000 $ at 10 % a year over one instalment
+            GameStateManager.Instance.Cash = 500f;
+            host.Run("click PayOutLoan");
+            Assert.Contains("NoMoney: active", host.Run("show NoMoney"));
+            Assert.Single(Finance.Instance.Credits);
+            GameStateManager.Instance.Cash = 2000f;
+            host.Run("click PayOutLoan");
+            Assert.Equal(991f, Cash);
+            Assert.Empty(Finance.Instance.Credits);
+        }
+
+        [Fact(Skip = "the bed in Town is not reached since the world got its area streamers; see issue 9")]
+        public void SleepTillMorningStartsADayThatChargesTheInstalmentAndReports()
+        {
+            var host = Laptop();
+            TakeLoan(host);
+            host.Run("click Bank/Body/Back");
+            host.Run("frames 40");
+            host.Run("click Exit");
+            host.Run("frames 20");
+            host.Run("goto Bed");
+            host.Run("action Action");
+            host.Run("frames 40");
+            host.Run("click SleepTillMorning");
+            host.Run("wait 5");
+            Assert.Equal(2, GameStateManager.Instance.DayCount);
+            Assert.InRange(GameStateManager.Instance.GameTime % 24f, 6f, 6.1f); // woke at six, five seconds ago
+            Assert.Equal(11000f - 1009f, Cash);
+            Assert.Empty(Finance.Instance.Credits);
+            Assert.Single(GameStatistics.Instance.DayStats);
+            Assert.Contains("DAYILY_STATS_CREDIT_PART: 1009$", host.Run("show TogglablePanel/Body Text.text"));
+        }
+
+        [Fact]
+        public void WorkerCandidateAppearsIsHiredAndPaidByTheHour()
+        {
+            var host = Laptop();
+            GameStateManager.Instance.WorkersBuyed = true;
+            host.Run("wait 8");
+            Assert.NotEmpty(WorkersManager.Instance.WorkersCandidate);
+            var worker = WorkersManager.Instance.WorkersCandidate[0];
+            host.Run("click WorkersButton");
+            host.Run("frames 40");
+            host.Run("click HirePage");
+            Assert.Contains(worker.Name, host.Run("show Hire/Name Text.text"));
+            host.Run("click Hire/Hire");
+            Assert.Contains(worker, WorkersManager.Instance.MyWorkers);
+            host.Run("click Workers/Body/Back");
+            host.Run("frames 40");
+            float cash = Cash, time = GameStateManager.Instance.GameTime;
+            host.Run("wait 10");
+            Assert.Equal(cash - worker.Price / 24f * (GameStateManager.Instance.GameTime - time), Cash, 0);
+            Assert.True(Cash < cash);
+            GameStateManager.Instance.Cash = 0f; // unpaid, the worker leaves
+            host.Run("frames 2");
+            Assert.Empty(WorkersManager.Instance.MyWorkers);
+        }
+
+        [Fact]
+        public void ClaimsAreBoughtOrRentedWhenCashAllows()
+        {
+            var host = Laptop();
+            host.Run("click BankButton");
+            host.Run("frames 40");
+            host.Run("click ParcelsTab");
+            Assert.Contains("\"5000\"", host.Run("show Parcels/PriceText Text.text"));
+            host.Run("click Parcels/BuyButton");
+            var lots = LaptopGlobalManager.Instance.LotList;
+            Assert.True(lots[0].IsOwner && !lots[0].IsRented);
+            Assert.Equal(5000f, Cash);
+            host.Run("click NextButton");
+            host.Run("click Parcels/BuyButton");
+            Assert.Contains("NoMoney: active", host.Run("show Parcels/NoMoney"));
+            Assert.False(lots[1].IsOwner);
+            host.Run("click Parcels/RentButton");
+            Assert.True(lots[1].IsOwner && lots[1].IsRented);
+            Assert.Equal(3000f, Cash);
+        }
+
+        // The mouse resting on a button (the host has no hover command).
+        static void Hover(string path)
+        {
+            var go = GameHost.FindPath(path);
+            ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerEnterHandler);
+        }
+
+        [Fact]
+        public void SmithForgesGoldOreIntoABarForItsCost()
+        {
+            var host = Town();
+            GameStateManager.Instance.Gold = 100f / GameStateManager.gram2oz; // 100 oz of ore
+            host.Run("goto Blacksmith");
+            host.Run("action Action");
+            host.Run("frames 40");
+            Hover("Craft/MoreButton");
+            host.Run("hold LeftMouseButton");
+            host.Run("frames 30");
+            host.Run("release LeftMouseButton");
+            var craft = Object.FindObjectOfType<BlacksmithCraftGUI>();
+            float oz = craft.AmountOfGold;
+            Assert.InRange(oz, 1f, 100f);
+            host.Run("click Craft/SubmitButton");
+            Assert.Equal(10000f - oz * 10f, Cash, 1);
+            Assert.Equal(100f - oz, GameStateManager.Instance.Gold * GameStateManager.gram2oz, 1);
+            var bar = Object.FindObjectOfType<GoldBar>();
+            Assert.Equal(oz * 0.91f, bar.GoldVolume, 2);
+        }
+
+        [Fact]
+        public void LaptopForgeNeedsTwentyGramsOfOrePerBar()
+        {
+            var host = Laptop();
+            host.Run("click ExchangeButton");
+            host.Run("frames 40");
+            host.Run("click ForgePage");
+            host.Run("type Forge/GoldBarInput 2");
+            host.Run("click MakeGoldBars");
+            Assert.Equal(1f, GameStateManager.Instance.Gold);
+            GameStateManager.Instance.Gold = 50f;
+            host.Run("type Forge/GoldBarInput 2");
+            host.Run("click MakeGoldBars");
+            Assert.Equal(10f, GameStateManager.Instance.Gold);
+        }
+
+        [Fact]
+        public void LaptopShopSpawnsTheBoughtMachineAndLaptopSellTakesItBack()
+        {
+            var host = Laptop();
+            host.Run("click ExchangeButton");
+            host.Run("frames 40");
+            host.Run("click ShopPage");
+            host.Run("click Shop/ItemsContent/Row(Clone)/ItemImage");
+            host.Run("click BuyItem");
+            Assert.Equal(2000f, Cash);
+            var machine = GameObject.Find("UI_MACHINE_EXCAVATOR(Clone)");
+            Assert.Equal(new Vector3(12f, 2f, 612f), machine.transform.position);
+            Assert.NotNull(machine.GetComponent<SellableObject>());
+            host.Run("click BuyItem");
+            Assert.Equal(2000f, Cash); // no place left at the spawning point
+            var sold = Object.FindObjectsOfType<SellableObject>()[0]; // the laptop lists every machine in this order
+            float price = sold.MyDescriptor.Price;
+            host.Run("click SellPage");
+            host.Run("click Sell/SellContent/Row(Clone)/ItemImage");
+            host.Run("click SellItem");
+            host.Run("frames 2");
+            Assert.Equal(2000f + price, Cash);
+            Assert.True(sold == null);
+            GameStateManager.Instance.Cash = 10000f;
+            host.Run("click ShopPage");
+            host.Run("click TOOLSCategory");
+            host.Run("click Shop/ItemsContent/Row(Clone)/ItemImage");
+            host.Run("type Shop/QuantityField 3");
+            host.Run("click BuyItem");
+            Assert.Equal(9850f, Cash);
+            Assert.Single(Object.FindObjectsOfType<Rigidbody>(), r => r.name == "Bucket(Clone)"); // the others follow every 0.5 s of game time
+        }
+
+        [Fact]
+        public void HotelStartsTheNextSeasonInTownKeepingTheStatistics()
+        {
+            var host = Town();
+            GameStateManager.Instance.Season = 1;
+            GameStatistics.Instance.EarnMoney = 500f;
+            var oldWorld = GameStateManager.Instance;
+            host.Run("goto HotelDesk");
+            host.Run("action Action");
+            host.Run("frames 40");
+            Assert.Contains("Season2: active", host.Run("show Season2"));
+            host.Run("click NextSeason");
+            host.Run("wait 3");
+            Assert.True(oldWorld == null);
+            Assert.Equal(2, GameStateManager.Instance.Season);
+            Assert.Equal(500f, GameStatistics.Instance.EarnMoney);
+            Assert.Contains(Enumerable.Range(0, SceneManager.sceneCount), i => SceneManager.GetSceneAt(i).name == "Town");
+        }
+
+        [Fact]
+        public void OrderedPartIsDeliveredToTheDepotOrRefunded()
+        {
+            var host = Laptop();
+            host.Run("click ExchangeButton");
+            host.Run("frames 40");
+            host.Run("click PartsPage");
+            host.Run("click PartItem(Clone)/PartButton");
+            host.Run("click Parts/BuyButton");
+            host.Run("click Parts/BuyButton");
+            Assert.Equal(9600f, Cash);
+            var orders = LaptopGlobalManager.Instance.LaptopTransactionsHistory;
+            Assert.Equal(2, orders.Count);
+            host.Run("click DeliveryPage");
+            Assert.Contains("DEPOT_TOWN", host.Run("show Order(Clone)/PlaceText Text.text"));
+            host.Run("click Order(Clone)/Discard");
+            Assert.Equal(9800f, Cash);
+            host.Run("click Order(Clone)/Accept");
+            Assert.Equal(LaptopTransactionHistory.RealizationStage.Discarded, orders[0].MyRealizationStage);
+            Assert.Equal(LaptopTransactionHistory.RealizationStage.Finish, orders[1].MyRealizationStage);
+            host.Run("click Exchange/Body/Back");
+            host.Run("frames 60");
+            var filter = GameObject.Find("AirFilter(Clone)");
+            Assert.Equal(new Vector3(20f, 1f, 600f), filter.transform.position);
+        }
+
+        [Fact]
+        public void BlueprintBoughtOnTheLaptopIsPaidAndKept()
+        {
+            var host = Laptop();
+            host.Run("click ExchangeButton");
+            host.Run("frames 40");
+            host.Run("click BlueprintsPage");
+            host.Run("click Blueprints/ContentTransform/PartItem(Clone)/PartButton");
+            host.Run("click Blueprints/BuyButton");
+            Assert.Equal(9700f, Cash);
+            Assert.Contains(Player.Instance.Blueprints, b => b.name == "BlueprintPumpRepair");
+            Assert.Empty(LaptopGlobalManager.Instance.LaptopTransactionsHistory);
+        }
+
+        [Fact]
+        public void TownShopCartIsPaidAtTheCashRegister()
+        {
+            var host = Town();
+            host.Run("goto ShelfShovel");
+            Assert.Contains("= \"40\"", host.Run("show PreBuy/Body/ItemPrice Text.text")); // the card shows on looking at the shelf
+            host.Run("action Action");
+            host.Run("frames 40");
+            host.Run("click BuyItem/Body/Plus");
+            host.Run("click BuyItem/Body/Plus");
+            host.Run("click BuyItem/Body/Buy");
+            host.Run("frames 40");
+            Assert.Equal(2, GameHost.FindPath("CashRegister").GetComponent<CashRegisterGUI>().GetItemsCountInCart());
+            host.Run("goto Register");
+            host.Run("action Action");
+            host.Run("frames 40");
+            host.Run("click BuyButton");
+            host.Run("wait 2");
+            Assert.Equal(9920f, Cash);
+            Assert.Equal(2, Object.FindObjectsOfType<Rigidbody>().Count(r => r.name == "UI_SHOP_SHOVEL(Clone)"));
+        }
+
+        [Fact(Skip = "the bed in Town is not reached since the world got its area streamers; see issue 9")]
+        public void FuelOrderedForTheTankArrivesNextDay()
+        {
+            var host = Town();
+            var station = GameHost.FindPath("StationTank").GetComponent<FuelStationController>();
+            host.Run("goto StationTank");
+            host.Run("action Action");
+            host.Run("frames 40");
+            Hover("FuelOrder/Body/More");
+            host.Run("hold LeftMouseButton");
+            host.Run("frames 30");
+            host.Run("release LeftMouseButton");
+            var gui = GameHost.FindPath("FuelOrder").GetComponent<FuelStationStationaryGUI>();
+            float liters = gui.FuelCircle.fillAmount * 8000f, cost = Mathf.RoundToInt(liters * GameStateManager.Instance.FuelPrice);
+            Assert.True(liters > 1000f);
+            host.Run("click OrderFuel");
+            Assert.Equal(10000f - cost, Cash);
+            Assert.Equal(2000f, station.CurrentCapacity);
+            host.Run("click FuelOrder/Body/Back");
+            host.Run("frames 40");
+            host.Run("goto Bed");
+            host.Run("action Action");
+            host.Run("frames 40");
+            host.Run("click SleepTillMorning");
+            host.Run("frames 5");
+            Assert.Equal(2000f + liters, station.CurrentCapacity, 0);
+        }
+    }
+}

@@ -1,0 +1,113 @@
+using Host;
+using Xunit;
+
+namespace Tests
+{
+    public class EnvironmentTests
+    {
+        static GameHost World()
+        {
+            var host = new GameHost(TestData.NewFolder());
+            host.Start("Build_Stream_Main");
+            foreach (var c in new[] { "frames 120", "key Return", "frames 60", "click Back", "click Continue", "frames 90" })
+                host.Run(c); // accept the welcome window, leave the DigTube page, continue
+            return host;
+        }
+
+        [Fact]
+        public void ClockRunsLightFollowsCurvesAndWeatherChangesToForecast()
+        {
+            var host = World();
+            Assert.Contains("= 0.9", host.Run("show EGSpace/Sun Light.intensity"));
+            var log = host.Run("wait 32");
+            Assert.Contains("next weather is:", log);
+            Assert.Contains("= 8", host.Run("show EG EGEngine.TimeModule.InGameClockHour"));
+            Assert.Contains("= Day", host.Run("show EG EGEngine.LoadedPreset.currentDayPhase"));
+            Assert.Contains("\"08:2", host.Run("show HUD HUD.MyWeatherPanel.Hour.text"));
+            Assert.Contains("\"Temp: 23°C\"", host.Run("show HUD HUD.MyWeatherPanel.Temperature.text"));
+            Assert.Contains("MyWeatherPanel/SunCloud: active", host.Run("show HUD/MyWeatherPanel/SunCloud"));
+            Assert.Contains("\"PartlyCloudy\"", host.Run("show EGGUI/WeatherNow Text.text"));
+        }
+
+        [Fact]
+        public void StormBringsRainThatFillsThePondAndEditorPausesTheDay()
+        {
+            var host = World();
+            SROptions.Current.Weather_Conditions = SROptions.WeatherConditions.Storm;
+            host.Run("wait 5");
+            Assert.Matches("= (LightRain|RainShowers)", host.Run("show ElementsGator ElementsGator.CurrentPrecipitation"));
+            Assert.Contains("= 60", host.Run("show Pond Pond.ItsRainy"));
+            host.Run("click EGGUI/PlayPause");
+            Assert.Contains("= False", host.Run("show EG EGEngine.LoadedPreset.DayNightCycle"));
+        }
+
+        // Nothing in the PC game calls the console plumbing: the test does, with the engine running.
+        [Fact]
+        public void ConsolePlumbingOnAPcKeepsPrefsAndGrantsNoLicence()
+        {
+            var host = new GameHost(TestData.NewFolder());
+            host.Start();
+            MultiplatformPlayerPrefs.Initialize();
+            host.Run("frames 1");
+            MultiplatformPlayerPrefs.SetInt("LAST_CLAIM", 3);
+            MultiplatformPlayerPrefs.Save();
+            Assert.Equal(3, UnityEngine.PlayerPrefs.GetInt("LAST_CLAIM"));
+            var answers = new System.Collections.Generic.List<bool>();
+            XboxLicenseManager.CheckContentLicense("GOLD", (ok, id) => answers.Add(ok));
+            XboxLicenseManager.CheckContentLicense("GOLD", (ok, id) => answers.Add(ok));
+            Assert.DoesNotContain(true, answers);
+            Assert.False(XboxLicenseManager.HasCachedLicenseForProduct("GOLD"));
+            Assert.Equal(-1, PS4PrimaryUser.Id);
+            Assert.False(PS4LifecycleManager.Instance.IsRunningInBackground);
+            Assert.False(new SaveSystem.PS4SaveManager().IsBusy());
+        }
+
+        [Fact]
+        public void LegacyGatorRunsItsClockWindAndGui()
+        {
+            var host = new GameHost(TestData.NewFolder());
+            host.Start("EnvironmentGatorDemo");
+            host.Run("wait 30");
+            Assert.Contains("= 12", host.Run("show EnvironmentGator EnvG_GUI.hr"));
+            Assert.Contains("= AfterNoon", host.Run("show EnvironmentGator EnvironmentGator._tod"));
+            Assert.Contains("= 0.3", host.Run("show EGWindZone WindZone.windMain"));
+            host.Run("key G");
+            Assert.Contains("= False", host.Run("show EnvironmentGator EnvG_GUI.isGuiOn"));
+        }
+
+        [Fact]
+        public void TerrainOutOfViewIsCulledAndWalkingToTownStreamsItIn()
+        {
+            var host = World();
+            Assert.Contains("= False", host.Run("show AreaStreamers/Town AreaStreamer.loaded"));
+            Assert.Contains("= True", host.Run("show Tile_Ahead MeshRenderer.enabled"));
+            Assert.Contains("= False", host.Run("show Tile_Behind MeshRenderer.enabled")); // out of view and of shadow range
+            host.Run("goto AreaStreamers/Town");
+            host.Run("wait 3");
+            Assert.Contains("= True", host.Run("show AreaStreamers/Town AreaStreamer.loaded"));
+            Assert.Contains("= True", host.Run("show AreaStreamers/ALLOTMENT I AreaStreamer.loaded"));
+        }
+
+        // The SRDebugger options panel is a plug-in: the test sets its options as the panel would.
+        [Fact]
+        public void DebugOptionsSetHourAndWeatherCheatKeysStayLockedHudToggles()
+        {
+            var host = World();
+            SROptions.Current.Hour = 20f;
+            host.Run("frames 2");
+            Assert.Contains("= 20", host.Run("show EG EGEngine.TimeModule.InGameClockHour"));
+            Assert.Contains("= Evening", host.Run("show EG EGEngine.LoadedPreset.currentDayPhase"));
+            SROptions.Current.Hour = 23.9f;
+            host.Run("wait 9");
+            Assert.Contains("= 0", host.Run("show EG EGEngine.TimeModule.InGameClockHour"));
+            Assert.Contains("\"00:0", host.Run("show HUD HUD.MyWeatherPanel.Hour.text"));
+            Assert.Contains("= 1", host.Run("show EG EGEngine.TimeModule._daysCount"));
+            host.Run("key Keypad4");
+            Assert.Contains("\"Clear\"", host.Run("show EG EGEngine.LoadedPreset.WeatherNow.Name"));
+            host.Run("action ToggleHUD");
+            Assert.Contains("HUD: inactive", host.Run("show HUD"));
+            SROptions.Current.WeatherEnabled = false;
+            Assert.Contains("EG: inactive", host.Run("show EG"));
+        }
+    }
+}

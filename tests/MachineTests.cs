@@ -1,0 +1,274 @@
+using Host;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests
+{
+    public class MachineTests
+    {
+        // The world; its area streamer loads the claim additively (loaded by hand if no streamer does).
+        static GameHost Claim()
+        {
+            var host = new GameHost(TestData.NewFolder());
+            host.Start("Build_Stream_Main");
+            // a returning player who ticked "don't show again" on the DigTube welcome window
+            GoldDigger.GameStateManager.Instance.ToggleWindows.Add((int)GoldDigger.TogglablePanel.WindowType.DigTube);
+            host.Run("frames 60");
+            if (GameObject.Find("Pickup") == null)
+            {
+                SceneManager.LoadSceneAsync("ALLOTMENT I", LoadSceneMode.Additive);
+                host.Run("frames 3");
+            }
+            return host;
+        }
+
+        static GameHost InPickup()
+        {
+            var host = Claim();
+            host.Run("goto Pickup/Door");
+            host.Run("action Action");
+            host.Run("frames 70");
+            return host;
+        }
+
+        [Fact] // J28
+        public void EnterCycleCamerasAndLeaveThePickup()
+        {
+            var host = InPickup();
+            Assert.Contains("= InMachineCabin", host.Run("show Pickup Pickup.EnterVehicle.MyPlayerState"));
+            Assert.Contains("inactive", host.Run("show Player"));
+            host.Run("action Camera");
+            Assert.Contains("= True", host.Run("show Main Camera SmoothFollowDriver.enabled"));
+            host.Run("action Camera");
+            Assert.Contains("= InMachineOrbit", host.Run("show Pickup Pickup.EnterVehicle.MyPlayerState"));
+            host.Run("action Camera Cabin");
+            host.Run("action Action");
+            host.Run("frames 70");
+            Assert.Contains("= FreeWalk", host.Run("show Pickup Pickup.EnterVehicle.MyPlayerState"));
+            Assert.Contains("= False", host.Run("show Pickup Pickup.IsDriven"));
+            Assert.Contains("Player: active", host.Run("show Player"));
+        }
+
+        [Fact] // J29
+        public void StartEngineDriveUseFuelAndSwitchLightsAndDiff()
+        {
+            var host = InPickup();
+            host.Run("action Engine");
+            host.Run("frames 60");
+            Assert.Contains("= True", host.Run("show Pickup Pickup.IsEngineStarted"));
+            host.Run("action Handbrake");
+            host.Run("hold Vertical");
+            host.Run("frames 120");
+            Assert.Contains("= 1", host.Run("show Pickup Pickup.Gear"));
+            Assert.DoesNotContain("\"00.0\"", host.Run("show Pickup/Dashboard/Velocity Text.text"));
+            Assert.True(GameObject.Find("Pickup").transform.position.z > 32f);
+            Assert.True(GameObject.Find("Pickup").GetComponent<Pickup>().Fuel.FuelCurrentCapacity < 40f);
+            Assert.Contains("HINT_MACHINE_MOVING", host.Run("action Action"));
+            host.Run("release Vertical");
+            host.Run("action Lights");
+            host.Run("action LockDiff");
+            Assert.Contains("= True", host.Run("show Pickup Pickup.Lights.SwitchedOn"));
+            Assert.Contains("= Locked", host.Run("show Pickup VPVehicleController.differential.type"));
+        }
+
+        [Fact] // J29: no battery, no start; a flipped machine goes back to its last good place
+        public void NoBatteryNoStartAndFlipRespawns()
+        {
+            var host = InPickup();
+            GameObject.Find("Pickup/Battery").SetActive(false);
+            Assert.Contains("HINT_BATTERY_DOWN", host.Run("action Engine"));
+            Assert.Contains("= False", host.Run("show Pickup Pickup.IsEngineStarted"));
+            var pickup = GameObject.Find("Pickup").transform;
+            pickup.rotation = Quaternion.Euler(180f, 0f, 0f);
+            host.Run("frames 2");
+            Assert.True(pickup.up.y > 0.9f);
+        }
+
+        [Fact] // J29: an empty tank, no start
+        public void EmptyTankNoStart()
+        {
+            var host = InPickup();
+            GameObject.Find("Pickup").GetComponent<Pickup>().Fuel.FuelCurrentCapacity = 0f;
+            host.Run("action Engine");
+            Assert.Contains("HINT_FUEL_EMPTY", host.Run("frames 40"));
+            Assert.Contains("= False", host.Run("show Pickup Pickup.IsEngineStarted"));
+        }
+
+        [Fact] // J34
+        public void HitchAndUnhitchTheTrailer()
+        {
+            var host = Claim();
+            Assert.Contains("= True", host.Run("show Pickup Pickup.CanConnectHook"));
+            host.Run("goto Trailer/Drawbar");
+            host.Run("action Action");
+            host.Run("frames 70");
+            Assert.Contains("= Trailer", host.Run("show Pickup Pickup.ConnectedTrailer"));
+            Assert.Contains("= Pickup", host.Run("show Trailer ConfigurableJoint.connectedBody"));
+            host.Run("action Action");
+            Assert.Contains("= False", host.Run("show Trailer/Hook TrailerHook.IsConnected"));
+            Assert.Contains("= null", host.Run("show Pickup Pickup.ConnectedTrailer"));
+        }
+
+        [Fact] // J35: lights drain the battery; a worn-out fuel filter stops the engine
+        public void PartsWearAndABrokenFilterStopsTheEngine()
+        {
+            var host = InPickup();
+            host.Run("action Lights");
+            host.Run("frames 60");
+            var battery = GameObject.Find("Pickup/Battery").GetComponent<CheckAndRepair>();
+            Assert.True(battery.CurrLifetime < battery.MaxLifetime);
+            host.Run("action Engine");
+            host.Run("frames 40");
+            Assert.Contains("= True", host.Run("show Pickup Pickup.IsEngineStarted"));
+            var filter = GameObject.Find("Pickup/FuelFilter").GetComponent<CheckAndRepair>();
+            Assert.True(filter.CurrLifetime < filter.MaxLifetime);
+            filter.Durability = filter.RandomDestructionAt + 0.2f / filter.MaxLifetime; // a part near the end of its life
+            host.Run("frames 30");
+            Assert.True(filter.IsDestroyed);
+            Assert.Contains("= False", host.Run("show Pickup Pickup.IsEngineStarted"));
+        }
+
+        [Fact] // J30: the stick follows its joystick axis while the engine runs; Machine Mode swaps to the operator seat
+        public void ExcavatorArmFollowsItsAxis()
+        {
+            var host = Claim();
+            host.Run("goto Koparka/Door");
+            host.Run("action Action");
+            host.Run("frames 70");
+            host.Run("axis Machine Axis 1 1");
+            Assert.Contains("(0.0, 0.0, 0.0, 1.0)", host.Run("show Koparka/Swing/Boom/Stick ConfigurableJoint.targetRotation"));
+            host.Run("action Engine");
+            host.Run("frames 60");
+            host.Run("axis Machine Axis 1 0");
+            var stick = GameObject.Find("Koparka/Swing/Boom/Stick").GetComponent<ConfigurableJoint>();
+            Assert.InRange(stick.targetRotation.eulerAngles.x, 9f, 11f); // 20 deg/s for half a second
+            Assert.Equal(Quaternion.identity, GameObject.Find("Koparka/Swing/Boom").GetComponent<ConfigurableJoint>().targetRotation);
+            host.Run("action Machine Mode");
+            Assert.Contains("= Operator", host.Run("show Koparka Koparka.MySteeringMode"));
+        }
+
+        [Fact] // J30: the bucket, in the claim's ground, fills with dirt and gold while it moves and the boom works
+        public void ExcavatorBucketDigsTheClaim()
+        {
+            var host = Claim();
+            host.Run("goto Koparka/Door");
+            host.Run("action Action");
+            host.Run("frames 70");
+            host.Run("action Engine");
+            host.Run("frames 60");
+            host.Run("action Handbrake");
+            host.Run("hold Vertical");
+            host.Run("frames 30");
+            Assert.Contains("= 0", host.Run("show Koparka Koparka.Digging._currShovelTotalVolume")); // the boom stands still
+            host.Run("axis Machine Axis 2 1");
+            host.Run("frames 60");
+            var digging = GameObject.Find("Koparka").GetComponent<Koparka>().Digging;
+            Assert.InRange(digging._currShovelTotalVolume, 0.1f, 2f);
+            Assert.True(digging._currGold > 0f);
+            Assert.Contains("Terrain_Allotment_01", host.Run("show Koparka Koparka.Digging._goldDigger"));
+        }
+
+        [Fact] // J31: lower the piston and drill down to the bottom: a gold sample is recorded; the handbrake stays on till the drill is stowed
+        public void DozerDrillsAGoldSample()
+        {
+            var host = Claim();
+            host.Run("goto Dozer/Door");
+            host.Run("action Action");
+            host.Run("frames 70");
+            host.Run("action Engine");
+            host.Run("frames 60");
+            host.Run("axis Machine Axis 1 -1");
+            host.Run("frames 200");
+            host.Run("axis Machine Axis 1 0");
+            Assert.Contains("= 0", host.Run("show Dozer Doozer_D6H_Drill.Drill._PistonOffset"));
+            Assert.Contains("= [GoldTerrainDigger+GoldDrillData]", host.Run("show Terrain_Allotment_01 GoldTerrainDigger.GoldDrillPoints"));
+            Assert.Contains("SET_DRILL_IN_SAFE_POSITION", host.Run("action Handbrake"));
+            Assert.Contains("= True", host.Run("show Dozer Doozer_D6H_Drill.HandbrakeOn"));
+        }
+
+        [Fact] // J32: dirt dumped in the bed loads the truck; it hauls it; raising the bed tips it out as dirt lumps
+        public void DumpTruckLoadsHaulsAndTips()
+        {
+            var host = Claim();
+            host.Run("goto DumpTruck/Door");
+            host.Run("action Action");
+            host.Run("frames 70");
+            host.Run("action Engine");
+            host.Run("frames 60");
+            var lump = Object.Instantiate(Resources.Load<GameObject>("Prefabs/VolumeDirt"), GameObject.Find("DumpTruck/Bed/BedBox").transform.position, Quaternion.identity);
+            lump.SetActive(true); // an excavator's bucketful
+            lump.GetComponent<VirtualVolumeDirt>().DirtVolume = 2f;
+            host.Run("frames 5");
+            Assert.Contains("= 2", host.Run("show DumpTruck DumpTruck.Digging._currShovelTotalVolume"));
+            Assert.Contains("= 0.5", host.Run("show DumpTruck/Bed/BedDirt DumpTruckDirt.Volume"));
+            host.Run("action Handbrake");
+            host.Run("hold Vertical");
+            host.Run("frames 90");
+            host.Run("release Vertical");
+            Assert.True(GameObject.Find("DumpTruck").transform.position.z > 47f);
+            int before = Object.FindObjectsOfType<VirtualVolumeDirt>().Length;
+            host.Run("axis Machine Axis 1 -1");
+            host.Run("frames 120");
+            host.Run("axis Machine Axis 1 0");
+            host.Run("frames 120");
+            Assert.InRange(GameObject.Find("DumpTruck").GetComponent<GoldDigger.DumpTruck>().Digging._currShovelTotalVolume, 0f, 1.9f);
+            Assert.True(Object.FindObjectsOfType<VirtualVolumeDirt>().Length > before);
+        }
+
+        [Fact] // J33: the belt, switched on from the cabin, takes a dirt lump from its hopper and feeds it on in 0.05 loads
+        public void FrankensteinBeltFeedsDirtFromItsHopper()
+        {
+            var host = Claim();
+            host.Run("goto Frankenstein/Door");
+            host.Run("action Action");
+            host.Run("frames 70");
+            host.Run("action Engine");
+            host.Run("frames 60");
+            host.Run("axis Machine Axis 4 1");
+            host.Run("axis Machine Axis 4 0");
+            Assert.Contains("= True", host.Run("show Frankenstein/Belt FrankensteinBelt.IsEnabled"));
+            var lump = Object.Instantiate(Resources.Load<GameObject>("Prefabs/VolumeDirt"), GameObject.Find("Frankenstein/Belt/Hopper").transform.position, Quaternion.identity);
+            lump.SetActive(true); // an excavator's dump into the hopper
+            lump.GetComponent<VirtualVolumeDirt>().DirtVolume = 0.5f;
+            lump.GetComponent<VirtualVolumeDirt>().Gold = 0.2f;
+            host.Run("frames 3");
+            Assert.Contains("= 0.45", host.Run("show Frankenstein/Belt FrankensteinBelt.DirtVolume"));
+            Assert.Contains("= 0.18", host.Run("show Frankenstein/Belt FrankensteinBelt.GoldVolume"));
+            Assert.True(lump == null);
+            host.Run("frames 60");
+            Assert.True(GameObject.Find("Frankenstein").GetComponentInChildren<GoldDigger.FrankensteinBelt>().DirtVolume < 0.3f);
+        }
+
+        [Fact] // J33: the on/off lever runs the dredge's bucket chain; the buckets in the claim's ground dig dirt; the down lever lowers it
+        public void DredgeBucketChainDigs()
+        {
+            var host = Claim();
+            host.Run("goto DredgeRig/OnOffLever");
+            host.Run("action Action");
+            host.Run("frames 60");
+            Assert.Contains("= 1", host.Run("show BucketChain DredgeBucket.TrackAngularSpeed"));
+            var dredge = GameObject.Find("BucketChain").GetComponent<DredgeBucket>();
+            Assert.True(System.Linq.Enumerable.Sum(dredge.MyDiggings, d => d._currShovelTotalVolume) > 0f);
+            host.Run("goto DredgeRig/DownLever");
+            host.Run("action Action");
+            host.Run("frames 30");
+            Assert.True(dredge.GetComponent<HingeJoint>().spring.targetPosition > 0f);
+            host.Run("goto DredgeRig/OnOffLever");
+            host.Run("action Action");
+            Assert.Contains("= 0", host.Run("show BucketChain DredgeBucket.TrackAngularSpeed"));
+        }
+
+        [Fact] // J34: cargo on the transport bed is fixed to the pickup while someone drives, and let go on leaving
+        public void TransportBedHoldsCargoWhileDriving()
+        {
+            var host = InPickup();
+            Assert.Contains("= True", host.Run("show Pickup/TransportBed TransportBed.ObjectsFreezed"));
+            Assert.Contains("= Pickup", host.Run("show Crate FixedJoint.connectedBody"));
+            Assert.Contains("unfreeze: Crate", host.Run("action Action"));
+            host.Run("frames 2");
+            Assert.Contains("= False", host.Run("show Pickup/TransportBed TransportBed.ObjectsFreezed"));
+            Assert.DoesNotContain("FixedJoint", host.Run("show Crate"));
+        }
+    }
+}
