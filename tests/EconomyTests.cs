@@ -103,7 +103,7 @@ namespace Tests
             Assert.Empty(Finance.Instance.Credits);
         }
 
-        [Fact(Skip = "the bed in Town is not reached since the world got its area streamers; see issue 9")]
+        [Fact]
         public void SleepTillMorningStartsADayThatChargesTheInstalmentAndReports()
         {
             var host = Laptop();
@@ -112,7 +112,7 @@ namespace Tests
             host.Run("frames 40");
             host.Run("click Exit");
             host.Run("frames 20");
-            host.Run("goto Bed");
+            host.Run("goto TownBed");
             host.Run("action Action");
             host.Run("frames 40");
             host.Run("click SleepTillMorning");
@@ -330,7 +330,7 @@ namespace Tests
             Assert.Equal(2, Object.FindObjectsOfType<Rigidbody>().Count(r => r.name == "UI_SHOP_SHOVEL(Clone)"));
         }
 
-        [Fact(Skip = "the bed in Town is not reached since the world got its area streamers; see issue 9")]
+        [Fact]
         public void FuelOrderedForTheTankArrivesNextDay()
         {
             var host = Town();
@@ -350,7 +350,7 @@ namespace Tests
             Assert.Equal(2000f, station.CurrentCapacity);
             host.Run("click FuelOrder/Body/Back");
             host.Run("frames 40");
-            host.Run("goto Bed");
+            host.Run("goto TownBed");
             host.Run("action Action");
             host.Run("frames 40");
             host.Run("click SleepTillMorning");

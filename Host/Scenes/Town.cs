@@ -131,7 +131,7 @@ namespace Host
             EcoButton("OrderFuel", fuel.transform.GetChild(0), fuel.Submit);
             EcoButton("Back", fuel.transform.GetChild(0), fuel.Back);
 
-            var bed = Usable("Bed", new Vector3(-5f, 1f, 5f));
+            var bed = Usable("TownBed", new Vector3(-5f, 1f, 5f));
             var sleep = Window<SleepGUI>("Sleep", townCanvas);
             bed.AddComponent<ShopUseAction>().GameObjectReference = sleep.gameObject;
             EcoButton("SleepHour", sleep.transform.GetChild(0), sleep.Submit);
