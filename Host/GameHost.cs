@@ -78,7 +78,7 @@ namespace Host
                 case "scene": Engine.LoadScene(arg); Engine.Frame(); break;
                 case "frames": Engine.Frames(int.Parse(arg)); break;
                 case "wait": Engine.Wait(float.Parse(arg, CultureInfo.InvariantCulture)); break;
-                case "key": Press(arg); Engine.Frame(); Release(arg); Engine.Frame(); break;
+                case "key": { bool k = Enum.TryParse(arg, out KeyCode kc); Press(arg); if (k) Rewired.InputState.PressElement(kc); Engine.Frame(); Release(arg); if (k) Rewired.InputState.ReleaseElement(kc); Engine.Frame(); break; }
                 case "action": Rewired.InputState.Press(arg); Engine.Frame(); Rewired.InputState.Release(arg); Engine.Frame(); break;
                 case "hold": Press(arg); Engine.Frame(); break;
                 case "release": Release(arg); Engine.Frame(); break;
@@ -87,6 +87,7 @@ namespace Host
                 case "type": { var a = SplitLast(arg); TypeText(Require(a[0]), a[1]); Engine.Frame(); break; }
                 case "slide": { var a = SplitLast(arg); Slide(Require(a[0]), float.Parse(a[1], CultureInfo.InvariantCulture)); Engine.Frame(); break; }
                 case "toggle": { var t = Require(arg).GetComponent<Toggle>(); t.isOn = !t.isOn; Engine.Frame(); break; }
+                case "drag": { var a = SplitLast(arg); var b = SplitLast(a[0]); var c = SplitLast(b[0]); Drag(Require(c[0]), float.Parse(c[1], CultureInfo.InvariantCulture), float.Parse(b[1], CultureInfo.InvariantCulture), int.Parse(a[1])); break; }
                 case "goto": GoTo(Require(arg)); Engine.Frame(); break;
                 case "look": Look(Require(arg)); Engine.Frame(); break;
                 case "show": Show(arg); break;
@@ -161,6 +162,27 @@ namespace Host
             ExecuteEvents.Execute(go, data, ExecuteEvents.pointerClickHandler);
         }
 
+        // The mouse pressed on the object, moved by (dx, dy) pixels over the frames (a drag if it moves), and let go.
+        static void Drag(GameObject go, float dx, float dy, int frames)
+        {
+            var start = (Vector2)go.transform.position;
+            var data = new PointerEventData(EventSystem.current) { position = start, pressPosition = start, pointerCurrentRaycast = new RaycastResult { gameObject = go } };
+            data.pointerPress = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+            bool moves = dx != 0f || dy != 0f;
+            if (moves) ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.beginDragHandler);
+            for (int i = 1; i <= Math.Max(frames, 1); i++)
+            {
+                Engine.Frame();
+                if (!moves) continue;
+                data.delta = new Vector2(dx, dy) / Math.Max(frames, 1);
+                data.position = start + data.delta * i;
+                ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.dragHandler);
+            }
+            if (moves) ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.endDragHandler);
+            ExecuteEvents.ExecuteHierarchy(data.pointerPress ?? go, data, ExecuteEvents.pointerUpHandler);
+            Engine.Frame();
+        }
+
         static void TypeText(GameObject go, string text)
         {
             var field = go.GetComponent<InputField>();
@@ -186,10 +208,10 @@ namespace Host
             var dir = new Vector3(from.x - to.x, 0f, from.z - to.z);
             dir = dir.sqrMagnitude < 0.01f ? Vector3.back : dir.normalized;
             player.transform.position = to + dir * 1.5f;
-            Look(target);
+            Look(target, false);
         }
 
-        static void Look(GameObject target)
+        static void Look(GameObject target, bool pitch = true)
         {
             var player = Player();
             var cam = Camera.main;
@@ -199,7 +221,11 @@ namespace Host
                 var flat = new Vector3(to.x, player.transform.position.y, to.z);
                 if ((flat - player.transform.position).sqrMagnitude > 1e-6f) player.transform.LookAt(flat);
             }
-            if (cam != null) cam.transform.LookAt(to);
+            if (cam == null) return;
+            cam.transform.LookAt(to);
+            // Walking up keeps the view level (MouseLook's pitch cleared); aiming pitches the view as the mouse would.
+            var ml = cam.GetComponent<MouseLook>();
+            if (ml != null) typeof(MouseLook).GetField("rotationY", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ml, pitch ? -Mathf.DeltaAngle(0f, cam.transform.localEulerAngles.x) : 0f);
         }
 
         void Show(string arg)

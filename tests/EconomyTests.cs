@@ -357,5 +357,179 @@ namespace Tests
             host.Run("frames 5");
             Assert.Equal(2000f + liters, station.CurrentCapacity, 0);
         }
+
+        [Fact]
+        public void ToolsInTheSellZoneAreSoldOnTheLaptopAndAtTheCounter()
+        {
+            var host = Town();
+            var prefab = LaptopGlobalManager.Instance.Tools[0].PartPrefab; // a pickaxe of 60 $, bought back at half
+            foreach (var x in new[] { -10.5f, -9.5f }) Object.Instantiate(prefab).transform.position = new Vector3(x, 1f, 620f);
+            host.Run("goto Laptop");
+            host.Run("action Action");
+            host.Run("frames 40");
+            host.Run("click ExchangeButton");
+            host.Run("frames 40");
+            host.Run("click SellPartsPage");
+            host.Run("click SellParts/ContentTransform/PartItem(Clone)/PartButton");
+            host.Run("click SellParts/BuyButton");
+            host.Run("frames 2");
+            Assert.Equal(10030f, Cash);
+            Assert.Single(Object.FindObjectsOfType<SellableObject>(), s => s.name == "Pickaxe(Clone)");
+            host.Run("click Exchange/Body/Back");
+            host.Run("frames 40");
+            host.Run("click Exit");
+            host.Run("frames 20");
+            host.Run("goto SellDesk");
+            host.Run("action Action");
+            host.Run("frames 40");
+            Assert.Contains("= \"30\"", host.Run("show SellCounter/Body/TotalCost Text.text"));
+            host.Run("click SellCounter/Body/SellButton");
+            host.Run("frames 2");
+            Assert.Equal(10060f, Cash);
+            Assert.DoesNotContain(Object.FindObjectsOfType<SellableObject>(), s => s.name == "Pickaxe(Clone)");
+        }
+    
+        [Fact]
+        public void PumpNozzlePutInAJerryCanFillsItForCash()
+        {
+            var host = Town();
+            host.Run("goto FuelNozzle");
+            host.Run("frames 60");
+            host.Run("look FuelNozzle"); // again, standing on the ground
+            host.Run("action Action");
+            host.Run("frames 20");
+            host.Run("goto JerryCan/Filler");
+            host.Run("frames 60");
+            host.Run("look JerryCan/Filler");
+            host.Run("action Action");
+            host.Run("frames 40");
+            Assert.Contains("FuelPump: active", host.Run("show FuelPump"));
+            Hover("FuelPump/Body/More");
+            host.Run("hold LeftMouseButton");
+            host.Run("frames 30");
+            host.Run("release LeftMouseButton");
+            var gui = GameHost.FindPath("FuelPump").GetComponent<FuelStationGUI>();
+            float liters = gui.FuelCircle.fillAmount * 20f, cost = Mathf.RoundToInt(liters * GameStateManager.Instance.FuelPrice);
+            Assert.True(liters > 2f);
+            host.Run("click FillUp");
+            host.Run("frames 40");
+            Assert.Equal(liters, GameHost.FindPath("JerryCan").GetComponent<FuelStationController>().CurrentCapacity, 3);
+            Assert.Equal(10000f - cost, Cash);
+            Assert.Contains("= FuelNozzle", host.Run("show Player GravityGun.PickedObject"));
+        }
+
+        // A pickup bought in the machine shop: card on looking, buy window, register; delivered to the machine store's depot.
+        static GameObject BuyPickup(GameHost host)
+        {
+            host.Run("goto ShowroomPickup");
+            Assert.Contains("= \"5000\"", host.Run("show PreBuyMachine/Body/ItemPrice Text.text"));
+            host.Run("action Action");
+            host.Run("frames 40");
+            host.Run("click BuyMachine/Body/NotDLC/Plus");
+            host.Run("click BuyMachine/Body/NotDLC/Buy");
+            host.Run("frames 40");
+            host.Run("goto MachineDesk");
+            host.Run("action Action");
+            host.Run("frames 40");
+            host.Run("click MachineRegister/Body/BuyButton");
+            host.Run("wait 1");
+            return GameObject.Find("ShopPickup(Clone)");
+        }
+
+        [Fact]
+        public void MachineShopDeliversToTheStoreDepotAndLocksNextSeasonMachines()
+        {
+            var host = Town();
+            GameStateManager.Instance.Season = 1; // the first season: the dredge comes in the second
+            var bought = BuyPickup(host);
+            Assert.Equal(5000f, Cash);
+            Assert.Equal("Town Gameplay", bought.transform.parent.name);
+            Assert.Equal(new Vector3(30f, 1f, 640f), bought.transform.position);
+            Assert.Contains(bought.GetComponent<SellableObject>(), LaptopGlobalManager.Instance.TransportClaim.Find(c => c.Name == "TRANSPORT_GUI_MACHINE_STORE_NAME").ObjectsInClaim);
+            host.Run("goto ShowroomDredge");
+            host.Run("frames 40");
+            host.Run("action Action");
+            host.Run("frames 40");
+            Assert.Contains("SeasonProblem: active", host.Run("show BuyMachine/Body/SeasonProblem"));
+            Assert.Contains("NotDLC: inactive", host.Run("show BuyMachine/Body/NotDLC"));
+        }
+
+        [Fact]
+        public void LaptopTransportsAMachineFromTheStoreToTheClaimDepot()
+        {
+            var host = Town();
+            GameStateManager.Instance.Season = 1;
+            var pickup = BuyPickup(host);
+            host.Run("goto Laptop");
+            host.Run("action Action");
+            host.Run("frames 40");
+            host.Run("click ExchangeButton");
+            host.Run("frames 40");
+            host.Run("click TransportPage");
+            Assert.Contains("= \"ALLOTMENT I\"", host.Run("show Transport/Left/Name Text.text"));
+            host.Run("click Transport/Right/Objects/TransportRow(Clone)");
+            host.Run("frames 2");
+            Assert.Contains("1000.00$", host.Run("show Transport/Right/Cost Text.text"));
+            host.Run("click ToLeft");
+            Assert.Equal(4000f, Cash);
+            Assert.Equal("ALLOTMENT I Gameplay", pickup.transform.parent.name);
+            Assert.Equal(new Vector3(-60f, 1f, 60f), pickup.transform.position);
+            Assert.Contains("TransportRow(Clone)", host.Run("tree Transport/Left/Objects"));
+        }
+
+        [Fact]
+        public void GoldWashedOnARentedClaimPaysItsRentAtTheEndOfTheDay()
+        {
+            var host = new GameHost(TestData.NewFolder()); // the claim loaded after the world woke, as GoldTests does
+            Engine.BeginBuild();
+            host.Start("Build_Stream_Main");
+            Object.FindObjectOfType<Player>().Tools[0] = Scenes.ShovelTool();
+            Ensure<InputManager>(); Ensure<LocaleManager>(); Ensure<MissionManager>();
+            Engine.EndBuild();
+            Engine.LoadScene("ALLOTMENT I", LoadSceneMode.Additive);
+            host.Run("frames 32"); host.Run("key Return"); host.Run("frames 60");
+            InputManager.UpdatePlayerState();
+            var claim = Object.FindObjectOfType<GoldTerrainDigger>(); // the start claim, rented from the bank (J20)
+            LaptopGlobalManager.Instance.LotList.Add(new LotDescriptor { LotName = "ALLOTMENT I", Terrains = new System.Collections.Generic.List<GameObject> { claim.gameObject }, IsRented = true });
+            var sleepGui = new GameObject("ClaimSleep"); // a bed at the claim (the claim's builders have none yet)
+            sleepGui.AddComponent<CanvasGroup>();
+            var body = new GameObject("Body").transform;
+            body.SetParent(sleepGui.transform, false);
+            var sleep = sleepGui.AddComponent<SleepGUI>();
+            var button = new GameObject("SleepTillMorning");
+            button.transform.SetParent(body, false);
+            button.AddComponent<UnityEngine.UI.Image>(); button.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(sleep.Morning);
+            var bed = new GameObject("ClaimBed") { layer = LayerMask.NameToLayer("Usable") };
+            bed.transform.position = new Vector3(-8f, 1f, -12f);
+            bed.AddComponent<BoxCollider>().size = new Vector3(1f, 6f, 1f);
+            bed.AddComponent<ShopUseAction>().GameObjectReference = sleepGui;
+            host.Run("action Item2"); host.Run("goto GeologicalLayer"); host.Run("hold ToolAction1"); host.Run("frames 70"); host.Run("release ToolAction1"); host.Run("frames 60");
+            host.Run("goto Bucket/ShovelHolder"); host.Run("action Action"); host.Run("frames 90"); host.Run("action Item2");
+            host.Run("goto MobileGenerator/OnOffSwitch"); host.Run("action Action");
+            host.Run("goto WaterPump/PumpSwitch"); host.Run("hold Action"); host.Run("release Action");
+            host.Run("goto Bucket"); host.Run("action Action"); host.Run("goto WaveTable/BucketHolder"); host.Run("action Action"); host.Run("frames 150");
+            host.Run("goto WaterPump"); host.Run("goto WaveTable/WaveTableSwitch"); host.Run("hold Action"); host.Run("release Action"); host.Run("wait 5");
+            host.Run("hold Action"); host.Run("release Action"); // switched off
+            host.Run("goto ClaimBed");
+            host.Run("action Action");
+            host.Run("wait 10"); // the table's last gold settles
+            float collected = Finance.Instance.CollectedGold[claim], gold = GameStateManager.Instance.Gold;
+            Assert.True(collected > 0f);
+            host.Run("click ClaimSleep/Body/SleepTillMorning");
+            host.Run("wait 5");
+            Assert.Equal(gold - collected * 0.05f, GameStateManager.Instance.Gold, 4);
+            Assert.Empty(Finance.Instance.CollectedGold);
+            Assert.Contains("DAYILY_STATS_RENT_GOLD", host.Run("show TogglablePanel/Body Text.text"));
+        }
+
+        [Fact]
+        public void MachineRegisterRefusesACartBeyondTheCash()
+        {
+            var host = Town();
+            GameStateManager.Instance.Cash = 4000f;
+            Assert.Null(BuyPickup(host));
+            Assert.Contains("NoMoney: active", host.Run("show MachineRegister/Body/NoMoney"));
+            Assert.Equal(4000f, Cash);
+        }
     }
 }

@@ -82,6 +82,7 @@ namespace Tests
             Assert.Contains("= False", host.Run("show AreaStreamers/Town AreaStreamer.loaded"));
             Assert.Contains("= True", host.Run("show Tile_Ahead MeshRenderer.enabled"));
             Assert.Contains("= False", host.Run("show Tile_Behind MeshRenderer.enabled")); // out of view and of shadow range
+            Assert.Matches("LastTimeUpdate = [1-9]", host.Run("show AreaStreamers/ALLOTMENT I/Probe BakeReflectionProbes.LastTimeUpdate"));
             host.Run("goto AreaStreamers/Town");
             host.Run("wait 3");
             Assert.Contains("= True", host.Run("show AreaStreamers/Town AreaStreamer.loaded"));
@@ -102,12 +103,60 @@ namespace Tests
             Assert.Contains("= 0", host.Run("show EG EGEngine.TimeModule.InGameClockHour"));
             Assert.Contains("\"00:0", host.Run("show HUD HUD.MyWeatherPanel.Hour.text"));
             Assert.Contains("= 1", host.Run("show EG EGEngine.TimeModule._daysCount"));
+            SROptions.Current.TimeStatic = true; // heard by the (disabled) SeasonController
+            Assert.Contains("= False", host.Run("show EG EGEngine.LoadedPreset.DayNightCycle"));
+            Assert.Contains("= Static", host.Run("show EG EGEngine.LoadedPreset.WeatherSimulationType"));
+            SROptions.Current.TimeStatic = false;
             host.Run("key Keypad4");
             Assert.Contains("\"Clear\"", host.Run("show EG EGEngine.LoadedPreset.WeatherNow.Name"));
             host.Run("action ToggleHUD");
             Assert.Contains("HUD: inactive", host.Run("show HUD"));
             SROptions.Current.WeatherEnabled = false;
             Assert.Contains("EG: inactive", host.Run("show EG"));
+        }
+
+        [Fact]
+        public void LegacyCloudFieldIsSetUpFromAtmosGator()
+        {
+            var host = new GameHost(TestData.NewFolder());
+            host.Start("EnvironmentGatorDemo");
+            host.Run("wait 10");
+            Assert.Contains("= -180", host.Run("show ACF(Clone) ACF.StartYRotation")); // the field turned to the west wind
+            Assert.Contains("= W", host.Run("show OverCast # 2 EGClouds._activeDirection"));
+            Assert.Contains("= 2500", host.Run("show OverCast # 2 EGClouds.AlphaSpeed"));
+            Assert.Contains("_TintColor, RGBA(1.000, 1.000, 1.000, 0.500)", host.Run("show OverCast # 2 MeshRenderer.material.m_Colors"));
+        }
+
+        [Fact]
+        public void EditorPanelShowsAMoonFieldPausesTheDayToEditAndTheTimeBarSetsTheClock()
+        {
+            var host = World();
+            host.Run("click EGGUI/Main Panel/Space");
+            host.Run("click EGGUI/Editor Panel/ItemsFiltersPanel/Filter1");
+            var fields = host.Run("show EGGUI/Editor Panel/ContainerTopContent");
+            Assert.Contains("MoonScale", fields);
+            Assert.DoesNotContain("SunScale", fields);
+            host.Run("click MoonScale");
+            Assert.Contains("\"0.25\"", host.Run("show EGGUI/Editor Panel/InputField/Placeholder Text.text"));
+            host.Run("click EGGUI/Editor Panel/EditButton");
+            Assert.Contains("= False", host.Run("show EG EGEngine.LoadedPreset.DayNightCycle"));
+            Assert.Contains("= False", host.Run("show EGGUI/TimeBar Slider.interactable"));
+            host.Run("click CANCEL");
+            host.Run("slide EGGUI/TimeBar 18");
+            Assert.Contains("= 18", host.Run("show EG EGEngine.TimeModule.InGameClockHour"));
+            Assert.Contains("= Dusk", host.Run("show EG EGEngine.LoadedPreset.currentDayPhase"));
+        }
+
+        [Fact]
+        public void TownTerrainJoinsItsNeighbourAndItsAreaPutsThePlayerInTown()
+        {
+            var host = World();
+            Assert.Contains("= False", host.Run("show TownTerrain Terrain.enabled")); // its area group draws the mesh LOD instead
+            Assert.Contains("= TownTerrain_East", host.Run("show TownTerrain Terrain.rightNeighbor"));
+            Assert.Contains("= TownTerrain", host.Run("show TownTerrain_East Terrain.leftNeighbor"));
+            host.Run("goto AreaStreamers/Town");
+            host.Run("wait 3");
+            Assert.Contains("\"Town\"", host.Run("show Player SaveMe.MySceneName"));
         }
     }
 }

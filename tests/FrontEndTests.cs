@@ -209,9 +209,8 @@ namespace Tests
             host.Run("frames 2");
             host.Run("click Use");
             Assert.Contains("EnterKey: active", host.Run("show EnterKey"));
-            Rewired.InputState.PressElement(KeyCode.G);
+            host.Run("key G");
             host.Run("frames 30");
-            Rewired.InputState.ReleaseElement(KeyCode.G);
             host.Run("click Keyboard/Apply");
             var walk = Rewired.ReInput.players.Players[0].controllers.maps.GetMap(Rewired.ControllerType.Keyboard, 0, "Walk", "Default");
             Assert.Equal(KeyCode.G, walk.GetFirstElementMapWithAction("Action").keyCode);
@@ -251,8 +250,7 @@ namespace Tests
             Assert.Equal("E", ButtonsManager.Instance.GetButton(KeyCode.E).name);
             Assert.Same(ButtonsManager.Instance.BlankButton, ButtonsManager.Instance.GetButton(KeyCode.F1));
             Rewired.InputState.ReleaseElement(Rewired.ControllerType.Joystick, 9, pad.id);
-            Rewired.InputState.PressElement(KeyCode.Space);
-            host.Run("frames 2");
+            host.Run("key Space");
             Assert.Equal(InputDevice.Keyboard, InputManager.GetDevice());
             Assert.True(Cursor.visible);
         }
@@ -274,6 +272,68 @@ namespace Tests
             var maps = Rewired.ReInput.players.Players[0].controllers.maps;
             Assert.True(maps.GetMap(Rewired.ControllerType.Joystick, pad.id, "Walk", "A").enabled);
             Assert.False(maps.GetMap(Rewired.ControllerType.Joystick, pad.id, "Walk", "Default").enabled);
+        }
+
+        [Fact]
+        public void AdvancedGraphicsAreSavedAppliedAndMakeTheQualityCustom()
+        {
+            var host = Menu(out var dir);
+            foreach (var c in new[] { "click Options", "click GraphicsButton", "click Graphics/Advanced", "click GraphicsAdvanced/Default", "click DefaultPopUp/Yes",
+                "click GraphicsAdvanced/ShadowQuality/Prev", "click GraphicsAdvanced/Apply" }) host.Run(c);
+            Assert.Contains("\"OPTIONS_QualityLevel\" t=\"System.String\">-1<", Settings(dir));
+            Assert.Contains("\"OPTIONS_Shadows\" t=\"System.String\">2<", Settings(dir));
+            Assert.Equal(4, QualitySettings.GetQualityLevel());
+            Assert.Equal(ShadowResolution.High, QualitySettings.shadowResolution);
+            Assert.Equal(2f, QualitySettings.lodBias);
+            host.Run("click GraphicsAdvanced/Back");
+            Assert.Contains("\"Custom\"", host.Run("show Graphics/Quality/Value Text.text"));
+            host.Run("click Graphics/Advanced");
+            Assert.Contains("\"High\"", host.Run("show GraphicsAdvanced/ShadowQuality/Value Text.text"));
+        }
+
+        [Fact]
+        public void UnappliedAdvancedGraphicsAreDiscardedOnBack()
+        {
+            var host = Menu(out var dir);
+            foreach (var c in new[] { "click Options", "click GraphicsButton", "click Graphics/Advanced", "click GraphicsAdvanced/ShadowQuality/Next", "click GraphicsAdvanced/Back" }) host.Run(c);
+            Assert.Contains("\"Discard the changes? | Yes | No", host.Run("show PopUp"));
+            host.Run("click PopUp/Yes");
+            Assert.Contains("Graphics: active", host.Run("show Graphics"));
+            Assert.DoesNotContain("OPTIONS_Shadows", Settings(dir));
+        }
+
+        [Fact]
+        public void LanguageSelectorChangesTextsAndIsSaved()
+        {
+            var host = Menu(out var dir);
+            host.Run("click Options");
+            host.Run("click LanguageButton");
+            host.Run("click LanguageMenu/Language");
+            Assert.Contains("\"Deutsch | Zurück\"", host.Run("show LanguageMenu"));
+            Assert.Contains("\"Optionen\"", host.Run("show MainMenu/Options/Text Text.text"));
+            Assert.Contains("\"LANGUAGE_ID\" t=\"System.String\">1<", Settings(dir));
+            host.Run("click LanguageMenu/Language");
+            Assert.Contains("\"English | Back\"", host.Run("show LanguageMenu"));
+            Assert.Contains("\"LANGUAGE_ID\" t=\"System.String\">0<", Settings(dir));
+        }
+
+        [Fact]
+        public void JournalActionOpensJournalTurnsPagesAndJumpsByBookmark()
+        {
+            var host = new GameHost(TestData.NewFolder());
+            host.Start("Build_Stream_Main");
+            host.Run("frames 60");
+            host.Run("action Journal");
+            host.Run("frames 60");
+            Assert.Contains("\"Getting started | Next", host.Run("show Journal"));
+            host.Run("click Journal/Next");
+            Assert.Contains("Page2: active", host.Run("show Journal/Chapter1/Page2"));
+            host.Run("click Journal/Next");
+            Assert.Contains("\"Machines | Next", host.Run("show Journal"));
+            Assert.Contains("= (-100.0", host.Run("show Journal/Bookmark1 Transform.localPosition"));
+            host.Run("click Bookmark1");
+            Assert.Contains("\"Getting started | Next", host.Run("show Journal"));
+            Assert.Contains("Page1: active", host.Run("show Journal/Chapter1/Page1"));
         }
     }
 }

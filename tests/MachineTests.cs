@@ -270,5 +270,99 @@ namespace Tests
             Assert.Contains("= False", host.Run("show Pickup/TransportBed TransportBed.ObjectsFreezed"));
             Assert.DoesNotContain("FixedJoint", host.Run("show Crate"));
         }
+
+        [Fact] // J29: the wheel loader drives in gear 1, steers on its articulation and raises its arm
+        public void LoaderDrivesSteersAndRaisesItsArm()
+        {
+            var host = Claim();
+            host.Run("goto Loader/Door");
+            host.Run("action Action");
+            host.Run("frames 70");
+            host.Run("action Engine");
+            host.Run("wait 1");
+            host.Run("action Handbrake");
+            host.Run("axis Machine Axis 1 1");
+            host.Run("axis Horizontal 1");
+            host.Run("hold Vertical");
+            host.Run("wait 2");
+            Assert.Contains("= 1", host.Run("show Loader Ladowarka.Gear"));
+            Assert.True(GameObject.Find("Loader").transform.position.z > 47f);
+            Assert.Contains("= 40", host.Run("show Loader/LoaderArm AnimatedJoint.Angle")); // up to its limit
+            Assert.True(GameObject.Find("Loader/FrontSteer").GetComponent<AnimatedJoint>().Angle > 10f);
+            Assert.Contains("= 1", host.Run("show Loader Ladowarka.Steer"));
+        }
+
+        [Fact] // J30: a full bucket, out of the ground, tipped with its axis: the dirt slides out as a lump carrying gold
+        public void ExcavatorDumpsItsBucket()
+        {
+            var host = Claim();
+            foreach (var c in new[] { "goto Koparka/Door", "action Action", "frames 70", "action Engine", "frames 60", "action Handbrake", "hold Vertical", "frames 30",
+                "axis Machine Axis 2 1", "frames 60", "axis Machine Axis 2 0", "release Vertical", "axis Vertical -1", "wait 11", "axis Vertical 0" })
+                host.Run(c);
+            var digging = GameObject.Find("Koparka").GetComponent<Koparka>().Digging;
+            float full = digging._currShovelTotalVolume;
+            Assert.True(full > 1.5f);
+            Assert.Null(Object.FindObjectOfType<VirtualVolumeDirt>());
+            host.Run("axis Machine Axis 4 1");
+            host.Run("frames 200");
+            host.Run("axis Machine Axis 4 0");
+            host.Run("frames 60");
+            var lump = Object.FindObjectOfType<VirtualVolumeDirt>();
+            Assert.True(digging._currShovelTotalVolume < 1f && lump.DirtVolume > 0f && lump.Gold > 0f);
+        }
+
+        [Fact] // J31: the dozer's blade, driven into the claim, carries a heap of soil before it; none while it stands
+        public void DozerBladePushesSoil()
+        {
+            var host = Claim();
+            foreach (var c in new[] { "goto BladeDozer/Door", "action Action", "frames 70", "action Engine", "frames 60", "action Handbrake", "frames 30" })
+                host.Run(c);
+            Assert.Contains("= 0", host.Run("show BladeDozer Doozer_D6H.PushingDirt._currShovelVolume"));
+            host.Run("hold Vertical");
+            host.Run("wait 2");
+            Assert.Contains("Terrain_Allotment_01", host.Run("show BladeDozer Doozer_D6H.PushingDirt._goldDigger"));
+            Assert.InRange(GameObject.Find("BladeDozer").GetComponent<Doozer_D6H>().PushingDirt._currShovelVolume, 0.3f, 3f);
+        }
+
+        [Fact] // J34: the car jack set under the pickup's holder is pumped up with Action and let down with ToolAction2, only with the wheel in place
+        public void CarJackLiftsThePickupAndLetsDownOnlyWithItsWheel()
+        {
+            var host = Claim();
+            foreach (var c in new[] { "goto Pickup/CarJackHolder", "look CarJack", "action Action", "frames 5", "look Pickup/CarJackHolder", "action Action", "frames 40" })
+                host.Run(c);
+            Assert.Contains("= CarJackHolder", host.Run("show CarJack CarJack.MyHolder"));
+            Assert.Contains("= Pickup", host.Run("show CarJack/UpBox ConfigurableJoint.connectedBody"));
+            foreach (var c in new[] { "look CarJack/JackHandle", "hold Action", "wait 3", "release Action" })
+                host.Run(c);
+            var jack = GameObject.Find("CarJack").GetComponent<GoldDigger.CarJack>();
+            Assert.InRange(jack.InterpolateProgress, 0.7f, 0.9f);
+            Assert.True(jack.UpBox.localPosition.z > 0.25f);
+            var tyre = GameObject.Find("Pickup/Wheel_RL/Tyre_RL");
+            tyre.SetActive(false); // the wheel taken off
+            foreach (var c in new[] { "hold ToolAction2", "wait 1", "release ToolAction2" })
+                host.Run(c);
+            Assert.InRange(jack.InterpolateProgress, 0.7f, 0.9f);
+            tyre.SetActive(true);
+            foreach (var c in new[] { "hold ToolAction2", "wait 3", "release ToolAction2" })
+                host.Run(c);
+            Assert.Equal(0f, jack.InterpolateProgress);
+        }
+
+        [Fact] // J34: the excavator's winch rope (Pick) hooks a boulder in reach of its bucket by its nearest anchor, and lets it go
+        public void WinchRopeHooksABoulderAndLetsGo()
+        {
+            var host = Claim();
+            foreach (var c in new[] { "goto Koparka/Door", "action Action", "frames 70", "action Engine", "frames 60", "action Handbrake", "hold Vertical", "frames 90", "release Vertical" })
+                host.Run(c);
+            Assert.Contains("= Boulder", host.Run("show Koparka Koparka.PickBody.CloseObject"));
+            host.Run("action Pick");
+            Assert.Contains("= Koparka", host.Run("show Boulder ConfigurableJoint.connectedBody"));
+            Assert.Contains("= [True, False]", host.Run("show Boulder RopeAnchors.Taken"));
+            Assert.Contains("WinchRope(Clone)", host.Run("tree Boulder"));
+            host.Run("action Pick");
+            host.Run("frames 2");
+            Assert.DoesNotContain("ConfigurableJoint", host.Run("show Boulder"));
+            Assert.Contains("= [False, False]", host.Run("show Boulder RopeAnchors.Taken"));
+        }
     }
 }

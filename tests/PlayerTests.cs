@@ -1,6 +1,8 @@
 using System.Globalization;
 using System.Text.RegularExpressions;
 using Host;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -117,6 +119,18 @@ namespace Tests
             host.Run("release Action");
             host.Run("wait 0.5");
             Assert.Equal(-90f, Val(host, "YardDoor HingeJoint.spring.targetPosition"));
+            host.Run("wait 1.5");
+            Assert.Equal(-90f, Val(host, "YardDoor HingeJoint.angle"), 0);
+            Assert.Contains("False", host.Run("show YardDoor OpenableObject.IsClosed"));
+            // the open door lies below eye level: aiming pitches the view, and it stays pitched
+            host.Run("look YardDoor");
+            host.Run("frames 10");
+            Assert.True(Val(host, "Main Camera Transform.forward.y") < -0.05f);
+            host.Run("hold Action");
+            host.Run("release Action");
+            host.Run("wait 2");
+            Assert.Equal(0f, Val(host, "YardDoor HingeJoint.angle"), 0);
+            Assert.Contains("True", host.Run("show YardDoor OpenableObject.IsClosed"));
         }
 
         [Fact]
@@ -152,6 +166,53 @@ namespace Tests
             host.Run("click Player_MapPos");
             host.Run("click MapMenu/Teleport");
             Assert.Contains("(0.0, 0.0, -5.0)", host.Run("show Player Transform.position"));
+        }
+
+        [Fact]
+        public void MapZoomButtonsAndDragPanWithinBounds()
+        {
+            var host = World();
+            host.Run("action Map");
+            host.Run("frames 30");
+            host.Run("drag MapMenu/ZoomIn 0 0 30");
+            Assert.Equal(1.5f, Val(host, "MapMenu/MapRect RectTransform.localScale.x"), 3);
+            host.Run("drag MapMenu/MapRect 300 -900 10");
+            Assert.Contains("(300.0, -450.0, 0.0)", host.Run("show MapMenu/MapRect RectTransform.localPosition"));
+            host.Run("drag MapMenu/ZoomOut 0 0 120");
+            Assert.Equal(0.65f, Val(host, "MapMenu/MapRect RectTransform.localScale.x"), 3);
+        }
+
+        [Fact]
+        public void GoldHeatMapMarksTheDrillSample()
+        {
+            var host = World();
+            foreach (var c in new[] { "goto Dozer/Door", "action Action", "frames 70", "action Engine", "frames 60", "axis Machine Axis 1 -1", "frames 200", "axis Machine Axis 1 0", "action Map", "frames 30" }) host.Run(c);
+            Assert.Contains("= [GoldTerrainDigger+GoldDrillData]", host.Run("show Terrain_Allotment_01 GoldTerrainDigger.GoldDrillPoints"));
+            var image = GameObject.Find("GoldMap_ALLOTMENT I").GetComponent<Image>();
+            Assert.Contains("DrillPanel: active", host.Run("show MapMenu/DrillPanel"));
+            var high = System.Array.FindIndex(image.sprite.texture.GetPixels(), c => c.a > 0f);
+            Assert.Single(image.sprite.texture.GetPixels(), c => c.a == 1f);
+            host.Run("drag MapMenu/ZoomOut 0 0 30");
+            Assert.Contains("LegendPanel: active", host.Run("show MapMenu/LegendPanel"));
+            var low = System.Array.FindIndex(image.sprite.texture.GetPixels(), c => c.a > 0f);
+            Assert.Single(image.sprite.texture.GetPixels(), c => c.a == 0.8f);
+            Assert.Equal(low, high % 24 / 4 + high / 24 / 4 * 6);
+        }
+
+        [Fact]
+        public void MachineDashboardAndHudOrbitPanelFollowThePickup()
+        {
+            var host = World();
+            foreach (var c in new[] { "goto Pickup/Door", "action Action", "frames 70", "action Camera", "action Camera" }) host.Run(c);
+            Assert.Contains("Dashboard: inactive", host.Run("show Pickup/Dashboard"));
+            foreach (var c in new[] { "action Engine", "frames 60", "action Handbrake", "hold Vertical", "frames 120" }) host.Run(c);
+            Assert.Contains("Dashboard: active", host.Run("show Pickup/Dashboard"));
+            Assert.Contains("PickupOrbit: active", host.Run("show HUD/PickupOrbit"));
+            var speed = Val(host, "HUD/PickupOrbit PickupOrbit.Speed.SpeedText.text");
+            Assert.True(speed > 1f);
+            Assert.Equal(speed, Val(host, "Pickup/Dashboard/Velocity Text.text"), 0);
+            Assert.Contains("False", host.Run("show HUD/PickupOrbit PickupOrbit.Handbrake.IconOn.enabled"));
+            Assert.Contains("Gear1: active", host.Run("show HUD/PickupOrbit/Gear1"));
         }
 
         [Fact]

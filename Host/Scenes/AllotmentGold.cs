@@ -21,6 +21,185 @@ namespace Host
             river.AddComponent<OutlineData>().OutlinedMesh = Obj("Mesh", river.transform);
             river.AddComponent<BucketRiverHolder>().Type = Holder.HolderType.Bucket;
             Box("BucketStand", new Vector3(-8.5f, 0.4f, 10f), new Vector3(0.8f, 0.8f, 0.8f), "Default"); // at arm's reach of `goto`
+            var pump = WaterPump(new Vector3(-12f, 0.5f, 6f));
+            WaveTableObj(new Vector3(-10.5f, 0.5f, 10f), generator, pump);
+            MagnetiteTrailerObj(new Vector3(-8.5f, 0.6f, 12.5f));
+            var plant = Obj("BigWashplant").AddComponent<BigWashplant>();
+            plant.transform.position = new Vector3(-15f, 0.5f, 16f);
+            plant.Bucket1 = BucketObj("WashplantBucket1", new Vector3(-18.5f, 0.3f, 15f));
+            plant.Bucket2 = BucketObj("WashplantBucket2", new Vector3(-18.5f, 0.3f, 17f));
+            var hopper = Box("Hopper", plant.transform.position, Vector3.one * 3.5f, "Default"); // reaches the shovel blade of a player at `goto`
+            hopper.transform.SetParent(plant.transform, true);
+            hopper.GetComponent<BoxCollider>().isTrigger = true;
+            hopper.AddComponent<BigWashplantVolumeCounter>().WashPlant = plant;
+            ConveyorAndElevator(new Vector3(-15f, 0.5f, 22f), generator, hopper.transform.position);
+            HogPanObj(new Vector3(-7.5f, 0.5f, 4.5f));
+        }
+
+        // J39: the hog pan with its first sluice (two miner's mosses) mounted; its dirt box lies beside it, to be put on the mud box holder.
+        static HogPan HogPanObj(Vector3 pos)
+        {
+            var go = Obj("HogPan");
+            go.transform.position = pos;
+            go.AddComponent<Rigidbody>().isKinematic = true;
+            var hog = go.AddComponent<HogPan>();
+            hog.MudBox = HolderPart<Holder>("MudBox", go.transform, Holder.HolderType.HogPanDirtBox, new Vector3(0f, 0.5f, 1f));
+            hog.MudBox2 = HolderPart<Holder>("MudBox2", go.transform, Holder.HolderType.HogPanDirtBoxNoWater, new Vector3(1f, 0f, -1f));
+            hog.Sluice1 = HolderPart<Holder>("Sluice1", go.transform, Holder.HolderType.HogPanSluice1, new Vector3(-1f, 0f, -1f));
+            hog.Sluice2 = HolderPart<Holder>("Sluice2", go.transform, Holder.HolderType.HogPanSluice2, new Vector3(-2f, 0f, -1f));
+            var sluice = Obj("Sluice", hog.Sluice1.transform);
+            sluice.AddComponent<Rigidbody>().isKinematic = true;
+            (hog.Sluice1.ObjectInHolder = hog.Sluice1Object = sluice.AddComponent<Holdable>()).Type = Holder.HolderType.HogPanSluice1;
+            for (int i = 0; i < 2; i++)
+            {
+                var moss = Obj("Moss" + i, sluice.transform).AddComponent<MinersMoss>();
+                moss.Type = Holder.HolderType.MinerMossHogPan;
+                hog.MinerMoss.Add(moss); hog.MinerMossIndicator.Add(MIndicator(Obj("MossIndicator" + i, go.transform)));
+            }
+            hog.DirtIndicator = MIndicator(Obj("DirtIndicator", go.transform)); hog.WaterIndicator = MIndicator(Obj("WaterIndicator", go.transform));
+            hog.Indicators = Obj("Indicators", go.transform);
+            var box = Box("HogPanDirtBox", pos + new Vector3(-1.2f, 0.6f, 1f), Vector3.one * 0.8f, "Pickable"); // on a stand beside the mud box
+            Box("DirtBoxStand", pos + new Vector3(-1.2f, -0.1f, 1f), Vector3.one * 0.4f, "Default");
+            box.GetComponent<BoxCollider>().center = Vector3.up; box.GetComponent<BoxCollider>().size = new Vector3(0.8f, 2.6f, 0.8f); // reaches the eye line `goto` leaves
+            box.AddComponent<Rigidbody>();
+            box.AddComponent<Holdable>().Type = Holder.HolderType.HogPanDirtBox;
+            var dirt = box.AddComponent<HogPanDirtBox>();
+            var slot = Obj("ThrowSlot", box.transform);
+            slot.layer = LayerMask.NameToLayer("Ignore Raycast");
+            slot.AddComponent<BoxCollider>().isTrigger = true;
+            dirt.ThrowSlot = slot.AddComponent<ContactForwarder>();
+            dirt.BucketHolder = BucketHolderFor(box, new Vector3(0.5f, 0.5f, 2f)); // faces the river, in reach of a bucket carried from it
+            var shovelHolder = UsePart("ShovelHolder", box.transform, null, "Unscrew");
+            dirt.ShovelHolder = shovelHolder.gameObject.AddComponent<ShovelToolHolder>();
+            dirt.ShovelHolder.ToolTypeToUnscrew = PlayerTool.EPlayerToolType.SHOVEL; dirt.ShovelHolder.IsHogPan = true;
+            shovelHolder.gameObject.SetActive(false);
+            return hog;
+        }
+
+        static T HolderPart<T>(string name, Transform parent, Holder.HolderType type, Vector3 local) where T : Holder
+        {
+            var go = UsePart(name, parent, null, null).gameObject;
+            Object.Destroy(go.GetComponent<UseAction>());
+            go.transform.localPosition = local;
+            go.AddComponent<OutlineData>().OutlinedMesh = Obj("Mesh", go.transform);
+            var h = go.AddComponent<T>();
+            h.Type = type;
+            return h;
+        }
+
+        // J43: a powered conveyor hopper catching thrown dirt, and a bucket elevator (as mounted together) lifting it to `throwOut`.
+        static void ConveyorAndElevator(Vector3 pos, PowerStationController generator, Vector3 throwOut)
+        {
+            var go = Obj("ConveyorGround");
+            go.transform.position = pos;
+            var belt = go.AddComponent<ConveyorGround>();
+            var katch = Box("CatchGround", pos, Vector3.one * 3.5f, "Default"); // reaches the shovel blade of a player at `goto`
+            katch.transform.SetParent(go.transform, true);
+            katch.GetComponent<BoxCollider>().isTrigger = true;
+            belt.CatchGround = katch.AddComponent<ContactForwarder>();
+            belt.DirtPlane = Obj("DirtPlane", go.transform);
+            belt.BeltMaterial = new Material(Shader.Find("Standard"));
+            belt.DirtInSound = go.AddComponent<StudioEventEmitter>();
+            var lift = Obj("ConveyorElevator");
+            lift.transform.position = pos + new Vector3(0f, 0f, -3f);
+            var spline = Obj("Spline", lift.transform).AddComponent<CatmullRomSpline>();
+            spline.PointsPerSegment = 1;
+            var at = new[] { pos + new Vector3(0f, 0.5f, -3f), pos + new Vector3(0f, 0.5f, -1f), throwOut + new Vector3(0f, 3f, 2f), throwOut };
+            var names = new[] { "Bottom", "ThrowIn", "Top", "ThrowOut" };
+            for (int i = 0; i < 4; i++) { var p = Obj(names[i], spline.transform); p.transform.position = at[i]; spline.Points.Add(p.transform); }
+            var el = lift.AddComponent<ConveyorElevator>();
+            el.Spline = spline; el.VirtualVolumePrefab = VolumeDirtPrefab(); el.MyConveyorGround = belt;
+            for (int i = 0; i < 2; i++) { var b = Obj("ElevatorBucket" + i, lift.transform); Obj("Quad", b.transform); el.Buckets.Add(b.transform); }
+            foreach (var c in new MonoBehaviour[] { belt, el })
+            {
+                var power = c.gameObject.AddComponent<PowerConsumer>();
+                power.Producent = generator; generator._PowerStationConsumerList.Add(power);
+                if (c is ConveyorGround g) g.MyPower = power; else ((ConveyorElevator)c).MyPower = power;
+            }
+        }
+
+        // J41: the magnetite trailer (bucket holder facing the bucket stand), parked at a magnetite outlet where its valve sells the load.
+        static MagnetiteTrailer MagnetiteTrailerObj(Vector3 pos)
+        {
+            var outlet = Box("MagnetiteOutlet", pos, Vector3.one, "Default");
+            outlet.tag = "MagnetiteOut"; outlet.GetComponent<BoxCollider>().isTrigger = true;
+            var go = Box("MagnetiteTrailer", pos, new Vector3(2f, 0.8f, 3f), "Default");
+            go.AddComponent<Rigidbody>().isKinematic = true;
+            go.AddComponent<SellableObject>();
+            var hook = Box("Hook", pos + new Vector3(0f, -0.2f, 2.6f), Vector3.one * 0.6f, "Default");
+            hook.transform.SetParent(go.transform, true);
+            hook.GetComponent<BoxCollider>().isTrigger = true;
+            hook.AddComponent<TrailerHook>().OnCanConnect = Obj("OnCanConnect", hook.transform);
+            var t = go.AddComponent<MagnetiteTrailer>();
+            t.FillInIndicator = MIndicator(Obj("FillInIndicator", go.transform));
+            t.ValveShifter = new ToggleShifter();
+            t.OutAnim = go.AddComponent<Animator>();
+            var valve = UsePart("Valve", go.transform, go, null);
+            valve.transform.localPosition = new Vector3(1.2f, 0f, 0f);
+            valve.gameObject.AddComponent<OutlineData>().OutlinedMesh = Obj("Mesh", valve.transform);
+            (t.Valve = valve.GetComponent<BoxCollider>()).enabled = false;
+            BucketHolderFor(go, new Vector3(0f, 0.4f, -1.3f));
+            return t;
+        }
+
+        // J42 water: a fuelled pump whose suction hose end (a rope end, as laid) lies in a creek.
+        static WaterStationController WaterPump(Vector3 pos)
+        {
+            var creek = Box("Creek", pos + new Vector3(0f, -0.5f, -3f), new Vector3(2f, 1f, 2f), "Water");
+            creek.GetComponent<BoxCollider>().isTrigger = true;
+            var hose = Box("PumpHoseIn", creek.transform.position, new Vector3(0.2f, 0.2f, 0.2f), "Default");
+            hose.AddComponent<Rigidbody>().isKinematic = true;
+            hose.GetComponent<BoxCollider>().isTrigger = true;
+            var go = Box("WaterPump", pos, Vector3.one, "Pickable");
+            go.AddComponent<Rigidbody>();
+            var fuel = go.AddComponent<FuelStationController>();
+            fuel.IsInfinitySource = false; fuel.MaxCapacity = fuel.CurrentCapacity = 20f;
+            var pump = go.AddComponent<WaterStationController>();
+            pump.IsEnabled = true; pump.WaterProduced = 10f; pump.GroundedTransforms = new Transform[0];
+            pump.WaterIndicator = MIndicator(Obj("WaterIndicator", go.transform)); pump.FuelIndicator = MIndicator(Obj("FuelIndicator", go.transform));
+            pump._ropeWaterIn = hose.AddComponent<RopeConnectable>();
+            for (int i = 0; i < 2; i++) pump.ShifterList.Add(new ToggleShifter());
+            UsePart("PumpSwitch", go.transform, go, "EnabledSwitch", "EnabledSwitchRelase").transform.localPosition = new Vector3(0f, 0.6f, -0.6f);
+            return pump;
+        }
+
+        // J39: the wave table, powered by the generator and fed by the pump; a bucket is emptied into it through its bucket holder.
+        static WaveTable WaveTableObj(Vector3 pos, PowerStationController generator, WaterStationController pump)
+        {
+            var go = Box("WaveTable", pos, new Vector3(1f, 1f, 2f), "Default");
+            go.AddComponent<Rigidbody>().isKinematic = true;
+            var power = go.AddComponent<PowerConsumer>();
+            power.PowerIndicator = MIndicator(Obj("PowerIndicator", go.transform));
+            power.Producent = generator; generator._PowerStationConsumerList.Add(power);
+            var water = go.AddComponent<WaterConsumer>();
+            water.WaterIndicator = MIndicator(Obj("WaterIndicator", go.transform));
+            water.Producent = pump; pump._WaterStationConsumerList.Add(water);
+            var wt = go.AddComponent<WaveTable>();
+            wt.GroundedTransforms = new Transform[0];
+            foreach (var n in new[] { "Top", "DirtPlaneTransform1", "DirtPlaneTransform2", "DirtPlaneTransform1End", "DirtPlaneTransform2End" })
+                typeof(WaveTable).GetField(n).SetValue(wt, Obj(n, go.transform).transform);
+            wt.DirtPlane = Obj("DirtPlane", go.transform).AddComponent<SkinnedMeshRenderer>();
+            wt.PowwerShifter = new ToggleShifter();
+            wt.VFXAnim = Obj("VFXAnim", go.transform).AddComponent<Animation>();
+            var jets = Obj("WaterJets", go.transform);
+            jets.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Standard"));
+            wt.WaterJets = jets.AddComponent<CheckAndRepair>();
+            wt.DirtParcicles = Obj("DirtParcicles", go.transform); wt.DirtParcicles2 = Obj("DirtParcicles2", go.transform);
+            wt.DirtParcicles3 = Obj("DirtParcicles3", go.transform); wt.CleanParticles = Obj("CleanParticles", go.transform);
+            (wt.GroundParticles = Obj("GroundParticles", go.transform)).AddComponent<ParticleSystem>();
+            (wt.GoldParticles = Obj("GoldParticles", go.transform)).AddComponent<ParticleSystem>();
+            wt.WaveTableSound = go.AddComponent<StudioEventEmitter>();
+            BucketHolderFor(go, new Vector3(0.8f, 0.5f, 0f)); // on the side of the bucket stand
+            UsePart("WaveTableSwitch", go.transform, go, "OnShifterPress", "OnShifterRelase").transform.localPosition = new Vector3(0f, 0.5f, 1.2f);
+            return wt;
+        }
+
+        // A bucket holder on a machine: the bucket put there is emptied into `logic` (Bucket.FillOut).
+        static BucketHolderMagnetiteSeparator BucketHolderFor(GameObject logic, Vector3 local)
+        {
+            var bh = HolderPart<BucketHolderMagnetiteSeparator>("BucketHolder", logic.transform, Holder.HolderType.Bucket, local);
+            bh.ObjectConnectedLogic = logic; bh.BucketAnimStart = Obj("BucketAnimStart", bh.transform).transform;
+            return bh;
         }
 
         // J37: a bucket (trigger inside catches thrown dirt lumps; the shovel holder above it takes the shovel to throw in).
@@ -102,12 +281,7 @@ namespace Host
             sep.TapGold = Obj("TapGold", go.transform); sep.TapMagnetite = Obj("TapMagnetite", go.transform); sep.TapMagnetiteonGold = Obj("TapMagnetiteonGold", go.transform);
             sep.Bucket1Indicator = MIndicator(Obj("Bucket1Indicator", go.transform)); sep.Bucket2Indicator = MIndicator(Obj("Bucket2Indicator", go.transform));
             for (int i = 0; i < 2; i++) sep.ShifterList.Add(new ToggleShifter());
-            var holder = UsePart("BucketHolder", go.transform, null, null).gameObject;
-            Object.Destroy(holder.GetComponent<UseAction>());
-            holder.transform.localPosition = new Vector3(-0.8f, 0.5f, 0f);
-            holder.AddComponent<OutlineData>().OutlinedMesh = Obj("Mesh", holder.transform);
-            var bh = holder.AddComponent<BucketHolderMagnetiteSeparator>();
-            bh.Type = Holder.HolderType.Bucket; bh.ObjectConnectedLogic = go; bh.BucketAnimStart = Obj("BucketAnimStart", holder.transform).transform;
+            BucketHolderFor(go, new Vector3(-0.8f, 0.5f, 0f));
             UsePart("SeparatorSwitch", go.transform, go, "EnabledSwitch", "EnabledSwitchRelase").transform.localPosition = new Vector3(0.6f, 0.5f, 0f);
             return sep;
         }

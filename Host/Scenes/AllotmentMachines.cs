@@ -45,9 +45,13 @@ namespace Host
                 var arm = Obj(part, link);
                 arm.transform.localPosition = new Vector3(0f, part == "Swing" ? 1f : 0f, part == "Swing" ? 0f : 2f);
                 arm.AddComponent<Rigidbody>();
-                var joint = arm.AddComponent<ConfigurableJoint>();
-                joint.connectedBody = link.GetComponent<Rigidbody>();
-                joint.xMotion = joint.yMotion = joint.zMotion = ConfigurableJointMotion.Locked;
+                if (part == "Bucket") MHinge(arm, -30f, 90f);
+                else
+                {
+                    var joint = arm.AddComponent<ConfigurableJoint>();
+                    joint.connectedBody = link.GetComponent<Rigidbody>();
+                    joint.xMotion = joint.yMotion = joint.zMotion = ConfigurableJointMotion.Locked;
+                }
                 arms.Add(new Backhoe { Arm = arm, Axis = axis, AngularSpeed = 20f });
                 link = arm.transform;
             }
@@ -62,10 +66,43 @@ namespace Host
             koparka.Digging.ShovelBoxCollider = MTrigger(shovelBox, 0.8f).GetComponent<BoxCollider>();
             shovelBox.AddComponent<ContactForwarder>();
             koparka.Digging._maxShovelVolume = 2f;
+            var bDirt = Obj("BucketDirt", link); // the dirt in the bucket: it slides to the lip and spills when the bucket tips (ShovelDirt)
+            var pBack = Obj("Point_Back", bDirt.transform);
+            Obj("Point_Front", pBack.transform); Obj("Rocks", pBack.transform);
+            Obj("DirtMesh", bDirt.transform).AddComponent<SkinnedMeshRenderer>();
+            var shovelDirt = bDirt.AddComponent<ShovelDirt>();
+            shovelDirt.NumberOfRocks = 0;
+            shovelDirt.RockPrefab = UnityEngine.Engine.CreatePrefab("BucketRock");
+            shovelDirt.RockPrefab.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+            var sMesh = Obj("ShovelMesh", link);
+            sMesh.transform.localPosition = new Vector3(0f, -1.5f, 0f);
+            (shovelDirt.ShovelMeshCollider = sMesh.AddComponent<MeshCollider>()).enabled = false;
+            foreach (var (n, x, z) in new[] { ("Front1", 0.4f, 0.8f), ("Front2", -0.4f, 0.8f), ("End1", 0.4f, 0f), ("End2", -0.4f, 0f) })
+                typeof(ShovelDirt).GetField(n).SetValue(shovelDirt, MPoint(n, link, new Vector3(x, n[0] == 'F' ? -1.4f : -1.5f, z)));
+            koparka.Digging.Dirt = shovelDirt;
             koparka.LeftJoystick = Obj("LeftJoystick", koparka.transform).transform;
             koparka.RightJoystick = Obj("RightJoystick", koparka.transform).transform;
             koparka.LeftPedal = Obj("LeftPedal", koparka.transform).transform;
             koparka.RightPedal = Obj("RightPedal", koparka.transform).transform;
+
+            var pick = koparka.PickBody; // the winch rope: Pick hooks a Pickable-tagged body in reach of the bucket to the machine
+            pick.Enabled = true;
+            koparka.gameObject.AddComponent<ForceForward>();
+            pick.MyForceCollider = koparka.Digging.ShovelBoxCollider;
+            var reach = MTrigger(Obj("RopeReach", link), 1.5f);
+            reach.transform.localPosition = new Vector3(0f, -1.5f, 1f);
+            pick.MyTriggerCollider = reach.AddComponent<ContactForwarder>().GetComponent<BoxCollider>();
+            pick.RubberDetector = MTrigger(Obj("RubberDetector", link), 0.5f).GetComponent<BoxCollider>();
+            pick.RopePrefab = UnityEngine.Engine.CreatePrefab("WinchRope");
+            Obj("Rope Point Down", pick.RopePrefab.transform); Obj("Rope Point Up", pick.RopePrefab.transform);
+            pick.Ropes = new[] { new RopeController { Anchor = MPoint("RopeAnchor", link, new Vector3(0f, -1f, 0f)) } };
+            var boulder = Obj("Boulder");
+            boulder.tag = "Pickable";
+            boulder.transform.position = koparka.transform.position + new Vector3(0f, -0.3f, 9f);
+            boulder.AddComponent<Rigidbody>();
+            boulder.AddComponent<BoxCollider>().size = Vector3.one * 0.8f;
+            boulder.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Standard"));
+            boulder.AddComponent<RopeAnchors>().Anchors = new[] { MPoint("AnchorA", boulder.transform, Vector3.left * 0.4f), MPoint("AnchorB", boulder.transform, Vector3.right * 0.4f) };
 
             var dozer = MBody<Doozer_D6H_Drill>("Dozer", c + new Vector3(10f, 0f, -10f));
             dozer.LeftJoystick = Obj("LeftJoystick", dozer.transform).transform;
@@ -88,6 +125,28 @@ namespace Host
             drill.DrillUpDownSpeed = drill.PistonSpeed = 1f;
             drill.DrillRotationSpeed = 360f;
             drill._PistonOffset = 1f; // stowed for driving
+
+            var bd = MBody<Doozer_D6H>("BladeDozer", c + new Vector3(0f, 0f, -20f)); // blade (Machine Axis 1) and ripper (Machine Axis 2)
+            var blade = Obj("Blade", bd.transform);
+            blade.transform.localPosition = new Vector3(0f, -0.6f, 2.5f);
+            var ripper = Obj("Ripper", bd.transform);
+            MHinge(blade, -20f, 20f); MHinge(ripper, -20f, 20f);
+            bd.ControledJoints.Arms = new[] { new Backhoe { Arm = blade, Axis = "Machine Axis 1", AngularSpeed = 20f }, new Backhoe { Arm = ripper, Axis = "Machine Axis 2", AngularSpeed = 20f } };
+            bd.ControledJoints.Enabled = bd.PushingDirt.Enabled = true;
+            var push = bd.PushingDirt;
+            push.BladesBoxCollider = MTrigger(blade, 1f).GetComponent<BoxCollider>();
+            push.BladesBoxCollider.size = new Vector3(3f, 1f, 0.5f);
+            var heap = MTrigger(Obj("HeapBox", blade.transform), 1f);
+            heap.transform.localPosition = new Vector3(0f, 0.3f, 0.8f);
+            (push.HeapBox = heap.GetComponent<BoxCollider>()).size = new Vector3(3f, 1f, 1f);
+            heap.AddComponent<ContactForwarder>();
+            push.ShovelPoint = MPoint("ShovelPoint", blade.transform, new Vector3(0f, -0.3f, 0f));
+            push.ShovelAnchor = MPoint("ShovelAnchor", blade.transform, Vector3.zero);
+            push.Anchor = MPoint("Anchor", bd.transform, Vector3.zero);
+            push.TerrainProbe = MPoint("TerrainProbe", bd.transform, new Vector3(0f, -0.6f, 4f));
+            (push.BigBox = Obj("BigBox", blade.transform).AddComponent<BoxCollider>()).size = new Vector3(6f, 2f, 6f);
+            push.BigBox.enabled = false;
+            push.DigScaleZ = 1f; // a scene value (the field's -1 default gives a negative depth, DATA.md §12)
 
             var fr = MBody<FrankensteinExcavator>("Frankenstein", new Vector3(outside, 0.6f, 0f));
             fr.Part1 = Obj("Part1", fr.transform).transform;
@@ -124,22 +183,11 @@ namespace Host
             belt.SpawnInterval = new Vector2(0.1f, 0.2f);
 
             var truck = MBody<DumpTruck>("DumpTruck", new Vector3(20f, 0.6f, 45f));
-            truck.GetComponent<VPVehicleController>().centerOfMass = Obj("CenterOfMass", truck.transform).transform;
-            truck.SteeringJoint = Obj("FrontSteer", truck.transform).AddComponent<AnimatedJoint>();
-            truck.BackSteeringJoint = Obj("BackSteer", truck.transform).AddComponent<AnimatedJoint>();
-            truck.SteeringJoint.RotateAxis = truck.BackSteeringJoint.RotateAxis = Vector3.up;
-            (truck.FrontAxlePivot = Obj("FrontAxlePivot", truck.transform).transform).localPosition = Vector3.forward * 1.4f;
-            (truck.BackAxlePivot = Obj("BackAxlePivot", truck.transform).transform).localPosition = Vector3.back * 1.4f;
-            truck.WheelAxle = Obj("WheelAxle", truck.transform).transform;
-            truck.BackWheelAxle = Obj("BackWheelAxle", truck.transform).transform;
-            truck.SteeringToSpeed = new AnimationCurve();
+            MArticulated(truck);
             truck.BedTrunk = Obj("BedTrunk", truck.transform).transform;
             var bedT = Obj("Bed", truck.transform);
             bedT.transform.localPosition = new Vector3(0f, 1f, -1.5f); // hinged at the back
-            var bedJoint = bedT.AddComponent<AnimatedJoint>();
-            bedJoint.RotateAxis = Vector3.right;
-            bedJoint.UseLimits = true;
-            bedJoint.Min = -50f;
+            var bedJoint = MHinge(bedT, -50f, 0f);
             truck.Bed = bedT.transform;
             truck.ControledJoints.Enabled = truck.Digging.Enabled = true;
             truck.ControledJoints.Arms = new[] { new Backhoe { Arm = bedT, Axis = "Machine Axis 1", AngularSpeed = 20f } };
@@ -193,13 +241,20 @@ namespace Host
                 var l = Obj(lever, rig.transform);
                 l.layer = LayerMask.NameToLayer("Usable");
                 l.transform.localPosition = new Vector3(lever == "OnOffLever" ? -3f : lever == "UpLever" ? -5f : -7f, 0f, -3f);
-                var box = l.AddComponent<BoxCollider>();
-                box.center = Vector3.up;
-                box.size = new Vector3(0.4f, 2f, 0.4f);
+                MTall(l, 0.4f, 0.4f);
                 var use = l.AddComponent<UseAction>();
                 use.UseFunctionName = call;
                 use.GameObjectReference = chain;
             }
+
+            var loader = MBody<Ladowarka>("Loader", new Vector3(50f, 0.6f, 45f)); // articulated: the steering joints turn both axles
+            MArticulated(loader);
+            loader.SteerSpeed = 20f;
+            var lArm = Obj("LoaderArm", loader.transform);
+            var lBucket = Obj("LoaderBucket", lArm.transform);
+            MHinge(lArm, -40f, 40f); MHinge(lBucket, -40f, 40f);
+            loader.ControledJoints.Arms = new[] { new Backhoe { Arm = lArm, Axis = "Machine Axis 1", AngularSpeed = 20f }, new Backhoe { Arm = lBucket, Axis = "Machine Axis 2", AngularSpeed = 20f } };
+            loader.ControledJoints.Enabled = true;
 
             var bed = Obj("TransportBed", pickup.transform);
             bed.transform.localPosition = new Vector3(0f, 0.6f, -1.2f);
@@ -210,6 +265,39 @@ namespace Host
             crate.AddComponent<Rigidbody>();
             crate.AddComponent<BoxCollider>().size = Vector3.one * 0.5f;
             crate.AddComponent<GoldDiggerS.SaveMe>();
+
+            var jackHolder = Obj("CarJackHolder", pickup.transform); // under the rear-left corner
+            jackHolder.layer = LayerMask.NameToLayer("Usable");
+            jackHolder.transform.localPosition = new Vector3(-1f, -0.6f, -1.4f);
+            MTall(jackHolder, 0.4f, 0.4f);
+            jackHolder.AddComponent<OutlineData>().OutlinedMesh = Obj("Mesh", jackHolder.transform);
+            var jh = jackHolder.AddComponent<CarJackHolder>();
+            jh.Type = Holder.HolderType.CarJack;
+            var tyre = Obj("Tyre_RL", pickup.transform.Find("Wheel_RL")); // the wheel part the jack is for (let down only with it in place)
+            tyre.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Standard"));
+            (jh.Wheel = tyre.AddComponent<CheckAndRepair>()).WearingCondition = CheckAndRepair.EWearConditions.DrivingThroughHoles;
+            jh.Wheel.DestroyedType = CheckAndRepair.EDestroyedType.Wheel_RL;
+            var jack = Obj("CarJack");
+            jack.layer = LayerMask.NameToLayer("Pickable");
+            jack.transform.position = new Vector3(27.4f, 0f, 29f); // at arm's reach beside the holder
+            jack.AddComponent<Rigidbody>();
+            MTall(jack, 0.3f, 0.3f);
+            var upBox = Obj("UpBox", jack.transform);
+            upBox.transform.localRotation = Quaternion.Euler(-90f, 0f, 0f); // lifts along its forward: up
+            upBox.AddComponent<BoxCollider>().size = Vector3.one * 0.1f;
+            var handle = Obj("JackHandle", jack.transform);
+            handle.layer = LayerMask.NameToLayer("Usable");
+            handle.transform.localPosition = new Vector3(-0.8f, 0f, 0f);
+            MTall(handle, 0.3f, 0.3f);
+            var carJack = jack.AddComponent<CarJack>();
+            carJack.Type = Holder.HolderType.CarJack;
+            carJack.UpBox = upBox.transform;
+            carJack.JackHandle = handle.transform;
+            var pump = handle.AddComponent<UseAction>(); // Action pumps it up, ToolAction2 lets it down
+            pump.GameObjectReference = jack;
+            pump.MyUseBehaviour = UseBehaviour.Hold;
+            pump.UseFunctionName = "LiftUp"; pump.ReleaseFunctionName = "StopLiftUp";
+            pump.UseFunctionName2 = "LiftDown"; pump.ReleaseFunctionName2 = "StopLiftDown";
 
             var trailer = Obj("Trailer");
             trailer.transform.position = new Vector3(30f, 0.6f, 25.2f);
@@ -224,9 +312,7 @@ namespace Host
             var drawbar = Obj("Drawbar", trailer.transform);
             drawbar.layer = LayerMask.NameToLayer("Usable");
             drawbar.transform.localPosition = new Vector3(0.8f, -0.6f, 2f);
-            var barBox = drawbar.AddComponent<BoxCollider>();
-            barBox.center = Vector3.up;
-            barBox.size = new Vector3(0.4f, 2f, 0.4f);
+            MTall(drawbar, 0.4f, 0.4f);
             var connect = drawbar.AddComponent<UseAction>();
             connect.UseFunctionName = "ConnectToPickup";
             connect.GameObjectReference = trailer;
@@ -256,9 +342,7 @@ namespace Host
             var door = Obj("Door", root.transform);
             door.layer = LayerMask.NameToLayer("Usable");
             door.transform.localPosition = new Vector3(-1.1f, -0.6f, 0.5f);
-            var doorBox = door.AddComponent<BoxCollider>();
-            doorBox.center = Vector3.up;
-            doorBox.size = new Vector3(0.2f, 2f, 1.2f);
+            MTall(door, 0.2f, 1.2f);
             var use = door.AddComponent<UseAction>();
             use.Label = PromptLabel.Open;
             use.UseFunctionName = "EnterToVehicle";
@@ -307,6 +391,50 @@ namespace Host
             m.Display.FuelSlider = MSlider(dash.transform, "Fuel");
             m.Display.BatterySlider = MSlider(dash.transform, "Battery");
             return m;
+        }
+
+        // The steering of an articulated machine (DumpTruck, Ladowarka: same field names): centre of mass, steering joints, axle pivots.
+        static void MArticulated(MachineController m)
+        {
+            m.GetComponent<VPVehicleController>().centerOfMass = Obj("CenterOfMass", m.transform).transform;
+            var t = m.GetType();
+            foreach (var n in new[] { "SteeringJoint", "BackSteeringJoint" })
+            {
+                var j = Obj(n == "SteeringJoint" ? "FrontSteer" : "BackSteer", m.transform).AddComponent<AnimatedJoint>();
+                j.RotateAxis = Vector3.up;
+                t.GetField(n).SetValue(m, j);
+            }
+            t.GetField("FrontAxlePivot").SetValue(m, MPoint("FrontAxlePivot", m.transform, Vector3.forward * 1.4f));
+            t.GetField("BackAxlePivot").SetValue(m, MPoint("BackAxlePivot", m.transform, Vector3.back * 1.4f));
+            t.GetField("WheelAxle").SetValue(m, Obj("WheelAxle", m.transform).transform);
+            t.GetField("BackWheelAxle").SetValue(m, Obj("BackWheelAxle", m.transform).transform);
+            t.GetField("SteeringToSpeed").SetValue(m, new AnimationCurve());
+        }
+
+        // A usable part's collider: 2 m tall from the part's foot, so a level look from `goto` meets it.
+        static BoxCollider MTall(GameObject go, float width, float depth)
+        {
+            var box = go.AddComponent<BoxCollider>();
+            box.center = Vector3.up;
+            box.size = new Vector3(width, 2f, depth);
+            return box;
+        }
+
+        static AnimatedJoint MHinge(GameObject go, float min, float max)
+        {
+            var j = go.AddComponent<AnimatedJoint>();
+            j.RotateAxis = Vector3.right;
+            j.UseLimits = true;
+            j.Min = min;
+            j.Max = max;
+            return j;
+        }
+
+        static Transform MPoint(string name, Transform parent, Vector3 local)
+        {
+            var t = Obj(name, parent).transform;
+            t.localPosition = local;
+            return t;
         }
 
         static GameObject MTrigger(GameObject go, float size)

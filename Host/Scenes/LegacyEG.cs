@@ -33,7 +33,7 @@ namespace Host
             var wind = Obj("EGWindZone", elements.transform);
             wind.AddComponent<WindZone>();
             wind.AddComponent<EGWindZone>();
-            elements.AddComponent<ElementsGator>();
+            elements.AddComponent<ElementsGator>().Ps_MistPrec_Activations = new bool[4];
 
             var eg = Obj("EnvironmentGator");
             eg.SetActive(false);
@@ -50,7 +50,15 @@ namespace Host
                 sat.AddComponent<Satellite>().cType = i == 0 ? Satellite.CelestialTypes.TheSun : Satellite.CelestialTypes.TheMoon;
                 sats[i] = sat.transform;
             }
-            eg.AddComponent<AtmosGator>();
+            var atmos = eg.AddComponent<AtmosGator>();
+            atmos.AcfSysMode = AtmosGator.ACFSysModes.Custom;
+            atmos.ACF = Engine.CreatePrefab("ACF"); // the cloud field: two perlin dome cloud layers
+            atmos.ACF.AddComponent<ACF>();
+            foreach (var purpose in new[] { EGClouds.InGameCloudsFunctions.OCStart, EGClouds.InGameCloudsFunctions.OverCast })
+            {
+                var cloud = Rendered(purpose.ToString(), atmos.ACF.transform).AddComponent<EGClouds>();
+                cloud.CloudType = EGClouds.CloudTypes.PerlinDomeCloud; cloud.CloudPurpose = purpose;
+            }
             eg.AddComponent<AmbienceAudioGator>();
             var gator = eg.AddComponent<EnvironmentGator>();
             gator.GameWorldName = "Geo";

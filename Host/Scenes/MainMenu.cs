@@ -204,6 +204,19 @@ namespace Host
             gfx.FOV = FeBar(gfx.transform, "FOV", "60", "70", "80", "90");
             gfx.PopUp = FePopUp<MenuPopUpGraphics>(root, "GraphicsPopUp", "MENU_KEEP_RESOLUTION");
             gfx.PopUp.Time = Obj("Time", gfx.PopUp.transform).AddComponent<Text>();
+            var adv = FeMenu<MainMenuGraphicsAdvanced>(root, "GraphicsAdvanced", gfx);
+            foreach (var f in new[] { "TextureQuality", "LODBias", "ShadowQuality", "ShadowDistance", "AntiAliasing", "AnisotropicFiltering", "Other", "Foliage", "Water", "WindQuality" })
+                typeof(MainMenuGraphicsAdvanced).GetField(f).SetValue(adv, FeBar(adv.transform, f, "OPTIONS_QUALITY_LOW", "OPTIONS_QUALITY_MEDIUM", "OPTIONS_QUALITY_HIGH", "OPTIONS_QUALITY_MAXI"));
+            foreach (var b in adv.GetComponentsInChildren<MenuNavigationBar>(true)) b.Localized = true;
+            adv.PopUp = gfx.PopUp;
+            FeButton(gfx, "Advanced", "OPTIONS_ADVANCED", () => adv.Show(true));
+            var lang = FeMenu<MainMenuGame>(root, "LanguageMenu", options);
+            var sel = Obj("Language", lang.transform).AddComponent<OptionsButtonSlider>();
+            sel.ButtonValues.AddRange(new[] { "LANGUAGE_ENGLISH", "LANGUAGE_GERMAN" });
+            Obj("Slider", sel.transform).AddComponent<Slider>();
+            sel.CurrentOptionsInfo = Obj("Value", sel.transform).AddComponent<Text>();
+            sel.gameObject.AddComponent<Button>().onClick.AddListener(sel.OnClick);
+            lang.Language = sel;
             var sound = FeMenu<MenuSound>(root, "Sound", options);
             sound.MasterVolume = FeSlider(sound.transform, "Master");
             sound.RadioVolume = FeSlider(sound.transform, "Music");
@@ -233,8 +246,10 @@ namespace Host
             FeButton(options, "GameButton", "OPTIONS_GAME", () => game.Show(true));
             FeButton(options, "ControlsButton", "OPTIONS_CONTROLS", () => ctl.Show(true));
             FeButton(options, "KeyboardButton", "OPTIONS_KEYBOARD", () => keys.Show(true));
+            FeButton(options, "LanguageButton", "OPTIONS_LANGUAGE", () => lang.Show(true));
             FeButton(options, "Back", "MENU_BUTTON_BACK", mm.ClickedBack);
-            foreach (var m in new MenuObject[] { gfx, sound, game, ctl, pad })
+            FeButton(lang, "Back", "MENU_BUTTON_BACK", mm.ClickedBack);
+            foreach (var m in new MenuObject[] { gfx, adv, sound, game, ctl, pad })
             {
                 FeButton(m, "Apply", "MENU_BUTTON_APPLY", mm.ClickedApply);
                 FeButton(m, "Default", "MENU_BUTTON_DEFAULT", mm.ClickedDefault);

@@ -73,9 +73,28 @@ namespace Host
             sellPage.SellItemPrefab = ListRow(sellPage.SellContent);
             EcoButton("SellItem", sellPage.transform, sellPage.SellItem);
 
+            var transport = Page<LaptopTransport>(exchange, "Transport"); // machines between the claims' depots: left list, right list
+            var transportRow = Engine.CreatePrefab("TransportRow");
+            transportRow.AddComponent<Image>(); transportRow.AddComponent<Button>();
+            Obj("Text", transportRow.transform).AddComponent<Text>();
+            foreach (var (list, side) in new[] { (transport.Left, "Left"), (transport.Right, "Right") })
+            {
+                var column = Obj(side, transport.transform);
+                list.MyObjects = Obj("Objects", column.transform).AddComponent<RectTransform>();
+                list.MyName = Obj("Name", column.transform).AddComponent<Text>();
+                list.TransportCost = Obj("Cost", column.transform).AddComponent<Text>();
+                list.Next = EcoButton("Next", column.transform); list.Prev = EcoButton("Prev", column.transform);
+                list.ItemPrefab = transportRow;
+            }
+            EcoButton("ToRight", transport.transform, transport.TransportToRight);
+            EcoButton("ToLeft", transport.transform, transport.TransportToLeft);
+
             var parts = Page<LaptopRepairParts>(exchange, "Parts");
             parts.MyItemPrefab = Engine.CreatePrefab("PartItem");
             EcoButton("PartButton", parts.MyItemPrefab.transform);
+            var sellParts = Page<LaptopSellParts>(exchange, "SellParts");
+            sellParts.WindowType = LaptopSellParts.BuyableWindowType.Tool;
+            sellParts.MyItemPrefab = parts.MyItemPrefab;
             var blueprints = Page<LaptopRepairParts>(exchange, "Blueprints");
             blueprints.WindowType = LaptopRepairParts.BuyableWindowType.Blueprint;
             blueprints.MyItemPrefab = parts.MyItemPrefab;
@@ -121,6 +140,50 @@ namespace Host
             var buyable = shelf.AddComponent<BuyableObject>();
             buyable.BuyItem = buy; buyable.PreBuyItem = preBuy; buyable.SellPrefab = forSale;
 
+            var sellGui = Window<SellGUI>("SellCounter", townCanvas); // the sell zone: the counter buys what lies there, the laptop what entered it
+            sellGui.ItemPrefab = Engine.CreatePrefab("SellRow");
+            EcoFill(sellGui.ItemPrefab.AddComponent<CashRegisterItem>(), null);
+            EcoFill(sellGui, sellGui.transform.GetChild(0));
+            sellGui.ContentTransform.gameObject.AddComponent<RectTransform>();
+            sellGui.SellButton.onClick.AddListener(sellGui.Submit);
+            var sellZone = Obj("SellZone");
+            sellZone.transform.position = new Vector3(-10f, 1f, 620f);
+            var sellBox = sellZone.AddComponent<BoxCollider>();
+            sellBox.size = new Vector3(4f, 2f, 2f); sellBox.isTrigger = true;
+            sellZone.AddComponent<SellContainer>();
+            sellGui.CollisionCheck.Add(sellBox);
+            Usable("SellDesk", new Vector3(-10f, 1f, 12f)).AddComponent<ShopUseAction>().GameObjectReference = sellGui.gameObject;
+
+            // the machine shop: showroom machines (card on looking, buy window with the season lock), a register delivering to the machine store
+            var carRegister = Window<CashRegisterCarGUI>("MachineRegister", townCanvas);
+            carRegister.ItemPrefab = Engine.CreatePrefab("MachineCartItem");
+            EcoFill(carRegister.ItemPrefab.AddComponent<CashRegisterItem>(), null);
+            EcoFill(carRegister, carRegister.transform.GetChild(0));
+            carRegister.ContentTransform.gameObject.AddComponent<RectTransform>();
+            carRegister.BuyButton.onClick.AddListener(carRegister.Submit);
+            carRegister.MyDepot = machineStore;
+            Usable("MachineDesk", new Vector3(20f, 1f, 30f)).AddComponent<ShopUseAction>().GameObjectReference = carRegister.gameObject;
+            var buyCar = Window<BuyItemCarGUI>("BuyMachine", townCanvas);
+            var preBuyCar = Window<PreBuyItemGUI>("PreBuyMachine", townCanvas);
+            buyCar.NotDLC = Obj("NotDLC", buyCar.transform.GetChild(0)); // the buy controls, hidden by the season lock
+            buyCar.Buy = EcoButton("Buy", buyCar.NotDLC.transform, buyCar.Submit);
+            buyCar.Plus = EcoButton("Plus", buyCar.NotDLC.transform, buyCar.IncreaseCount);
+            EcoFill(buyCar, buyCar.transform.GetChild(0));
+            EcoFill(preBuyCar, preBuyCar.transform.GetChild(0));
+            EcoButton("Back", buyCar.transform.GetChild(0), buyCar.Back);
+            buyCar.CashCar = carRegister; buyCar.MyDepot = machineStore; buyCar.PreBuyGUI = preBuyCar; preBuyCar.BuyItem = buyCar;
+            var pickupForSale = LaptopGlobalManager.Instance.Machines[0].PartPrefab.GetComponent<SellableObject>();
+            var dredge = Item("UI_MACHINE_DREDGE", ItemDescriptor.EItemCategory.MACHINE, 20000, true);
+            var dredgeForSale = dredge.ItemPrefab.AddComponent<SellableObject>();
+            dredgeForSale.MyDescriptor = dredge; dredgeForSale.AvailableSeason = 2;
+            foreach (var (name, sellable, x) in new[] { ("ShowroomPickup", pickupForSale, 25f), ("ShowroomDredge", dredgeForSale, 35f) })
+            {
+                var show = Usable(name, new Vector3(x, 1f, 25f));
+                show.AddComponent<OutlineData>();
+                var showBuy = show.AddComponent<BuyableObject>();
+                showBuy.BuyItem = buyCar; showBuy.PreBuyItem = preBuyCar; showBuy.SellPrefab = sellable;
+            }
+
             var tank = Usable("StationTank", new Vector3(10f, 1f, -5f));
             var station = tank.AddComponent<FuelStationController>();
             station.IsInfinitySource = false; station.CurrentCapacity = 2000f;
@@ -130,6 +193,34 @@ namespace Host
             tank.AddComponent<ShopUseAction>().GameObjectReference = fuel.gameObject;
             EcoButton("OrderFuel", fuel.transform.GetChild(0), fuel.Submit);
             EcoButton("Back", fuel.transform.GetChild(0), fuel.Back);
+
+            // the pump's nozzle (its own fuel source) and a jerry can with a filler holder: the nozzle put in asks how much to buy
+            var pumpGui = Window<FuelStationGUI>("FuelPump", townCanvas);
+            EcoFill(pumpGui, pumpGui.transform.GetChild(0));
+            EcoButton("FillUp", pumpGui.transform.GetChild(0), pumpGui.Submit);
+            var pump = Obj("PumpHolder");
+            pump.transform.position = new Vector3(20f, 1.5f, 593f);
+            FuelHolderAt(pump, typeof(Holder));
+            var nozzle = PickableBox("FuelNozzle", new Vector3(20f, 1.5f, 595f), 0.2f);
+            var pistol = nozzle.AddComponent<FuelPistolHoldable>();
+            pistol.Type = Holder.HolderType.FuelPistol; pistol.ShowGUI = true; pistol.MyGUI = pumpGui;
+            nozzle.AddComponent<FuelStationController>();
+            var rope = (pistol.MyFuelRope = pump.AddComponent<Fuel_Rope>());
+            rope.Pistol = pistol; rope.PistolHolder = pump.GetComponent<Holder>();
+            rope.FixedObject = Obj("FixedNozzle", pump.transform); rope.PhysicObject = Obj("HoseNozzle", pump.transform);
+            var can = PickableBox("JerryCan", new Vector3(22f, 0.5f, 595f), 0.4f);
+            can.AddComponent<Holdable>().Type = Holder.HolderType.JerryCan;
+            var canTank = can.AddComponent<FuelStationController>();
+            canTank.IsInfinitySource = false; canTank.MaxCapacity = 20f; canTank.CurrentCapacity = 0f;
+            var filler = Obj("Filler", can.transform);
+            filler.transform.localPosition = new Vector3(0f, 0.35f, 0f);
+            var fillerHolder = (FuelPistolHolder)FuelHolderAt(filler, typeof(FuelPistolHolder));
+            fillerHolder.FuelPistolTrigger = filler.GetComponent<BoxCollider>();
+            fillerHolder.FuelPistolMeshOutline = filler.GetComponent<OutlineData>().OutlinedMesh.AddComponent<MeshRenderer>();
+            fillerHolder.OutlineObject = filler.GetComponent<OutlineData>();
+            fillerHolder.JerryCanCanFill = false; // the can does not go into its own filler
+            var consumer = filler.AddComponent<FuelConsumer>();
+            consumer.MyFuelHolder = fillerHolder; consumer.MyFuelStation = canTank;
 
             var bed = Usable("TownBed", new Vector3(-5f, 1f, 5f));
             var sleep = Window<SleepGUI>("Sleep", townCanvas);
@@ -142,6 +233,35 @@ namespace Host
             Usable("HotelDesk", new Vector3(-10f, 1f, 0f)).AddComponent<ShopUseAction>().GameObjectReference = hotel.gameObject;
             EcoButton("NextSeason", hotel.Season2.transform, hotel.Submit);
             EcoButton("Leave", hotel.Season3.transform, hotel.SubmitSeason3);
+
+            var area = Obj("TownArea"); // the town's area root: whoever walks in belongs to the Town scene
+            area.layer = LayerMask.NameToLayer("Ignore Raycast");
+            area.transform.position = new Vector3(0f, 0f, 600f);
+            var box = area.AddComponent<BoxCollider>();
+            box.size = new Vector3(200f, 1000f, 200f); box.isTrigger = true;
+            area.AddComponent<AreaObjectParentManage>();
+        }
+
+        static GameObject PickableBox(string name, Vector3 at, float size)
+        {
+            var go = Obj(name);
+            go.transform.position = at;
+            go.layer = LayerMask.NameToLayer("Pickable");
+            go.AddComponent<Rigidbody>().isKinematic = true;
+            go.AddComponent<BoxCollider>().size = Vector3.one * size;
+            return go;
+        }
+
+        // A fuel holder (trigger, outline mesh) of type FuelPistol.
+        static Holder FuelHolderAt(GameObject go, System.Type type)
+        {
+            go.layer = LayerMask.NameToLayer("Pickable");
+            var box = go.AddComponent<BoxCollider>();
+            box.size = Vector3.one * 0.25f; box.isTrigger = true;
+            var holder = (Holder)go.AddComponent(type);
+            holder.Type = Holder.HolderType.FuelPistol;
+            go.AddComponent<OutlineData>().OutlinedMesh = Obj("Mesh", go.transform);
+            return holder;
         }
 
         // The row prefab of a laptop list.

@@ -19,11 +19,21 @@ namespace Host
                 Obj("Load", area.transform).AddComponent<BoxCollider>().size = new Vector3(300f, 200f, 300f);
                 var streamer = area.AddComponent<AreaStreamer>();
                 streamer.sceneName = scene;
+                var gameplay = GameObject.Find(scene + " Gameplay"); // the area's gameplay objects (WorldEconomy's depots)
+                if (gameplay != null) { gameplay.transform.SetParent(area.transform, true); streamer.GameplayObjects = gameplay.transform; }
                 Obj("Probe", area.transform).AddComponent<BakeReflectionProbes>();
             }
             areas.SetActive(true);
-            // The town's terrain mesh tiles under their culling group: one ahead of the spawn, one far behind it.
+            // The town's terrains (the mesh LOD stands in for the one in its area group) with their resolution reducer; the
+            // LOD tiles under their culling group: one ahead of the spawn, one far behind it.
             var town = Obj("TownTerrain", Obj("Area_Town").transform);
+            var east = Obj("TownTerrain_East", town.transform.parent);
+            town.transform.position = new Vector3(-100f, 0f, 500f);
+            east.transform.position = new Vector3(100f, 0f, 500f);
+            foreach (var t in new[] { town, east })
+                t.AddComponent<Terrain>().terrainData = new TerrainData { heightmapResolution = 33, size = new Vector3(200f, 50f, 200f) };
+            town.AddComponent<AreaGroup>();
+            town.AddComponent<ReduceTerrainResolution>();
             var lod = Obj("MeshTerrainLOD", town.transform);
             foreach (var (tile, z) in new[] { ("Tile_Ahead", 60f), ("Tile_Behind", -1500f) })
             {

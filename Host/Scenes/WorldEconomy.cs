@@ -38,6 +38,44 @@ namespace Host
             part.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
             part.AddComponent<SellableObject>();
             laptopData.RepairableParts.Add(new BuyablePart { PartName = "AirFilter", Price = 200, PartPrefab = part });
+            var pickaxe = Engine.CreatePrefab("Pickaxe"); // a tool the laptop buys back
+            pickaxe.layer = LayerMask.NameToLayer("Pickable");
+            pickaxe.AddComponent<Rigidbody>();
+            pickaxe.AddComponent<BoxCollider>().size = Vector3.one * 0.5f;
+            var pickSell = pickaxe.AddComponent<SellableObject>();
+            pickSell.OrginalPrefabName = "Pickaxe";
+            pickSell.MyDescriptor = new ItemDescriptor { ItemPrefab = pickaxe, ItemName = "Pickaxe", ItemDescription = "Pickaxe", price = 60, ItemCategory = ItemDescriptor.EItemCategory.TOOLS };
+            laptopData.Tools.Add(new BuyablePart { PartName = "Pickaxe", Price = 60, PartPrefab = pickaxe });
+            var machine = Engine.CreatePrefab("ShopPickup"); // a machine of the town's machine shop
+            machine.AddComponent<Rigidbody>();
+            machine.AddComponent<BoxCollider>().size = new Vector3(2f, 1.5f, 4f);
+            var machineSell = machine.AddComponent<SellableObject>();
+            machineSell.OrginalPrefabName = "ShopPickup";
+            machineSell.MyDescriptor = new ItemDescriptor { ItemPrefab = machine, ItemName = "UI_MACHINE_PICKUP", ItemDescription = "UI_MACHINE_PICKUP", price = 5000, ItemCategory = ItemDescriptor.EItemCategory.MACHINE };
+            laptopData.Machines.Add(new BuyablePart { PartName = "UI_MACHINE_PICKUP", Price = 5000, PartPrefab = machine });
+            // The town's gameplay objects (shown by the Town streamer while the town is loaded): the machine store's depot.
+            var townGameplay = Obj("Town Gameplay");
+            machineStore = Obj("MachineStore", townGameplay.transform).AddComponent<Depot>();
+            machineStore.DepotName = "TRANSPORT_GUI_MACHINE_STORE_NAME";
+            machineStore.transform.position = new Vector3(30f, 0f, 640f);
+            var storePlace = Obj("MachinePlace", machineStore.transform);
+            storePlace.transform.localPosition = Vector3.up;
+            storePlace.AddComponent<BoxCollider>().size = new Vector3(6f, 3f, 8f);
+            machineStore.DepotPlaces.Add(storePlace.AddComponent<DepotPlace>());
+            machineStore.DepotPlaces[0].Type = DepotPlace.DepotType.AllMachines;
+            // The start claim's gameplay objects: its machine depot and its ownership flag (a placeholder terrain, never woken).
+            var claimGameplay = Obj("ALLOTMENT I Gameplay");
+            var claimDepot = Obj("ClaimDepot", claimGameplay.transform).AddComponent<Depot>();
+            claimDepot.DepotName = "ALLOTMENT I";
+            claimDepot.transform.position = new Vector3(-60f, 0f, 60f);
+            var claimPlace = Obj("MachinePlace", claimDepot.transform);
+            claimPlace.transform.localPosition = Vector3.up;
+            claimPlace.AddComponent<BoxCollider>().size = new Vector3(6f, 3f, 8f);
+            claimDepot.DepotPlaces.Add(claimPlace.AddComponent<DepotPlace>());
+            claimDepot.DepotPlaces[0].Type = DepotPlace.DepotType.AllMachines;
+            var claimFlags = Obj("ClaimFlags", claimGameplay.transform);
+            claimFlags.SetActive(false);
+            Obj("ALLOTMENT I", claimFlags.transform).AddComponent<GoldTerrainDigger>().IsOwner = true;
             var blueprint = Engine.CreatePrefab("BlueprintPumpRepair");
             blueprint.AddComponent<Blueprint>();
             laptopData.Blueprints.Add(new BuyablePart { PartName = "BlueprintPumpRepair", Price = 300, PartPrefab = blueprint });
@@ -52,6 +90,8 @@ namespace Host
             Window<ShopGUI>("Window", panel.transform);
             EcoFill(Window<MoneyEventGUI>("MoneyEvent", canvas.transform), null);
         }
+
+        static Depot machineStore;
 
         static LotDescriptor Lot(Transform parent, string name, int price, int rent)
         {

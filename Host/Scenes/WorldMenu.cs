@@ -22,6 +22,20 @@ namespace Host
             var diary = FeMenu<MenuDiary>(root, "Diary", game);
             var tube = FeMenu<Notebook>(root, "DigTube", game);
             var help = FeMenu<MenuHelp>(root, "Help", game);
+            var journal = FeMenu<MenuDiary2>(root, "Journal", game);
+            for (int c = 1; c <= 2; c++)
+            {
+                var ch = Obj("Chapter" + c, journal.transform).AddComponent<JournalChapter>();
+                ch.Title = "JOURNAL_CHAPTER_" + c;
+                ch.TitleText = Obj("Title", ch.transform).AddComponent<Text>();
+                for (int p = 1; p <= 2; p++) Obj("Page" + p, ch.transform).AddComponent<JournalPage>();
+                var bm = Obj("Bookmark" + c, journal.transform);
+                bm.AddComponent<Button>();
+                bm.AddComponent<JournalBookmark>().Label = Obj("Label", bm.transform).AddComponent<Text>();
+                bm.transform.localPosition = new Vector3(100f, -50f * c, 0f);
+            }
+            FeButton(journal, "Next", "MENU_NEXT", journal.Next);
+            FeButton(journal, "Prev", "MENU_PREV", journal.Prev);
             mm.MenuShowedOnStart = mm.MapMenuOnStart = mm.LastOpenMenu = game;
             mm.FristMenus.Add(game);
             var loading = Obj("LoadingCanvas"); // outside the menu, which turns itself off when closed
@@ -48,7 +62,7 @@ namespace Host
             FeButton(tube, "Movie1", "DIGTUBE_MOVIE_1", () => tube.Play("/DigTube/Movie1.mp4", "DIGTUBE_MOVIE_1"));
             FeButton(help, "Guide", "MENU_GUIDE", help.OpenGUIDE);
             FeButton(help, "Discord", "MENU_DISCORD", help.OpenDiscord);
-            foreach (var m in new MenuObject[] { diary, tube, help }) FeButton(m, "Back", "MENU_BUTTON_BACK", mm.ClickedBack);
+            foreach (var m in new MenuObject[] { diary, tube, help, journal }) FeButton(m, "Back", "MENU_BUTTON_BACK", mm.ClickedBack);
         }
     }
 }

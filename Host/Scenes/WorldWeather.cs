@@ -52,6 +52,7 @@ namespace Host
             var engine = eg.AddComponent<EGEngine>();
             engine.Settings = ScriptableObject.CreateInstance<EGSettings>();
             engine.Settings.DefaultPreset = preset;
+            engine.Settings.DevMode = true; // the EG editor's dev mode: its GUI below is the developer overlay
             engine.Settings.PresetsInFolder.Add(preset);
             engine.LoadedPreset = preset;
             engine.Cameras = new System.Collections.Generic.List<Camera> { Camera.main };
@@ -119,7 +120,7 @@ namespace Host
             EGGuiPanels(engine);
         }
 
-        // The in-game EG editor: overview texts, time bar, play/pause; editor and colour picker panels closed.
+        // The in-game EG editor: overview texts, time bar, play/pause, category buttons opening the editor panel; colour picker and camera panels closed.
         static void EGGuiPanels(EGEngine engine)
         {
             var canvas = Obj("EGGUI");
@@ -133,19 +134,45 @@ namespace Host
             gui.TimeBarReadOnly.fillRect = fill.transform as RectTransform;
             gui.PlayPause.image = gui.PlayPause.gameObject.AddComponent<Image>();
             gui.PlayPause.onClick.AddListener(gui.PlayPauseDNC);
-            var main = Obj("Main Panel", canvas.transform);
-            main.AddComponent<ScrollRect>();
-            var overview = Obj("Overview", main.transform);
-            overview.AddComponent<Button>();
-            main.AddComponent<EGGuiMainPanel>().Buttons.Add(overview);
+            gui.TimeBar.maxValue = 24f;
+            gui.TimeBar.onValueChanged.AddListener(v => gui.UpdateEGEngine());
             var editor = Obj("Editor Panel", canvas.transform);
             editor.SetActive(false);
-            editor.AddComponent<EGGuiPanelEditor>();
+            var ed = editor.AddComponent<EGGuiPanelEditor>();
+            ed.SelectableItemPrefab = Engine.CreatePrefab("Item");
+            ed.SelectableItemPrefab.AddComponent<Text>();
+            ed.SelectableItemPrefab.AddComponent<Button>().onClick.AddListener(ed.SelectableItemPrefab.AddComponent<EGGuiItem>().Select);
+            CoreFill(ed, editor.transform);
+            Obj("Label", ed.ContainerBottomContent.transform).AddComponent<Text>();
+            Obj("Label", ed.EditButton.transform).AddComponent<Text>();
+            ed.EditButton.AddComponent<Image>();
+            ed.EditButton.AddComponent<Button>().onClick.AddListener(ed.SwitchLayoutMode);
+            ed.InputField.placeholder = Obj("Placeholder", ed.InputField.transform).AddComponent<Text>();
+            for (int i = 0; i < 3; i++)
+            {
+                var filter = Obj("Filter" + i, ed.ItemsFiltersPanel.transform);
+                Obj("Label", filter.transform).AddComponent<Text>();
+                int k = i;
+                filter.AddComponent<Button>().onClick.AddListener(() => ed.SetItemFilter(k));
+                filter.GetComponent<Button>().onClick.AddListener(ed.RefreshBrowser);
+            }
+            var main = Obj("Main Panel", canvas.transform);
+            main.AddComponent<ScrollRect>();
+            var mainPanel = main.AddComponent<EGGuiMainPanel>();
+            foreach (var name in new[] { "Overview", "Curves", "Colors", "Sky", "Space", "Camera" })
+            {
+                var button = Obj(name, main.transform).AddComponent<Button>();
+                if (name != "Overview") { button.onClick.AddListener(() => gui.SetBrowserFilter(name)); button.onClick.AddListener(() => gui.OpenPanelDirect(editor)); }
+                mainPanel.Buttons.Add(button.gameObject);
+            }
             var picker = Obj("ColorPicker Panel", canvas.transform);
             picker.SetActive(false);
-            picker.AddComponent<EGGuiColorPicker>();
+            var palette = picker.AddComponent<EGGuiColorPicker>();
+            CoreFill(palette, picker.transform);
+            palette.ColorPaletteTexture = Sprite.Create(new Texture2D(64, 64), new Rect(0f, 0f, 64f, 64f), Vector2.zero);
             var cam = Obj("Camera Panel", canvas.transform);
             cam.SetActive(false);
+            cam.AddComponent<EGGuiCameraPanel>();
             gui.Panels.AddRange(new[] { main, editor, picker, cam });
         }
     }

@@ -84,6 +84,8 @@ namespace UnityEngine
                 clone.name = srcGo.name + "(Clone)";
                 foreach (var kv in map.ToArray())
                     if (kv.Key is Component sc && !(sc is Transform)) CopyFields(sc, (Component)kv.Value, map);
+                foreach (var kv in map.ToArray()) // a button's listeners on objects inside the prefab follow to the clone, as persistent ones do
+                    if (kv.Key is UI.Button sb) ((UI.Button)kv.Value).onClick.CopyCalls(sb.onClick, o => map.TryGetValue(o, out var m) ? m : null);
                 var t = clone.transform;
                 if (parent != null) t.SetParent(parent, false);
                 if (pos.HasValue) { t.position = pos.Value; t.rotation = rot.Value; }

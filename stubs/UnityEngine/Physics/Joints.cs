@@ -1,4 +1,4 @@
-// Stand-in for Unity's joints: they hold their settings; a hinge's angle and velocity are read off the two bodies.
+// Stand-in for Unity's joints: they hold their settings; a hinge's angle and velocity are read off the two bodies; a hinge's spring turns its body toward the target.
 namespace UnityEngine
 {
     public enum ConfigurableJointMotion { Locked = 0, Limited = 1, Free = 2 }
@@ -79,6 +79,13 @@ namespace UnityEngine
                 var w = (own ? own.angularVelocity : Vector3.zero) - (connectedBody ? connectedBody.angularVelocity : Vector3.zero);
                 return Vector3.Dot(w, transform.TransformDirection(axis).normalized) * Mathf.Rad2Deg;
             }
+        }
+        // A spring in use: the body turns about the axis toward the target angle (no torque model).
+        internal void Drive()
+        {
+            var own = GetComponent<Rigidbody>();
+            if (useSpring && own && !own.isKinematic)
+                own.angularVelocity = transform.TransformDirection(axis).normalized * (Mathf.DeltaAngle(angle, spring.targetPosition) * Mathf.Deg2Rad * 5f);
         }
     }
 

@@ -178,6 +178,7 @@ namespace UnityEngine
         internal static void Simulate(float dt)
         {
             if (!Physics.autoSimulation) return;
+            foreach (var j in Object.FindObjectsOfType<HingeJoint>()) if (j) j.Drive();
             foreach (var rb in Object.FindObjectsOfType<Rigidbody>()) if (rb) rb.Step(dt);
 
             var all = new List<Collider>();

@@ -23,6 +23,11 @@ namespace UnityEngine.Events
         public int GetPersistentEventCount() => 0;
         public int listenerCount => m_Calls.Count;
         protected Delegate[] Snapshot() => m_Calls.ToArray();
+        internal void CopyCalls(UnityEventBase src, Func<object, object> map)
+        {
+            foreach (var d in src.m_Calls)
+                if (d.Target is Object && map(d.Target) is object t) m_Calls.Add(Delegate.CreateDelegate(d.GetType(), t, d.Method));
+        }
     }
 
     [Serializable]

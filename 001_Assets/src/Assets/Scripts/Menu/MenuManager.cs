@@ -421,6 +421,7 @@ namespace GoldDigger
         }
         public void ShowJournal()
         {
+            GetComponentInChildren<MenuDiary2>(true).Show(true);
         }
 
         public void OkClicked()

@@ -93,7 +93,7 @@ namespace GoldDigger
         protected virtual void MoveTracks(float trackRpm, List<Transform> tracks, FastTransform[] tracksDefaults,
             ref float tracksOffsetPct)
         {
-            tracksOffsetPct = Mathf.Repeat(tracksOffsetPct + Time.fixedDeltaTime * trackRpm * TrackSpeed / 60f, 1f);
+            tracksOffsetPct = Mathf.Repeat(tracksOffsetPct + Time.deltaTime * trackRpm / 60f, 1f);
             for (var i = 0; i < tracks.Count; i++)
             {
                 var next = i + 1;
