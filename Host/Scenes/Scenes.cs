@@ -12,7 +12,7 @@ namespace Host
         {
             Engine.RegisterScene("Main_Menu_Scene", s => MainMenu());
             Engine.RegisterScene("Build_Stream_Main", s => World());
-            Engine.RegisterScene("ALLOTMENT I", s => { AllotmentGold(); AllotmentMachines(); });
+            Engine.RegisterScene("ALLOTMENT I", s => { AllotmentGold(); AllotmentMachines(); AllotmentPanning(); AllotmentWashplant(); AllotmentRopes(); });
             Engine.RegisterScene("Town", s => Town());
             Engine.RegisterScene("main_menu", s => ScreenplayMenu());
             Engine.RegisterScene("TerrainTest", s => ScreenplayMission());
@@ -39,6 +39,9 @@ namespace Host
         static partial void WorldDebug();
         static partial void AllotmentGold();
         static partial void AllotmentMachines();
+        static partial void AllotmentPanning();
+        static partial void AllotmentWashplant();
+        static partial void AllotmentRopes();
         static partial void Town();
         static partial void ScreenplayMenu();
         static partial void ScreenplayMission();
