@@ -9,7 +9,7 @@ namespace Tests
     public class GoldTests
     {
         // The world, then the claim loaded additively (as LevelLoadingManager does for a new game); the player holds the claim's shovel.
-        static GameHost Claim()
+        internal static GameHost Claim()
         {
             var host = new GameHost(TestData.NewFolder());
             Engine.BeginBuild();
@@ -24,7 +24,7 @@ namespace Tests
             return host;
         }
 
-        static float Num(string shown) { return float.Parse(shown.Substring(shown.LastIndexOf('=') + 1), System.Globalization.CultureInfo.InvariantCulture); }
+        internal static float Num(string shown) { return float.Parse(shown.Substring(shown.LastIndexOf('=') + 1), System.Globalization.CultureInfo.InvariantCulture); }
 
         static string Dig(GameHost host) { return host.Run("action Item2") + host.Run("goto GeologicalLayer") + host.Run("hold ToolAction1") + host.Run("frames 70") + host.Run("release ToolAction1"); }
 

@@ -47,7 +47,7 @@ namespace Host
             camera.AddComponent<UnityStandardAssets.ImageEffects.Blur>().enabled = false;
 
             Obj("EventSystem").AddComponent<EventSystem>();
-            Obj("Utils").AddComponent<Utils>();
+            Obj("Utils").AddComponent<Utils>().OutlineMaterialHolder = new Material(Shader.Find("Standard"));
             Obj("HolderObjectsManager").AddComponent<HolderObjectsManager>();
 
             var canvas = Obj("HUD");

@@ -123,7 +123,7 @@ namespace UnityEngine
 
         internal void Step(float dt)
         {
-            if (isKinematic) { dv = dw = Vector3.zero; return; }
+            if (isKinematic) { dv = dw = Vector3.zero; velocity = angularVelocity = Vector3.zero; return; } // a kinematic body has no velocity (set values have no effect)
             var v = (velocity + dv) * Mathf.Clamp01(1f - drag * dt);
             var w = (angularVelocity + dw) * Mathf.Clamp01(1f - angularDrag * dt);
             dv = dw = Vector3.zero;
