@@ -7,18 +7,14 @@ namespace Tests
 {
     public class PanningTests
     {
-        static GameHost Claim() { return GoldTests.Claim(); }
-
-        static float Num(string shown) { return GoldTests.Num(shown); }
-
         // Dig, shovel into the bucket, pour it into the pan, walk to the pump (switch it on: its hose fills the bowl), put the pan in the bowl and shake it.
         static GameHost FillAndShake(bool water)
         {
-            var host = Claim();
+            var host = GoldTests.Claim();
             foreach (var c in new[] { "action Item2", "goto GeologicalLayer", "hold ToolAction1", "frames 70", "release ToolAction1", "frames 60",
                 "goto PanBucket/ShovelHolder", "action Action", "frames 90", "action Item2", "goto PanBucket", "action Action",
                 "goto GoldPan/BucketHolder", "action Action", "frames 150" }) host.Run(c);
-            Assert.True(Num(host.Run("show GoldPan GoldPan._GoldVolume")) > 0f);
+            Assert.True(GoldTests.Num(host.Run("show GoldPan GoldPan._GoldVolume")) > 0f);
             host.Run("goto WaterPump/PumpSwitch");
             if (water) { host.Run("hold Action"); host.Run("release Action"); }
             host.Run("goto GoldPan"); host.Run("action Action"); host.Run("goto PanningSystem/GoldPanHolder"); host.Run("action Action"); host.Run("frames 60");
@@ -33,9 +29,9 @@ namespace Tests
         {
             var host = FillAndShake(true);
             Assert.Contains("True", host.Run("show GoldLump(Clone) PanningVolume.IsGold"));
-            float gold = Num(host.Run("show Economy GameStateManager.Gold"));
+            float gold = GoldTests.Num(host.Run("show Economy GameStateManager.Gold"));
             host.Run("action ChangeMode"); host.Run("frames 10"); host.Run("look GoldLump(Clone)"); host.Run("action Action"); host.Run("wait 3");
-            Assert.True(Num(host.Run("show Economy GameStateManager.Gold")) > gold);
+            Assert.True(GoldTests.Num(host.Run("show Economy GameStateManager.Gold")) > gold);
             host.Run("action ExitPanning"); host.Run("frames 10");
             Assert.Contains("False", host.Run("show PanningSystem PanningSystem._IsPannning"));
         }

@@ -7,8 +7,6 @@ namespace Tests
 {
     public class RopeTests
     {
-        static GameHost Claim() { return GoldTests.Claim(); }
-
         // A rope's drum put into the socket of `from`, its free end carried 10 m (walking) to `to` and plugged into its socket.
         static void Lay(GameHost host, string rope, string from, string to)
         {
@@ -19,7 +17,7 @@ namespace Tests
 
         static GameHost LayCable()
         {
-            var host = Claim();
+            var host = GoldTests.Claim();
             Lay(host, "PowerCable", "RopeGenerator", "RopeWorkLight");
             host.Run("goto RopeGenerator/OnOffSwitch"); host.Run("action Action");
             return host;

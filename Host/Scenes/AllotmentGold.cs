@@ -168,12 +168,7 @@ namespace Host
         {
             var go = Box("WaveTable", pos, new Vector3(1f, 1f, 2f), "Default");
             go.AddComponent<Rigidbody>().isKinematic = true;
-            var power = go.AddComponent<PowerConsumer>();
-            power.PowerIndicator = MIndicator(Obj("PowerIndicator", go.transform));
-            power.Producent = generator; generator._PowerStationConsumerList.Add(power);
-            var water = go.AddComponent<WaterConsumer>();
-            water.WaterIndicator = MIndicator(Obj("WaterIndicator", go.transform));
-            water.Producent = pump; pump._WaterStationConsumerList.Add(water);
+            Supply(go, generator, pump);
             var wt = go.AddComponent<WaveTable>();
             wt.GroundedTransforms = new Transform[0];
             foreach (var n in new[] { "Top", "DirtPlaneTransform1", "DirtPlaneTransform2", "DirtPlaneTransform1End", "DirtPlaneTransform2End" })
@@ -192,6 +187,18 @@ namespace Host
             BucketHolderFor(go, new Vector3(0.8f, 0.5f, 0f)); // on the side of the bucket stand
             UsePart("WaveTableSwitch", go.transform, go, "OnShifterPress", "OnShifterRelase").transform.localPosition = new Vector3(0f, 0.5f, 1.2f);
             return wt;
+        }
+
+        // A consumer of the generator's power and the pump's water, as with their cable and hose laid.
+        static PowerConsumer Supply(GameObject go, PowerStationController generator, WaterStationController pump)
+        {
+            var power = go.AddComponent<PowerConsumer>();
+            power.PowerIndicator = MIndicator(Obj("PowerIndicator", go.transform));
+            power.Producent = generator; generator._PowerStationConsumerList.Add(power);
+            var water = go.AddComponent<WaterConsumer>();
+            water.WaterIndicator = MIndicator(Obj("WaterIndicator", go.transform));
+            water.Producent = pump; pump._WaterStationConsumerList.Add(water);
+            return power;
         }
 
         // A bucket holder on a machine: the bucket put there is emptied into `logic` (Bucket.FillOut).

@@ -27,14 +27,9 @@ namespace Host
             var hook = Obj("Hook", go.transform);
             hook.transform.localPosition = new Vector3(0f, -0.2f, 4f);
             MTrigger(hook, 0.6f).AddComponent<TrailerHook>().OnCanConnect = Obj("OnCanConnect", hook.transform);
-            var power = go.AddComponent<PowerConsumer>();
-            power.PowerIndicator = MIndicator(Obj("PowerIndicator", go.transform));
-            power.Producent = generator; generator._PowerStationConsumerList.Add(power);
-            var water = go.AddComponent<WaterConsumer>();
-            water.WaterIndicator = MIndicator(Obj("WaterIndicator", go.transform));
-            water.Producent = pump; pump._WaterStationConsumerList.Add(water);
+            var power = Supply(go, generator, pump);
             var plant = go.AddComponent<MobileWashplant>();
-            plant._PowerConsumer = power; plant._WaterConsumer = water;
+            plant._PowerConsumer = power; plant._WaterConsumer = go.GetComponent<WaterConsumer>();
             var dirt = Obj("DirtPlane", go.transform);
             dirt.AddComponent<MeshRenderer>();
             plant.DirtPlane = dirt.transform;
