@@ -83,13 +83,14 @@ namespace Host
                 case "hold": Press(arg); Engine.Frame(); break;
                 case "release": Release(arg); Engine.Frame(); break;
                 case "axis": { var a = SplitLast(arg); Axis(a[0], float.Parse(a[1], CultureInfo.InvariantCulture)); Engine.Frame(); break; }
-                case "click": Click(Require(arg)); Engine.Frame(); break;
+                case "click": { var go = FindPath(arg); if (go != null) { Click(go); Engine.Frame(); } else if (!Engine.ClickGUI(arg)) throw new ArgumentException("no object " + arg); break; } // else an OnGUI control
                 case "type": { var a = SplitLast(arg); TypeText(Require(a[0]), a[1]); Engine.Frame(); break; }
                 case "slide": { var a = SplitLast(arg); Slide(Require(a[0]), float.Parse(a[1], CultureInfo.InvariantCulture)); Engine.Frame(); break; }
                 case "toggle": { var t = Require(arg).GetComponent<Toggle>(); t.isOn = !t.isOn; Engine.Frame(); break; }
                 case "drag": { var a = SplitLast(arg); var b = SplitLast(a[0]); var c = SplitLast(b[0]); Drag(Require(c[0]), float.Parse(c[1], CultureInfo.InvariantCulture), float.Parse(b[1], CultureInfo.InvariantCulture), int.Parse(a[1])); break; }
                 case "goto": GoTo(Require(arg)); Engine.Frame(); break;
                 case "look": Look(Require(arg)); Engine.Frame(); break;
+                case "option": Option(SplitLast(arg)); Engine.Frame(); break;
                 case "show": Show(arg); break;
                 case "tree": Tree(arg); break;
                 case "quit": Application.Quit(); break;
@@ -195,6 +196,14 @@ namespace Host
             var slider = go.GetComponent<Slider>();
             if (slider != null) slider.value = value;
             else go.GetComponent<Scrollbar>().value = value;
+        }
+
+        // The SRDebugger options panel: a property of SROptions.Current set from its text, through its setter.
+        static void Option(string[] a)
+        {
+            var p = typeof(SROptions).GetProperty(a[0]);
+            if (p == null || !p.CanWrite) throw new ArgumentException("no option " + a[0]);
+            p.SetValue(SROptions.Current, p.PropertyType.IsEnum ? Enum.Parse(p.PropertyType, a[1], true) : Convert.ChangeType(a[1], p.PropertyType, CultureInfo.InvariantCulture));
         }
 
         static GameObject Player() { return GameObject.FindGameObjectWithTag("Player") ?? GameObject.Find("Player"); }

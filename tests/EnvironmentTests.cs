@@ -33,7 +33,7 @@ namespace Tests
         public void StormBringsRainThatFillsThePondAndEditorPausesTheDay()
         {
             var host = World();
-            SROptions.Current.Weather_Conditions = SROptions.WeatherConditions.Storm;
+            host.Run("option Weather_Conditions Storm");
             host.Run("wait 5");
             Assert.Matches("= (LightRain|RainShowers)", host.Run("show ElementsGator ElementsGator.CurrentPrecipitation"));
             Assert.Contains("= 60", host.Run("show Pond Pond.ItsRainy"));
@@ -67,12 +67,15 @@ namespace Tests
         {
             var host = new GameHost(TestData.NewFolder());
             host.Start("EnvironmentGatorDemo");
-            host.Run("wait 30");
+            host.Run("wait 5");
+            host.Run("key G");
+            host.Run("click TimeHookUp"); // the window's hook-up slider stands at 12
+            host.Run("wait 2");
             Assert.Contains("= 12", host.Run("show EnvironmentGator EnvG_GUI.hr"));
             Assert.Contains("= AfterNoon", host.Run("show EnvironmentGator EnvironmentGator._tod"));
+            Assert.Matches(@"= 0\.[5-9]", host.Run("show Sun Light.intensity"));
+            Assert.Matches(@"= [1-4]\d\s*$", host.Run("show EnvironmentGator EnvG_GUI.temperature")); // summer
             Assert.Contains("= 0.3", host.Run("show EGWindZone WindZone.windMain"));
-            host.Run("key G");
-            Assert.Contains("= False", host.Run("show EnvironmentGator EnvG_GUI.isGuiOn"));
         }
 
         [Fact]
@@ -89,29 +92,28 @@ namespace Tests
             Assert.Contains("= True", host.Run("show AreaStreamers/ALLOTMENT I AreaStreamer.loaded"));
         }
 
-        // The SRDebugger options panel is a plug-in: the test sets its options as the panel would.
+        // The SRDebugger options panel's part is the host's option command.
         [Fact]
         public void DebugOptionsSetHourAndWeatherCheatKeysStayLockedHudToggles()
         {
             var host = World();
-            SROptions.Current.Hour = 20f;
-            host.Run("frames 2");
+            host.Run("option Hour 20");
             Assert.Contains("= 20", host.Run("show EG EGEngine.TimeModule.InGameClockHour"));
             Assert.Contains("= Evening", host.Run("show EG EGEngine.LoadedPreset.currentDayPhase"));
-            SROptions.Current.Hour = 23.9f;
+            host.Run("option Hour 23.9");
             host.Run("wait 9");
             Assert.Contains("= 0", host.Run("show EG EGEngine.TimeModule.InGameClockHour"));
             Assert.Contains("\"00:0", host.Run("show HUD HUD.MyWeatherPanel.Hour.text"));
             Assert.Contains("= 1", host.Run("show EG EGEngine.TimeModule._daysCount"));
-            SROptions.Current.TimeStatic = true; // heard by the (disabled) SeasonController
+            host.Run("option TimeStatic true"); // heard by the (disabled) SeasonController
             Assert.Contains("= False", host.Run("show EG EGEngine.LoadedPreset.DayNightCycle"));
             Assert.Contains("= Static", host.Run("show EG EGEngine.LoadedPreset.WeatherSimulationType"));
-            SROptions.Current.TimeStatic = false;
+            host.Run("option TimeStatic false");
             host.Run("key Keypad4");
             Assert.Contains("\"Clear\"", host.Run("show EG EGEngine.LoadedPreset.WeatherNow.Name"));
             host.Run("action ToggleHUD");
             Assert.Contains("HUD: inactive", host.Run("show HUD"));
-            SROptions.Current.WeatherEnabled = false;
+            host.Run("option WeatherEnabled false");
             Assert.Contains("EG: inactive", host.Run("show EG"));
         }
 

@@ -47,11 +47,15 @@ namespace Host
             {
                 var sat = Obj(i == 0 ? "Sun" : "Moon", geo.transform.Find("SOP"));
                 sat.AddComponent<Light>().type = LightType.Directional;
-                sat.AddComponent<Satellite>().cType = i == 0 ? Satellite.CelestialTypes.TheSun : Satellite.CelestialTypes.TheMoon;
+                var satellite = sat.AddComponent<Satellite>();
+                satellite.cType = i == 0 ? Satellite.CelestialTypes.TheSun : Satellite.CelestialTypes.TheMoon;
+                satellite.HasLight = true; satellite.IsMoon = i == 1;
+                if (i == 0) sat.AddComponent<LensFlare>();
                 sats[i] = sat.transform;
             }
             var atmos = eg.AddComponent<AtmosGator>();
             atmos.AcfSysMode = AtmosGator.ACFSysModes.Custom;
+            atmos.ActivateTemperature = true;
             atmos.ACF = Engine.CreatePrefab("ACF"); // the cloud field: two perlin dome cloud layers
             atmos.ACF.AddComponent<ACF>();
             foreach (var purpose in new[] { EGClouds.InGameCloudsFunctions.OCStart, EGClouds.InGameCloudsFunctions.OverCast })
@@ -61,9 +65,12 @@ namespace Host
             }
             eg.AddComponent<AmbienceAudioGator>();
             var gator = eg.AddComponent<EnvironmentGator>();
-            gator.GameWorldName = "Geo";
+            gator.GameWorldName = "Geo"; gator.DemoMode = true; // its GUI window opens with G
             gator.wexType = AtmosGator.WeatherEngineTypes.Dyn; gator.Variability = AtmosGator.WexChangeProbabilities.Always;
             gator.Satellites = sats;
+            // The prefab's light curves over the day (0 midnight, 0.5 noon): the sun up from 6 to 18, the moon at night.
+            gator.SunLightCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.25f, 0f), new Keyframe(0.5f, 1f), new Keyframe(0.75f, 0f), new Keyframe(1f, 0f));
+            gator.SatLightCurve = new AnimationCurve(new Keyframe(0f, 0.3f), new Keyframe(0.25f, 0f), new Keyframe(0.75f, 0f), new Keyframe(1f, 0.3f));
             gator.KGActiveGradients = new bool[7]; gator.KGActiveCurves = new bool[4]; gator.EGProModulesState = new bool[1];
             eg.AddComponent<EnvG_GUI>();
             eg.AddComponent<EGSoundsManager>();

@@ -11,6 +11,8 @@ namespace UnityEngine
         public static void Frame() { Runtime.Frame(); }
         public static void Frames(int count) { for (int i = 0; i < count && !Application.quitRequested; i++) Runtime.Frame(); }
         public static void Wait(float seconds) { Frames(Mathf.CeilToInt(seconds / Time.FrameStep)); }
+        // The mouse on an immediate-mode GUI control with that text, over one frame: true if an OnGUI drew one.
+        public static bool ClickGUI(string label) { GUI.clicked = label; GUI.taken = false; Runtime.Frame(); return GUI.taken; }
 
         public static event Action FrameEnded;
         internal static void EndFrame() { FrameEnded?.Invoke(); }

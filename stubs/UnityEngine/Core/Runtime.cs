@@ -128,6 +128,8 @@ namespace UnityEngine
             SceneManagement.SceneManager.Step();
             AnimationWorld.Update();
             foreach (var mb in Behaviours()) if (Live(mb) && mb.started) Messages.Send(mb, "LateUpdate", null, false);
+            foreach (var mb in Behaviours()) if (Live(mb) && mb.started) Messages.Send(mb, "OnGUI", null, false);
+            GUI.clicked = null; // a click lasts one GUI pass
             Coroutines.Step(Coroutines.Phase.EndOfFrame);
             RunDestroys();
             Input.EndFrame();

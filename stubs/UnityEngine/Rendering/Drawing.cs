@@ -169,7 +169,9 @@ namespace UnityEngine
         public static int depth { get; set; }
         public static void DrawTexture(Rect position, Texture image) { }
         public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend = true, float imageAspect = 0f) { }
-        public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) => clientRect;
+        internal static string clicked; internal static bool taken;
+        public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { func(id); return clientRect; }
+        internal static bool Pressed(string text) => text != null && text.Trim() == clicked && (taken = true);
         public static void DragWindow() { }
     }
 
@@ -177,9 +179,9 @@ namespace UnityEngine
     {
         public static void Label(string text, params GUILayoutOption[] options) { }
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
-        public static bool Button(string text, params GUILayoutOption[] options) => false;
-        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) => false;
-        public static bool Toggle(bool value, string text, params GUILayoutOption[] options) => value;
+        public static bool Button(string text, params GUILayoutOption[] options) => GUI.Pressed(text);
+        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) => GUI.Pressed(text);
+        public static bool Toggle(bool value, string text, params GUILayoutOption[] options) => GUI.Pressed(text) ? !value : value;
         public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) => value;
         public static void Space(float pixels) { }
         public static void BeginHorizontal(params GUILayoutOption[] options) { }
