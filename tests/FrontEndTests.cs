@@ -91,9 +91,10 @@ namespace Tests
             var host = Menu(out _);
             host.Run("click Play");
             host.Run("click Free mode");
-            host.Run("frames 300");
+            Assert.DoesNotContain("Exception", host.Run("frames 300"));
             Assert.False(MissionDemo.ShouldRunDemo);
             Assert.True(SceneManager.GetSceneByName("ALLOTMENT I").isLoaded);
+            Assert.Contains("MyMission = null", host.Run("show MissionManager MissionManager.MyMission"));
         }
 
         [Fact]

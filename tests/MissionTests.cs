@@ -9,50 +9,62 @@ namespace Tests
 {
     public class MissionTests
     {
-        static GameHost World(bool claim)
+        static GameHost World()
         {
             var host = new GameHost(TestData.NewFolder());
             MissionDemo.ShouldRunDemo = true;   // the menu's new-game choice (free mode clears it for the whole process)
             host.Start("Build_Stream_Main");
-            if (claim) SceneManager.LoadSceneAsync("ALLOTMENT I", LoadSceneMode.Additive);
             // the welcome window, the DigTube page it opens, then back to the game
             foreach (var c in new[] { "frames 120", "key Return", "frames 60", "click Back", "frames 10", "click Continue", "frames 90" }) host.Run(c);
             return host;
         }
 
+        static void Run(GameHost host, params string[] commands) { foreach (var c in commands) host.Run(c); }
+
         static string Stage(GameHost host) { return host.Run("show MissionDemo MissionDemo.Stage"); }
 
-        [Fact] // J44: the demo mission runs: PDA message, objective, then enter the pickup, start it, walk to the marker
+        [Fact] // J44: the demo mission on the claim's own machines: enter the pickup and start it, walk to the claim and the water (markers),
+        // pick up the panning bowl, pump water in, pick up the bucket of dirt and the pan, pan the gold out; then the mobile wash plant
         public void DemoMissionAdvancesOnPlayerEvents()
         {
-            var host = World(true);
+            var host = World();
             Assert.Contains("= 1", Stage(host));
             Assert.Contains("\"MISSION_DEMO_OBJECTIVE_01_PICKUP\"", host.Run("show HUD/ObjectiveText Text.text"));
             Assert.Contains("MISSION_DEMO_OBJECTIVE_01_ARRIVE", host.Run("show PDA/Messages"));
             var save = Path.Combine(Application.persistentDataPath, "Saves", "Default", "SmallDescription.txt");   // quick save on a stage change (on a thread)
             for (int i = 0; i < 200 && !File.Exists(save); i++) { System.Threading.Thread.Sleep(20); host.Run("frames 1"); }
             Assert.True(File.Exists(save));
-            host.Run("goto Pickup/Door");
-            host.Run("action Action");
-            host.Run("frames 90");
+            Run(host, "goto Pickup/Door", "action Action", "frames 90");
             Assert.Contains("= 2", Stage(host));
-            host.Run("action Engine");
-            host.Run("frames 60");
+            Run(host, "action Engine", "frames 60");
             Assert.Contains("= 3", Stage(host));
             Assert.Contains("\"MISSION_DEMO_OBJECTIVE_01_ARRIVE_B\"", host.Run("show HUD/ObjectiveText Text.text"));
-            host.Run("action Action");
-            host.Run("frames 90");
-            host.Run("goto Allotment1Marker");
-            host.Run("wait 1");
+            Run(host, "action Action", "frames 90", "goto Allotment1Marker", "wait 1");
             Assert.Contains("= 5", Stage(host));
             Assert.Contains("MISSION_DEMO_OBJECTIVE_01_PAN", host.Run("show PDA/Messages"));
-            Assert.Contains("= 6", host.Run("show PDA PDAManager.DiaryMessages.Count"));
+            Run(host, "goto NearWater", "wait 1");
+            Assert.Contains("\"MISSION_DEMO_OBJECTIVE_01_PAN_3_1\"", host.Run("show HUD/ObjectiveText Text.text"));
+            Run(host, "goto PanningSystem", "look PanningSystem", "frames 5", "action Action", "frames 60");
+            Assert.Contains("= 7", Stage(host));
+            Run(host, "look PanBucket", "frames 30", "action Action", "goto WaterPump/PumpSwitch", "hold Action", "release Action", "frames 30", "goto TentRiverMarker", "wait 1");
+            Assert.Contains("= 9", Stage(host));
+            Run(host, "action Item2", "goto GeologicalLayer", "hold ToolAction1", "frames 70", "release ToolAction1", "frames 60", "goto PanBucket/ShovelHolder", "action Action",
+                "frames 90", "action Item2", "goto PanBucket", "action Action", "frames 60", "goto GoldPan/BucketHolder", "action Action", "frames 150");
+            Assert.Contains("= 11", Stage(host));
+            Run(host, "goto GoldPan", "action Action", "frames 30", "action Action", "frames 60", "goto PanningSystem/GoldPanHolder", "look PanningSystem/GoldPanHolder",
+                "frames 5", "action Action", "frames 60");
+            Assert.Contains("= 13", Stage(host));
+            for (int i = 0; i < 2; i++) Run(host, "axis UpDown 1", "frames 60", "axis UpDown -1", "frames 60");
+            Run(host, "axis UpDown 0", "action ChangeMode", "frames 10", "look GoldLump(Clone)", "action Action", "wait 3", "action ExitPanning", "wait 1");
+            Assert.Contains("= 20", Stage(host));
+            Assert.Contains("\"MISSION_DEMO_OBJECTIVE_02_MOBILE_WASHPLANT_A\"", host.Run("show HUD/ObjectiveText Text.text"));
+            Assert.Contains("MISSION_DEMO_OBJECTIVE_02_MOBILE_WASHPLANT", host.Run("show PDA/Messages"));
         }
 
         [Fact] // a marker of a later objective stays hidden: walking there changes nothing
         public void MarkerOfALaterObjectiveIsIgnored()
         {
-            var host = World(false);
+            var host = World();
             Assert.Contains("inactive", host.Run("show Allotment1Marker"));
             host.Run("goto Allotment1Marker");
             host.Run("wait 1");
@@ -63,7 +75,7 @@ namespace Tests
         [Fact] // J45: Steam is not running: the achievement of a deadly fall stores nothing
         public void DeathStoresNoAchievementWithoutSteam()
         {
-            var host = World(false);
+            var host = World();
             host.Run("goto YardTowerTop");
             host.Run("axis Vertical 1");
             Assert.DoesNotContain("TakeDamage", host.Run("frames 150"));   // the achievement call returns cleanly

@@ -86,6 +86,7 @@ namespace Host
             var ps = go.AddComponent<PanningSystem>();
             ps.PanPosition = Obj("PanPosition", go.transform).transform;
             ps.PanPosition.localPosition = new Vector3(0f, 0.2f, 0f);
+            ps.minY = 0.1f; ps.maxY = 0.6f; // the pan's height over the bowl: in its water at the start, lifted out above 0.44 (UpDown)
             ps.PanPositionCamera = Obj("PanPositionCamera", go.transform).transform;
             ps.PanPositionCamera.localPosition = new Vector3(0f, 0.6f, -0.4f);
             ps.PanPositionCamera.gameObject.AddComponent<CabinMouseLook>();

@@ -14,40 +14,39 @@ namespace Host
         {
             Obj("ClipsManager").AddComponent<ClipsManager>();
             Obj("AchievementsManager").AddComponent<AchievementsManager>();
-            Obj("MissionManager").AddComponent<MissionManager>();
-            MsDemoMission(Obj("MissionDemo"));
+            var manager = Obj("MissionManager");
+            manager.AddComponent<MissionManager>();
+            MsDemoMission(Obj("MissionDemo"), manager);
             MsInGameMenus(Obj("InGameMenu"));
         }
 
-        // The demo mission's targets: machines stand as inactive placeholders (their own logic does not run),
-        // markers are live objects the player can walk into.
-        static void MsDemoMission(GameObject go)
+        // The demo mission's targets are the claim's machines and things. The game holds them among the claim's gameplay objects in
+        // this scene; here the claim's builders make them in ALLOTMENT I, so the manager, the demo and its markers wake (MissionDemo.Awake
+        // reads the targets, MissionManager.Awake finds the mission) when the claim has loaded, as the game loads it before play
+        // (LevelLoadingManager.LoadMission). Targets the claim lacks are built among its gameplay objects, the smith's props among
+        // the town's; the markers stand where each objective sends the player.
+        static void MsDemoMission(GameObject go, GameObject manager)
         {
-            var parts = Obj("MissionTargets");
-            parts.SetActive(false);
+            go.SetActive(false); manager.SetActive(false);
             var marks = Obj("MissionMarkers").transform;
+            marks.gameObject.SetActive(false);
+            var claim = GameObject.Find("ALLOTMENT I Gameplay").transform;
             var m = go.AddComponent<MissionDemo>();
-            T Part<T>(string name) where T : Component { return Obj(name, parts.transform).AddComponent<T>(); }
             T Mark<T>(string name) where T : Component { var o = Obj(name, marks); o.AddComponent<SphereCollider>().radius = 2f; return o.AddComponent<T>(); }
-            GameObject Rope(string name) { var r = Part<RopeType2>(name); r.RopeTrommel = Part<RopeTrommel>(name + "Trommel"); return r.gameObject; }
-            Hook_Rope Hook(string name) { var h = Part<Hook_Rope>(name); h.FixedObject = Obj(name + "Fixed", parts.transform); return h; }
-            m.MyPickup = Part<Pickup>("MyPickup");
-            m.MyMobileWashplant = Part<MobileWashplant>("MyMobileWashplant");
-            m.MyExcavator = Part<Koparka>("MyExcavator");
-            m.MyExcavator.Digging.ShovelBoxCollider = Part<BoxCollider>("Shovel");
-            m.MyMagnetiteSeparator = Part<MagnetiteSeparator>("MyMagnetiteSeparator");
-            m.MyGoldPan = Part<GoldPan>("MyGoldPan");
-            m.MyPanningSystem = Part<PanningSystem>("MyPanningSystem");
-            m.FuelTank = Part<FuelTankQuest>("FuelTank");
-            m.MyLoader = Part<Ladowarka>("MyLoader");
-            m.BucketWithGold = Part<Bucket>("BucketWithGold");
-            m.FuelFilter = Part<CheckAndRepair>("FuelFilter");
-            m.PowerRopeFat = Rope("PowerRopeFat"); m.WaterRopeFat = Rope("WaterRopeFat"); m.PowerRopeThin = Rope("PowerRopeThin");
-            m.WaterRopeThin1 = Rope("WaterRopeThin1"); m.WaterRopeThin2 = Rope("WaterRopeThin2");
-            m.SteelRope1 = Hook("SteelRope1"); m.SteelRope2 = Hook("SteelRope2"); m.SteelRope3 = Hook("SteelRope3"); m.SteelRope4 = Hook("SteelRope4");
-            foreach (var n in new[] { "PowerGenerator", "WaterStation", "Bucket1", "Bucket2", "Bucket3", "MyWaterFilter", "BLACKSMITH_PROPS" })
-                typeof(MissionDemo).GetField(n).SetValue(m, Obj(n, parts.transform));
-            m.DirtToLoaderPlace = Obj("DirtToLoaderPlace", parts.transform).transform;
+            GameObject Rope(string name, float x, Holder.HolderType type) { var r = CableDrum(name, new Vector3(x, 0f, 50f), type); r.transform.SetParent(claim, true); return r.gameObject; }
+            Hook_Rope Hook(string name, float x) { var h = Obj(name, claim).AddComponent<Hook_Rope>(); h.FixedObject = Box(name + "Fixed", new Vector3(x, 0.3f, 53f), Vector3.one * 0.5f, "Pickable"); h.FixedObject.transform.SetParent(h.transform, true); return h; }
+            var tank = Box("QuestFuelTank", new Vector3(20f, 1f, 56f), new Vector3(2f, 2f, 4f), "Pickable");
+            tank.transform.SetParent(claim, true);
+            tank.AddComponent<Rigidbody>();
+            m.FuelTank = tank.AddComponent<FuelTankQuest>();
+            m.PowerRopeFat = Rope("PowerRopeFat", 24f, Holder.HolderType.RopePowerFat); m.WaterRopeFat = Rope("WaterRopeFat", 26f, Holder.HolderType.WaterRopeFat);
+            m.WaterRopeThin2 = Rope("WaterRopeThin2", 28f, Holder.HolderType.WaterRopeThin);
+            m.SteelRope1 = Hook("SteelRope1", 15f); m.SteelRope2 = Hook("SteelRope2", 16f); m.SteelRope3 = Hook("SteelRope3", 17f); m.SteelRope4 = Hook("SteelRope4", 18f);
+            m.MyWaterFilter = Box("WaterFilter", new Vector3(30f, 0.3f, 50f), Vector3.one * 0.4f, "Pickable");
+            m.MyWaterFilter.transform.SetParent(claim, true);
+            m.MyWaterFilter.AddComponent<Rigidbody>().isKinematic = true;
+            m.BLACKSMITH_PROPS = Box("BLACKSMITH_PROPS", new Vector3(-8f, 0.5f, 595f), Vector3.one, "Default");
+            m.BLACKSMITH_PROPS.transform.SetParent(GameObject.Find("Town Gameplay").transform, true);
             m.Town = Mark<Marker>("Town"); m.Smith = Mark<Marker>("Smith"); m.TentRiverMarker = Mark<Marker>("TentRiverMarker");
             m.NearWater = Mark<Marker>("NearWater"); m.NearFuelTank = Mark<Marker>("NearFuelTank");
             m.Allotment1Marker = Mark<Marker>("Allotment1Marker").gameObject;
@@ -56,8 +55,52 @@ namespace Host
             m.MobileWashplantPlace = Mark<PutItemMarker>("MobileWashplantPlace"); m.FuelTankPlace = Mark<PutItemMarker>("FuelTankPlace");
             m.MobileGeneratorPlace = Mark<PutItemMarker>("MobileGeneratorPlace"); m.MagnetiteSeparatorPlace = Mark<PutItemMarker>("MagnetiteSeparatorPlace");
             m.NearWaterWaterStationPlace = Mark<PutItemMarker>("NearWaterWaterStationPlace");
-            float x = 10f;
-            foreach (Transform t in marks) { t.position = new Vector3(x, 0f, -60f); x += 10f; }
+            m.DirtToLoaderPlace = Obj("DirtToLoaderPlace", marks).transform;
+            Mark<Marker>("Marker").transform.SetParent(m.DirtToLoaderPlace, false);
+            m.Town.transform.position = new Vector3(0f, 0f, 580f); m.Smith.transform.position = new Vector3(-5f, 0f, 592f);
+            m.FactoryMarker.transform.position = new Vector3(0f, 0f, 300f); m.WarehouseMarker.transform.position = new Vector3(22f, 0f, 52f);
+            m.NearFuelTank.transform.position = tank.transform.position + new Vector3(0f, -1f, -6f);
+            m.FuelTankPlace.ItemToPutHere = tank;
+            System.Action<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode> wake = null;
+            wake = (sc, mode) =>
+            {
+                if (!go) { UnityEngine.SceneManagement.SceneManager.sceneLoaded -= wake; return; }
+                if (sc.name == "Town") manager.SetActive(true); // a game continued in the town: the manager wakes without the demo
+                if (sc.name != "ALLOTMENT I" || manager.activeSelf) return;
+                UnityEngine.SceneManagement.SceneManager.sceneLoaded -= wake;
+                var roots = sc.GetRootGameObjects();
+                GameObject Real(string n) { return System.Array.Find(roots, r => r.name == n); }
+                void At(Component marker, GameObject real, Vector3 offset) { marker.transform.position = real.transform.position + offset; }
+                m.MyPickup = Real("Pickup").GetComponent<Pickup>();
+                m.MyMobileWashplant = Real("MobileWashplant").GetComponent<MobileWashplant>();
+                m.MyExcavator = Real("Koparka").GetComponent<Koparka>();
+                m.MyMagnetiteSeparator = Real("MagnetiteSeparator").GetComponent<MagnetiteSeparator>();
+                m.MyGoldPan = Real("GoldPan").GetComponent<GoldPan>();
+                m.MyPanningSystem = Real("PanningSystem").GetComponent<PanningSystem>();
+                m.MyLoader = Real("Loader").GetComponent<Ladowarka>();
+                m.FuelFilter = m.MyLoader.transform.Find("FuelFilter").GetComponent<CheckAndRepair>();
+                m.BucketWithGold = Real("PanBucket").GetComponent<Bucket>();
+                m.PowerRopeThin = Real("PowerCable"); m.WaterRopeThin1 = Real("WaterHose");
+                m.PowerGenerator = Real("MobileGenerator"); m.WaterStation = Real("WaterPump");
+                m.Bucket1 = Real("Bucket"); m.Bucket2 = Real("SeparatorBucket1"); m.Bucket3 = Real("SeparatorBucket2");
+                m.MobileWashplantPlace.ItemToPutHere = m.MyMobileWashplant.gameObject; m.MobileGeneratorPlace.ItemToPutHere = m.PowerGenerator;
+                m.MagnetiteSeparatorPlace.ItemToPutHere = m.MyMagnetiteSeparator.gameObject; m.NearWaterWaterStationPlace.ItemToPutHere = m.WaterStation;
+                var terrain = GameObject.FindWithTag("DynamicTerrain").GetComponent<Terrain>();
+                m.Allotment1Marker.transform.position = terrain.transform.position + new Vector3(terrain.terrainData.size.x / 2f, 10f, terrain.terrainData.size.z / 2f);
+                At(m.DirtToLoaderPlace, m.Allotment1Marker, new Vector3(5f, 0f, 5f));
+                var creek = m.WaterStation.GetComponent<WaterStationController>()._ropeWaterIn.gameObject;
+                At(m.NearWater, creek, Vector3.zero); At(m.WaterRopeInWater.transform, creek, Vector3.zero);
+                At(m.NearWaterWaterStationPlace, m.WaterStation, Vector3.zero);
+                At(m.TentRiverMarker, m.BucketWithGold.gameObject, new Vector3(1.5f, 0f, 0f));
+                At(m.TentMarker.transform, m.PowerGenerator, new Vector3(2f, 0f, 0f));
+                At(m.NearMobileWashplant.transform, m.MyMobileWashplant.gameObject, new Vector3(0f, 0f, -6f));
+                At(m.MobileWashplantPlace, m.MyMobileWashplant.gameObject, new Vector3(0f, 0f, -8f));
+                At(m.MobileGeneratorPlace, m.MyMobileWashplant.gameObject, new Vector3(-3f, 0f, -8f));
+                At(m.MagnetiteSeparatorPlace, m.MyMobileWashplant.gameObject, new Vector3(3f, 0f, -8f));
+                At(m.FuelTankPlace, m.MyLoader.gameObject, new Vector3(-5f, 0f, 0f));
+                marks.gameObject.SetActive(true); go.SetActive(true); manager.SetActive(true);
+            };
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded += wake;
         }
 
         // InGameMenuManager: the Failed / Complete / Pause panels (MissionManager.FailMission opens Failed).

@@ -176,6 +176,8 @@ public class MissionManager : Singleton<MissionManager>, ISerializableComponent
 
     void Start()
     {
+        if (MyMission != null && !MyMission.enabled)
+            MyMission = null;
         if (MyMission == null)
         {
             Singleton<HUD>.Instance.UpdateObjective(null, string.Empty);
