@@ -50,7 +50,8 @@ namespace Host
             m.Town = Mark<Marker>("Town"); m.Smith = Mark<Marker>("Smith"); m.TentRiverMarker = Mark<Marker>("TentRiverMarker");
             m.NearWater = Mark<Marker>("NearWater"); m.NearFuelTank = Mark<Marker>("NearFuelTank");
             m.Allotment1Marker = Mark<Marker>("Allotment1Marker").gameObject;
-            foreach (var n in new[] { "WarehouseMarker", "FactoryMarker", "TentMarker", "NearMobileWashplant", "WaterRopeInWater" })
+            m.WarehouseMarker = Obj("WarehouseMarker", marks); // no objective sends the player there: a place, not a marker
+            foreach (var n in new[] { "FactoryMarker", "TentMarker", "NearMobileWashplant", "WaterRopeInWater" })
                 typeof(MissionDemo).GetField(n).SetValue(m, Mark<Marker>(n).gameObject);
             m.MobileWashplantPlace = Mark<PutItemMarker>("MobileWashplantPlace"); m.FuelTankPlace = Mark<PutItemMarker>("FuelTankPlace");
             m.MobileGeneratorPlace = Mark<PutItemMarker>("MobileGeneratorPlace"); m.MagnetiteSeparatorPlace = Mark<PutItemMarker>("MagnetiteSeparatorPlace");
