@@ -176,7 +176,7 @@ public class MissionManager : Singleton<MissionManager>, ISerializableComponent
 
     void Start()
     {
-        if (MyMission != null && !MyMission.enabled)
+        if (MyMission != null && !MyMission.enabled) // free mode: the demo disabled itself in its Awake (ShouldRunDemo false)
             MyMission = null;
         if (MyMission == null)
         {
