@@ -16,7 +16,7 @@ namespace Host
             var generator = MobileGenerator(new Vector3(-42f, 0.5f, 30f));
             generator.gameObject.name = "WashplantGenerator";
             var pump = WaterPump(new Vector3(-33f, 0.5f, 32f));
-            pump.gameObject.name = "WashplantPump";
+            pump.gameObject.name = "WashplantPump"; pump._ropeWaterIn.name = "WashplantPumpHoseIn";
             var go = Obj("MobileWashplant");
             go.transform.position = new Vector3(-38f, 0.5f, 25f);
             go.AddComponent<Rigidbody>();

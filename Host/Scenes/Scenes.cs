@@ -12,7 +12,7 @@ namespace Host
         {
             Engine.RegisterScene("Main_Menu_Scene", s => MainMenu());
             Engine.RegisterScene("Build_Stream_Main", s => World());
-            Engine.RegisterScene("ALLOTMENT I", s => { AllotmentGold(); AllotmentMachines(); AllotmentPanning(); AllotmentWashplant(); AllotmentRopes(); });
+            Engine.RegisterScene("ALLOTMENT I", s => { AllotmentGold(); AllotmentMachines(); AllotmentPanning(); AllotmentWashplant(); AllotmentRopes(); ClaimSaves(s); });
             Engine.RegisterScene("Town", s => Town());
             Engine.RegisterScene("main_menu", s => ScreenplayMenu());
             Engine.RegisterScene("TerrainTest", s => ScreenplayMission());
@@ -42,6 +42,7 @@ namespace Host
         static partial void AllotmentPanning();
         static partial void AllotmentWashplant();
         static partial void AllotmentRopes();
+        static partial void ClaimSaves(UnityEngine.SceneManagement.Scene scene);
         static partial void Town();
         static partial void ScreenplayMenu();
         static partial void ScreenplayMission();

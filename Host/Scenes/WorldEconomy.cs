@@ -83,6 +83,7 @@ namespace Host
             workers.TimeToGenerateNewMin = 0.05f; workers.TimeToGenerateNewMax = 0.1f; // game hours to the next candidate
             workers.MinSalary = 100f; workers.MaxSalary = 300f; workers.MinWorkTime = 6; workers.MaxWorkTime = 10;
             workers.MenToWomen = 0.3f; workers.UniqueCardsPct = 0.1f;
+            eco.AddComponent<GoldDiggerS.SaveMe>().SaveID = "Economy";
             var canvas = Obj("EconomyCanvas");
             canvas.AddComponent<Canvas>();
             var panel = Obj("TogglablePanel", canvas.transform);

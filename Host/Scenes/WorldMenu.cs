@@ -17,7 +17,7 @@ namespace Host
             var root = mm.transform;
             var top = FeMenu<MenuObject>(root, "PauseMenu", null);
             mm.Menu = top; mm.MenuMap = FeMenu<MenuObject>(root, "MenuMap", null);
-            var game = FeMenu<GoldDigger.InGameMenu>(root, "Game", mm.MenuMap); // Back (leaving the menu) shows its previous menu
+            var game = FeMenu<MenuObject>(root, "Game", mm.MenuMap); // Back (leaving the menu) shows its previous menu
             var options = FeMenu<MenuObject>(root, "Options", game);
             var diary = FeMenu<MenuDiary>(root, "Diary", game);
             var tube = FeMenu<Notebook>(root, "DigTube", game);
@@ -40,8 +40,8 @@ namespace Host
             mm.FristMenus.Add(game);
             var loading = Obj("LoadingCanvas"); // outside the menu, which turns itself off when closed
             loading.AddComponent<Canvas>();
-            // the loading screen is up when the world comes through LevelLoadingManager (new game, load), not on a direct start
-            mm.MyMenuLoading = FeLoading(loading.transform, LevelLoadingManager.IsInstanced() && LevelLoadingManager.Instance.IsLoading());
+            // the loading screen stands active in the scene; its Awake hides it unless LevelLoadingManager is loading (new game, load)
+            mm.MyMenuLoading = FeLoading(loading.transform, true);
             var exit = FePopUp<MenuPopUpExit>(root, "ExitPopUp", "MENU_EXIT_QUESTION");
             exit.NewGameScreen = mm.MyMenuLoading;
             foreach (var b in new[] { FeButton(top, "GameButton", "MENU_GAME", () => game.Show(true)), FeButton(top, "OptionsButton", "MENU_OPTIONS", () => options.Show(true)),

@@ -14,7 +14,7 @@ namespace Host
         {
             Obj("ClipsManager").AddComponent<ClipsManager>();
             Obj("AchievementsManager").AddComponent<AchievementsManager>();
-            Obj("MissionManager").AddComponent<MissionManager>();
+            Obj("MissionManager").AddComponent<MissionManager>().gameObject.AddComponent<GoldDiggerS.SaveMe>().SaveID = "MissionManager";
             MsDemoMission(Obj("MissionDemo"));
             MsInGameMenus(Obj("InGameMenu"));
         }

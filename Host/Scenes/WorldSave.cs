@@ -36,6 +36,15 @@ namespace Host
             FeButton(game, "LoadGame", "MENU_LOAD_GAME", () => load.Show(true));
         }
 
+        // ALLOTMENT I: each machine and processing object of the claim (a root object holding ISerializableComponents)
+        // holds the SaveMe the scene gives it, its unique SaveID its name.
+        static partial void ClaimSaves(UnityEngine.SceneManagement.Scene scene)
+        {
+            foreach (var go in scene.GetRootGameObjects())
+                if (go.GetComponent<SaveSystem.SaveMe>() == null && go.GetComponentInChildren<SaveSystem.ISerializableComponent>() != null)
+                    go.AddComponent<GoldDiggerS.SaveMe>().SaveID = go.name;
+        }
+
         static MainMenuSave SaveList(Transform root, string name, bool isLoad, MenuObject prev)
         {
             var m = FeMenu<MainMenuSave>(root, name, prev);
