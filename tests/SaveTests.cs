@@ -9,7 +9,7 @@ namespace Tests
 {
     public class SaveTests
     {
-        // The world with a saveable gold bar (volume 12.5); the economy object gets the SaveMe the game gives it.
+        // The world with a saveable gold bar (volume 12.5).
         static GameHost World(string dir)
         {
             var host = new GameHost(dir);
@@ -22,8 +22,6 @@ namespace Tests
         {
             // accept the DigTube window shown on entering the world, leave the DigTube page and the menu it opens
             foreach (var c in new[] { "wait 2", "key Return", "wait 1", "click DigTube/Back", "click Continue", "wait 1" }) host.Run(c);
-            var eco = Object.FindObjectOfType<GameStateManager>().gameObject;
-            if (eco.GetComponent<SaveSystem.SaveMe>() == null) eco.AddComponent<GoldDiggerS.SaveMe>().SaveID = "GameStateManager";
             var bar = new GameObject("GoldBar");
             bar.SetActive(false);
             bar.AddComponent<MeshRenderer>(); bar.AddComponent<Rigidbody>(); bar.AddComponent<BoxCollider>();
@@ -42,23 +40,41 @@ namespace Tests
             return File.Exists(file) ? File.ReadAllText(file) : "";
         }
 
-        static void Change() { Object.FindObjectOfType<GoldBar>().GoldVolume = 3f; Object.FindObjectOfType<GameStateManager>().Cash = 5f; }
+        static void Change() { Object.FindObjectOfType<GoldBar>().GoldVolume = 3f; }
 
-        [Fact]
+        static void Run(GameHost host, string commands) { foreach (var c in commands.Split(';')) host.Run(c.Trim()); }
+
+        [Fact] // mission stage 3 (pickup entered and started), quick save; then drive the pickup, take a loan, sleep; quick load
         public void QuickSaveWritesTheSlotAndQuickLoadRestoresTheWorld()
         {
             var dir = TestData.NewFolder();
             var host = World(dir);
+            Run(host, "goto Pickup/Door; action Action; frames 90; action Engine; frames 60; action Action; frames 90");
+            var pickup = host.Run("show Pickup Transform.position");
             host.Run("action QuickSave");
             Assert.Contains("<Cash>10000</Cash>", Saved(host, dir, "QuickSave"));
             var data = File.ReadAllBytes(Path.Combine(dir, "Saves/QuickSave/CheckpointData.sav"));
             Assert.Equal("PK", System.Text.Encoding.ASCII.GetString(data, 0, 2));
             Assert.True(File.Exists(Path.Combine(dir, "Saves/QuickSave/Screenshot.jpg")));
             Change();
+            Run(host, "goto Pickup/Door; action Action; frames 90; action Handbrake; hold Vertical; wait 2; release Vertical; action Handbrake; wait 2; action Action; frames 90");
+            Assert.NotEqual(pickup, host.Run("show Pickup Transform.position"));
+            Run(host, "goto Town; frames 120; goto Laptop; action Action; frames 40; click BankButton; frames 40; click LoanTab; click SubmitButton; click Bank/Body/Back; frames 40; click Exit; frames 20");
+            Assert.Contains("= 11000", host.Run("show Economy GameStateManager.Cash"));
+            Run(host, "goto TownBed; action Action; frames 40; click SleepTillMorning; wait 5; key Return; frames 60");
+            Assert.Contains("= 2", host.Run("show Economy GameStateManager.DayCount"));
             host.Run("action QuickLoad");
-            host.Run("frames 5");
+            host.Run("wait 3");
             Assert.Contains("= 12.5", host.Run("show GoldBar GoldBar.GoldVolume"));
             Assert.Contains("= 10000", host.Run("show Economy GameStateManager.Cash"));
+            Assert.Contains("= 1", host.Run("show Economy GameStateManager.DayCount"));
+            Assert.Contains("= 3", host.Run("show MissionDemo MissionDemo.Stage"));
+            Assert.Equal(pickup, host.Run("show Pickup Transform.position"));
+            Assert.Contains("IsOpen = False", host.Run("show LoadingCanvas/Loading MenuLoading.IsOpen"));
+            host = World(dir); // the game started anew: the demo mission from its first stage, until the quick save is loaded
+            Assert.Contains("= 1", host.Run("show MissionDemo MissionDemo.Stage"));
+            Run(host, "action QuickLoad; wait 3");
+            Assert.Contains("= 3", host.Run("show MissionDemo MissionDemo.Stage"));
         }
 
         [Fact]
@@ -100,7 +116,6 @@ namespace Tests
             foreach (var c in new[] { "key Space", "frames 5", "click MainMenu/Play", "click Play/FreeMode", "wait 4" }) host.Run(c);
             Prepare(host);
             var digger = GameObject.Find("Terrain_Allotment_01").GetComponent<GoldTerrainDigger>();
-            if (digger.GetComponent<SaveSystem.SaveMe>() == null) digger.gameObject.AddComponent<GoldDiggerS.SaveMe>().SaveID = digger.name;
             var field = typeof(GoldTerrainDigger).GetField("GeologicalGoldData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             System.Array.Clear((float[,,])field.GetValue(digger));
             host.Run("action QuickSave");
@@ -111,15 +126,21 @@ namespace Tests
             Assert.Equal(0f, System.Linq.Enumerable.Sum(System.Linq.Enumerable.Cast<float>((float[,,])field.GetValue(digger))));
         }
 
-        // The in-game menu opened as the Pause key does (InputManager.Update: MenuManager.Show), then its Game page.
+        // The in-game menu opened with the Pause key, then its Game page.
         static string Menu(GameHost host, params string[] commands)
         {
-            host.Run("wait 1");
-            MenuManager.Instance.Show();
+            host.Run("action Pause");
             var output = "";
             foreach (var c in new[] { "frames 30", "click GameButton" }) host.Run(c);
             foreach (var c in commands) output += host.Run(c);
             return output;
+        }
+
+        static bool Walks(GameHost host)
+        {
+            var before = host.Run("show Player Transform.position");
+            Run(host, "axis Vertical 1; frames 60; axis Vertical 0");
+            return before != host.Run("show Player Transform.position");
         }
 
         [Fact]
@@ -129,14 +150,19 @@ namespace Tests
             var host = World(dir);
             Menu(host, "click SaveGame", "click NewSlot", "type NewSlotText Mine", "click SaveMenu/Save");
             Assert.Contains("<Cash>10000</Cash>", Saved(host, dir, "Mine"));
+            Assert.True(Walks(host));
             Change();
             var list = Menu(host, "click LoadGame", "click Mine", "show LoadMenu/Description/Money Text.text", "show LoadMenu/Description/SaveName Text.text");
             Assert.Contains("Money Text.text = \"10000\"", list);
             Assert.Contains("SaveName Text.text = \"1. Mine\"", list);
             host.Run("click LoadMenu/Load"); host.Run("frames 10");
             Assert.Contains("= 12.5", host.Run("show GoldBar GoldBar.GoldVolume"));
+            Run(host, "wait 3; key Return; frames 60; click Back; click Continue; frames 60"); // the DigTube window after loading
+            Assert.True(Walks(host));
             Menu(host, "click LoadGame", "click Mine", "click LoadMenu/Delete", "click DeletePopUp/Yes");
             Assert.False(Directory.Exists(Path.Combine(dir, "Saves/Mine")));
+            Run(host, "click Default; click LoadMenu/Delete; click DeletePopUp/Yes"); // the demo mission's checkpoint slot, the last one
+            Assert.DoesNotContain("(Clone)", host.Run("tree LoadMenu/Content"));
         }
     }
 }

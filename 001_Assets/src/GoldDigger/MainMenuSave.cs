@@ -176,6 +176,13 @@ namespace GoldDigger {
                 NewSlot.gameObject.SetActive(false);
             }
 
+            if (SaveEntries != null) {
+                foreach (var item in SaveEntries) {
+                    if (item) {
+                        Destroy(item.gameObject);
+                    }
+                }
+            }
             _slotsData = SaveSystem.SaveManager.ListSlots();
             if (_slotsData == null || _slotsData.Count == 0) {
                 DescriptionCanvas.gameObject.SetActive(false);
@@ -194,13 +201,6 @@ namespace GoldDigger {
                 return;
             }
 
-            if (SaveEntries != null) {
-                foreach (var item in SaveEntries) {
-                    if (item) {
-                        Destroy(item.gameObject);
-                    }
-                }
-            }
             int count = _slotsData.Count;
             int id = 1;
             SaveEntries.Clear();
