@@ -101,7 +101,7 @@ namespace Tests
         {
             var host = new GameHost(TestData.NewFolder());
             host.Start("Build_Stream_Main");
-            host.Run("frames 60");
+            foreach (var c in new[] { "frames 120", "key Return", "frames 60", "click Back", "click Continue", "frames 90" }) host.Run(c); // the welcome window, its DigTube page
             Assert.Equal("Walk", InputManager.GetCurrentMap());
             Pause(host);
             Assert.Contains("IsShowed = True", host.Run("show MenuCanvas/Menu MenuManager.IsShowed"));
@@ -322,7 +322,7 @@ namespace Tests
         {
             var host = new GameHost(TestData.NewFolder());
             host.Start("Build_Stream_Main");
-            host.Run("frames 60");
+            foreach (var c in new[] { "frames 120", "key Return", "frames 60", "click Back", "click Continue", "frames 90" }) host.Run(c); // the welcome window, its DigTube page
             host.Run("action Journal");
             host.Run("frames 60");
             Assert.Contains("\"Getting started | Next", host.Run("show Journal"));
