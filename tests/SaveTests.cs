@@ -44,33 +44,35 @@ namespace Tests
 
         static void Run(GameHost host, string commands) { foreach (var c in commands.Split(';')) host.Run(c.Trim()); }
 
-        [Fact] // mission stage 3 (pickup entered and started), quick save; then drive the pickup, take a loan, sleep; quick load
+        static string Drive(string engine) { return "goto Pickup/Door; action Action; frames 90; " + engine + "action Handbrake; hold Vertical; wait 1; release Vertical; action Handbrake; wait 2; action Action; frames 90"; }
+
+        [Fact] // the pickup driven (mission stage 3), quick save; drive on, quick load; a loan and a night in Town, quick load
         public void QuickSaveWritesTheSlotAndQuickLoadRestoresTheWorld()
         {
             var dir = TestData.NewFolder();
             var host = World(dir);
-            Run(host, "goto Pickup/Door; action Action; frames 90; action Engine; frames 60; action Action; frames 90");
+            Run(host, Drive("action Engine; frames 60; "));
             var pickup = host.Run("show Pickup Transform.position");
+            Assert.DoesNotContain("(30.0, 0.6, 30.0)", pickup);
             host.Run("action QuickSave");
             Assert.Contains("<Cash>10000</Cash>", Saved(host, dir, "QuickSave"));
             var data = File.ReadAllBytes(Path.Combine(dir, "Saves/QuickSave/CheckpointData.sav"));
             Assert.Equal("PK", System.Text.Encoding.ASCII.GetString(data, 0, 2));
             Assert.True(File.Exists(Path.Combine(dir, "Saves/QuickSave/Screenshot.jpg")));
             Change();
-            Run(host, "goto Pickup/Door; action Action; frames 90; action Handbrake; hold Vertical; wait 2; release Vertical; action Handbrake; wait 2; action Action; frames 90");
+            Run(host, Drive(""));
             Assert.NotEqual(pickup, host.Run("show Pickup Transform.position"));
-            Run(host, "goto Town; frames 120; goto Laptop; action Action; frames 40; click BankButton; frames 40; click LoanTab; click SubmitButton; click Bank/Body/Back; frames 40; click Exit; frames 20");
-            Assert.Contains("= 11000", host.Run("show Economy GameStateManager.Cash"));
-            Run(host, "goto TownBed; action Action; frames 40; click SleepTillMorning; wait 5; key Return; frames 60");
-            Assert.Contains("= 2", host.Run("show Economy GameStateManager.DayCount"));
-            host.Run("action QuickLoad");
-            host.Run("wait 3");
+            Run(host, "action QuickLoad; wait 3");
             Assert.Contains("= 12.5", host.Run("show GoldBar GoldBar.GoldVolume"));
-            Assert.Contains("= 10000", host.Run("show Economy GameStateManager.Cash"));
-            Assert.Contains("= 1", host.Run("show Economy GameStateManager.DayCount"));
-            Assert.Contains("= 3", host.Run("show MissionDemo MissionDemo.Stage"));
             Assert.Equal(pickup, host.Run("show Pickup Transform.position"));
             Assert.Contains("IsOpen = False", host.Run("show LoadingCanvas/Loading MenuLoading.IsOpen"));
+            Run(host, "key Return; frames 60; click Back; click Continue; frames 60; goto Town; frames 120; goto Laptop; action Action; frames 40; click BankButton; frames 40; click LoanTab; click SubmitButton");
+            Assert.Contains("= 11000", host.Run("show Economy GameStateManager.Cash"));
+            Run(host, "click Bank/Body/Back; frames 40; click Exit; frames 20; goto TownBed; action Action; frames 40; click SleepTillMorning; wait 5; key Return; frames 60");
+            Assert.Contains("= 2", host.Run("show Economy GameStateManager.DayCount"));
+            Run(host, "action QuickLoad; wait 3");
+            Assert.Contains("= 10000", host.Run("show Economy GameStateManager.Cash"));
+            Assert.Contains("= 1", host.Run("show Economy GameStateManager.DayCount"));
             host = World(dir); // the game started anew: the demo mission from its first stage, until the quick save is loaded
             Assert.Contains("= 1", host.Run("show MissionDemo MissionDemo.Stage"));
             Run(host, "action QuickLoad; wait 3");
