@@ -16,6 +16,7 @@ namespace Host
             Obj("AchievementsManager").AddComponent<AchievementsManager>();
             var manager = Obj("MissionManager");
             manager.AddComponent<MissionManager>();
+            manager.AddComponent<GoldDiggerS.SaveMe>().SaveID = "MissionManager";
             MsDemoMission(Obj("MissionDemo"), manager);
             MsInGameMenus(Obj("InGameMenu"));
         }
