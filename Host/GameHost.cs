@@ -155,8 +155,18 @@ namespace Host
             return go;
         }
 
-        static void Click(GameObject go)
+        void Click(GameObject go)
         {
+            // A pointer at the button hits the last active raycast-target Graphic drawn over it instead, if any: one stretched over
+            // the screen in a later sibling branch of the same canvas.
+            var canvas = go.GetComponentInParent<Canvas>();
+            GameObject top = null;
+            for (var t = go.transform; canvas != null && t != canvas.transform && t.parent != null; t = t.parent)
+                foreach (Transform s in t.parent)
+                    foreach (var g in s.GetSiblingIndex() > t.GetSiblingIndex() ? s.GetComponentsInChildren<Graphic>() : new Graphic[0])
+                        if (g.enabled && g.raycastTarget && g.rectTransform != null && g.rectTransform.anchorMin == Vector2.zero && g.rectTransform.anchorMax == Vector2.one
+                            && g.GetComponentsInParent<CanvasGroup>().All(c => c.blocksRaycasts)) top = g.gameObject;
+            if (top != null) { Say("click " + go.name + ": covered by " + top.transform.parent.name + "/" + top.name); go = top; }
             var data = new PointerEventData(EventSystem.current) { pointerCurrentRaycast = new RaycastResult { gameObject = go } };
             data.hovered.Add(go);
             ExecuteEvents.Execute(go, data, ExecuteEvents.pointerClickHandler);

@@ -24,10 +24,14 @@ namespace Tests
         {
             dir = TestData.NewFolder();
             var host = Restart(dir);
+            CloseSteamPopUp();
             host.Run("key Space");
             host.Run("click Accept");
             return host;
         }
+
+        // No Steam client runs: the licence popup stands over the menu (its OK quits); the test closes it to drive the menu behind.
+        public static void CloseSteamPopUp() { GameHost.FindPath("SteamPopUp").SetActive(false); }
 
         // A new start of the game: SaveSystem.SaveManager keeps the settings file in a static cache, loaded once per run.
         static GameHost Restart(string dir)
@@ -61,6 +65,8 @@ namespace Tests
             Assert.Contains("NDALong: active", host.Run("show NDALong"));
             Assert.Contains("SteamPopUp: active", host.Run("show SteamPopUp"));
             Assert.Contains("\"Play | Options | Credits | Exit\"", host.Run("show MainMenu"));
+            Assert.Contains("covered by SteamPopUp/Backdrop", host.Run("click Accept"));
+            CloseSteamPopUp();
             host.Run("click Accept");
             Assert.Contains("NDA_WAS_SHOWED", Settings(dir));
             host = Restart(dir);

@@ -84,6 +84,7 @@ namespace Tests
             var dir = TestData.NewFolder();
             var host = new GameHost(dir);
             host.Start();
+            FrontEndTests.CloseSteamPopUp();
             foreach (var c in new[] { "key Space", "frames 5", "click MainMenu/Play", "click Play/FreeMode", "wait 4" }) host.Run(c);
             Prepare(host);
             Object.FindObjectOfType<GameStateManager>().GameTime += 7f;
@@ -97,6 +98,7 @@ namespace Tests
             var dir = TestData.NewFolder();
             var host = new GameHost(dir);
             host.Start();
+            FrontEndTests.CloseSteamPopUp();
             foreach (var c in new[] { "key Space", "frames 5", "click MainMenu/Play", "click Play/FreeMode", "wait 4" }) host.Run(c);
             Prepare(host);
             var digger = GameObject.Find("Terrain_Allotment_01").GetComponent<GoldTerrainDigger>();

@@ -64,6 +64,9 @@ namespace Host
             ram.DontShowThis = Obj("DontShowThis", ram.transform).AddComponent<Text>();
             ram.MyToggle = Obj("Toggle", ram.transform).AddComponent<Toggle>();
             var steam = Obj("SteamPopUp", canvas.transform).AddComponent<MenuCheckSteamInit>();
+            var backdrop = Obj("Backdrop", steam.transform).AddComponent<RectTransform>();
+            backdrop.anchorMin = Vector2.zero; backdrop.anchorMax = Vector2.one;
+            backdrop.gameObject.AddComponent<Image>();
             steam.OK = FeButton(null, "OK", "OK", steam.RunBySteam, steam.transform);
             FeLabel(steam.transform, "Body", "Please start the game through Steam.");
         }
@@ -86,6 +89,10 @@ namespace Host
             icons.MouseButtons = FeSprites("Left Mouse Button", "Right Mouse Button");
             icons.BlankButton = FeSprites("Blank")[0];
             go.AddComponent<QualitySettingsLoader>();
+            var fps = Obj("FPS").AddComponent<FPS>();
+            fps.gameObject.AddComponent<Canvas>();
+            fps.FPSText = Obj("Text", fps.transform).AddComponent<Text>();
+            fps.FPSText.enabled = false;
             var llm = Obj("LevelLoadingManager").AddComponent<LevelLoadingManager>();
             llm.LoadingScreenGroup = Obj("LoadingScreenGroup", llm.transform).AddComponent<CanvasGroup>();
             llm.FadeGroup = Obj("FadeGroup", llm.transform).AddComponent<CanvasGroup>();
@@ -201,7 +208,7 @@ namespace Host
             gfx.SSAO = FeBar(gfx.transform, "SSAO", "0", "1");
             gfx.Resolution = FeBar(gfx.transform, "Resolution", "-");
             gfx.FullScreen = FeBar(gfx.transform, "FullScreen", "0", "1");
-            gfx.FOV = FeBar(gfx.transform, "FOV", "60", "70", "80", "90");
+            gfx.FOV = FeBar(gfx.transform, "FOV", "60", "65", "70", "75");
             gfx.PopUp = FePopUp<MenuPopUpGraphics>(root, "GraphicsPopUp", "MENU_KEEP_RESOLUTION");
             gfx.PopUp.Time = Obj("Time", gfx.PopUp.transform).AddComponent<Text>();
             var adv = FeMenu<MainMenuGraphicsAdvanced>(root, "GraphicsAdvanced", gfx);

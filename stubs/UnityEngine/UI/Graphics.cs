@@ -172,6 +172,7 @@ namespace UnityEngine.UI
         public static Material defaultGraphicMaterial => s_DefaultUI ?? (s_DefaultUI = new Material(Shader.Find("UI/Default")) { name = "Default UI Material" });
 
         public virtual Color color { get => m_Color; set => m_Color = value; }
+        public bool raycastTarget { get; set; } = true;
         public virtual Material material { get => m_Material != null ? m_Material : defaultGraphicMaterial; set => m_Material = value; }
         public virtual Texture mainTexture => null;
         public RectTransform rectTransform => transform as RectTransform;
