@@ -90,11 +90,21 @@ namespace Host
                 case "drag": { var a = SplitLast(arg); var b = SplitLast(a[0]); var c = SplitLast(b[0]); Drag(Require(c[0]), float.Parse(c[1], CultureInfo.InvariantCulture), float.Parse(b[1], CultureInfo.InvariantCulture), int.Parse(a[1])); break; }
                 case "goto": GoTo(Require(arg)); Engine.Frame(); break;
                 case "look": Look(Require(arg)); Engine.Frame(); break;
+                case "pad": Pad(arg); break;
                 case "show": Show(arg); break;
                 case "tree": Tree(arg); break;
                 case "quit": Application.Quit(); break;
                 default: Say("unknown command: " + cmd); break;
             }
+        }
+
+        // `pad connect [NAME]` plugs in a pad; `pad ELEMENT` presses a pad button for a frame; `pad ELEMENT VALUE` holds a stick, trigger or button (0 lets go).
+        void Pad(string arg)
+        {
+            if (arg.StartsWith("connect")) { var j = Rewired.InputState.ConnectJoystick(arg.Length > 8 ? arg.Substring(8).Trim() : "Xbox One Controller"); Say("pad " + j.id + ": " + j.name); Engine.Frame(); return; }
+            int i = arg.LastIndexOf(' ');
+            if (i > 0 && float.TryParse(arg.Substring(i + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out float v)) { Rewired.InputState.SetPadElement(arg.Substring(0, i), v); Engine.Frame(); return; }
+            Rewired.InputState.SetPadElement(arg, 1f); Engine.Frame(); Rewired.InputState.SetPadElement(arg, 0f); Engine.Frame();
         }
 
         static string[] SplitLast(string arg)

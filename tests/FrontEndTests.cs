@@ -126,6 +126,7 @@ namespace Tests
             host.Run("frames 10");
             Assert.Equal("Main_Menu_Scene", SceneManager.GetActiveScene().name);
             Assert.Contains("MainMenu: active", host.Run("show MainMenu"));
+            CloseSteamPopUp();
             host.Run("click Exit");
             host.Run("click ExitPopUp/Yes");
             Assert.True(host.Quit);
@@ -207,9 +208,9 @@ namespace Tests
         }
 
         [Fact]
-        public void RebindingAKeyChangesTheWalkMapUntilDefaults()
+        public void RebindingAKeyChangesTheWalkMapOverARestartUntilDefaults()
         {
-            var host = Menu(out _);
+            var host = Menu(out var dir);
             host.Run("click Options");
             host.Run("click KeyboardButton");
             host.Run("frames 2");
@@ -218,6 +219,9 @@ namespace Tests
             host.Run("key G");
             host.Run("frames 30");
             host.Run("click Keyboard/Apply");
+            host = Restart(dir);
+            CloseSteamPopUp();
+            foreach (var c in new[] { "key Space", "click Options", "click KeyboardButton", "frames 2" }) host.Run(c);
             var walk = Rewired.ReInput.players.Players[0].controllers.maps.GetMap(Rewired.ControllerType.Keyboard, 0, "Walk", "Default");
             Assert.Equal(KeyCode.G, walk.GetFirstElementMapWithAction("Action").keyCode);
             Assert.Contains("| G |", host.Run("show ScrollArea/Content"));
@@ -247,15 +251,15 @@ namespace Tests
         {
             var host = Menu(out _);
             Assert.True(Cursor.visible);
-            var pad = Rewired.InputState.ConnectJoystick("Xbox One Controller");
-            Rewired.InputState.PressElement(Rewired.ControllerType.Joystick, 9, 1f, pad.id); // Y (A would submit the Steam popup: quit)
-            host.Run("frames 2");
+            host.Run("pad connect Xbox One Controller");
+            host.Run("pad Y 1"); // (A would submit the Steam popup's OK, still selected: quit)
+            host.Run("frames 1");
             Assert.Equal(InputDevice.Joystick, InputManager.GetDevice());
             Assert.False(Cursor.visible);
             Assert.True(InputManager.IsXboxOneController());
             Assert.Equal("E", ButtonsManager.Instance.GetButton(KeyCode.E).name);
             Assert.Same(ButtonsManager.Instance.BlankButton, ButtonsManager.Instance.GetButton(KeyCode.F1));
-            Rewired.InputState.ReleaseElement(Rewired.ControllerType.Joystick, 9, pad.id);
+            host.Run("pad Y 0");
             host.Run("key Space");
             Assert.Equal(InputDevice.Keyboard, InputManager.GetDevice());
             Assert.True(Cursor.visible);
@@ -265,7 +269,7 @@ namespace Tests
         public void PadLayoutChosenPerMapIsSavedAndEnabled()
         {
             var host = Menu(out var dir);
-            var pad = Rewired.InputState.ConnectJoystick("Xbox One Controller");
+            Assert.Contains("pad 0: Xbox One Controller", host.Run("pad connect"));
             host.Run("click Options");
             host.Run("click ControlsButton");
             host.Run("click Controls/PadControls");
@@ -276,8 +280,8 @@ namespace Tests
             Assert.Contains("\"WalkCurrentLayout\" t=\"System.String\">A<", Settings(dir));
             InputManager.EnableMap("Walk");
             var maps = Rewired.ReInput.players.Players[0].controllers.maps;
-            Assert.True(maps.GetMap(Rewired.ControllerType.Joystick, pad.id, "Walk", "A").enabled);
-            Assert.False(maps.GetMap(Rewired.ControllerType.Joystick, pad.id, "Walk", "Default").enabled);
+            Assert.True(maps.GetMap(Rewired.ControllerType.Joystick, 0, "Walk", "A").enabled);
+            Assert.False(maps.GetMap(Rewired.ControllerType.Joystick, 0, "Walk", "Default").enabled);
         }
 
         [Fact]

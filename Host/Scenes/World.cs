@@ -46,7 +46,9 @@ namespace Host
             camera.AddComponent<MouseLook>().axes = MouseLook.RotationAxes.MouseY;
             camera.AddComponent<UnityStandardAssets.ImageEffects.Blur>().enabled = false;
 
-            Obj("EventSystem").AddComponent<EventSystem>();
+            var es = Obj("EventSystem");
+            es.AddComponent<EventSystem>();
+            es.AddComponent<Rewired.Integration.UnityUI.RewiredStandaloneInputModule>();
             Obj("Utils").AddComponent<Utils>().OutlineMaterialHolder = new Material(Shader.Find("Standard"));
             Obj("HolderObjectsManager").AddComponent<HolderObjectsManager>();
 

@@ -47,6 +47,15 @@ namespace Rewired
             return j;
         }
 
+        // The host's pad: an element of the last connected pad by its name ("A", "Left Stick X"...) held at a value (0 lets go).
+        public static void SetPadElement(string element, float value)
+        {
+            var j = Store.joysticks.LastOrDefault() ?? throw new InvalidOperationException("no pad connected");
+            int id = Array.IndexOf(Store.JoystickElements, element);
+            if (id < 0) throw new ArgumentException("no pad element " + element);
+            if (value != 0f) PressElement(ControllerType.Joystick, id, value, j.id); else ReleaseElement(ControllerType.Joystick, id, j.id);
+        }
+
         public static void DisconnectJoystick(int id)
         {
             var j = Store.joysticks.Find(x => x.id == id);
@@ -65,7 +74,7 @@ namespace Rewired
             s_Recent.RemoveAll(k => !s_ElCur.TryGetValue(k, out var v) || v == 0f);
         }
 
-        // Back to the start state: default maps, all enabled, no saved user data, nothing pressed, no pad.
+        // Back to the start state: default maps with the saved user data, all enabled, nothing pressed, no pad.
         public static void Reset()
         {
             s_Cur.Clear(); s_Prev.Clear(); s_ElCur.Clear(); s_ElPrev.Clear(); s_Recent.Clear();
@@ -188,7 +197,6 @@ namespace Rewired
         internal static readonly Keyboard keyboard = new Keyboard();
         internal static readonly Mouse mouse = new Mouse();
         internal static readonly List<Joystick> joysticks = new List<Joystick>();
-        private static readonly Dictionary<string, List<ActionElementMap>> s_UserData = new Dictionary<string, List<ActionElementMap>>();
         private static int s_Version, s_CacheVersion = -1, s_NextElementMapId = 1, s_NextMapId;
         private static (HashSet<int>, Dictionary<int, List<ActionElementMap>>) s_Cache;
 
@@ -224,10 +232,10 @@ namespace Rewired
         internal static void Reset()
         {
             joysticks.Clear();
-            s_UserData.Clear();
             keyboard.maps.Clear(); mouse.maps.Clear();
             LoadDefaultMaps(keyboard);
             LoadDefaultMaps(mouse);
+            LoadUserData();
         }
 
         internal static void Changed() => s_Version++;
@@ -310,18 +318,25 @@ namespace Rewired
 
         private static string MapKey(ControllerMap m) => m.controller.type + "/" + m.controller.name + "/" + m.categoryId + "/" + m.layoutId;
 
+        // As Rewired's UserDataStore_PlayerPrefs: each controller map's bindings kept in PlayerPrefs, loaded again at the start.
         internal static void SaveUserData()
         {
-            foreach (var m in Controllers().SelectMany(c => c.maps)) s_UserData[MapKey(m)] = m.maps.Select(x => x.Clone(m)).ToList();
+            foreach (var m in Controllers().SelectMany(c => c.maps))
+                PlayerPrefs.SetString("RewiredUserData/" + MapKey(m), string.Join(";", m.maps.Select(x => string.Join(",", x.actionId, x.invert, (int)x.axisContribution,
+                    (int)x.axisRange, (int)x.elementType, x.elementIdentifierId, (int)x.keyCode, x.elementIdentifierName))));
+            PlayerPrefs.Save();
         }
 
         internal static void LoadUserData()
         {
             foreach (var m in Controllers().SelectMany(c => c.maps))
-                if (s_UserData.TryGetValue(MapKey(m), out var saved))
+                if (PlayerPrefs.HasKey("RewiredUserData/" + MapKey(m)))
                 {
                     m.maps.Clear();
-                    m.maps.AddRange(saved.Select(x => x.Clone(m)));
+                    foreach (var f in PlayerPrefs.GetString("RewiredUserData/" + MapKey(m)).Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(e => e.Split(new[] { ',' }, 8)))
+                        m.maps.Add(new ActionElementMap { id = NextElementMapId(), actionId = int.Parse(f[0]), invert = bool.Parse(f[1]), axisContribution = (Pole)int.Parse(f[2]),
+                            axisRange = (AxisRange)int.Parse(f[3]), elementType = (ControllerElementType)int.Parse(f[4]), elementIdentifierId = int.Parse(f[5]),
+                            keyCode = (KeyCode)int.Parse(f[6]), elementIdentifierName = f[7], controllerMap = m });
                 }
             Changed();
         }
