@@ -122,7 +122,7 @@ namespace Tests
             Assert.Equal(11000f - 1009f, Cash);
             Assert.Empty(Finance.Instance.Credits);
             Assert.Single(GameStatistics.Instance.DayStats);
-            Assert.Contains("DAYILY_STATS_CREDIT_PART: 1009$", host.Run("show TogglablePanel/Body Text.text"));
+            Assert.Contains("Loan installment: 1009$", host.Run("show TogglablePanel/Body Text.text"));
         }
 
         [Fact]
@@ -519,7 +519,7 @@ namespace Tests
             host.Run("wait 5");
             Assert.Equal(gold - collected * 0.05f, GameStateManager.Instance.Gold, 4);
             Assert.Empty(Finance.Instance.CollectedGold);
-            Assert.Contains("DAYILY_STATS_RENT_GOLD", host.Run("show TogglablePanel/Body Text.text"));
+            Assert.Contains("Rent paid in gold", host.Run("show TogglablePanel/Body Text.text"));
         }
 
         [Fact]

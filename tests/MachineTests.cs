@@ -64,7 +64,8 @@ namespace Tests
             Assert.DoesNotContain("\"00.0\"", host.Run("show Pickup/Dashboard/Velocity Text.text"));
             Assert.True(GameObject.Find("Pickup").transform.position.z > 32f);
             Assert.True(GameObject.Find("Pickup").GetComponent<Pickup>().Fuel.FuelCurrentCapacity < 40f);
-            Assert.Contains("HINT_MACHINE_MOVING", host.Run("action Action"));
+            host.Run("action Action");
+            Assert.Contains("Stop the machine first.", host.Run("show PDA/Messages"));
             host.Run("release Vertical");
             host.Run("action Lights");
             host.Run("action LockDiff");
@@ -77,7 +78,8 @@ namespace Tests
         {
             var host = InPickup();
             GameObject.Find("Pickup/Battery").SetActive(false);
-            Assert.Contains("HINT_BATTERY_DOWN", host.Run("action Engine"));
+            host.Run("action Engine");
+            Assert.Contains("The battery is flat.", host.Run("show PDA/Messages"));
             Assert.Contains("= False", host.Run("show Pickup Pickup.IsEngineStarted"));
             var pickup = GameObject.Find("Pickup").transform;
             pickup.rotation = Quaternion.Euler(180f, 0f, 0f);
@@ -91,7 +93,8 @@ namespace Tests
             var host = InPickup();
             GameObject.Find("Pickup").GetComponent<Pickup>().Fuel.FuelCurrentCapacity = 0f;
             host.Run("action Engine");
-            Assert.Contains("HINT_FUEL_EMPTY", host.Run("frames 40"));
+            host.Run("frames 40");
+            Assert.Contains("Out of fuel.", host.Run("show PDA/Messages"));
             Assert.Contains("= False", host.Run("show Pickup Pickup.IsEngineStarted"));
         }
 
@@ -183,7 +186,8 @@ namespace Tests
             host.Run("axis Machine Axis 1 0");
             Assert.Contains("= 0", host.Run("show Dozer Doozer_D6H_Drill.Drill._PistonOffset"));
             Assert.Contains("= [GoldTerrainDigger+GoldDrillData]", host.Run("show Terrain_Allotment_01 GoldTerrainDigger.GoldDrillPoints"));
-            Assert.Contains("SET_DRILL_IN_SAFE_POSITION", host.Run("action Handbrake"));
+            host.Run("action Handbrake");
+            Assert.Contains("Set the drill in the safe position first.", host.Run("show PDA/Messages"));
             Assert.Contains("= True", host.Run("show Dozer Doozer_D6H_Drill.HandbrakeOn"));
         }
 

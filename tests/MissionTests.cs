@@ -27,8 +27,8 @@ namespace Tests
         {
             var host = World(true);
             Assert.Contains("= 1", Stage(host));
-            Assert.Contains("\"MISSION_DEMO_OBJECTIVE_01_PICKUP\"", host.Run("show HUD/ObjectiveText Text.text"));
-            Assert.Contains("MISSION_DEMO_OBJECTIVE_01_ARRIVE", host.Run("show PDA/Messages"));
+            Assert.Contains("\"Get in the pickup\"", host.Run("show HUD/ObjectiveText Text.text"));
+            Assert.Contains("Drive to your claim", host.Run("show PDA/Messages"));
             var save = Path.Combine(Application.persistentDataPath, "Saves", "Default", "SmallDescription.txt");   // quick save on a stage change (on a thread)
             for (int i = 0; i < 200 && !File.Exists(save); i++) { System.Threading.Thread.Sleep(20); host.Run("frames 1"); }
             Assert.True(File.Exists(save));
@@ -39,13 +39,13 @@ namespace Tests
             host.Run("action Engine");
             host.Run("frames 60");
             Assert.Contains("= 3", Stage(host));
-            Assert.Contains("\"MISSION_DEMO_OBJECTIVE_01_ARRIVE_B\"", host.Run("show HUD/ObjectiveText Text.text"));
+            Assert.Contains("\"Drive to the marker on your claim\"", host.Run("show HUD/ObjectiveText Text.text"));
             host.Run("action Action");
             host.Run("frames 90");
             host.Run("goto Allotment1Marker");
             host.Run("wait 1");
             Assert.Contains("= 5", Stage(host));
-            Assert.Contains("MISSION_DEMO_OBJECTIVE_01_PAN", host.Run("show PDA/Messages"));
+            Assert.Contains("Pan for gold", host.Run("show PDA/Messages"));
             Assert.Contains("= 6", host.Run("show PDA PDAManager.DiaryMessages.Count"));
         }
 
@@ -97,7 +97,7 @@ namespace Tests
             host.Run("click MENU_NEW_GAME");
             host.Run("wait 2");
             Assert.Contains("= True", host.Run("show MissionMenu CanvasGroup.blocksRaycasts"));
-            Assert.Contains("\"MISSION_NAME_01 | MISSION_HUD_LOCKED\"", host.Run("show MissionMenu/MissionsPanel"));
+            Assert.Contains("\"MISSION_NAME_01 | Locked\"", host.Run("show MissionMenu/MissionsPanel"));
             host.Run("click MissionMenu/Play");
             Assert.Contains("Loading TerrainTest", host.Run("wait 3"));
             Assert.Equal("TerrainTest", SceneManager.GetActiveScene().name);
