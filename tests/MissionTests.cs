@@ -97,7 +97,7 @@ namespace Tests
             host.Run("click MENU_NEW_GAME");
             host.Run("wait 2");
             Assert.Contains("= True", host.Run("show MissionMenu CanvasGroup.blocksRaycasts"));
-            Assert.Contains("\"MISSION_NAME_01 | Locked\"", host.Run("show MissionMenu/MissionsPanel"));
+            Assert.Contains("\"Gold Fever | Locked\"", host.Run("show MissionMenu/MissionsPanel"));
             host.Run("click MissionMenu/Play");
             Assert.Contains("Loading TerrainTest", host.Run("wait 3"));
             Assert.Equal("TerrainTest", SceneManager.GetActiveScene().name);

@@ -79,13 +79,6 @@ namespace Rewired
         public KeyCode keyCode { get; internal set; }
         public ControllerMap controllerMap { get; internal set; }
 
-        internal ActionElementMap Clone(ControllerMap owner) => new ActionElementMap
-        {
-            id = id, actionId = actionId, invert = invert, axisContribution = axisContribution, axisRange = axisRange,
-            elementType = elementType, elementIdentifierId = elementIdentifierId, elementIdentifierName = elementIdentifierName,
-            keyCode = keyCode, controllerMap = owner
-        };
-
         internal bool SameElement(ActionElementMap o) =>
             o.elementIdentifierId == elementIdentifierId && (elementType == ControllerElementType.Button ||
             axisRange == AxisRange.Full || o.axisRange == AxisRange.Full || o.axisRange == axisRange);
