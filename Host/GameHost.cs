@@ -91,11 +91,21 @@ namespace Host
                 case "goto": GoTo(Require(arg)); Engine.Frame(); break;
                 case "look": Look(Require(arg)); Engine.Frame(); break;
                 case "option": Option(SplitLast(arg)); Engine.Frame(); break;
+                case "pad": Pad(arg); break;
                 case "show": Show(arg); break;
                 case "tree": Tree(arg); break;
                 case "quit": Application.Quit(); break;
                 default: Say("unknown command: " + cmd); break;
             }
+        }
+
+        // `pad connect [NAME]` plugs in a pad; `pad ELEMENT` presses a pad button for a frame; `pad ELEMENT VALUE` holds a stick, trigger or button (0 lets go).
+        void Pad(string arg)
+        {
+            if (arg.StartsWith("connect")) { var j = Rewired.InputState.ConnectJoystick(arg.Length > 8 ? arg.Substring(8).Trim() : "Xbox One Controller"); Say("pad " + j.id + ": " + j.name); Engine.Frame(); return; }
+            int i = arg.LastIndexOf(' ');
+            if (i > 0 && float.TryParse(arg.Substring(i + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out float v)) { Rewired.InputState.SetPadElement(arg.Substring(0, i), v); Engine.Frame(); return; }
+            Rewired.InputState.SetPadElement(arg, 1f); Engine.Frame(); Rewired.InputState.SetPadElement(arg, 0f); Engine.Frame();
         }
 
         static string[] SplitLast(string arg)
@@ -156,8 +166,18 @@ namespace Host
             return go;
         }
 
-        static void Click(GameObject go)
+        void Click(GameObject go)
         {
+            // A pointer at the button hits the last active raycast-target Graphic drawn over it instead, if any: one stretched over
+            // the screen in a later sibling branch of the same canvas.
+            var canvas = go.GetComponentInParent<Canvas>();
+            GameObject top = null;
+            for (var t = go.transform; canvas != null && t != canvas.transform && t.parent != null; t = t.parent)
+                foreach (Transform s in t.parent)
+                    foreach (var g in s.GetSiblingIndex() > t.GetSiblingIndex() ? s.GetComponentsInChildren<Graphic>() : new Graphic[0])
+                        if (g.enabled && g.raycastTarget && g.rectTransform != null && g.rectTransform.anchorMin == Vector2.zero && g.rectTransform.anchorMax == Vector2.one
+                            && g.GetComponentsInParent<CanvasGroup>().All(c => c.blocksRaycasts)) top = g.gameObject;
+            if (top != null) { Say("click " + go.name + ": covered by " + top.transform.parent.name + "/" + top.name); go = top; }
             var data = new PointerEventData(EventSystem.current) { pointerCurrentRaycast = new RaycastResult { gameObject = go } };
             data.hovered.Add(go);
             ExecuteEvents.Execute(go, data, ExecuteEvents.pointerClickHandler);

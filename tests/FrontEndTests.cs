@@ -24,10 +24,14 @@ namespace Tests
         {
             dir = TestData.NewFolder();
             var host = Restart(dir);
+            CloseSteamPopUp();
             host.Run("key Space");
             host.Run("click Accept");
             return host;
         }
+
+        // No Steam client runs: the licence popup stands over the menu (its OK quits); the test closes it to drive the menu behind.
+        public static void CloseSteamPopUp() { GameHost.FindPath("SteamPopUp").SetActive(false); }
 
         // A new start of the game: SaveSystem.SaveManager keeps the settings file in a static cache, loaded once per run.
         static GameHost Restart(string dir)
@@ -61,6 +65,8 @@ namespace Tests
             Assert.Contains("NDALong: active", host.Run("show NDALong"));
             Assert.Contains("SteamPopUp: active", host.Run("show SteamPopUp"));
             Assert.Contains("\"Play | Options | Credits | Exit\"", host.Run("show MainMenu"));
+            Assert.Contains("covered by SteamPopUp/Backdrop", host.Run("click Accept"));
+            CloseSteamPopUp();
             host.Run("click Accept");
             Assert.Contains("NDA_WAS_SHOWED", Settings(dir));
             host = Restart(dir);
@@ -121,6 +127,7 @@ namespace Tests
             host.Run("frames 10");
             Assert.Equal("Main_Menu_Scene", SceneManager.GetActiveScene().name);
             Assert.Contains("MainMenu: active", host.Run("show MainMenu"));
+            CloseSteamPopUp();
             host.Run("click Exit");
             host.Run("click ExitPopUp/Yes");
             Assert.True(host.Quit);
@@ -202,9 +209,9 @@ namespace Tests
         }
 
         [Fact]
-        public void RebindingAKeyChangesTheWalkMapUntilDefaults()
+        public void RebindingAKeyChangesTheWalkMapOverARestartUntilDefaults()
         {
-            var host = Menu(out _);
+            var host = Menu(out var dir);
             host.Run("click Options");
             host.Run("click KeyboardButton");
             host.Run("frames 2");
@@ -213,6 +220,9 @@ namespace Tests
             host.Run("key G");
             host.Run("frames 30");
             host.Run("click Keyboard/Apply");
+            host = Restart(dir);
+            CloseSteamPopUp();
+            foreach (var c in new[] { "key Space", "click Options", "click KeyboardButton", "frames 2" }) host.Run(c);
             var walk = Rewired.ReInput.players.Players[0].controllers.maps.GetMap(Rewired.ControllerType.Keyboard, 0, "Walk", "Default");
             Assert.Equal(KeyCode.G, walk.GetFirstElementMapWithAction("Action").keyCode);
             Assert.Contains("| G |", host.Run("show ScrollArea/Content"));
@@ -242,15 +252,15 @@ namespace Tests
         {
             var host = Menu(out _);
             Assert.True(Cursor.visible);
-            var pad = Rewired.InputState.ConnectJoystick("Xbox One Controller");
-            Rewired.InputState.PressElement(Rewired.ControllerType.Joystick, 9, 1f, pad.id); // Y (A would submit the Steam popup: quit)
-            host.Run("frames 2");
+            host.Run("pad connect Xbox One Controller");
+            host.Run("pad Y 1"); // (A would submit the Steam popup's OK, still selected: quit)
+            host.Run("frames 1");
             Assert.Equal(InputDevice.Joystick, InputManager.GetDevice());
             Assert.False(Cursor.visible);
             Assert.True(InputManager.IsXboxOneController());
             Assert.Equal("E", ButtonsManager.Instance.GetButton(KeyCode.E).name);
             Assert.Same(ButtonsManager.Instance.BlankButton, ButtonsManager.Instance.GetButton(KeyCode.F1));
-            Rewired.InputState.ReleaseElement(Rewired.ControllerType.Joystick, 9, pad.id);
+            host.Run("pad Y 0");
             host.Run("key Space");
             Assert.Equal(InputDevice.Keyboard, InputManager.GetDevice());
             Assert.True(Cursor.visible);
@@ -260,7 +270,7 @@ namespace Tests
         public void PadLayoutChosenPerMapIsSavedAndEnabled()
         {
             var host = Menu(out var dir);
-            var pad = Rewired.InputState.ConnectJoystick("Xbox One Controller");
+            Assert.Contains("pad 0: Xbox One Controller", host.Run("pad connect"));
             host.Run("click Options");
             host.Run("click ControlsButton");
             host.Run("click Controls/PadControls");
@@ -271,8 +281,8 @@ namespace Tests
             Assert.Contains("\"WalkCurrentLayout\" t=\"System.String\">A<", Settings(dir));
             InputManager.EnableMap("Walk");
             var maps = Rewired.ReInput.players.Players[0].controllers.maps;
-            Assert.True(maps.GetMap(Rewired.ControllerType.Joystick, pad.id, "Walk", "A").enabled);
-            Assert.False(maps.GetMap(Rewired.ControllerType.Joystick, pad.id, "Walk", "Default").enabled);
+            Assert.True(maps.GetMap(Rewired.ControllerType.Joystick, 0, "Walk", "A").enabled);
+            Assert.False(maps.GetMap(Rewired.ControllerType.Joystick, 0, "Walk", "Default").enabled);
         }
 
         [Fact]

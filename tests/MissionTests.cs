@@ -29,8 +29,8 @@ namespace Tests
         {
             var host = World();
             Assert.Contains("= 1", Stage(host));
-            Assert.Contains("\"MISSION_DEMO_OBJECTIVE_01_PICKUP\"", host.Run("show HUD/ObjectiveText Text.text"));
-            Assert.Contains("MISSION_DEMO_OBJECTIVE_01_ARRIVE", host.Run("show PDA/Messages"));
+            Assert.Contains("\"Get in the pickup\"", host.Run("show HUD/ObjectiveText Text.text"));
+            Assert.Contains("Drive to your claim", host.Run("show PDA/Messages"));
             var save = Path.Combine(Application.persistentDataPath, "Saves", "Default", "SmallDescription.txt");   // quick save on a stage change (on a thread)
             for (int i = 0; i < 200 && !File.Exists(save); i++) { System.Threading.Thread.Sleep(20); host.Run("frames 1"); }
             Assert.True(File.Exists(save));
@@ -38,12 +38,12 @@ namespace Tests
             Assert.Contains("= 2", Stage(host));
             Run(host, "action Engine", "frames 60");
             Assert.Contains("= 3", Stage(host));
-            Assert.Contains("\"MISSION_DEMO_OBJECTIVE_01_ARRIVE_B\"", host.Run("show HUD/ObjectiveText Text.text"));
+            Assert.Contains("\"Drive to the marker on your claim\"", host.Run("show HUD/ObjectiveText Text.text"));
             Run(host, "action Action", "frames 90", "goto Allotment1Marker", "wait 1");
             Assert.Contains("= 5", Stage(host));
-            Assert.Contains("MISSION_DEMO_OBJECTIVE_01_PAN", host.Run("show PDA/Messages"));
+            Assert.Contains("Pan for gold", host.Run("show PDA/Messages"));
             Run(host, "goto NearWater", "wait 1");
-            Assert.Contains("\"MISSION_DEMO_OBJECTIVE_01_PAN_3_1\"", host.Run("show HUD/ObjectiveText Text.text"));
+            Assert.Contains("\"Pick up the panning system\"", host.Run("show HUD/ObjectiveText Text.text"));
             Run(host, "goto PanningSystem", "look PanningSystem", "frames 5", "action Action", "frames 60");
             Assert.Contains("= 7", Stage(host));
             Run(host, "look PanBucket", "frames 30", "action Action", "goto WaterPump/PumpSwitch", "hold Action", "release Action", "frames 30", "goto TentRiverMarker", "wait 1");
@@ -57,8 +57,8 @@ namespace Tests
             for (int i = 0; i < 2; i++) Run(host, "axis UpDown 1", "frames 60", "axis UpDown -1", "frames 60");
             Run(host, "axis UpDown 0", "action ChangeMode", "frames 10", "look GoldLump(Clone)", "action Action", "wait 3", "action ExitPanning", "wait 1");
             Assert.Contains("= 20", Stage(host));
-            Assert.Contains("\"MISSION_DEMO_OBJECTIVE_02_MOBILE_WASHPLANT_A\"", host.Run("show HUD/ObjectiveText Text.text"));
-            Assert.Contains("MISSION_DEMO_OBJECTIVE_02_MOBILE_WASHPLANT", host.Run("show PDA/Messages"));
+            Assert.Contains("\"Back the pickup up to the mobile wash plant\"", host.Run("show HUD/ObjectiveText Text.text"));
+            Assert.Contains("Bring the mobile wash plant", host.Run("show PDA/Messages"));
         }
 
         [Fact] // a marker of a later objective stays hidden: walking there changes nothing
@@ -109,7 +109,7 @@ namespace Tests
             host.Run("click MENU_NEW_GAME");
             host.Run("wait 2");
             Assert.Contains("= True", host.Run("show MissionMenu CanvasGroup.blocksRaycasts"));
-            Assert.Contains("\"MISSION_NAME_01 | MISSION_HUD_LOCKED\"", host.Run("show MissionMenu/MissionsPanel"));
+            Assert.Contains("\"Gold Fever | Locked\"", host.Run("show MissionMenu/MissionsPanel"));
             host.Run("click MissionMenu/Play");
             Assert.Contains("Loading TerrainTest", host.Run("wait 3"));
             Assert.Equal("TerrainTest", SceneManager.GetActiveScene().name);
