@@ -157,17 +157,18 @@ namespace Tests
             host.Run("click BankButton");
             host.Run("frames 40");
             host.Run("click ParcelsTab");
+            host.Run("click NextButton"); // past the start claim
             Assert.Contains("\"5000\"", host.Run("show Parcels/PriceText Text.text"));
             host.Run("click Parcels/BuyButton");
             var lots = LaptopGlobalManager.Instance.LotList;
-            Assert.True(lots[0].IsOwner && !lots[0].IsRented);
+            Assert.True(lots[1].IsOwner && !lots[1].IsRented);
             Assert.Equal(5000f, Cash);
             host.Run("click NextButton");
             host.Run("click Parcels/BuyButton");
             Assert.Contains("NoMoney: active", host.Run("show Parcels/NoMoney"));
-            Assert.False(lots[1].IsOwner);
+            Assert.False(lots[2].IsOwner);
             host.Run("click Parcels/RentButton");
-            Assert.True(lots[1].IsOwner && lots[1].IsRented);
+            Assert.True(lots[2].IsOwner && lots[2].IsRented);
             Assert.Equal(3000f, Cash);
         }
 
@@ -490,7 +491,6 @@ namespace Tests
             host.Run("frames 32"); host.Run("key Return"); host.Run("frames 60");
             InputManager.UpdatePlayerState();
             var claim = Object.FindObjectOfType<GoldTerrainDigger>(); // the start claim, rented from the bank (J20)
-            LaptopGlobalManager.Instance.LotList.Add(new LotDescriptor { LotName = "ALLOTMENT I", Terrains = new System.Collections.Generic.List<GameObject> { claim.gameObject }, IsRented = true });
             var sleepGui = new GameObject("ClaimSleep"); // a bed at the claim (the claim's builders have none yet)
             sleepGui.AddComponent<CanvasGroup>();
             var body = new GameObject("Body").transform;

@@ -75,7 +75,20 @@ namespace Host
             claimDepot.DepotPlaces[0].Type = DepotPlace.DepotType.AllMachines;
             var claimFlags = Obj("ClaimFlags", claimGameplay.transform);
             claimFlags.SetActive(false);
-            Obj("ALLOTMENT I", claimFlags.transform).AddComponent<GoldTerrainDigger>().IsOwner = true;
+            var startClaim = Obj("ALLOTMENT I", claimFlags.transform);
+            startClaim.AddComponent<GoldTerrainDigger>().IsOwner = true;
+            // The start claim, rented: its flag and, once its area is loaded, the terrain dug there.
+            var startLot = Lot(null, "ALLOTMENT I", 2000, 500, startClaim);
+            startLot.TerrainObjectName = "Terrain_Allotment_01";
+            startLot.IsRented = true;
+            laptopData.LotList.Insert(0, startLot);
+            Action<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode> claimLoaded = null;
+            claimLoaded = (sc, mode) =>
+            {
+                if (!startClaim) { UnityEngine.SceneManagement.SceneManager.sceneLoaded -= claimLoaded; return; }
+                if (sc.name == "ALLOTMENT I") foreach (var root in sc.GetRootGameObjects()) if (root.GetComponent<GoldTerrainDigger>()) startLot.Terrains.Add(root);
+            };
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded += claimLoaded;
             var blueprint = Engine.CreatePrefab("BlueprintPumpRepair");
             blueprint.AddComponent<Blueprint>();
             laptopData.Blueprints.Add(new BuyablePart { PartName = "BlueprintPumpRepair", Price = 300, PartPrefab = blueprint });
@@ -93,10 +106,9 @@ namespace Host
 
         static Depot machineStore;
 
-        static LotDescriptor Lot(Transform parent, string name, int price, int rent)
+        static LotDescriptor Lot(Transform parent, string name, int price, int rent, GameObject terrain = null)
         {
-            var terrain = Obj(name, parent);
-            terrain.AddComponent<GoldTerrainDigger>();
+            if (terrain == null) (terrain = Obj(name, parent)).AddComponent<GoldTerrainDigger>();
             return new LotDescriptor { LotName = name, TerrainObjectName = name, Terrains = new System.Collections.Generic.List<GameObject> { terrain },
                 Price = price, RentPrice = rent, LotArea = 100, Story = name, Owner = "CLAIM_OWNER", ExpectedAmountOfGold = "", DirtnessOfTheParcel = "", WaterSource = "" };
         }
