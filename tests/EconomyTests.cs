@@ -254,7 +254,6 @@ namespace Tests
         public void HotelStartsTheNextSeasonInTownKeepingTheStatistics()
         {
             var host = Town();
-            GameStateManager.Instance.Season = 1;
             GameStatistics.Instance.EarnMoney = 500f;
             var oldWorld = GameStateManager.Instance;
             host.Run("goto HotelDesk");
@@ -441,7 +440,6 @@ namespace Tests
         public void MachineShopDeliversToTheStoreDepotAndLocksNextSeasonMachines()
         {
             var host = Town();
-            GameStateManager.Instance.Season = 1; // the first season: the dredge comes in the second
             var bought = BuyPickup(host);
             Assert.Equal(5000f, Cash);
             Assert.Equal("Town Gameplay", bought.transform.parent.name);
@@ -459,7 +457,6 @@ namespace Tests
         public void LaptopTransportsAMachineFromTheStoreToTheClaimDepot()
         {
             var host = Town();
-            GameStateManager.Instance.Season = 1;
             var pickup = BuyPickup(host);
             host.Run("goto Laptop");
             host.Run("action Action");

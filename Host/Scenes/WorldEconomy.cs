@@ -12,7 +12,7 @@ namespace Host
         static partial void WorldEconomy()
         {
             var eco = Obj("Economy");
-            eco.AddComponent<GameStateManager>();
+            eco.AddComponent<GameStateManager>().Season = 1; // the first season (the hotel's next season sets 2)
             eco.AddComponent<Finance>().GoldPrices = ScriptableObject.CreateInstance<GoldPrices>();
             eco.AddComponent<GameStatistics>();
             var laptopData = eco.AddComponent<LaptopGlobalManager>();
