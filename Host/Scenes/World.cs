@@ -148,8 +148,9 @@ namespace Host
             map.TerrainObjects = new MapObjectTerrain[0];
             map.mapIconMapAsset.GoldMapGrillColors = new[] { Color.black, Color.blue, Color.green, Color.yellow, Color.red };
             map.ParcellNames = new[] { "ALLOTMENT I" };
+            map.UpLeft = new Vector3(900f, 100.1f, -400f); map.DownRight = new Vector3(-300f, 100.1f, 800f); // the claim and the town
 
-            // After the other builders: the map goes into the in-game menu's map page, the teleport points follow the area streamers.
+            // After the other builders: the teleport points follow the area streamers.
             System.Action<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode> late = null;
             late = (sc, mode) =>
             {
@@ -163,8 +164,6 @@ namespace Host
                             heat.SetActive(true);
                         }
                 if (sc.name != "Build_Stream_Main" || teleports.MySpawningPoints.Length > 0) return;
-                var menu = GameObject.FindObjectOfType<GoldDigger.MenuManager>();
-                if (menu != null) mapGo.transform.SetParent(menu.transform, false);
                 teleports.AreaStreamers = GameObject.FindObjectsOfType<AreaStreamer>();
                 teleports.MySpawningPoints = new Transform[teleports.AreaStreamers.Length];
                 for (int i = 0; i < teleports.AreaStreamers.Length; i++)

@@ -36,7 +36,10 @@ namespace Host
             }
             FeButton(journal, "Next", "MENU_NEXT", journal.Next);
             FeButton(journal, "Prev", "MENU_PREV", journal.Prev);
-            mm.MenuShowedOnStart = mm.MapMenuOnStart = mm.LastOpenMenu = game;
+            mm.MenuShowedOnStart = mm.LastOpenMenu = game;
+            var map = Object.FindObjectOfType<MapMenu>(); // the world's map (World.cs) on the menu's map page
+            map.transform.SetParent(mm.MenuMap.transform, false);
+            mm.MapMenuOnStart = map;
             mm.FristMenus.Add(game);
             var loading = Obj("LoadingCanvas"); // outside the menu, which turns itself off when closed
             loading.AddComponent<Canvas>();
