@@ -129,7 +129,9 @@ namespace Tests
         public void WorkerCandidateAppearsIsHiredAndPaidByTheHour()
         {
             var host = Laptop();
-            GameStateManager.Instance.WorkersBuyed = true;
+            host.Run("click WorkersButton");
+            host.Run("click WorkersButtonPrompt/Unlock");
+            host.Run("frames 40");
             host.Run("wait 8");
             Assert.NotEmpty(WorkersManager.Instance.WorkersCandidate);
             var worker = WorkersManager.Instance.WorkersCandidate[0];
@@ -145,6 +147,16 @@ namespace Tests
             host.Run("wait 10");
             Assert.Equal(cash - worker.Price / 24f * (GameStateManager.Instance.GameTime - time), Cash, 0);
             Assert.True(Cash < cash);
+            host.Run("click WorkersButton");
+            host.Run("frames 40");
+            host.Run("click ManagePage");
+            host.Run("click Manage/WorkersContent/WorkerPrefab(Clone)/Edit");
+            host.Run("frames 40");
+            host.Run("click WorkerPage");
+            host.Run("click Worker/AreasContent/ALLOTMENT I");
+            Assert.Contains("= \"ALLOTMENT I\"", host.Run("show Worker/WorkerCurrentClaim Text.text"));
+            host.Run("click WorkerEdit/Body/Back");
+            host.Run("frames 40");
             GameStateManager.Instance.Cash = 0f; // unpaid, the worker leaves
             host.Run("frames 2");
             Assert.Empty(WorkersManager.Instance.MyWorkers);

@@ -49,11 +49,23 @@ namespace Host
             Page<LaptopWorkersHire>(workers, "Hire");
             var manage = Page<LaptopWorkersManage>(workers, "Manage");
             manage.Laptop = lm;
-            manage.WorkersContent.gameObject.AddComponent<RectTransform>();
+            manage.WorkersContent = manage.WorkersContent.gameObject.AddComponent<RectTransform>();
             manage.WorkerPrefab.SetActive(false);
             foreach (var n in new[] { "Name", "Claim", "UsedObject" }) Obj(n, manage.WorkerPrefab.transform).AddComponent<Text>();
             foreach (var n in new[] { "Edit", "Remove" }) EcoButton(n, manage.WorkerPrefab.transform);
             LaptopTab(lm, workers, "WorkersButton", PromptUnlockLaptopTab.LaptopTabType.Workers, 3000);
+            while (lm.LaptopWindows.Count < 18) lm.LaptopWindows.Add(Window<ShopGUI>("LaptopWindow" + lm.LaptopWindows.Count, screen.transform)); // windows this laptop lacks
+            var workerWindow = Window<ShopGUI>("WorkerEdit", screen.transform); // window 18: LaptopWorkersManage.EditWorker opens it
+            lm.LaptopWindows.Add(workerWindow);
+            EcoButton("Back", workerWindow.transform.GetChild(0), workerWindow.Back);
+            var edit = Page<LaptopWorkerManage>(workerWindow, "Worker");
+            edit.LaptopWorkers = manage;
+            edit.AreasContent = edit.AreasContent.gameObject.AddComponent<RectTransform>();
+            edit.ObjectsContent = edit.ObjectsContent.gameObject.AddComponent<RectTransform>();
+            edit.AreaNamePrefab.SetActive(false);
+            edit.AreaNamePrefab.AddComponent<Image>(); edit.AreaNamePrefab.AddComponent<Button>();
+            Obj("Name", edit.AreaNamePrefab.transform).AddComponent<Text>();
+            edit.ObjectsCandidate = LaptopGlobalManager.Instance.Machines.ConvertAll(m => m.PartPrefab.GetComponent<SellableObject>()); // machines a worker runs
 
             var forge = Page<LaptopForge>(exchange, "Forge");
             EcoButton("MakeGoldBars", forge.transform, forge.MakeGoldBars);

@@ -130,7 +130,7 @@ namespace GoldDigger
 					}
 				}
 
-				if(CurrentDiggerTerrain!=null)
+				if(CurrentDiggerTerrain!=null && UsedObject != null)
 				{
 					Singleton<Finance>.Instance.AddGold(CurrentDiggerTerrain, Preformance * UsedObject.MyDescriptor.WorkerPreformance * manager.WorkerMaxGoldCollect / 24f * diff);
 				}
