@@ -29,6 +29,15 @@ namespace Host
             var parcels = Tab<BankParcelGUI>(bank, "Parcels");
             parcels.BuyButton.GetComponent<Button>().onClick.AddListener(parcels.Buy);
             parcels.RentButton.GetComponent<Button>().onClick.AddListener(parcels.Rent);
+            parcels.BuyNewSlot.onClick.AddListener(parcels.IncreaseTransport);
+            var slot = parcels.MyTransportBuyTab = Obj("SlotPrompt", parcels.transform.parent).AddComponent<PromptUnlockMachinePlace>(); // beside the tab it hides
+            EcoFill(slot, null);
+            slot.ObjectToDisable = parcels.gameObject;
+            slot.NoMoney.transform.SetParent(slot.transform.parent, false);
+            slot.NoMoney.DisableObject = slot.gameObject;
+            slot.gameObject.SetActive(false);
+            EcoButton("Unlock", slot.transform, slot.BuyMe);
+            EcoButton("Cancel", slot.transform, slot.Cancel);
             var stock = Tab<BankStockGUI>(bank, "Stock");
             Obj("Value", stock.CurrentValueLine.transform).AddComponent<Text>();
             stock.MinValue = ChartLine("MinLine", stock.transform);
@@ -357,6 +366,7 @@ namespace Host
             EcoButton("Unlock", prompt.transform, prompt.BuyMe);
             EcoButton("Cancel", prompt.transform, prompt.Cancel);
             tab.NoMoney.DisableObject = prompt.gameObject;
+            tab.NoMoney.transform.SetParent(prompt.transform.parent, false); // shown while MainWindow is hidden
             return tab;
         }
     }
