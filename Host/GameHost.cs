@@ -130,9 +130,10 @@ namespace Host
                 var segs = path.Trim('/').Split('/');
                 var hit = all.Where(g => Matches(g.transform, segs)).OrderByDescending(g => g.activeInHierarchy).FirstOrDefault();
                 if (hit != null) return hit;
-                var under = FindPath(path.Substring(0, path.LastIndexOf('/'))); // a label under a path: Parent/Label
+                var under = FindPath(path.Substring(0, path.LastIndexOf('/'))); // a label under a path (Parent/Label): its button, or its row's
                 var text = under == null ? null : under.GetComponentsInChildren<Text>().FirstOrDefault(t => t.text != null && t.text.Trim() == segs[segs.Length - 1]);
-                if (text != null) return text.GetComponentInParent<Selectable>() != null ? text.GetComponentInParent<Selectable>().gameObject : text.gameObject;
+                var button = text == null ? null : text.GetComponentInParent<Selectable>() ?? text.transform.parent.GetComponentInChildren<Selectable>();
+                if (text != null) return button != null ? button.gameObject : text.gameObject;
             }
             var byName = all.Where(g => g.name == path).OrderByDescending(g => g.activeInHierarchy).FirstOrDefault();
             if (byName != null) return byName;

@@ -244,15 +244,12 @@ namespace Tests
             Assert.NotNull(machine.GetComponent<SellableObject>());
             host.Run("click BuyItem");
             Assert.Equal(2000f, Cash); // no place left at the spawning point
-            var sold = Object.FindObjectsOfType<SellableObject>()[0]; // the laptop lists every machine in this order
-            float price = sold.MyDescriptor.Price;
             host.Run("click SellPage");
-            host.Run("click Sell/SellContent/Row(Clone)/ItemImage");
+            host.Run("click Sell/SellContent/UI_MACHINE_EXCAVATOR");
             host.Run("click SellItem");
             host.Run("frames 2");
-            Assert.Equal(2000f + price, Cash);
-            Assert.True(sold == null);
-            GameStateManager.Instance.Cash = 10000f;
+            Assert.Equal(10000f, Cash);
+            Assert.True(machine == null);
             host.Run("click ShopPage");
             host.Run("click TOOLSCategory");
             host.Run("click Shop/ItemsContent/Row(Clone)/ItemImage");

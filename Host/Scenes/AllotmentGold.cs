@@ -125,7 +125,7 @@ namespace Host
             outlet.tag = "MagnetiteOut"; outlet.GetComponent<BoxCollider>().isTrigger = true;
             var go = Box("MagnetiteTrailer", pos, new Vector3(2f, 0.8f, 3f), "Default");
             go.AddComponent<Rigidbody>().isKinematic = true;
-            go.AddComponent<SellableObject>();
+            Sellable(go, "UI_MACHINE_MAGNETITE_TRAILER", 3000);
             var hook = Box("Hook", pos + new Vector3(0f, -0.2f, 2.6f), Vector3.one * 0.6f, "Default");
             hook.transform.SetParent(go.transform, true);
             hook.GetComponent<BoxCollider>().isTrigger = true;

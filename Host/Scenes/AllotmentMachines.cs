@@ -304,7 +304,7 @@ namespace Host
             trailer.AddComponent<Rigidbody>();
             trailer.AddComponent<BoxCollider>().size = new Vector3(2f, 0.8f, 3f);
             trailer.AddComponent<SimpleTrailerController>();
-            trailer.AddComponent<SellableObject>();
+            Sellable(trailer, "UI_MACHINE_TRAILER", 1500);
             trailer.AddComponent<Trailer>();
             var hook = Obj("Hook", trailer.transform);
             hook.transform.localPosition = new Vector3(0f, -0.2f, 2.6f);
@@ -318,6 +318,15 @@ namespace Host
             connect.GameObjectReference = trailer;
         }
 
+        // The sale card of a claim's machine: name, category and price (the laptop and the counter pay its price).
+        static SellableObject Sellable(GameObject go, string item, int price)
+        {
+            var s = go.AddComponent<SellableObject>();
+            s.OrginalPrefabName = go.name;
+            s.MyDescriptor = new ItemDescriptor { ItemPrefab = go, ItemName = item, ItemDescription = item, price = price, ItemCategory = ItemDescriptor.EItemCategory.MACHINE };
+            return s;
+        }
+
         // A machine body: rigidbody, bounds, vehicle physics, four wheels, door (Usable, enters on Action), cameras, battery, dashboard, lights.
         static T MBody<T>(string name, Vector3 pos) where T : MachineController
         {
@@ -327,7 +336,8 @@ namespace Host
             var box = root.AddComponent<BoxCollider>();
             box.size = new Vector3(2f, 1f, 4f);
             root.AddComponent<VPVehicleController>();
-            root.AddComponent<SellableObject>();
+            Sellable(root, "UI_MACHINE_" + name.ToUpperInvariant(), new System.Collections.Generic.Dictionary<string, int> { { "Pickup", 5000 }, { "Koparka", 8000 }, { "Dozer", 20000 },
+                { "BladeDozer", 15000 }, { "Frankenstein", 6000 }, { "DumpTruck", 12000 }, { "Loader", 10000 } }[name]);
             var m = root.AddComponent<T>();
             m.MyRigidbody = body;
             m.MyBoundsBox = box;

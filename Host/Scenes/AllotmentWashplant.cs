@@ -21,7 +21,7 @@ namespace Host
             go.transform.position = new Vector3(-38f, 0.5f, 25f);
             go.AddComponent<Rigidbody>();
             go.AddComponent<SimpleTrailerController>();
-            go.AddComponent<SellableObject>();
+            Sellable(go, "UI_MACHINE_MOBILE_WASHPLANT", 12000);
             go.AddComponent<Trailer>();
             foreach (var x in new[] { -1f, 1f }) Obj("Wheel", go.transform).AddComponent<VPWheelCollider>().transform.localPosition = new Vector3(x, -0.2f, -1f);
             var hook = Obj("Hook", go.transform);

@@ -302,8 +302,12 @@ namespace Host
             var prefab = Engine.CreatePrefab(name);
             prefab.AddComponent<Rigidbody>();
             prefab.AddComponent<BoxCollider>();
-            if (!machine) prefab.layer = LayerMask.NameToLayer("Pickable");
-            return new ItemDescriptor { ItemPrefab = prefab, ItemName = name, ItemDescription = name, price = price, ItemCategory = category };
+            var item = new ItemDescriptor { ItemPrefab = prefab, ItemName = name, ItemDescription = name, price = price, ItemCategory = category };
+            if (machine) return item; // the laptop shop adds a bought machine's SellableObject
+            prefab.layer = LayerMask.NameToLayer("Pickable");
+            var sellable = prefab.AddComponent<SellableObject>(); // sold back at the counter
+            sellable.OrginalPrefabName = name; sellable.MyDescriptor = item;
+            return item;
         }
 
         // A laptop page (LaptopWindow) in a window's body, opened by a button of the same name.
