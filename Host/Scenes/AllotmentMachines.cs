@@ -24,6 +24,11 @@ namespace Host
             var pad = Obj("MachineYard");
             pad.transform.position = new Vector3(40f, -0.5f, 40f);
             pad.AddComponent<BoxCollider>().size = new Vector3(60f, 1f, 60f);
+            var area = Obj("ClaimArea"); // the claim's area root, as the town's: a machine in it joins the claim's gameplay objects (kept in the world)
+            area.layer = LayerMask.NameToLayer("Ignore Raycast");
+            var areaBox = area.AddComponent<BoxCollider>();
+            areaBox.size = new Vector3(300f, 1000f, 300f); areaBox.isTrigger = true;
+            area.AddComponent<AreaObjectParentManage>();
 
             // the diggers stand on the claim's terrain (built just before by AllotmentGold), the rest beside it
             var claim = GameObject.FindWithTag("DynamicTerrain");
@@ -336,6 +341,7 @@ namespace Host
             var box = root.AddComponent<BoxCollider>();
             box.size = new Vector3(2f, 1f, 4f);
             root.AddComponent<VPVehicleController>();
+            root.AddComponent<GoldDiggerS.SaveMe>().SaveID = name; // AreaObjectParentManage moves what has a SaveMe
             Sellable(root, "UI_MACHINE_" + name.ToUpperInvariant(), new System.Collections.Generic.Dictionary<string, int> { { "Pickup", 5000 }, { "Koparka", 8000 }, { "Dozer", 20000 },
                 { "BladeDozer", 15000 }, { "Frankenstein", 6000 }, { "DumpTruck", 12000 }, { "Loader", 10000 } }[name]);
             var m = root.AddComponent<T>();
@@ -387,6 +393,21 @@ namespace Host
             var wear = filter.AddComponent<CheckAndRepair>();
             wear.WearingCondition = CheckAndRepair.EWearConditions.EngineWorking;
             wear.DestroyedType = CheckAndRepair.EDestroyedType.EngineStop;
+            // The fuel filler (Fuel.MyFuelHolder): the pump's nozzle (its GUI fills the machine found above its FuelConsumer) or a jerry can.
+            var filler = Obj("FuelFiller", root.transform);
+            filler.transform.localPosition = new Vector3(-1.1f, 0.3f, -1f); // the left side
+            var fuelHolder = (FuelPistolHolder)FuelHolderAt(filler, typeof(FuelPistolHolder));
+            fuelHolder.FuelPistolTrigger = filler.GetComponent<BoxCollider>();
+            fuelHolder.FuelPistolMeshOutline = filler.GetComponent<OutlineData>().OutlinedMesh.AddComponent<MeshRenderer>();
+            fuelHolder.OutlineObject = filler.GetComponent<OutlineData>();
+            fuelHolder.JerryCanTrigger = filler.AddComponent<BoxCollider>();
+            fuelHolder.JerryCanTrigger.size = Vector3.one * 0.6f; fuelHolder.JerryCanTrigger.isTrigger = true; fuelHolder.JerryCanTrigger.enabled = false;
+            var canMesh = Obj("JerryCanMesh", root.transform);
+            canMesh.transform.localPosition = filler.transform.localPosition;
+            canMesh.AddComponent<MeshFilter>();
+            fuelHolder.JerryCanMeshOutline = canMesh.AddComponent<MeshRenderer>();
+            m.Fuel.MyFuelHolder = fuelHolder;
+            filler.AddComponent<FuelConsumer>();
             m.Battery.Enabled = m.Fuel.Enabled = m.Repair.Enabled = m.Lights.Enabled = m.Shifters.Enabled = m.Display.Enabled = true;
 
             var light = Obj("HeadLight", root.transform);

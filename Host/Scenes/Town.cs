@@ -230,7 +230,7 @@ namespace Host
             rope.Pistol = pistol; rope.PistolHolder = pump.GetComponent<Holder>();
             rope.FixedObject = Obj("FixedNozzle", pump.transform); rope.PhysicObject = Obj("HoseNozzle", pump.transform);
             var can = PickableBox("JerryCan", new Vector3(22f, 0.5f, 595f), 0.4f);
-            can.AddComponent<Holdable>().Type = Holder.HolderType.JerryCan;
+            can.AddComponent<FuelPistolHoldable>().Type = Holder.HolderType.JerryCan; // poured into a machine's filler at its TankingSpeed
             var canTank = can.AddComponent<FuelStationController>();
             canTank.IsInfinitySource = false; canTank.MaxCapacity = 20f; canTank.CurrentCapacity = 0f;
             var filler = Obj("Filler", can.transform);
@@ -282,6 +282,7 @@ namespace Host
             var holder = (Holder)go.AddComponent(type);
             holder.Type = Holder.HolderType.FuelPistol;
             go.AddComponent<OutlineData>().OutlinedMesh = Obj("Mesh", go.transform);
+            go.GetComponent<OutlineData>().OutlinedMesh.AddComponent<MeshFilter>();
             return holder;
         }
 
