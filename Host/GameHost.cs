@@ -90,6 +90,7 @@ namespace Host
                 case "drag": { var a = SplitLast(arg); var b = SplitLast(a[0]); var c = SplitLast(b[0]); Drag(Require(c[0]), float.Parse(c[1], CultureInfo.InvariantCulture), float.Parse(b[1], CultureInfo.InvariantCulture), int.Parse(a[1])); break; }
                 case "goto": GoTo(Require(arg)); Engine.Frame(); break;
                 case "look": Look(Require(arg)); Engine.Frame(); break;
+                case "hover": ExecuteEvents.Execute(Require(arg), new PointerEventData(EventSystem.current), ExecuteEvents.pointerEnterHandler); break;
                 case "show": Show(arg); break;
                 case "tree": Tree(arg); break;
                 case "quit": Application.Quit(); break;

@@ -275,6 +275,10 @@ namespace Tests
             Assert.Equal(2, GameStateManager.Instance.Season);
             Assert.Equal(500f, GameStatistics.Instance.EarnMoney);
             Assert.Contains(Enumerable.Range(0, SceneManager.sceneCount), i => SceneManager.GetSceneAt(i).name == "Town");
+            foreach (var c in new[] { "frames 60", "goto Laptop", "action Action", "frames 40", "click BankButton", "frames 40", "click ParcelsTab", "click BuyNewSlot", "click SlotPrompt/Unlock" })
+                host.Run(c); // the second season sells machine places on the start claim
+            Assert.Equal(2, LaptopGlobalManager.Instance.LotList[0].TransportPlace);
+            Assert.Equal(8000f, Cash);
         }
 
         [Fact]
@@ -531,11 +535,12 @@ namespace Tests
         [Fact]
         public void MachineRegisterRefusesACartBeyondTheCash()
         {
-            var host = Town();
-            GameStateManager.Instance.Cash = 4000f;
+            var host = Laptop();
+            foreach (var c in new[] { "click ExchangeButton", "frames 40", "click ShopPage", "click Shop/ItemsContent/Row(Clone)/ItemImage", "click BuyItem", "click Exchange/Body/Back", "frames 40", "click Exit", "frames 20" })
+                host.Run(c); // an excavator bought first: 2000 $ left
             Assert.Null(BuyPickup(host));
             Assert.Contains("NoMoney: active", host.Run("show MachineRegister/Body/NoMoney"));
-            Assert.Equal(4000f, Cash);
+            Assert.Equal(2000f, Cash);
         }
     }
 }

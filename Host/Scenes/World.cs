@@ -57,6 +57,9 @@ namespace Host
             canvas.AddComponent<CanvasGroup>();
             var hud = canvas.AddComponent<HUD>();
             CoreFill(hud, canvas.transform);
+            hud.FuelingPanel = UiObj("FuelingPanel", canvas.transform).AddComponent<FuelingPanel>(); // a machine's tank filling from a jerry can
+            CoreFill(hud.FuelingPanel, hud.FuelingPanel.transform);
+            UiObj("Label", hud.FuelingPanel.transform).AddComponent<Text>();
             var entry = UiObj("Entry", hud.MyControlsPanel.Controls.transform);
             foreach (var n in new[] { "Icon", "Label", "Line", "Special" }) Obj(n, entry.transform);
             entry.transform.GetChild(0).gameObject.AddComponent<Image>();
