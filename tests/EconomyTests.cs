@@ -93,13 +93,18 @@ namespace Tests
             TakeLoan(host);
             Assert.Equal(11000f, Cash);
             Assert.Equal(1009, Finance.Instance.Credits[0].MoneyToPay); // 1000 $ at 10 % a year over one instalment
-            GameStateManager.Instance.Cash = 500f;
+            foreach (var c in new[] { "click Bank/Body/Back", "frames 40", "click ExchangeButton", "frames 40", "click ShopPage", "click Shop/ItemsContent/Row(Clone)/ItemImage", "click BuyItem",
+                "click Exchange/Body/Back", "frames 40", "click BankButton", "frames 40", "click ParcelsTab", "click NextButton", "click NextButton", "click Parcels/RentButton", "click LoanTab" })
+                host.Run(c); // an excavator bought and ALLOTMENT III rented: 1000 $ left
+            Assert.Equal(1000f, Cash);
             host.Run("click PayOutLoan");
-            Assert.Contains("NoMoney: active", host.Run("show NoMoney"));
+            Assert.Contains("NoMoney: active", host.Run("show Loan/NoMoney"));
             Assert.Single(Finance.Instance.Credits);
-            GameStateManager.Instance.Cash = 2000f;
+            foreach (var c in new[] { "frames 400", "click Bank/Body/Back", "frames 40", "click ExchangeButton", "frames 40", "click SellPage", "click Sell/SellContent/UI_MACHINE_EXCAVATOR", "click SellItem",
+                "click Exchange/Body/Back", "frames 40", "click BankButton", "frames 40", "click LoanTab" })
+                host.Run(c); // the excavator sold back
             host.Run("click PayOutLoan");
-            Assert.Equal(991f, Cash);
+            Assert.Equal(7991f, Cash);
             Assert.Empty(Finance.Instance.Credits);
         }
 

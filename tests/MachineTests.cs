@@ -76,7 +76,7 @@ namespace Tests
         public void NoBatteryNoStartAndFlipRespawns()
         {
             var host = InPickup();
-            GameObject.Find("Pickup/Battery").SetActive(false);
+            GameHost.FindPath("Pickup/Battery").SetActive(false);
             Assert.Contains("HINT_BATTERY_DOWN", host.Run("action Engine"));
             Assert.Contains("= False", host.Run("show Pickup Pickup.IsEngineStarted"));
             var pickup = GameObject.Find("Pickup").transform;
@@ -116,12 +116,12 @@ namespace Tests
             var host = InPickup();
             host.Run("action Lights");
             host.Run("frames 60");
-            var battery = GameObject.Find("Pickup/Battery").GetComponent<CheckAndRepair>();
+            var battery = GameHost.FindPath("Pickup/Battery").GetComponent<CheckAndRepair>();
             Assert.True(battery.CurrLifetime < battery.MaxLifetime);
             host.Run("action Engine");
             host.Run("frames 40");
             Assert.Contains("= True", host.Run("show Pickup Pickup.IsEngineStarted"));
-            var filter = GameObject.Find("Pickup/FuelFilter").GetComponent<CheckAndRepair>();
+            var filter = GameHost.FindPath("Pickup/FuelFilter").GetComponent<CheckAndRepair>();
             Assert.True(filter.CurrLifetime < filter.MaxLifetime);
             filter.Durability = filter.RandomDestructionAt + 0.2f / filter.MaxLifetime; // a part near the end of its life
             host.Run("frames 30");
@@ -141,9 +141,9 @@ namespace Tests
             host.Run("action Engine");
             host.Run("frames 60");
             host.Run("axis Machine Axis 1 0");
-            var stick = GameObject.Find("Koparka/Swing/Boom/Stick").GetComponent<ConfigurableJoint>();
+            var stick = GameHost.FindPath("Koparka/Swing/Boom/Stick").GetComponent<ConfigurableJoint>();
             Assert.InRange(stick.targetRotation.eulerAngles.x, 9f, 11f); // 20 deg/s for half a second
-            Assert.Equal(Quaternion.identity, GameObject.Find("Koparka/Swing/Boom").GetComponent<ConfigurableJoint>().targetRotation);
+            Assert.Equal(Quaternion.identity, GameHost.FindPath("Koparka/Swing/Boom").GetComponent<ConfigurableJoint>().targetRotation);
             host.Run("action Machine Mode");
             Assert.Contains("= Operator", host.Run("show Koparka Koparka.MySteeringMode"));
         }
@@ -196,7 +196,7 @@ namespace Tests
             host.Run("frames 70");
             host.Run("action Engine");
             host.Run("frames 60");
-            var lump = Object.Instantiate(Resources.Load<GameObject>("Prefabs/VolumeDirt"), GameObject.Find("DumpTruck/Bed/BedBox").transform.position, Quaternion.identity);
+            var lump = Object.Instantiate(Resources.Load<GameObject>("Prefabs/VolumeDirt"), GameHost.FindPath("DumpTruck/Bed/BedBox").transform.position, Quaternion.identity);
             lump.SetActive(true); // an excavator's bucketful
             lump.GetComponent<VirtualVolumeDirt>().DirtVolume = 2f;
             host.Run("frames 5");
@@ -228,7 +228,7 @@ namespace Tests
             host.Run("axis Machine Axis 4 1");
             host.Run("axis Machine Axis 4 0");
             Assert.Contains("= True", host.Run("show Frankenstein/Belt FrankensteinBelt.IsEnabled"));
-            var lump = Object.Instantiate(Resources.Load<GameObject>("Prefabs/VolumeDirt"), GameObject.Find("Frankenstein/Belt/Hopper").transform.position, Quaternion.identity);
+            var lump = Object.Instantiate(Resources.Load<GameObject>("Prefabs/VolumeDirt"), GameHost.FindPath("Frankenstein/Belt/Hopper").transform.position, Quaternion.identity);
             lump.SetActive(true); // an excavator's dump into the hopper
             lump.GetComponent<VirtualVolumeDirt>().DirtVolume = 0.5f;
             lump.GetComponent<VirtualVolumeDirt>().Gold = 0.2f;
@@ -288,7 +288,7 @@ namespace Tests
             Assert.Contains("= 1", host.Run("show Loader Ladowarka.Gear"));
             Assert.True(GameObject.Find("Loader").transform.position.z > 47f);
             Assert.Contains("= 40", host.Run("show Loader/LoaderArm AnimatedJoint.Angle")); // up to its limit
-            Assert.True(GameObject.Find("Loader/FrontSteer").GetComponent<AnimatedJoint>().Angle > 10f);
+            Assert.True(GameHost.FindPath("Loader/FrontSteer").GetComponent<AnimatedJoint>().Angle > 10f);
             Assert.Contains("= 1", host.Run("show Loader Ladowarka.Steer"));
         }
 
@@ -337,7 +337,7 @@ namespace Tests
             var jack = GameObject.Find("CarJack").GetComponent<GoldDigger.CarJack>();
             Assert.InRange(jack.InterpolateProgress, 0.7f, 0.9f);
             Assert.True(jack.UpBox.localPosition.z > 0.25f);
-            var tyre = GameObject.Find("Pickup/Wheel_RL/Tyre_RL");
+            var tyre = GameHost.FindPath("Pickup/Wheel_RL/Tyre_RL");
             tyre.SetActive(false); // the wheel taken off
             foreach (var c in new[] { "hold ToolAction2", "wait 1", "release ToolAction2" })
                 host.Run(c);
