@@ -160,6 +160,8 @@ namespace Tests
             host.Run("click WorkerPage");
             host.Run("click Worker/AreasContent/ALLOTMENT I");
             Assert.Contains("= \"ALLOTMENT I\"", host.Run("show Worker/WorkerCurrentClaim Text.text"));
+            host.Run("click Worker/ObjectsContent/UI_MACHINE_PICKUP"); // the claim's pickup
+            Assert.Contains("= \"Pickup\"", host.Run("show Worker/WorkerCurrentObject Text.text"));
             host.Run("click WorkerEdit/Body/Back");
             host.Run("frames 40");
             GameStateManager.Instance.Cash = 0f; // unpaid, the worker leaves
