@@ -92,6 +92,7 @@ namespace Host
                 case "look": Look(Require(arg)); Engine.Frame(); break;
                 case "option": Option(SplitLast(arg)); Engine.Frame(); break;
                 case "pad": Pad(arg); break;
+                case "hover": ExecuteEvents.Execute(Require(arg), new PointerEventData(EventSystem.current), ExecuteEvents.pointerEnterHandler); break;
                 case "show": Show(arg); break;
                 case "tree": Tree(arg); break;
                 case "quit": Application.Quit(); break;
@@ -141,6 +142,10 @@ namespace Host
                 var segs = path.Trim('/').Split('/');
                 var hit = all.Where(g => Matches(g.transform, segs)).OrderByDescending(g => g.activeInHierarchy).FirstOrDefault();
                 if (hit != null) return hit;
+                var under = FindPath(path.Substring(0, path.LastIndexOf('/'))); // a label under a path (Parent/Label): its button, or its row's
+                var text = under == null ? null : under.GetComponentsInChildren<Text>().FirstOrDefault(t => t.text != null && t.text.Trim() == segs[segs.Length - 1]);
+                var button = text == null ? null : text.GetComponentInParent<Selectable>() ?? text.transform.parent.GetComponentInChildren<Selectable>();
+                if (text != null) return button != null ? button.gameObject : text.gameObject;
             }
             var byName = all.Where(g => g.name == path).OrderByDescending(g => g.activeInHierarchy).FirstOrDefault();
             if (byName != null) return byName;

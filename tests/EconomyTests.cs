@@ -93,13 +93,18 @@ namespace Tests
             TakeLoan(host);
             Assert.Equal(11000f, Cash);
             Assert.Equal(1009, Finance.Instance.Credits[0].MoneyToPay); // 1000 $ at 10 % a year over one instalment
-            GameStateManager.Instance.Cash = 500f;
+            foreach (var c in new[] { "click Bank/Body/Back", "frames 40", "click ExchangeButton", "frames 40", "click ShopPage", "click Shop/ItemsContent/Row(Clone)/ItemImage", "click BuyItem",
+                "click Exchange/Body/Back", "frames 40", "click BankButton", "frames 40", "click ParcelsTab", "click NextButton", "click NextButton", "click Parcels/RentButton", "click LoanTab" })
+                host.Run(c); // an excavator bought and ALLOTMENT III rented: 1000 $ left
+            Assert.Equal(1000f, Cash);
             host.Run("click PayOutLoan");
-            Assert.Contains("NoMoney: active", host.Run("show NoMoney"));
+            Assert.Contains("NoMoney: active", host.Run("show Loan/NoMoney"));
             Assert.Single(Finance.Instance.Credits);
-            GameStateManager.Instance.Cash = 2000f;
+            foreach (var c in new[] { "frames 400", "click Bank/Body/Back", "frames 40", "click ExchangeButton", "frames 40", "click SellPage", "click Sell/SellContent/UI_MACHINE_EXCAVATOR", "click SellItem",
+                "click Exchange/Body/Back", "frames 40", "click BankButton", "frames 40", "click LoanTab" })
+                host.Run(c); // the excavator sold back
             host.Run("click PayOutLoan");
-            Assert.Equal(991f, Cash);
+            Assert.Equal(7991f, Cash);
             Assert.Empty(Finance.Instance.Credits);
         }
 
@@ -129,7 +134,9 @@ namespace Tests
         public void WorkerCandidateAppearsIsHiredAndPaidByTheHour()
         {
             var host = Laptop();
-            GameStateManager.Instance.WorkersBuyed = true;
+            host.Run("click WorkersButton");
+            host.Run("click WorkersButtonPrompt/Unlock");
+            host.Run("frames 40");
             host.Run("wait 8");
             Assert.NotEmpty(WorkersManager.Instance.WorkersCandidate);
             var worker = WorkersManager.Instance.WorkersCandidate[0];
@@ -145,6 +152,18 @@ namespace Tests
             host.Run("wait 10");
             Assert.Equal(cash - worker.Price / 24f * (GameStateManager.Instance.GameTime - time), Cash, 0);
             Assert.True(Cash < cash);
+            host.Run("click WorkersButton");
+            host.Run("frames 40");
+            host.Run("click ManagePage");
+            host.Run("click Manage/WorkersContent/WorkerPrefab(Clone)/Edit");
+            host.Run("frames 40");
+            host.Run("click WorkerPage");
+            host.Run("click Worker/AreasContent/ALLOTMENT I");
+            Assert.Contains("= \"ALLOTMENT I\"", host.Run("show Worker/WorkerCurrentClaim Text.text"));
+            host.Run("click Worker/ObjectsContent/UI_MACHINE_PICKUP"); // the claim's pickup
+            Assert.Contains("= \"Pickup\"", host.Run("show Worker/WorkerCurrentObject Text.text"));
+            host.Run("click WorkerEdit/Body/Back");
+            host.Run("frames 40");
             GameStateManager.Instance.Cash = 0f; // unpaid, the worker leaves
             host.Run("frames 2");
             Assert.Empty(WorkersManager.Instance.MyWorkers);
@@ -157,17 +176,18 @@ namespace Tests
             host.Run("click BankButton");
             host.Run("frames 40");
             host.Run("click ParcelsTab");
+            host.Run("click NextButton"); // past the start claim
             Assert.Contains("\"5000\"", host.Run("show Parcels/PriceText Text.text"));
             host.Run("click Parcels/BuyButton");
             var lots = LaptopGlobalManager.Instance.LotList;
-            Assert.True(lots[0].IsOwner && !lots[0].IsRented);
+            Assert.True(lots[1].IsOwner && !lots[1].IsRented);
             Assert.Equal(5000f, Cash);
             host.Run("click NextButton");
             host.Run("click Parcels/BuyButton");
             Assert.Contains("NoMoney: active", host.Run("show Parcels/NoMoney"));
-            Assert.False(lots[1].IsOwner);
+            Assert.False(lots[2].IsOwner);
             host.Run("click Parcels/RentButton");
-            Assert.True(lots[1].IsOwner && lots[1].IsRented);
+            Assert.True(lots[2].IsOwner && lots[2].IsRented);
             Assert.Equal(3000f, Cash);
         }
 
@@ -231,15 +251,12 @@ namespace Tests
             Assert.NotNull(machine.GetComponent<SellableObject>());
             host.Run("click BuyItem");
             Assert.Equal(2000f, Cash); // no place left at the spawning point
-            var sold = Object.FindObjectsOfType<SellableObject>()[0]; // the laptop lists every machine in this order
-            float price = sold.MyDescriptor.Price;
             host.Run("click SellPage");
-            host.Run("click Sell/SellContent/Row(Clone)/ItemImage");
+            host.Run("click Sell/SellContent/UI_MACHINE_EXCAVATOR");
             host.Run("click SellItem");
             host.Run("frames 2");
-            Assert.Equal(2000f + price, Cash);
-            Assert.True(sold == null);
-            GameStateManager.Instance.Cash = 10000f;
+            Assert.Equal(10000f, Cash);
+            Assert.True(machine == null);
             host.Run("click ShopPage");
             host.Run("click TOOLSCategory");
             host.Run("click Shop/ItemsContent/Row(Clone)/ItemImage");
@@ -253,7 +270,6 @@ namespace Tests
         public void HotelStartsTheNextSeasonInTownKeepingTheStatistics()
         {
             var host = Town();
-            GameStateManager.Instance.Season = 1;
             GameStatistics.Instance.EarnMoney = 500f;
             var oldWorld = GameStateManager.Instance;
             host.Run("goto HotelDesk");
@@ -266,6 +282,10 @@ namespace Tests
             Assert.Equal(2, GameStateManager.Instance.Season);
             Assert.Equal(500f, GameStatistics.Instance.EarnMoney);
             Assert.Contains(Enumerable.Range(0, SceneManager.sceneCount), i => SceneManager.GetSceneAt(i).name == "Town");
+            foreach (var c in new[] { "frames 60", "goto Laptop", "action Action", "frames 40", "click BankButton", "frames 40", "click ParcelsTab", "click BuyNewSlot", "click SlotPrompt/Unlock" })
+                host.Run(c); // the second season sells machine places on the start claim
+            Assert.Equal(2, LaptopGlobalManager.Instance.LotList[0].TransportPlace);
+            Assert.Equal(8000f, Cash);
         }
 
         [Fact]
@@ -440,7 +460,6 @@ namespace Tests
         public void MachineShopDeliversToTheStoreDepotAndLocksNextSeasonMachines()
         {
             var host = Town();
-            GameStateManager.Instance.Season = 1; // the first season: the dredge comes in the second
             var bought = BuyPickup(host);
             Assert.Equal(5000f, Cash);
             Assert.Equal("Town Gameplay", bought.transform.parent.name);
@@ -458,7 +477,6 @@ namespace Tests
         public void LaptopTransportsAMachineFromTheStoreToTheClaimDepot()
         {
             var host = Town();
-            GameStateManager.Instance.Season = 1;
             var pickup = BuyPickup(host);
             host.Run("goto Laptop");
             host.Run("action Action");
@@ -490,7 +508,6 @@ namespace Tests
             host.Run("frames 32"); host.Run("key Return"); host.Run("frames 60");
             InputManager.UpdatePlayerState();
             var claim = Object.FindObjectOfType<GoldTerrainDigger>(); // the start claim, rented from the bank (J20)
-            LaptopGlobalManager.Instance.LotList.Add(new LotDescriptor { LotName = "ALLOTMENT I", Terrains = new System.Collections.Generic.List<GameObject> { claim.gameObject }, IsRented = true });
             var sleepGui = new GameObject("ClaimSleep"); // a bed at the claim (the claim's builders have none yet)
             sleepGui.AddComponent<CanvasGroup>();
             var body = new GameObject("Body").transform;
@@ -525,11 +542,12 @@ namespace Tests
         [Fact]
         public void MachineRegisterRefusesACartBeyondTheCash()
         {
-            var host = Town();
-            GameStateManager.Instance.Cash = 4000f;
+            var host = Laptop();
+            foreach (var c in new[] { "click ExchangeButton", "frames 40", "click ShopPage", "click Shop/ItemsContent/Row(Clone)/ItemImage", "click BuyItem", "click Exchange/Body/Back", "frames 40", "click Exit", "frames 20" })
+                host.Run(c); // an excavator bought first: 2000 $ left
             Assert.Null(BuyPickup(host));
             Assert.Contains("NoMoney: active", host.Run("show MachineRegister/Body/NoMoney"));
-            Assert.Equal(4000f, Cash);
+            Assert.Equal(2000f, Cash);
         }
     }
 }

@@ -29,6 +29,15 @@ namespace Host
             var parcels = Tab<BankParcelGUI>(bank, "Parcels");
             parcels.BuyButton.GetComponent<Button>().onClick.AddListener(parcels.Buy);
             parcels.RentButton.GetComponent<Button>().onClick.AddListener(parcels.Rent);
+            parcels.BuyNewSlot.onClick.AddListener(parcels.IncreaseTransport);
+            var slot = parcels.MyTransportBuyTab = Obj("SlotPrompt", parcels.transform.parent).AddComponent<PromptUnlockMachinePlace>(); // beside the tab it hides
+            EcoFill(slot, null);
+            slot.ObjectToDisable = parcels.gameObject;
+            slot.NoMoney.transform.SetParent(slot.transform.parent, false);
+            slot.NoMoney.DisableObject = slot.gameObject;
+            slot.gameObject.SetActive(false);
+            EcoButton("Unlock", slot.transform, slot.BuyMe);
+            EcoButton("Cancel", slot.transform, slot.Cancel);
             var stock = Tab<BankStockGUI>(bank, "Stock");
             Obj("Value", stock.CurrentValueLine.transform).AddComponent<Text>();
             stock.MinValue = ChartLine("MinLine", stock.transform);
@@ -49,11 +58,23 @@ namespace Host
             Page<LaptopWorkersHire>(workers, "Hire");
             var manage = Page<LaptopWorkersManage>(workers, "Manage");
             manage.Laptop = lm;
-            manage.WorkersContent.gameObject.AddComponent<RectTransform>();
+            manage.WorkersContent = manage.WorkersContent.gameObject.AddComponent<RectTransform>();
             manage.WorkerPrefab.SetActive(false);
             foreach (var n in new[] { "Name", "Claim", "UsedObject" }) Obj(n, manage.WorkerPrefab.transform).AddComponent<Text>();
             foreach (var n in new[] { "Edit", "Remove" }) EcoButton(n, manage.WorkerPrefab.transform);
             LaptopTab(lm, workers, "WorkersButton", PromptUnlockLaptopTab.LaptopTabType.Workers, 3000);
+            while (lm.LaptopWindows.Count < 18) lm.LaptopWindows.Add(Window<ShopGUI>("LaptopWindow" + lm.LaptopWindows.Count, screen.transform)); // windows this laptop lacks
+            var workerWindow = Window<ShopGUI>("WorkerEdit", screen.transform); // window 18: LaptopWorkersManage.EditWorker opens it
+            lm.LaptopWindows.Add(workerWindow);
+            EcoButton("Back", workerWindow.transform.GetChild(0), workerWindow.Back);
+            var edit = Page<LaptopWorkerManage>(workerWindow, "Worker");
+            edit.LaptopWorkers = manage;
+            edit.AreasContent = edit.AreasContent.gameObject.AddComponent<RectTransform>();
+            edit.ObjectsContent = edit.ObjectsContent.gameObject.AddComponent<RectTransform>();
+            edit.AreaNamePrefab.SetActive(false);
+            edit.AreaNamePrefab.AddComponent<Image>(); edit.AreaNamePrefab.AddComponent<Button>();
+            Obj("Name", edit.AreaNamePrefab.transform).AddComponent<Text>();
+            edit.ObjectsCandidate = LaptopGlobalManager.Instance.Machines.ConvertAll(m => m.PartPrefab.GetComponent<SellableObject>()); // machines a worker runs
 
             var forge = Page<LaptopForge>(exchange, "Forge");
             EcoButton("MakeGoldBars", forge.transform, forge.MakeGoldBars);
@@ -209,7 +230,7 @@ namespace Host
             rope.Pistol = pistol; rope.PistolHolder = pump.GetComponent<Holder>();
             rope.FixedObject = Obj("FixedNozzle", pump.transform); rope.PhysicObject = Obj("HoseNozzle", pump.transform);
             var can = PickableBox("JerryCan", new Vector3(22f, 0.5f, 595f), 0.4f);
-            can.AddComponent<Holdable>().Type = Holder.HolderType.JerryCan;
+            can.AddComponent<FuelPistolHoldable>().Type = Holder.HolderType.JerryCan; // poured into a machine's filler at its TankingSpeed
             var canTank = can.AddComponent<FuelStationController>();
             canTank.IsInfinitySource = false; canTank.MaxCapacity = 20f; canTank.CurrentCapacity = 0f;
             var filler = Obj("Filler", can.transform);
@@ -261,6 +282,7 @@ namespace Host
             var holder = (Holder)go.AddComponent(type);
             holder.Type = Holder.HolderType.FuelPistol;
             go.AddComponent<OutlineData>().OutlinedMesh = Obj("Mesh", go.transform);
+            go.GetComponent<OutlineData>().OutlinedMesh.AddComponent<MeshFilter>();
             return holder;
         }
 
@@ -281,8 +303,12 @@ namespace Host
             var prefab = Engine.CreatePrefab(name);
             prefab.AddComponent<Rigidbody>();
             prefab.AddComponent<BoxCollider>();
-            if (!machine) prefab.layer = LayerMask.NameToLayer("Pickable");
-            return new ItemDescriptor { ItemPrefab = prefab, ItemName = name, ItemDescription = name, price = price, ItemCategory = category };
+            var item = new ItemDescriptor { ItemPrefab = prefab, ItemName = name, ItemDescription = name, price = price, ItemCategory = category };
+            if (machine) return item; // the laptop shop adds a bought machine's SellableObject
+            prefab.layer = LayerMask.NameToLayer("Pickable");
+            var sellable = prefab.AddComponent<SellableObject>(); // sold back at the counter
+            sellable.OrginalPrefabName = name; sellable.MyDescriptor = item;
+            return item;
         }
 
         // A laptop page (LaptopWindow) in a window's body, opened by a button of the same name.
@@ -345,6 +371,7 @@ namespace Host
             EcoButton("Unlock", prompt.transform, prompt.BuyMe);
             EcoButton("Cancel", prompt.transform, prompt.Cancel);
             tab.NoMoney.DisableObject = prompt.gameObject;
+            tab.NoMoney.transform.SetParent(prompt.transform.parent, false); // shown while MainWindow is hidden
             return tab;
         }
     }
