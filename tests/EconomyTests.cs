@@ -239,6 +239,8 @@ namespace Tests
             host.Run("frames 2");
             Assert.Equal(2000f + price, Cash);
             Assert.True(sold == null);
+            host.Run("click SellItem");
+            Assert.Equal(2000f + price, Cash); // the list no longer holds the sold machine
             GameStateManager.Instance.Cash = 10000f;
             host.Run("click ShopPage");
             host.Run("click TOOLSCategory");

@@ -67,7 +67,14 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() { return (T)(object)FindObjectOfType(typeof(T)); }
         public static Object FindObjectOfType(Type type) { return Find(type, false).FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() { return Find(typeof(T), false).Cast<T>().ToArray(); }
-        public static Object[] FindObjectsOfType(Type type) { return Find(type, false).ToArray(); }
+        public static Object[] FindObjectsOfType(Type type)
+        {
+            var found = Find(type, false).ToArray();
+            if (!typeof(Object).IsAssignableFrom(type)) return found;
+            var typed = (Object[])Array.CreateInstance(type, found.Length);
+            found.CopyTo(typed, 0);
+            return typed;
+        }
         public static Object[] FindObjectsOfTypeAll(Type type) { return Find(type, true).ToArray(); }
         public static Object[] FindSceneObjectsOfType(Type type) { return FindObjectsOfType(type); }
 

@@ -128,8 +128,8 @@ namespace UnityEngine
             SceneManagement.SceneManager.Step();
             AnimationWorld.Update();
             foreach (var mb in Behaviours()) if (Live(mb) && mb.started) Messages.Send(mb, "LateUpdate", null, false);
-            Coroutines.Step(Coroutines.Phase.EndOfFrame);
             RunDestroys();
+            Coroutines.Step(Coroutines.Phase.EndOfFrame);
             Input.EndFrame();
             Engine.EndFrame();
         }
