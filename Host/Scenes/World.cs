@@ -45,6 +45,7 @@ namespace Host
             Obj("HUD Camera", camera.transform).AddComponent<Camera>();
             camera.AddComponent<MouseLook>().axes = MouseLook.RotationAxes.MouseY;
             camera.AddComponent<UnityStandardAssets.ImageEffects.Blur>().enabled = false;
+            camera.AddComponent<FadeCamera>();
 
             Obj("EventSystem").AddComponent<EventSystem>();
             Obj("Utils").AddComponent<Utils>().OutlineMaterialHolder = new Material(Shader.Find("Standard"));
