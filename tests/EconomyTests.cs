@@ -293,7 +293,8 @@ namespace Tests
             host.Run("click Exchange/Body/Back");
             host.Run("frames 60");
             var filter = GameObject.Find("AirFilter(Clone)");
-            Assert.Equal(new Vector3(20f, 1f, 600f), filter.transform.position);
+            Assert.Equal(new Vector3(20f, 0f, 600f), Vector3.Scale(filter.transform.position, new Vector3(1f, 0f, 1f))); // at the depot's spawn point, dropped to the ground
+            Assert.InRange(filter.transform.position.y, 0f, 1f);
         }
 
         [Fact]
@@ -446,7 +447,8 @@ namespace Tests
             var bought = BuyPickup(host);
             Assert.Equal(5000f, Cash);
             Assert.Equal("Town Gameplay", bought.transform.parent.name);
-            Assert.Equal(new Vector3(30f, 1f, 640f), bought.transform.position);
+            Assert.Equal(new Vector3(30f, 0f, 640f), Vector3.Scale(bought.transform.position, new Vector3(1f, 0f, 1f))); // at the store's spawn point, on its wheels
+            Assert.InRange(bought.transform.position.y, 0f, 1f);
             Assert.Contains(bought.GetComponent<SellableObject>(), LaptopGlobalManager.Instance.TransportClaim.Find(c => c.Name == "TRANSPORT_GUI_MACHINE_STORE_NAME").ObjectsInClaim);
             host.Run("goto ShowroomDredge");
             host.Run("frames 40");

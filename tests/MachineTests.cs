@@ -187,32 +187,30 @@ namespace Tests
             Assert.Contains("= True", host.Run("show Dozer Doozer_D6H_Drill.HandbrakeOn"));
         }
 
-        [Fact] // J32: dirt dumped in the bed loads the truck; it hauls it; raising the bed tips it out as dirt lumps
-        public void DumpTruckLoadsHaulsAndTips()
+        [Fact] // J30, J32: the excavator digs, swings over the parked truck and tips its bucket into the bed; the truck hauls it, turning on its articulation, and tips it out
+        public void ExcavatorLoadsTheDumpTruckWhichHaulsTurnsAndTips()
         {
             var host = Claim();
-            host.Run("goto DumpTruck/Door");
-            host.Run("action Action");
-            host.Run("frames 70");
-            host.Run("action Engine");
-            host.Run("frames 60");
-            var lump = Object.Instantiate(Resources.Load<GameObject>("Prefabs/VolumeDirt"), GameObject.Find("DumpTruck/Bed/BedBox").transform.position, Quaternion.identity);
-            lump.SetActive(true); // an excavator's bucketful
-            lump.GetComponent<VirtualVolumeDirt>().DirtVolume = 2f;
-            host.Run("frames 5");
-            Assert.Contains("= 2", host.Run("show DumpTruck DumpTruck.Digging._currShovelTotalVolume"));
-            Assert.Contains("= 0.5", host.Run("show DumpTruck/Bed/BedDirt DumpTruckDirt.Volume"));
-            host.Run("action Handbrake");
-            host.Run("hold Vertical");
-            host.Run("frames 90");
-            host.Run("release Vertical");
-            Assert.True(GameObject.Find("DumpTruck").transform.position.z > 47f);
+            foreach (var c in new[] { "goto Koparka/Door", "action Action", "frames 70", "action Engine", "frames 60", "action Handbrake",
+                "axis Machine Axis 2 -1", "frames 60", "axis Machine Axis 2 1", "frames 100", "axis Machine Axis 2 0", "axis Machine Axis 3 1", "frames 270", "axis Machine Axis 3 0",
+                "axis Machine Axis 2 1", "frames 100", "axis Machine Axis 2 0", "axis Machine Axis 4 1", "frames 330", "axis Machine Axis 4 0", "frames 30", "action Action", "frames 70" })
+                host.Run(c);
+            var truck = GameObject.Find("DumpTruck").GetComponent<GoldDigger.DumpTruck>();
+            float load = truck.Digging._currShovelTotalVolume;
+            Assert.True(load > 0.3f);
+            var start = truck.transform.position;
+            foreach (var c in new[] { "goto DumpTruck/Door", "action Action", "frames 70", "action Engine", "frames 60", "action Handbrake",
+                "axis Horizontal 1", "hold Vertical", "frames 90", "release Vertical", "axis Horizontal 0" })
+                host.Run(c);
+            Assert.True((truck.transform.position - start).magnitude > 2f);
+            Assert.InRange(truck.transform.eulerAngles.y, 10f, 180f); // turned right
+            Assert.Equal(load, truck.Digging._currShovelTotalVolume);
             int before = Object.FindObjectsOfType<VirtualVolumeDirt>().Length;
             host.Run("axis Machine Axis 1 -1");
             host.Run("frames 120");
             host.Run("axis Machine Axis 1 0");
             host.Run("frames 120");
-            Assert.InRange(GameObject.Find("DumpTruck").GetComponent<GoldDigger.DumpTruck>().Digging._currShovelTotalVolume, 0f, 1.9f);
+            Assert.InRange(truck.Digging._currShovelTotalVolume, 0f, load - 0.1f);
             Assert.True(Object.FindObjectsOfType<VirtualVolumeDirt>().Length > before);
         }
 
@@ -225,6 +223,10 @@ namespace Tests
             host.Run("frames 70");
             host.Run("action Engine");
             host.Run("frames 60");
+            host.Run("axis Machine Axis 1 1");
+            host.Run("frames 60");
+            host.Run("axis Machine Axis 1 0");
+            Assert.True(GameObject.Find("Frankenstein/Part1").transform.localEulerAngles.z > 300f); // Part1 tilts
             host.Run("axis Machine Axis 4 1");
             host.Run("axis Machine Axis 4 0");
             Assert.Contains("= True", host.Run("show Frankenstein/Belt FrankensteinBelt.IsEnabled"));
@@ -292,13 +294,17 @@ namespace Tests
             Assert.Contains("= 1", host.Run("show Loader Ladowarka.Steer"));
         }
 
-        [Fact] // J30: a full bucket, out of the ground, tipped with its axis: the dirt slides out as a lump carrying gold
+        [Fact] // J30: the boom lowered while driving fills the bucket, raised lifts it out of the ground; tipped with its axis: the dirt slides out as a lump carrying gold
         public void ExcavatorDumpsItsBucket()
         {
             var host = Claim();
             foreach (var c in new[] { "goto Koparka/Door", "action Action", "frames 70", "action Engine", "frames 60", "action Handbrake", "hold Vertical", "frames 30",
-                "axis Machine Axis 2 1", "frames 60", "axis Machine Axis 2 0", "release Vertical", "axis Vertical -1", "wait 11", "axis Vertical 0" })
+                "axis Machine Axis 2 -1", "frames 60", "axis Machine Axis 2 0", "release Vertical" })
                 host.Run(c);
+            float low = GameObject.Find("Koparka/Swing/Boom/Stick/Bucket").transform.position.y;
+            foreach (var c in new[] { "axis Machine Axis 2 1", "frames 60", "axis Machine Axis 2 0" })
+                host.Run(c);
+            Assert.True(GameObject.Find("Koparka/Swing/Boom/Stick/Bucket").transform.position.y > low + 1f); // the boom lifts the bucket out
             var digging = GameObject.Find("Koparka").GetComponent<Koparka>().Digging;
             float full = digging._currShovelTotalVolume;
             Assert.True(full > 1.5f);

@@ -28,12 +28,11 @@ namespace Host
             // the diggers stand on the claim's terrain (built just before by AllotmentGold), the rest beside it
             var claim = GameObject.FindWithTag("DynamicTerrain");
             var c = claim ? claim.transform.position + new Vector3(claim.GetComponent<Terrain>().terrainData.size.x / 2f, 10.6f, claim.GetComponent<Terrain>().terrainData.size.z / 2f) : new Vector3(0f, 0.6f, 0f);
-            float outside = claim ? claim.transform.position.x - 15f : -50f;
             var pickup = MBody<Pickup>("Pickup", new Vector3(30f, 0.6f, 30f));
             pickup.Type = MachineType.Pickup;
             pickup.OutlineOnCanConnect = Obj("OutlineOnCanConnect", pickup.transform);
             var ball = Obj("PickupHook", pickup.transform);
-            ball.transform.localPosition = new Vector3(0f, -0.2f, -2.2f);
+            ball.transform.localPosition = new Vector3(0f, -0.2f, -3f); // under the hitch point Trailer pulls a drawbar to
             MTrigger(ball, 0.4f).AddComponent<PickupHook>();
 
             var koparka = MBody<Koparka>("Koparka", c + new Vector3(-10f, 0f, -10f));
@@ -44,13 +43,15 @@ namespace Host
             {
                 var arm = Obj(part, link);
                 arm.transform.localPosition = new Vector3(0f, part == "Swing" ? 1f : 0f, part == "Swing" ? 0f : 2f);
-                arm.AddComponent<Rigidbody>();
+                arm.AddComponent<Rigidbody>().isKinematic = part == "Bucket"; // the bucket is animated (AnimatedJoint)
                 if (part == "Bucket") MHinge(arm, -30f, 90f);
                 else
                 {
                     var joint = arm.AddComponent<ConfigurableJoint>();
                     joint.connectedBody = link.GetComponent<Rigidbody>();
                     joint.xMotion = joint.yMotion = joint.zMotion = ConfigurableJointMotion.Locked;
+                    if (part == "Swing") { joint.axis = Vector3.up; joint.secondaryAxis = Vector3.forward; } // the swing turns about the vertical
+                    joint.angularXDrive = new JointDrive { positionSpring = 1e6f, positionDamper = 1e4f, maximumForce = float.MaxValue };
                 }
                 arms.Add(new Backhoe { Arm = arm, Axis = axis, AngularSpeed = 20f });
                 link = arm.transform;
@@ -148,7 +149,7 @@ namespace Host
             push.BigBox.enabled = false;
             push.DigScaleZ = 1f; // a scene value (the field's -1 default gives a negative depth, DATA.md §12)
 
-            var fr = MBody<FrankensteinExcavator>("Frankenstein", new Vector3(outside, 0.6f, 0f));
+            var fr = MBody<FrankensteinExcavator>("Frankenstein", c + new Vector3(-3.6f, 0f, -13f)); // its hopper under the excavator's swing
             fr.Part1 = Obj("Part1", fr.transform).transform;
             fr.Part1.localPosition = new Vector3(0f, 4f, 0f);
             fr.Part2 = Obj("Part2", fr.Part1).transform;
@@ -156,6 +157,7 @@ namespace Host
             fr.Part2Contact = MTrigger(Obj("Part2Contact", fr.Part2), 0.3f).AddComponent<ContactForwarder>();
             fr.SoundPart1 = fr.Part1.gameObject.AddComponent<StudioEventEmitter>();
             fr.SoundPart2 = fr.Part2.gameObject.AddComponent<StudioEventEmitter>();
+            fr.ControledJoints.Arms = new[] { new Backhoe { Arm = fr.Part1.gameObject, Axis = "Machine Axis 1" } }; // the body tilted by Part1Update; the cabin's dial reads its angle
             fr.ControledJoints.Enabled = true;
             var belt = Obj("Belt", fr.transform).AddComponent<FrankensteinBelt>();
             var hopper = Obj("Hopper", belt.transform);
@@ -182,8 +184,9 @@ namespace Host
             belt.VirtualVolumePrefab = Resources.Load<GameObject>("Prefabs/VolumeDirt");
             belt.SpawnInterval = new Vector2(0.1f, 0.2f);
 
-            var truck = MBody<DumpTruck>("DumpTruck", new Vector3(20f, 0.6f, 45f));
+            var truck = MBody<DumpTruck>("DumpTruck", c + new Vector3(-16.5f, 0f, -10f)); // parked for loading, beside the excavator's swing
             MArticulated(truck);
+            truck.SteerSpeed = 20f;
             truck.BedTrunk = Obj("BedTrunk", truck.transform).transform;
             var bedT = Obj("Bed", truck.transform);
             bedT.transform.localPosition = new Vector3(0f, 1f, -1.5f); // hinged at the back
@@ -300,12 +303,12 @@ namespace Host
             pump.UseFunctionName2 = "LiftDown"; pump.ReleaseFunctionName2 = "StopLiftDown";
 
             var trailer = Obj("Trailer");
-            trailer.transform.position = new Vector3(30f, 0.6f, 25.2f);
+            trailer.transform.position = new Vector3(30f, 0.6f, 24.4f);
             trailer.AddComponent<Rigidbody>();
             trailer.AddComponent<BoxCollider>().size = new Vector3(2f, 0.8f, 3f);
             trailer.AddComponent<SimpleTrailerController>();
             trailer.AddComponent<SellableObject>();
-            trailer.AddComponent<Trailer>();
+            trailer.AddComponent<Trailer>().Anchor = new Vector3(0f, 1.39f, 2.6f); // the drawbar's tip, at the pickup's hitch height (Trailer pulls it to 1.39 m over the pickup's origin)
             var hook = Obj("Hook", trailer.transform);
             hook.transform.localPosition = new Vector3(0f, -0.2f, 2.6f);
             MTrigger(hook, 0.6f).AddComponent<TrailerHook>().OnCanConnect = Obj("OnCanConnect", hook.transform);
@@ -408,6 +411,8 @@ namespace Host
             t.GetField("BackAxlePivot").SetValue(m, MPoint("BackAxlePivot", m.transform, Vector3.back * 1.4f));
             t.GetField("WheelAxle").SetValue(m, Obj("WheelAxle", m.transform).transform);
             t.GetField("BackWheelAxle").SetValue(m, Obj("BackWheelAxle", m.transform).transform);
+            foreach (var w in new[] { "Wheel_FL", "Wheel_FR", "Wheel_RL", "Wheel_RR" }) // each axle carries its wheels
+                m.transform.Find(w).SetParent(m.transform.Find(w[6] == 'F' ? "WheelAxle" : "BackWheelAxle"), true);
             t.GetField("SteeringToSpeed").SetValue(m, new AnimationCurve());
         }
 

@@ -30,6 +30,9 @@ namespace Host
             wbox.isTrigger = true; wbox.size = new Vector3(0.5f, 0.2f, 0.5f);
             water.AddComponent<PanningWater>().PreciseCheck = true;
             water.AddComponent<WaterInPan>();
+            var dish = Obj("PanDish", go.transform); // the pan's bottom: lumps lie in its water
+            dish.transform.localPosition = new Vector3(0f, -0.03f, 0f);
+            dish.AddComponent<BoxCollider>().size = new Vector3(0.5f, 0.02f, 0.5f);
             var pan = go.AddComponent<GoldPan>();
             pan.Type = Holder.HolderType.GoldPan;
             pan.SpawnPoint = water.transform;

@@ -23,6 +23,7 @@ namespace Host
             var body = player.AddComponent<Rigidbody>();
             var capsule = player.AddComponent<CapsuleCollider>();
             capsule.center = new Vector3(0f, 0.9f, 0f); capsule.height = 1.8f; capsule.radius = 0.3f;
+            capsule.sharedMaterial = new PhysicMaterial("Player") { dynamicFriction = 0f, staticFriction = 0f, frictionCombine = PhysicMaterialCombine.Minimum }; // the walker does its own braking
             player.AddComponent<AudioSource>();
             player.AddComponent<SaveSystem.SaveMe>().SaveID = "Player";
             var p = player.AddComponent<Player>();
@@ -213,6 +214,7 @@ namespace Host
                 {
                     var go = UiObj(f.Name, parent);
                     f.SetValue(target, t == typeof(Transform) ? go.transform : go.AddComponent(t));
+                    if (t == typeof(Rigidbody)) go.AddComponent<FixedJoint>().connectedBody = parent.GetComponentInParent<Rigidbody>(); // a part's body is joined to its machine
                 }
                 else if (v != null && t.IsClass && t.IsSerializable && t != typeof(string) && !typeof(UnityEngine.Object).IsAssignableFrom(t)
                     && !typeof(System.Collections.IEnumerable).IsAssignableFrom(t) && t.Assembly != typeof(object).Assembly)

@@ -134,6 +134,12 @@ namespace VehiclePhysics
                 m_ForcedBrake[i] = 0f;
                 UpdateGround(w, col);
             }
+            var rb = GetComponent<Rigidbody>(); // the suspension of a grounded wheel carries the body
+            if (rb && !rb.isKinematic && rb.useGravity && Array.Exists(wheels, w => w.grounded))
+            {
+                rb.AddForce(-Physics.gravity, ForceMode.Acceleration);
+                if (rb.velocity.y < 0f) rb.velocity = new Vector3(rb.velocity.x, 0f, rb.velocity.z);
+            }
             foreach (var b in GetComponentsInChildren<VehicleBehaviour>()) if (b.enabled) b.FixedUpdateVehicle();
         }
 
@@ -180,6 +186,19 @@ namespace VehiclePhysics
 
         protected override float SteerAngle() => data.Get(Channel.Input, InputData.Steer) / 10000f * steering.maxSteerAngle;
 
+        // An articulated frame: the front wheels' heading on the body less the rear wheels' (their axles turned by the machine).
+        private float AxleYaw()
+        {
+            float yaw = 0f;
+            foreach (var w in wheelState)
+                if (w.wheelCol)
+                {
+                    var f = transform.InverseTransformDirection(w.wheelCol.transform.forward);
+                    yaw += (w.index < 2 ? 0.5f : -0.5f) * Mathf.Atan2(f.x, f.z) * Mathf.Rad2Deg;
+                }
+            return yaw;
+        }
+
         protected override float ComputeSpeed(float dt)
         {
             int[] input = data.Get(Channel.Input), state = data.Get(Channel.Vehicle);
@@ -206,7 +225,7 @@ namespace VehiclePhysics
                 var v = transform.forward * m_Speed;
                 rb.velocity = new Vector3(v.x, rb.velocity.y, v.z);
                 float wheelBase = 2.5f;
-                rb.angularVelocity = transform.up * (m_Speed * Mathf.Tan(SteerAngle() * Mathf.Deg2Rad) / wheelBase);
+                rb.angularVelocity = transform.up * (m_Speed * Mathf.Tan((SteerAngle() + AxleYaw()) * Mathf.Deg2Rad) / wheelBase);
             }
             return m_Speed;
         }

@@ -131,7 +131,7 @@ namespace UnityEngine
         internal virtual bool BoxTest(Obb box) { return Obb.Overlap(WorldBox(), box); }
         internal static bool Touch(Collider a, Collider b)
         {
-            if (b is TerrainCollider) { var x = a; a = b; b = x; }
+            if (a is TerrainCollider) { var x = a; a = b; b = x; } // the terrain tests its heights under the other shape
             if (a is SphereCollider s) return b.SphereTest(s.WorldCenter, s.WorldRadius);
             return b.BoxTest(a.WorldBox());
         }

@@ -1,4 +1,5 @@
-// Stand-in for Unity's joints: they hold their settings; a hinge's angle and velocity are read off the two bodies; a hinge's spring turns its body toward the target.
+// Stand-in for Unity's joints: they hold their settings; a hinge's angle and velocity are read off the two bodies; a hinge's spring turns its body toward the target;
+// each fixed step a joint keeps its body's anchor on the connected body's (or the world's) point, its locked rotation, and a configurable joint's driven target rotation.
 namespace UnityEngine
 {
     public enum ConfigurableJointMotion { Locked = 0, Limited = 1, Free = 2 }
@@ -18,7 +19,8 @@ namespace UnityEngine
         Vector3 connectedAnchorValue;
         internal Quaternion? rest;
 
-        public Rigidbody connectedBody { get { return connected; } set { connected = value; rest = null; } }
+        Vector3? held;
+        public Rigidbody connectedBody { get { return connected; } set { connected = value; rest = null; held = null; } }
         public Vector3 anchor { get; set; }
         public Vector3 axis { get; set; } = Vector3.right;
         public bool autoConfigureConnectedAnchor { get; set; } = true;
@@ -41,6 +43,34 @@ namespace UnityEngine
         public float connectedMassScale { get; set; } = 1f;
         public Vector3 currentForce { get { return Vector3.zero; } }
         public Vector3 currentTorque { get { return Vector3.zero; } }
+
+        internal virtual bool LocksPosition { get { return !(this is SpringJoint); } }
+        internal virtual bool LocksRotation { get { return this is FixedJoint; } }
+        internal virtual Quaternion? Target() { return null; }
+
+        // After the bodies moved: the rotation the joint locks or drives, then the anchor back on its connected point (a towed body swings behind it).
+        internal void Hold()
+        {
+            var own = GetComponent<Rigidbody>();
+            if (!own || own.isKinematic || (!ReferenceEquals(connected, null) && !connected)) return;
+            var other = connected ? connected.transform.rotation : Quaternion.identity;
+            if (rest == null) rest = Relative();
+            var target = Target();
+            if (LocksRotation) transform.rotation = other * rest.Value;
+            else if (target.HasValue) transform.rotation = other * target.Value;
+            if (!LocksPosition) return;
+            if (held == null) held = connectedAnchor;
+            var at = connected ? connected.transform.TransformPoint(autoConfigureConnectedAnchor ? held.Value : connectedAnchorValue) : (autoConfigureConnectedAnchor ? held.Value : connectedAnchorValue);
+            if (this is ConfigurableJoint cj && connected && !target.HasValue && cj.angularYMotion == ConfigurableJointMotion.Free)
+            {
+                var from = transform.position - own.velocity * Time.fixedDeltaTime; // where the body was before this step
+                Vector3 a = transform.TransformPoint(anchor) - transform.position, d = at - from;
+                a.y = d.y = 0f;
+                if (a.sqrMagnitude > 1e-6f && d.sqrMagnitude > 1e-6f) transform.rotation = Quaternion.FromToRotation(a, d) * transform.rotation;
+            }
+            transform.position += at - transform.TransformPoint(anchor);
+            own.velocity = connected ? connected.GetPointVelocity(at) : Vector3.zero;
+        }
 
         internal Quaternion Relative()
         {
@@ -133,5 +163,18 @@ namespace UnityEngine
         public float projectionAngle { get; set; } = 180f;
         public bool configuredInWorldSpace { get; set; }
         public bool swapBodies { get; set; }
+
+        internal override bool LocksPosition { get { return xMotion != ConfigurableJointMotion.Free && yMotion != ConfigurableJointMotion.Free && zMotion != ConfigurableJointMotion.Free; } }
+        internal override bool LocksRotation
+        {
+            get { return angularXMotion == ConfigurableJointMotion.Locked && angularYMotion == ConfigurableJointMotion.Locked && angularZMotion == ConfigurableJointMotion.Locked; }
+        }
+        // A drive with a spring turns the body to targetRotation, given in the joint's space (x = axis, y = secondaryAxis) from the rest pose, inverted as Unity applies it.
+        internal override Quaternion? Target()
+        {
+            if ((rotationDriveMode == RotationDriveMode.Slerp ? slerpDrive : angularXDrive).positionSpring <= 0f) return null;
+            var space = Quaternion.LookRotation(Vector3.Cross(axis, secondaryAxis), secondaryAxis);
+            return rest.Value * (space * Quaternion.Inverse(targetRotation) * Quaternion.Inverse(space));
+        }
     }
 }

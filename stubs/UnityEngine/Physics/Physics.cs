@@ -180,6 +180,7 @@ namespace UnityEngine
             if (!Physics.autoSimulation) return;
             foreach (var j in Object.FindObjectsOfType<HingeJoint>()) if (j) j.Drive();
             foreach (var rb in Object.FindObjectsOfType<Rigidbody>()) if (rb) rb.Step(dt);
+            foreach (var j in Object.FindObjectsOfType<Joint>()) if (j) j.Hold();
 
             var all = new List<Collider>();
             var body = new Dictionary<Collider, Rigidbody>();

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Rigidbody: kept state; PhysicsWorld moves it by its velocity each fixed step (no gravity; the only collision response: a body moving down comes to rest on a static collider below it).
+// Stand-in for Unity's Rigidbody: kept state; PhysicsWorld moves it by its velocity and gravity each fixed step (the only collision response: a body moving down comes to rest on a collider below it, where friction slows it).
 using System;
 
 namespace UnityEngine
@@ -105,26 +105,45 @@ namespace UnityEngine
         // Support from below: cast down from the lowest point of the body's own solid colliders (up to a 0.25 step) over this step's fall.
         Vector3 Land(Vector3 v, float dt)
         {
-            float bottom = float.MaxValue; var at = Vector3.zero;
+            float bottom = float.MaxValue; var at = Vector3.zero; Collider low = null;
             foreach (var c in GetComponentsInChildren<Collider>())
-                if (c.Live && c.Solid && !c.isTrigger && c.attachedRigidbody == this) { var b = c.bounds; if (b.min.y < bottom) { bottom = b.min.y; at = b.center; } }
+                if (c.Live && c.Solid && !c.isTrigger && c.attachedRigidbody == this) { var b = c.bounds; if (b.min.y < bottom) { bottom = b.min.y; at = b.center; low = c; } }
             if (bottom == float.MaxValue) return v;
             const float step = 0.25f;
             foreach (var h in PhysicsWorld.Cast(new Ray(new Vector3(at.x, bottom + step, at.z), Vector3.down), step - v.y * dt, Physics.AllLayers, QueryTriggerInteraction.Ignore, 0f))
             {
                 var o = h.collider.attachedRigidbody;
-                if (o == this || (o && !o.isKinematic)) continue;
+                if (o == this || (o && o.transform.IsChildOf(transform))) continue;
                 transform.position += Vector3.up * (h.point.y - bottom);
-                v.y = 0f;
+                var under = o ? o.GetPointVelocity(h.point) : Vector3.zero; // friction toward the support's own motion
+                float slow = Friction(low.sharedMaterial, h.collider.sharedMaterial) * -Physics.gravity.y * dt;
+                var slide = Vector3.MoveTowards(new Vector3(v.x - under.x, 0f, v.z - under.z), Vector3.zero, slow);
+                v = new Vector3(under.x + slide.x, 0f, under.z + slide.z);
+                angularVelocity = Vector3.MoveTowards(angularVelocity, Vector3.zero, slow);
                 break;
             }
             return v;
         }
 
+        // The two materials' dynamic friction (0.6 without one), combined by the mode that ranks higher (Average < Minimum < Multiply < Maximum).
+        static float Friction(PhysicMaterial a, PhysicMaterial b)
+        {
+            float x = a != null ? a.dynamicFriction : 0.6f, y = b != null ? b.dynamicFriction : 0.6f;
+            var rank = new[] { 0, 2, 1, 3 };
+            PhysicMaterialCombine ca = a != null ? a.frictionCombine : 0, cb = b != null ? b.frictionCombine : 0;
+            switch (rank[(int)ca] >= rank[(int)cb] ? ca : cb)
+            {
+                case PhysicMaterialCombine.Minimum: return Mathf.Min(x, y);
+                case PhysicMaterialCombine.Multiply: return x * y;
+                case PhysicMaterialCombine.Maximum: return Mathf.Max(x, y);
+                default: return (x + y) / 2f;
+            }
+        }
+
         internal void Step(float dt)
         {
             if (isKinematic) { dv = dw = Vector3.zero; velocity = angularVelocity = Vector3.zero; return; } // a kinematic body has no velocity (set values have no effect)
-            var v = (velocity + dv) * Mathf.Clamp01(1f - drag * dt);
+            var v = (velocity + dv + (useGravity ? Physics.gravity * dt : Vector3.zero)) * Mathf.Clamp01(1f - drag * dt);
             var w = (angularVelocity + dw) * Mathf.Clamp01(1f - angularDrag * dt);
             dv = dw = Vector3.zero;
             var c = constraints;
@@ -135,9 +154,10 @@ namespace UnityEngine
             if ((c & RigidbodyConstraints.FreezeRotationY) != 0) w.y = 0;
             if ((c & RigidbodyConstraints.FreezeRotationZ) != 0) w.z = 0;
             if (w.magnitude > maxAngularVelocity) w = w.normalized * maxAngularVelocity;
+            angularVelocity = w;
             if (v.y < 0f && detectCollisions) v = Land(v, dt);
             velocity = v;
-            angularVelocity = w;
+            w = angularVelocity;
             if (v != Vector3.zero) transform.position += v * dt;
             if (w != Vector3.zero) transform.rotation = Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w.normalized) * transform.rotation;
         }
