@@ -66,7 +66,7 @@ namespace UnityEngine
                 var from = transform.position - own.velocity * Time.fixedDeltaTime; // where the body was before this step
                 Vector3 a = transform.TransformPoint(anchor) - transform.position, d = at - from;
                 a.y = d.y = 0f;
-                if (a.sqrMagnitude > 1e-6f && d.sqrMagnitude > 1e-6f) transform.rotation = Quaternion.FromToRotation(a, d) * transform.rotation;
+                if (Vector3.Dot(a, d) > 1e-6f) transform.rotation = Quaternion.FromToRotation(a, d) * transform.rotation; // a pull ahead of it, not a jerk through it
             }
             transform.position += at - transform.TransformPoint(anchor);
             own.velocity = connected ? connected.GetPointVelocity(at) : Vector3.zero;
