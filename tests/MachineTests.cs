@@ -161,7 +161,7 @@ namespace Tests
             host.Run("hold Vertical");
             host.Run("frames 30");
             Assert.Contains("= 0", host.Run("show Koparka Koparka.Digging._currShovelTotalVolume")); // the boom stands still
-            host.Run("axis Machine Axis 2 1");
+            host.Run("axis Machine Axis 2 -1"); // the boom lowers the bucket into the ground
             host.Run("frames 60");
             var digging = GameObject.Find("Koparka").GetComponent<Koparka>().Digging;
             Assert.InRange(digging._currShovelTotalVolume, 0.1f, 2f);
