@@ -130,8 +130,8 @@ namespace UnityEngine
             foreach (var mb in Behaviours()) if (Live(mb) && mb.started) Messages.Send(mb, "LateUpdate", null, false);
             foreach (var mb in Behaviours()) if (Live(mb) && mb.started) Messages.Send(mb, "OnGUI", null, false);
             GUI.clicked = null; // a click lasts one GUI pass
-            Coroutines.Step(Coroutines.Phase.EndOfFrame);
             RunDestroys();
+            Coroutines.Step(Coroutines.Phase.EndOfFrame);
             Input.EndFrame();
             Engine.EndFrame();
         }
