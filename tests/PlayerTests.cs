@@ -148,6 +148,8 @@ namespace Tests
             host.Run("action Objective");
             Assert.Contains("True", host.Run("show HUD HUD.MyControlsPanel.Show"));
             Assert.Contains("True", host.Run("show PDA/Messages/PDAMessage(Clone) PDAMessageView.IsMainQuest"));
+            Assert.Contains("RedMarkerBox: active", host.Run("show HUD/MyMarkerPanel/RedMarkerBox")); // the pickup, far off
+            host.Run("goto Pickup/Door");
             Assert.Contains("Marker: active", host.Run("show HUD/MyMarkerPanel/Marker"));
         }
 

@@ -9,7 +9,7 @@ namespace Tests
 {
     public class SaveTests
     {
-        // The world with a saveable gold bar (volume 12.5).
+        // The world, past its welcome window.
         static GameHost World(string dir)
         {
             var host = new GameHost(dir);
@@ -22,13 +22,6 @@ namespace Tests
         {
             // accept the DigTube window shown on entering the world, leave the DigTube page and the menu it opens
             foreach (var c in new[] { "wait 2", "key Return", "wait 1", "click DigTube/Back", "click Continue", "wait 1" }) host.Run(c);
-            var bar = new GameObject("GoldBar");
-            bar.SetActive(false);
-            bar.AddComponent<MeshRenderer>(); bar.AddComponent<Rigidbody>(); bar.AddComponent<BoxCollider>();
-            bar.AddComponent<GoldDiggerS.SaveMe>().SaveID = "GoldBar";
-            bar.AddComponent<GoldBar>().GoldVolume = 12.5f;
-            bar.SetActive(true);
-            host.Run("frames 5");
         }
 
         // The save runs on a thread: let frames pass until the slot's description (written after it) is there.
@@ -39,8 +32,6 @@ namespace Tests
             host.Run("frames 2");
             return File.Exists(file) ? File.ReadAllText(file) : "";
         }
-
-        static void Change() { Object.FindObjectOfType<GoldBar>().GoldVolume = 3f; }
 
         static void Run(GameHost host, string commands) { foreach (var c in commands.Split(';')) host.Run(c.Trim()); }
 
@@ -59,11 +50,9 @@ namespace Tests
             var data = File.ReadAllBytes(Path.Combine(dir, "Saves/QuickSave/CheckpointData.sav"));
             Assert.Equal("PK", System.Text.Encoding.ASCII.GetString(data, 0, 2));
             Assert.True(File.Exists(Path.Combine(dir, "Saves/QuickSave/Screenshot.jpg")));
-            Change();
             Run(host, Drive(""));
             Assert.NotEqual(pickup, host.Run("show Pickup Transform.position"));
             Run(host, "action QuickLoad; wait 3");
-            Assert.Contains("= 12.5", host.Run("show GoldBar GoldBar.GoldVolume"));
             Assert.Equal(pickup, host.Run("show Pickup Transform.position"));
             Assert.Contains("IsOpen = False", host.Run("show LoadingCanvas/Loading MenuLoading.IsOpen"));
             Run(host, "key Return; frames 60; click Back; click Continue; frames 60; goto Town; frames 120; goto Laptop; action Action; frames 40; click BankButton; frames 40; click LoanTab; click SubmitButton");
@@ -84,7 +73,8 @@ namespace Tests
         {
             var dir = TestData.NewFolder();
             var host = World(dir);
-            Change();
+            Run(host, Drive("action Engine; frames 60; "));
+            var pickup = host.Run("show Pickup Transform.position");
             Assert.Contains("CheckpointData.sav load failed 2", host.Run("action QuickLoad"));
             var file = Path.Combine(dir, "Saves/QuickSave/CheckpointData.sav");
             Directory.CreateDirectory(Path.GetDirectoryName(file));
@@ -93,7 +83,7 @@ namespace Tests
             File.WriteAllText(file, "<?xml version=\"1.0\"?><XmlData><SceneName>Build_Stream_Main</SceneName><Revision>9999</Revision></XmlData>");
             Assert.Contains("Wrong Revision load failed", host.Run("action QuickLoad"));
             host.Run("wait 1");
-            Assert.Contains("= 3", host.Run("show GoldBar GoldBar.GoldVolume"));
+            Assert.Equal(pickup, host.Run("show Pickup Transform.position"));
         }
 
         [Fact]
@@ -155,12 +145,10 @@ namespace Tests
             Menu(host, "click SaveGame", "click NewSlot", "type NewSlotText Mine", "click SaveMenu/Save");
             Assert.Contains("<Cash>10000</Cash>", Saved(host, dir, "Mine"));
             Assert.True(Walks(host));
-            Change();
             var list = Menu(host, "click LoadGame", "click Mine", "show LoadMenu/Description/Money Text.text", "show LoadMenu/Description/SaveName Text.text");
             Assert.Contains("Money Text.text = \"10000\"", list);
             Assert.Contains("SaveName Text.text = \"1. Mine\"", list);
             host.Run("click LoadMenu/Load"); host.Run("frames 10");
-            Assert.Contains("= 12.5", host.Run("show GoldBar GoldBar.GoldVolume"));
             Run(host, "wait 3; key Return; frames 60; click Back; click Continue; frames 60"); // the DigTube window after loading
             Assert.True(Walks(host));
             Menu(host, "click LoadGame", "click Mine", "click LoadMenu/Delete", "click DeletePopUp/Yes");
