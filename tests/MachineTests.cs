@@ -218,32 +218,26 @@ namespace Tests
             Assert.True(Object.FindObjectsOfType<VirtualVolumeDirt>().Length > before);
         }
 
-        [Fact] // J33: the belt, switched on from the cabin, takes a dirt lump from its hopper and feeds it on in 0.05 loads
+        [Fact] // J30, J33: the excavator digs, swings over the Frankenstein's hopper and tips its load in; the belt, switched on from the cabin, feeds it on in 0.05 loads
         public void FrankensteinBeltFeedsDirtFromItsHopper()
         {
             var host = Claim();
-            host.Run("goto Frankenstein/Door");
-            host.Run("action Action");
-            host.Run("frames 70");
-            host.Run("action Engine");
-            host.Run("frames 60");
-            host.Run("axis Machine Axis 1 1");
-            host.Run("frames 60");
-            host.Run("axis Machine Axis 1 0");
-            Assert.True(GameObject.Find("Frankenstein/Part1").transform.localEulerAngles.z > 300f); // Part1 tilts
+            foreach (var c in new[] { "goto Koparka/Door", "action Action", "frames 70", "action Engine", "frames 60", "action Handbrake",
+                "axis Machine Axis 2 -1", "frames 60", "axis Machine Axis 2 1", "frames 100", "axis Machine Axis 2 0", "axis Machine Axis 3 -1", "frames 270", "axis Machine Axis 3 0",
+                "axis Machine Axis 2 1", "frames 100", "axis Machine Axis 2 0", "axis Machine Axis 4 1", "frames 330", "axis Machine Axis 4 0", "frames 30", "action Action", "frames 70" })
+                host.Run(c);
+            var belt = GameObject.Find("Frankenstein").GetComponentInChildren<GoldDigger.FrankensteinBelt>();
+            float load = belt.DirtVolume;
+            Assert.True(load > 0.3f && belt.GoldVolume > 0f);
+            foreach (var c in new[] { "goto Frankenstein/Door", "action Action", "frames 70", "action Engine", "frames 60", "axis Machine Axis 1 1", "frames 60", "axis Machine Axis 1 0" })
+                host.Run(c);
+            Assert.True(GameHost.FindPath("Frankenstein/Part1").transform.localEulerAngles.z > 300f); // Part1 tilts
             host.Run("axis Machine Axis 4 1");
             host.Run("axis Machine Axis 4 0");
             Assert.Contains("= True", host.Run("show Frankenstein/Belt FrankensteinBelt.IsEnabled"));
-            var lump = Object.Instantiate(Resources.Load<GameObject>("Prefabs/VolumeDirt"), GameHost.FindPath("Frankenstein/Belt/Hopper").transform.position, Quaternion.identity);
-            lump.SetActive(true); // an excavator's dump into the hopper
-            lump.GetComponent<VirtualVolumeDirt>().DirtVolume = 0.5f;
-            lump.GetComponent<VirtualVolumeDirt>().Gold = 0.2f;
-            host.Run("frames 3");
-            Assert.Contains("= 0.45", host.Run("show Frankenstein/Belt FrankensteinBelt.DirtVolume"));
-            Assert.Contains("= 0.18", host.Run("show Frankenstein/Belt FrankensteinBelt.GoldVolume"));
-            Assert.True(lump == null);
             host.Run("frames 60");
-            Assert.True(GameObject.Find("Frankenstein").GetComponentInChildren<GoldDigger.FrankensteinBelt>().DirtVolume < 0.3f);
+            Assert.InRange(belt.DirtVolume, 0f, load - 0.2f);
+            Assert.True(belt.CurrentObjects.Count > 0);
         }
 
         [Fact] // J33: the on/off lever runs the dredge's bucket chain; the buckets in the claim's ground dig dirt; the down lever lowers it

@@ -171,6 +171,7 @@ namespace Host
             belt.Part1Transforms = new List<Transform> { Obj("P1a", fr.Part1).transform, Obj("P1b", fr.Part1).transform };
             belt.Part2Transforms = new List<Transform> { Obj("P2a", fr.Part2).transform, Obj("P2b", fr.Part2).transform };
             belt.Part1Transforms[1].localPosition = belt.Part2Transforms[1].localPosition = Vector3.up * 3f;
+            belt.CurrentPath = new List<Transform> { belt.Part1Transforms[1], belt.Part2Transforms[0], belt.Part2Transforms[1] }; // as the editor's gizmo (UpdatePath) left it in the scene
             belt.BucketFill = MIndicator(Obj("BucketFill", belt.transform));
             belt.Part1VFX = Obj("Part1VFX", belt.transform);
             belt.Part2VFX = Obj("Part2VFX", belt.transform);
