@@ -299,10 +299,10 @@ namespace Tests
             foreach (var c in new[] { "goto Koparka/Door", "action Action", "frames 70", "action Engine", "frames 60", "action Handbrake", "hold Vertical", "frames 30",
                 "axis Machine Axis 2 -1", "frames 60", "axis Machine Axis 2 0", "release Vertical" })
                 host.Run(c);
-            float low = GameObject.Find("Koparka/Swing/Boom/Stick/Bucket").transform.position.y;
+            float low = GameHost.FindPath("Koparka/Swing/Boom/Stick/Bucket").transform.position.y;
             foreach (var c in new[] { "axis Machine Axis 2 1", "frames 60", "axis Machine Axis 2 0" })
                 host.Run(c);
-            Assert.True(GameObject.Find("Koparka/Swing/Boom/Stick/Bucket").transform.position.y > low + 1f); // the boom lifts the bucket out
+            Assert.True(GameHost.FindPath("Koparka/Swing/Boom/Stick/Bucket").transform.position.y > low + 1f); // the boom lifts the bucket out
             var digging = GameObject.Find("Koparka").GetComponent<Koparka>().Digging;
             float full = digging._currShovelTotalVolume;
             Assert.True(full > 1.5f);
