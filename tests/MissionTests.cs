@@ -55,10 +55,21 @@ namespace Tests
                 "frames 5", "action Action", "frames 60");
             Assert.Contains("= 13", Stage(host));
             for (int i = 0; i < 2; i++) Run(host, "axis UpDown 1", "frames 60", "axis UpDown -1", "frames 60");
-            Run(host, "axis UpDown 0", "action ChangeMode", "frames 10", "look GoldLump(Clone)", "action Action", "wait 3", "action ExitPanning", "wait 1");
+            for (int i = 0; i < 8; i++) Run(host, "axis Horizontal 1", "frames 20", "axis Horizontal -1", "frames 20");   // shake the dirt off the gold
+            Run(host, "axis Horizontal 0", "axis UpDown 0", "action ChangeMode", "frames 10", "look GoldLump(Clone)", "action Action", "wait 3", "action ExitPanning", "wait 1");
             Assert.Contains("= 20", Stage(host));
             Assert.Contains("\"Back the pickup up to the mobile wash plant\"", host.Run("show HUD/ObjectiveText Text.text"));
             Assert.Contains("Bring the mobile wash plant", host.Run("show PDA/Messages"));
+            // drive round the pad, back up to the plant's hook, get out, hitch it at its drawbar, get in and pull it onto its place, unhitch
+            Run(host, "goto Pickup/Door", "action Action", "frames 70", "action Handbrake", "hold Vertical", "frames 90", "axis Horizontal -1", "frames 85", "axis Horizontal 0",
+                "frames 712", "axis Horizontal 1", "frames 78", "release Vertical", "axis Horizontal 0", "frames 60", "axis Vertical -1", "frames 184", "axis Vertical 0", "frames 150");
+            Assert.Contains("= 21", Stage(host));
+            Run(host, "action Action", "frames 60", "goto MobileWashplant/Drawbar", "action Action", "frames 70");
+            Assert.Contains("= 24", Stage(host));
+            Run(host, "goto Pickup/Door", "action Action", "frames 70", "hold Vertical", "frames 120", "release Vertical", "frames 150");
+            Assert.Contains("= 25", Stage(host));
+            Run(host, "action Action", "frames 60", "goto MobileWashplant/Drawbar", "action Action", "frames 10");
+            Assert.Contains("= 26", Stage(host));
         }
 
         [Fact] // a marker of a later objective stays hidden: walking there changes nothing

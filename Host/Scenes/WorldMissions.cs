@@ -96,9 +96,9 @@ namespace Host
                 At(m.TentRiverMarker, m.BucketWithGold.gameObject, new Vector3(1.5f, 0f, 0f));
                 At(m.TentMarker.transform, m.PowerGenerator, new Vector3(2f, 0f, 0f));
                 At(m.NearMobileWashplant.transform, m.MyMobileWashplant.gameObject, new Vector3(0f, 0f, -6f));
-                At(m.MobileWashplantPlace, m.MyMobileWashplant.gameObject, new Vector3(0f, 0f, -8f));
-                At(m.MobileGeneratorPlace, m.MyMobileWashplant.gameObject, new Vector3(-3f, 0f, -8f));
-                At(m.MagnetiteSeparatorPlace, m.MyMobileWashplant.gameObject, new Vector3(3f, 0f, -8f));
+                At(m.MobileWashplantPlace, m.MyMobileWashplant.gameObject, new Vector3(0f, 0f, 8f)); // ahead of its hitch: the pickup pulls it there
+                At(m.MobileGeneratorPlace, m.MyMobileWashplant.gameObject, new Vector3(-3f, 0f, 8f));
+                At(m.MagnetiteSeparatorPlace, m.MyMobileWashplant.gameObject, new Vector3(3f, 0f, 8f));
                 At(m.FuelTankPlace, m.MyLoader.gameObject, new Vector3(-5f, 0f, 0f));
                 marks.gameObject.SetActive(true); go.SetActive(true); manager.SetActive(true);
             };
