@@ -100,7 +100,7 @@ namespace Tests
             host.Run("click PayOutLoan");
             Assert.Contains("NoMoney: active", host.Run("show Loan/NoMoney"));
             Assert.Single(Finance.Instance.Credits);
-            foreach (var c in new[] { "frames 400", "click Bank/Body/Back", "frames 40", "click ExchangeButton", "frames 40", "click SellPage", "click Sell/SellContent/UI_MACHINE_EXCAVATOR", "click SellItem",
+            foreach (var c in new[] { "frames 400", "click Bank/Body/Back", "frames 40", "click ExchangeButton", "frames 40", "click SellPage", "click Sell/SellContent/Excavator", "click SellItem",
                 "click Exchange/Body/Back", "frames 40", "click BankButton", "frames 40", "click LoanTab" })
                 host.Run(c); // the excavator sold back
             host.Run("click PayOutLoan");
@@ -160,7 +160,7 @@ namespace Tests
             host.Run("click WorkerPage");
             host.Run("click Worker/AreasContent/ALLOTMENT I");
             Assert.Contains("= \"ALLOTMENT I\"", host.Run("show Worker/WorkerCurrentClaim Text.text"));
-            host.Run("click Worker/ObjectsContent/UI_MACHINE_PICKUP"); // the claim's pickup
+            host.Run("click Worker/ObjectsContent/Pickup"); // the claim's pickup
             Assert.Contains("= \"Pickup\"", host.Run("show Worker/WorkerCurrentObject Text.text"));
             host.Run("click WorkerEdit/Body/Back");
             host.Run("frames 40");
@@ -252,7 +252,7 @@ namespace Tests
             host.Run("click BuyItem");
             Assert.Equal(2000f, Cash); // no place left at the spawning point
             host.Run("click SellPage");
-            host.Run("click Sell/SellContent/UI_MACHINE_EXCAVATOR");
+            host.Run("click Sell/SellContent/Excavator");
             host.Run("click SellItem");
             host.Run("frames 2");
             Assert.Equal(10000f, Cash);
