@@ -315,12 +315,18 @@ namespace Host
             trailer.AddComponent<SimpleTrailerController>();
             Sellable(trailer, "UI_MACHINE_TRAILER", 1500);
             trailer.AddComponent<Trailer>().Anchor = new Vector3(0f, 1.39f, 2.6f); // the drawbar's tip, at the pickup's hitch height (Trailer pulls it to 1.39 m over the pickup's origin)
+            MHitch(trailer, 2.6f);
+        }
+
+        // A trailer's hook (its trigger meets the pickup's hook) at z, and the Usable drawbar beside it that hitches and unhitches.
+        static void MHitch(GameObject trailer, float z)
+        {
             var hook = Obj("Hook", trailer.transform);
-            hook.transform.localPosition = new Vector3(0f, -0.2f, 2.6f);
+            hook.transform.localPosition = new Vector3(0f, -0.2f, z);
             MTrigger(hook, 0.6f).AddComponent<TrailerHook>().OnCanConnect = Obj("OnCanConnect", hook.transform);
             var drawbar = Obj("Drawbar", trailer.transform);
             drawbar.layer = LayerMask.NameToLayer("Usable");
-            drawbar.transform.localPosition = new Vector3(0.8f, -0.6f, 2f);
+            drawbar.transform.localPosition = new Vector3(0.8f, -0.6f, z - 0.6f);
             MTall(drawbar, 0.4f, 0.4f);
             var connect = drawbar.AddComponent<UseAction>();
             connect.UseFunctionName = "ConnectToPickup";

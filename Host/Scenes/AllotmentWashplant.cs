@@ -24,16 +24,7 @@ namespace Host
             Sellable(go, "UI_MACHINE_MOBILE_WASHPLANT", 12000);
             go.AddComponent<Trailer>().Anchor = new Vector3(0f, 1.39f, 4f); // the drawbar's tip, at the pickup's hitch height (as the trailer's)
             foreach (var x in new[] { -1f, 1f }) Obj("Wheel", go.transform).AddComponent<VPWheelCollider>().transform.localPosition = new Vector3(x, -0.2f, -1f);
-            var hook = Obj("Hook", go.transform);
-            hook.transform.localPosition = new Vector3(0f, -0.2f, 4f);
-            MTrigger(hook, 0.6f).AddComponent<TrailerHook>().OnCanConnect = Obj("OnCanConnect", hook.transform);
-            var drawbar = Obj("Drawbar", go.transform);
-            drawbar.layer = LayerMask.NameToLayer("Usable");
-            drawbar.transform.localPosition = new Vector3(0.8f, -0.6f, 3.4f);
-            MTall(drawbar, 0.4f, 0.4f);
-            var connect = drawbar.AddComponent<UseAction>();
-            connect.UseFunctionName = "ConnectToPickup";
-            connect.GameObjectReference = go;
+            MHitch(go, 4f);
             var power = Supply(go, generator, pump);
             var plant = go.AddComponent<MobileWashplant>();
             plant._PowerConsumer = power; plant._WaterConsumer = go.GetComponent<WaterConsumer>();
