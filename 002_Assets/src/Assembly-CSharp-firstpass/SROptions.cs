@@ -1359,6 +1359,23 @@ public class SROptions
 		}
 	}
 
+	[CategoryAttribute("Mission")]
+	public int CurrentObjective
+	{
+		get
+		{
+			return this._currentObjective;
+		}
+		set
+		{
+			this._currentObjective = value;
+			if (this.m_OnObjectiveStageChange != null)
+			{
+				this.m_OnObjectiveStageChange(value);
+			}
+		}
+	}
+
 	[SROptions.NumberRangeAttribute(0.0, 10000.0)]
 	[SROptions.IncrementAttribute(0.1)]
 	[CategoryAttribute("Time")]
