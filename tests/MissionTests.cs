@@ -70,6 +70,12 @@ namespace Tests
             Assert.Contains("= 25", Stage(host));
             Run(host, "action Action", "frames 60", "goto MobileWashplant/Drawbar", "action Action", "frames 10");
             Assert.Contains("= 26", Stage(host));
+            // in and out of the pickup, to the tent, pick up the generator, carry it to the pickup and drop it on the bed
+            Run(host, "goto Pickup/Door", "action Action", "frames 70", "action Action", "frames 60", "goto TentMarker", "wait 1",
+                "goto MobileGenerator", "look MobileGenerator", "frames 5", "action Action", "frames 30");
+            Assert.Contains("\"Put the generator on the pickup's bed\"", host.Run("show HUD/ObjectiveText Text.text"));
+            Run(host, "look Pickup/TransportBed", "axis Vertical 1", "wait 14.6", "axis Vertical 0", "look Pickup/TransportBed", "frames 10", "action Action", "frames 120");
+            Assert.Contains("= 31", Stage(host));
         }
 
         [Fact] // a marker of a later objective stays hidden: walking there changes nothing

@@ -20,7 +20,7 @@ namespace Host
                 var streamer = area.AddComponent<AreaStreamer>();
                 streamer.sceneName = scene;
                 var gameplay = GameObject.Find(scene + " Gameplay"); // the area's gameplay objects (WorldEconomy's depots)
-                if (gameplay != null) { gameplay.transform.SetParent(area.transform, true); streamer.GameplayObjects = gameplay.transform; }
+                if (gameplay != null) streamer.GameplayObjects = gameplay.transform;
                 Obj("Probe", area.transform).AddComponent<BakeReflectionProbes>();
             }
             areas.SetActive(true);

@@ -110,6 +110,11 @@ namespace GoldDigger
 			{
 				ObjectsOnBedD.Clear();
 			}
+			if (TrackedObject != _lastTrackedObject)
+			{
+				_lastTrackedObject = TrackedObject;
+				_sendOnce = true;
+			}
 			if (Singleton<Player>.Instance.GetControlledMachine() == null && ObjectsFreezed && timeUnFreeze > 10f)
 			{
 				Unfreeze();
@@ -139,6 +144,11 @@ namespace GoldDigger
 			if ((bool)componentInParent && (bool)component && !ObjectsOnBedD.ContainsKey(componentInParent))
 			{
 				ObjectsOnBedD.Add(componentInParent, 0);
+			}
+			if (_sendOnce && (bool)TrackedObject && col.gameObject.layer == layerpickable && col.transform.IsChildOf(TrackedObject.transform))
+			{
+				_sendOnce = false;
+				Singleton<MissionManager>.Instance.OnGameplayEvent(GameplayEvent.PutOnPickup, base.gameObject, TrackedObject);
 			}
 		}
 
