@@ -27,6 +27,8 @@ namespace Host
             MHitch(go, 4f);
             var power = Supply(go, generator, pump);
             var plant = go.AddComponent<MobileWashplant>();
+            RopeSocket(go, new Vector3(-1.5f, -0.3f, 2f), Holder.HolderType.RopePowerFat).name = "BigFemaleSocket"; // a generator's cable plugs in here
+            go.AddComponent<PowerType>().MyPowerType = RopeConnectable.RopeConnectedTo.MobileWashplant;
             plant._PowerConsumer = power; plant._WaterConsumer = go.GetComponent<WaterConsumer>();
             var dirt = Obj("DirtPlane", go.transform);
             dirt.AddComponent<MeshRenderer>();
