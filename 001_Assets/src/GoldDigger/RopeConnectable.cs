@@ -103,6 +103,11 @@ namespace GoldDigger
                 {
                     _IsInWater = false;
                 }
+                else if (this._sendOnce)
+                {
+                    this._sendOnce = false;
+                    Singleton<MissionManager>.Instance.OnGameplayEvent(GameplayEvent.RopeInWater, base.gameObject);
+                }
             }
         }
 
