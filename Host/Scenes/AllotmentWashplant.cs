@@ -1,5 +1,5 @@
 // Builder of ALLOTMENT I's wash plants (helper "washplant"), in x -45..-30, z 15..35: its own generator and pump (cable and hose laid),
-// the trailer-mounted mobile plant unhooked on its pad (fill hopper, On/Off button, bucket), and a plant put together from parts.
+// the trailer-mounted mobile plant unhooked on its pad (fill hopper, On/Off button, bucket beside its empty place), and a plant put together from parts.
 using FMODUnity;
 using GoldDigger;
 using ParticlePlayground;
@@ -26,6 +26,7 @@ namespace Host
             foreach (var x in new[] { -1f, 1f }) Obj("Wheel", go.transform).AddComponent<VPWheelCollider>().transform.localPosition = new Vector3(x, -0.2f, -1f);
             MHitch(go, 4f);
             var power = Supply(go, generator, pump);
+            Obj("Marker", HolderPart<Holder>("Bucket_1", go.transform, Holder.HolderType.Bucket, new Vector3(-2.5f, -0.2f, -2f)).transform); // the place of the bucket it fills, empty
             var plant = go.AddComponent<MobileWashplant>();
             plant._PowerConsumer = power; plant._WaterConsumer = go.GetComponent<WaterConsumer>();
             var dirt = Obj("DirtPlane", go.transform);

@@ -145,6 +145,11 @@ namespace GoldDigger
             {
                 holder.OnAttach += CheckIsPickable;
                 holder.OnDetach += CheckIsPickable;
+                if (holder.Type == Holder.HolderType.Bucket)
+                {
+                    holder.OnAttach += () => Singleton<MissionManager>.Instance.OnGameplayEvent(GameplayEvent.BuckedConnectedToWashplant);
+                    holder.OnDetach += () => Singleton<MissionManager>.Instance.OnGameplayEvent(GameplayEvent.BuckedDisconnectedFromWashplant);
+                }
             }
             foreach (var holder in _MyRopeHolders)
             {
