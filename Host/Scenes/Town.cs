@@ -131,7 +131,7 @@ namespace Host
             craft.SubmitButton.GetComponent<Button>().onClick.AddListener(craft.Submit);
             var bar = craft.GoldBarPrefab = Engine.CreatePrefab("GoldBar");
             bar.layer = LayerMask.NameToLayer("Pickable");
-            bar.AddComponent<MeshRenderer>(); bar.AddComponent<Rigidbody>(); bar.AddComponent<BoxCollider>();
+            bar.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Standard")); bar.AddComponent<Rigidbody>(); bar.AddComponent<BoxCollider>(); // GoldBar stamps its weight on the material
             bar.AddComponent<GoldBar>();
             Tab<BlacksmithInfoGUI>(smith, "Info");
             EcoButton("Back", smith.transform.GetChild(0), smith.Back);

@@ -129,6 +129,7 @@ namespace GoldDigger
             AmountOfGold = 0f;
             
             RefreshText();
+            Singleton<MissionManager>.Instance.OnGameplayEvent(GameplayEvent.KnockBlacksmith);
         }
 
         /// <summary>
@@ -152,6 +153,7 @@ namespace GoldDigger
                 Singleton<GravityGun>.Instance.PickObject(goldBarObject);
 
                 SubmitButton.SetDisabled();
+                Singleton<MissionManager>.Instance.OnGameplayEvent(GameplayEvent.Blacksmith);
             }
             else
             {
