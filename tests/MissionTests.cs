@@ -83,6 +83,50 @@ namespace Tests
             Assert.Contains("= 2", host.Run("show PDA PDAManager.DiaryMessages.Count"));
         }
 
+        // J48: the debug panel's stage jump (SROptions.CurrentObjective) brings the demo to the objective under test
+        static void Jump(GameHost host, int stage)
+        {
+            Run(host, "option CurrentObjective " + stage, "frames 5");
+            Assert.Contains("= " + stage, Stage(host));
+        }
+
+        [Fact] // J44 stage 60 "Put the end of the hose in the water": a hose laid from the pump, its end dropped into the creek (RopeInWater)
+        public void HoseEndDroppedInTheWaterPassesItsObjective()
+        {
+            var host = World();
+            Jump(host, 60);
+            Run(host, "goto WaterHose/Drum", "action Action", "goto RopePump/RopeSocket", "action Action", "frames 60",
+                "look RopePumpHoseIn", "axis Vertical 1", "frames 110", "axis Vertical 0", "action Action", "frames 60");
+            Assert.Contains("= 61", Stage(host));
+        }
+
+        [Fact] // J44 stages 42 "Put the bucket under the wash plant" and 92 "Take the full bucket from the wash plant": the bucket into and out of
+        // the mobile wash plant's bucket place (BuckedConnectedToWashplant, BuckedDisconnectedFromWashplant)
+        public void BucketPutUnderAndTakenFromTheWashPlantPassesItsObjectives()
+        {
+            var host = World();
+            Jump(host, 42);
+            Run(host, "goto MobileWashplantBucket", "action Action", "frames 30", "goto MobileWashplant/Bucket_1", "action Action", "frames 30");
+            Assert.Contains("= 44", Stage(host));   // 43 is a message only
+            Jump(host, 92);
+            Run(host, "goto MobileWashplantBucket", "action Action", "frames 30");
+            Assert.Contains("= 93", Stage(host));
+        }
+
+        [Fact] // J44 stages 150 "Knock at the blacksmith's door" and 151 "Sell your gold to the blacksmith": the smith's window opened (it
+        // pauses the game: the next objective shows once it is closed), then a deal (KnockBlacksmith, Blacksmith); the ore from the debug panel
+        public void KnockingAtTheSmithAndSellingHimGoldPassItsObjectives()
+        {
+            var host = World();
+            Run(host, "goto Town", "frames 120");
+            Jump(host, 150);
+            Run(host, "option Gold 100", "goto Blacksmith", "action Action", "frames 30", "click Smith/Body/Back", "frames 30");
+            Assert.Contains("= 151", Stage(host));
+            Run(host, "action Action", "frames 30", "hover Craft/MoreButton", "hold LeftMouseButton", "frames 30", "release LeftMouseButton",
+                "click Craft/SubmitButton", "frames 30");
+            Assert.Contains("= 152", Stage(host));
+        }
+
         [Fact] // J45: Steam is not running: the achievement of a deadly fall stores nothing
         public void DeathStoresNoAchievementWithoutSteam()
         {
