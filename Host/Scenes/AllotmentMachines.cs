@@ -333,6 +333,13 @@ namespace Host
             connect.GameObjectReference = trailer;
         }
 
+        // Each kind of machine that the shops and claims hold: object (prefab) name, sale name, price (its sale card; the laptop's machine list holds each).
+        static readonly (string Name, string Item, int Price)[] MachineKinds = {
+            ("ShopPickup", "UI_MACHINE_PICKUP", 5000), ("Pickup", "UI_MACHINE_PICKUP", 5000), ("Koparka", "UI_MACHINE_KOPARKA", 8000), ("Loader", "UI_MACHINE_LOADER", 10000),
+            ("Dozer", "UI_MACHINE_DOZER", 20000), ("BladeDozer", "UI_MACHINE_BLADEDOZER", 15000), ("DumpTruck", "UI_MACHINE_DUMPTRUCK", 12000), ("Frankenstein", "UI_MACHINE_FRANKENSTEIN", 6000),
+            ("Trailer", "UI_MACHINE_TRAILER", 1500), ("MobileWashplant", "UI_MACHINE_MOBILE_WASHPLANT", 12000), ("MagnetiteTrailer", "UI_MACHINE_MAGNETITE_TRAILER", 3000),
+            ("UI_MACHINE_DREDGE", "UI_MACHINE_DREDGE", 20000), ("UI_MACHINE_EXCAVATOR", "UI_MACHINE_EXCAVATOR", 8000) };
+
         // The sale card of a claim's machine: name, category and price (the laptop and the counter pay its price).
         static SellableObject Sellable(GameObject go, string item, int price)
         {
@@ -352,8 +359,8 @@ namespace Host
             box.size = new Vector3(2f, 1f, 4f);
             root.AddComponent<VPVehicleController>();
             root.AddComponent<GoldDiggerS.SaveMe>().SaveID = name; // AreaObjectParentManage moves what has a SaveMe
-            Sellable(root, "UI_MACHINE_" + name.ToUpperInvariant(), new System.Collections.Generic.Dictionary<string, int> { { "Pickup", 5000 }, { "Koparka", 8000 }, { "Dozer", 20000 },
-                { "BladeDozer", 15000 }, { "Frankenstein", 6000 }, { "DumpTruck", 12000 }, { "Loader", 10000 } }[name]);
+            var kind = System.Array.Find(MachineKinds, k => k.Name == name);
+            Sellable(root, kind.Item, kind.Price);
             var m = root.AddComponent<T>();
             m.MyRigidbody = body;
             m.MyBoundsBox = box;

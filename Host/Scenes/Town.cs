@@ -152,7 +152,7 @@ namespace Host
             buy.Cash = register; buy.PreBuyGUI = preBuy; preBuy.BuyItem = buy;
             buy.Plus.onClick.AddListener(buy.IncreaseCount);
             buy.Buy.onClick.AddListener(buy.Submit);
-            var shovel = Item("UI_SHOP_SHOVEL", ItemDescriptor.EItemCategory.TOOLS, 40, false);
+            var shovel = LaptopGlobalManager.Instance.Tools[0].PartPrefab.GetComponent<SellableObject>().MyDescriptor; // the shovel the laptop buys back
             var forSale = Engine.CreatePrefab("ShovelForSale").AddComponent<SellableObject>();
             forSale.MyDescriptor = shovel;
             forSale.MyBounds = new Bounds(Vector3.zero, Vector3.one * 0.5f);
@@ -194,9 +194,8 @@ namespace Host
             EcoButton("Back", buyCar.transform.GetChild(0), buyCar.Back);
             buyCar.CashCar = carRegister; buyCar.MyDepot = machineStore; buyCar.PreBuyGUI = preBuyCar; preBuyCar.BuyItem = buyCar;
             var pickupForSale = LaptopGlobalManager.Instance.Machines[0].PartPrefab.GetComponent<SellableObject>();
-            var dredge = Item("UI_MACHINE_DREDGE", ItemDescriptor.EItemCategory.MACHINE, 20000, true);
-            var dredgeForSale = dredge.ItemPrefab.AddComponent<SellableObject>();
-            dredgeForSale.MyDescriptor = dredge; dredgeForSale.AvailableSeason = 2;
+            var dredgeForSale = LaptopGlobalManager.Instance.Machines.Find(m => m.PartPrefab.name == "UI_MACHINE_DREDGE").PartPrefab.GetComponent<SellableObject>();
+            dredgeForSale.AvailableSeason = 2;
             foreach (var (name, sellable, x) in new[] { ("ShowroomPickup", pickupForSale, 25f), ("ShowroomDredge", dredgeForSale, 35f) })
             {
                 var show = Usable(name, new Vector3(x, 1f, 25f));

@@ -11,8 +11,8 @@ namespace Host
         {
             var areas = Obj("AreaStreamers");
             areas.SetActive(false);
-            // Load boxes: the start claim around the spawn, the town 600 m north.
-            foreach (var (scene, z) in new[] { ("ALLOTMENT I", 0f), ("Town", 600f) })
+            // Load boxes: the start claim around the spawn, the town 600 m north, the claim ALLOTMENT II 600 m south.
+            foreach (var (scene, z) in new[] { ("ALLOTMENT I", 0f), ("Town", 600f), ("ALLOTMENT II", -600f) })
             {
                 var area = Obj(scene, areas.transform);
                 area.transform.position = new Vector3(0f, 0f, z);

@@ -18,7 +18,7 @@ namespace Host
             var laptopData = eco.AddComponent<LaptopGlobalManager>();
             var claims = Obj("Claims");
             claims.SetActive(false); // placeholders of claims whose areas are not loaded: their ownership flags only
-            laptopData.LotList.Add(Lot(claims.transform, "ALLOTMENT II", 5000, 1000));
+            laptopData.LotList.Add(Lot(ClaimGameplay("ALLOTMENT II", new Vector3(0f, 0f, -600f)), "ALLOTMENT II", 5000, 1000)); // its area 600 m south, with a machine depot
             laptopData.LotList.Add(Lot(claims.transform, "ALLOTMENT III", 50000, 2000));
             var depot = Obj("TownDepot");
             depot.transform.position = new Vector3(20f, 0f, 600f); // in the town
@@ -38,21 +38,18 @@ namespace Host
             part.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
             part.AddComponent<SellableObject>();
             laptopData.RepairableParts.Add(new BuyablePart { PartName = "AirFilter", Price = 200, PartPrefab = part });
-            var pickaxe = Engine.CreatePrefab("Pickaxe"); // a tool the laptop buys back
-            pickaxe.layer = LayerMask.NameToLayer("Pickable");
-            pickaxe.AddComponent<Rigidbody>();
-            pickaxe.AddComponent<BoxCollider>().size = Vector3.one * 0.5f;
-            var pickSell = pickaxe.AddComponent<SellableObject>();
-            pickSell.OrginalPrefabName = "Pickaxe";
-            pickSell.MyDescriptor = new ItemDescriptor { ItemPrefab = pickaxe, ItemName = "Pickaxe", ItemDescription = "Pickaxe", price = 60, ItemCategory = ItemDescriptor.EItemCategory.TOOLS };
-            laptopData.Tools.Add(new BuyablePart { PartName = "Pickaxe", Price = 60, PartPrefab = pickaxe });
-            var machine = Engine.CreatePrefab("ShopPickup"); // a machine of the town's machine shop
-            machine.AddComponent<Rigidbody>();
-            machine.AddComponent<BoxCollider>().size = new Vector3(2f, 1.5f, 4f);
-            var machineSell = machine.AddComponent<SellableObject>();
-            machineSell.OrginalPrefabName = "ShopPickup";
-            machineSell.MyDescriptor = new ItemDescriptor { ItemPrefab = machine, ItemName = "UI_MACHINE_PICKUP", ItemDescription = "UI_MACHINE_PICKUP", price = 5000, ItemCategory = ItemDescriptor.EItemCategory.MACHINE };
-            laptopData.Machines.Add(new BuyablePart { PartName = "UI_MACHINE_PICKUP", Price = 5000, PartPrefab = machine });
+            var shovel = Item("UI_SHOP_SHOVEL", ItemDescriptor.EItemCategory.TOOLS, 40, false); // the town shop's tool, bought back on the laptop
+            laptopData.Tools.Add(new BuyablePart { PartName = "UI_SHOP_SHOVEL", Price = 40, PartPrefab = shovel.ItemPrefab });
+            foreach (var (name, item, price) in MachineKinds) // each kind of machine of the shops and claims, under its sale card's name and price
+            {
+                var machine = Engine.CreatePrefab(name);
+                machine.AddComponent<Rigidbody>();
+                machine.AddComponent<BoxCollider>().size = new Vector3(2f, 1.5f, 4f);
+                var machineSell = machine.AddComponent<SellableObject>();
+                machineSell.OrginalPrefabName = name;
+                machineSell.MyDescriptor = new ItemDescriptor { ItemPrefab = machine, ItemName = item, ItemDescription = item, price = price, ItemCategory = ItemDescriptor.EItemCategory.MACHINE };
+                laptopData.Machines.Add(new BuyablePart { PartName = item, Price = price, PartPrefab = machine });
+            }
             // The town's gameplay objects (shown by the Town streamer while the town is loaded): the machine store's depot.
             var townGameplay = Obj("Town Gameplay");
             machineStore = Obj("MachineStore", townGameplay.transform).AddComponent<Depot>();
@@ -64,18 +61,7 @@ namespace Host
             machineStore.DepotPlaces.Add(storePlace.AddComponent<DepotPlace>());
             machineStore.DepotPlaces[0].Type = DepotPlace.DepotType.AllMachines;
             // The start claim's gameplay objects: its machine depot and its ownership flag (a placeholder terrain, never woken).
-            var claimGameplay = Obj("ALLOTMENT I Gameplay");
-            var claimDepot = Obj("ClaimDepot", claimGameplay.transform).AddComponent<Depot>();
-            claimDepot.DepotName = "ALLOTMENT I";
-            claimDepot.transform.position = new Vector3(-60f, 0f, 60f);
-            var claimPlace = Obj("MachinePlace", claimDepot.transform);
-            claimPlace.transform.localPosition = Vector3.up;
-            claimPlace.AddComponent<BoxCollider>().size = new Vector3(6f, 3f, 8f);
-            claimDepot.DepotPlaces.Add(claimPlace.AddComponent<DepotPlace>());
-            claimDepot.DepotPlaces[0].Type = DepotPlace.DepotType.AllMachines;
-            var claimFlags = Obj("ClaimFlags", claimGameplay.transform);
-            claimFlags.SetActive(false);
-            var startClaim = Obj("ALLOTMENT I", claimFlags.transform);
+            var startClaim = Obj("ALLOTMENT I", ClaimGameplay("ALLOTMENT I", new Vector3(-60f, 0f, 60f)));
             startClaim.AddComponent<GoldTerrainDigger>().IsOwner = true;
             // The start claim, rented: its flag and, once its area is loaded, the terrain dug there.
             var startLot = Lot(null, "ALLOTMENT I", 2000, 500, startClaim);
@@ -106,6 +92,23 @@ namespace Host
         }
 
         static Depot machineStore;
+
+        // A claim area's gameplay objects: its machine depot at the place given and its ownership flags (placeholder terrains, never woken).
+        static Transform ClaimGameplay(string name, Vector3 depotAt)
+        {
+            var claimGameplay = Obj(name + " Gameplay");
+            var claimDepot = Obj("ClaimDepot", claimGameplay.transform).AddComponent<Depot>();
+            claimDepot.DepotName = name;
+            claimDepot.transform.position = depotAt;
+            var claimPlace = Obj("MachinePlace", claimDepot.transform);
+            claimPlace.transform.localPosition = Vector3.up;
+            claimPlace.AddComponent<BoxCollider>().size = new Vector3(6f, 3f, 8f);
+            claimDepot.DepotPlaces.Add(claimPlace.AddComponent<DepotPlace>());
+            claimDepot.DepotPlaces[0].Type = DepotPlace.DepotType.AllMachines;
+            var claimFlags = Obj("ClaimFlags", claimGameplay.transform);
+            claimFlags.SetActive(false);
+            return claimFlags.transform;
+        }
 
         static LotDescriptor Lot(Transform parent, string name, int price, int rent, GameObject terrain = null)
         {

@@ -203,6 +203,8 @@ namespace GoldDigger
         public override void Show()
         {
             base.Show();
+            Singleton<LaptopGlobalManager>.Instance.FindDepots();
+            Singleton<LaptopGlobalManager>.Instance.AssingItemsToClaims();
             Left.SecondList = Right;
             Right.SecondList = Left;
             Left.SetupList(0);
