@@ -10,24 +10,14 @@ namespace Tests
 {
     public class EconomyTests
     {
-        // The world with Town loaded beside it; managers other areas own are added when their builders lack them.
+        // The world as Host starts it (welcome window accepted, DigTube page left), the player walked to Town.
         static GameHost Town()
         {
             var host = new GameHost(TestData.NewFolder());
             host.Start("Build_Stream_Main");
-            Ensure<InputManager>(); Ensure<PauseManager>(); Ensure<CursorManager>(); Ensure<MusicManager>(); Ensure<MissionManager>(); Ensure<LocaleManager>(); Ensure<LevelLoadingManager>();
-            var hud = Object.FindObjectOfType<HUD>();
-            if (hud != null && hud.GetComponent<CanvasGroup>() == null) hud.gameObject.AddComponent<CanvasGroup>();
-            InputManager.EnableMap("Walk", true, false); // as MenuPlay does on a new game
-            GameStateManager.Instance.ToggleWindows.Add((int)TogglablePanel.WindowType.DigTube); // "don't show again" ticked before
-            host.Run("goto AreaStreamers/Town");
-            host.Run("frames 120");
+            foreach (var c in new[] { "frames 120", "key Return", "frames 60", "click Back", "click Continue", "frames 30", "goto AreaStreamers/Town", "frames 120" })
+                host.Run(c);
             return host;
-        }
-
-        static void Ensure<T>() where T : Component
-        {
-            if (Object.FindObjectOfType<T>() == null) new GameObject(typeof(T).Name).AddComponent<T>();
         }
 
         static GameHost Laptop()
@@ -160,8 +150,8 @@ namespace Tests
             host.Run("click WorkerPage");
             host.Run("click Worker/AreasContent/ALLOTMENT I");
             Assert.Contains("= \"ALLOTMENT I\"", host.Run("show Worker/WorkerCurrentClaim Text.text"));
-            host.Run("click Worker/ObjectsContent/Pickup"); // the claim's pickup
-            Assert.Contains("= \"Pickup\"", host.Run("show Worker/WorkerCurrentObject Text.text"));
+            host.Run("click Worker/ObjectsContent/Tracked excavator"); // the claim's excavator
+            Assert.Contains("= \"Tracked excavator\"", host.Run("show Worker/WorkerCurrentObject Text.text"));
             host.Run("click WorkerEdit/Body/Back");
             host.Run("frames 40");
             GameStateManager.Instance.Cash = 0f; // unpaid, the worker leaves
@@ -381,35 +371,39 @@ namespace Tests
             Assert.Equal(2000f + liters, station.CurrentCapacity, 0);
         }
 
+        // A shovel of the town shop carried from the register's spawn place into the sell zone.
+        static void ShovelIntoSellZone(GameHost host)
+        {
+            foreach (var c in new[] { "goto UI_SHOP_SHOVEL(Clone)", "frames 40", "look UI_SHOP_SHOVEL(Clone)", "action Action", "frames 30", "look SellZone", "frames 30",
+                "axis Vertical 1", "frames 140", "axis Vertical 0", "frames 30", "action Action", "frames 60" })
+                host.Run(c);
+        }
+
         [Fact]
         public void ToolsInTheSellZoneAreSoldOnTheLaptopAndAtTheCounter()
         {
             var host = Town();
-            var prefab = LaptopGlobalManager.Instance.Tools[0].PartPrefab; // a pickaxe of 60 $, bought back at half
-            foreach (var x in new[] { -10.5f, -9.5f }) Object.Instantiate(prefab).transform.position = new Vector3(x, 1f, 620f);
-            host.Run("goto Laptop");
-            host.Run("action Action");
-            host.Run("frames 40");
-            host.Run("click ExchangeButton");
-            host.Run("frames 40");
-            host.Run("click SellPartsPage");
+            foreach (var c in new[] { "goto ShelfShovel", "action Action", "frames 40", "click BuyItem/Body/Plus", "click BuyItem/Body/Plus", "click BuyItem/Body/Buy", "frames 40",
+                "goto Register", "action Action", "frames 40", "click BuyButton", "wait 2", "key Return", "frames 30" })
+                host.Run(c); // two shovels of 40 $ bought in the town shop, bought back at half
+            Assert.Equal(9920f, Cash);
+            ShovelIntoSellZone(host);
+            foreach (var c in new[] { "goto Laptop", "action Action", "frames 40", "click ExchangeButton", "frames 40", "click SellPartsPage" }) host.Run(c);
             host.Run("click SellParts/ContentTransform/PartItem(Clone)/PartButton");
             host.Run("click SellParts/BuyButton");
             host.Run("frames 2");
-            Assert.Equal(10030f, Cash);
-            Assert.Single(Object.FindObjectsOfType<SellableObject>(), s => s.name == "Pickaxe(Clone)");
-            host.Run("click Exchange/Body/Back");
-            host.Run("frames 40");
-            host.Run("click Exit");
-            host.Run("frames 20");
+            Assert.Equal(9940f, Cash);
+            Assert.Single(Object.FindObjectsOfType<SellableObject>(), s => s.name == "UI_SHOP_SHOVEL(Clone)");
+            foreach (var c in new[] { "click Exchange/Body/Back", "frames 40", "click Exit", "frames 20" }) host.Run(c);
+            ShovelIntoSellZone(host);
             host.Run("goto SellDesk");
             host.Run("action Action");
             host.Run("frames 40");
-            Assert.Contains("= \"30\"", host.Run("show SellCounter/Body/TotalCost Text.text"));
+            Assert.Contains("= \"20\"", host.Run("show SellCounter/Body/TotalCost Text.text"));
             host.Run("click SellCounter/Body/SellButton");
             host.Run("frames 2");
-            Assert.Equal(10060f, Cash);
-            Assert.DoesNotContain(Object.FindObjectsOfType<SellableObject>(), s => s.name == "Pickaxe(Clone)");
+            Assert.Equal(9960f, Cash);
+            Assert.DoesNotContain(Object.FindObjectsOfType<SellableObject>(), s => s.name == "UI_SHOP_SHOVEL(Clone)");
         }
     
         [Fact]
@@ -478,52 +472,33 @@ namespace Tests
         }
 
         [Fact]
-        public void LaptopTransportsAMachineFromTheStoreToTheClaimDepot()
+        public void LaptopTransportsTheClaimsExcavatorToAnotherOwnedClaim()
         {
-            var host = Town();
-            var pickup = BuyPickup(host);
-            host.Run("goto Laptop");
-            host.Run("action Action");
-            host.Run("frames 40");
+            var host = Laptop();
+            foreach (var c in new[] { "click BankButton", "frames 40", "click ParcelsTab", "click NextButton", "click Parcels/BuyButton", "click Bank/Body/Back", "frames 40" })
+                host.Run(c); // ALLOTMENT II bought (J20)
             host.Run("click ExchangeButton");
             host.Run("frames 40");
             host.Run("click TransportPage");
             Assert.Contains("= \"ALLOTMENT I\"", host.Run("show Transport/Left/Name Text.text"));
-            host.Run("click Transport/Right/Objects/TransportRow(Clone)");
+            host.Run("click Transport/Right/Next");
+            Assert.Contains("= \"ALLOTMENT II\"", host.Run("show Transport/Right/Name Text.text"));
+            host.Run("click Transport/Left/Objects/Koparka");
             host.Run("frames 2");
-            Assert.Contains("1000.00$", host.Run("show Transport/Right/Cost Text.text"));
-            host.Run("click ToLeft");
+            Assert.Contains("1000.00$", host.Run("show Transport/Left/Cost Text.text"));
+            host.Run("click ToRight");
             Assert.Equal(4000f, Cash);
-            Assert.Equal("ALLOTMENT I Gameplay", pickup.transform.parent.name);
-            Assert.Equal(new Vector3(-60f, 1f, 60f), pickup.transform.position);
-            Assert.Contains("TransportRow(Clone)", host.Run("tree Transport/Left/Objects"));
+            Assert.Equal("ALLOTMENT II Gameplay", GameHost.FindPath("Koparka").transform.parent.name);
+            Assert.Contains("TransportRow(Clone)", host.Run("tree Transport/Right/Objects"));
         }
 
         [Fact]
         public void GoldWashedOnARentedClaimPaysItsRentAtTheEndOfTheDay()
         {
-            var host = new GameHost(TestData.NewFolder()); // the claim loaded after the world woke, as GoldTests does
-            Engine.BeginBuild();
+            var host = new GameHost(TestData.NewFolder());
             host.Start("Build_Stream_Main");
-            Object.FindObjectOfType<Player>().Tools[0] = Scenes.ShovelTool();
-            Ensure<InputManager>(); Ensure<LocaleManager>(); Ensure<MissionManager>();
-            Engine.EndBuild();
-            Engine.LoadScene("ALLOTMENT I", LoadSceneMode.Additive);
-            host.Run("frames 32"); host.Run("key Return"); host.Run("frames 60");
-            InputManager.UpdatePlayerState();
+            foreach (var c in new[] { "frames 120", "key Return", "frames 60", "click Back", "click Continue", "frames 30" }) host.Run(c);
             var claim = Object.FindObjectOfType<GoldTerrainDigger>(); // the start claim, rented from the bank (J20)
-            var sleepGui = new GameObject("ClaimSleep"); // a bed at the claim (the claim's builders have none yet)
-            sleepGui.AddComponent<CanvasGroup>();
-            var body = new GameObject("Body").transform;
-            body.SetParent(sleepGui.transform, false);
-            var sleep = sleepGui.AddComponent<SleepGUI>();
-            var button = new GameObject("SleepTillMorning");
-            button.transform.SetParent(body, false);
-            button.AddComponent<UnityEngine.UI.Image>(); button.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(sleep.Morning);
-            var bed = new GameObject("ClaimBed") { layer = LayerMask.NameToLayer("Usable") };
-            bed.transform.position = new Vector3(-8f, 1f, -12f);
-            bed.AddComponent<BoxCollider>().size = new Vector3(1f, 6f, 1f);
-            bed.AddComponent<ShopUseAction>().GameObjectReference = sleepGui;
             host.Run("action Item2"); host.Run("goto GeologicalLayer"); host.Run("hold ToolAction1"); host.Run("frames 70"); host.Run("release ToolAction1"); host.Run("frames 60");
             host.Run("goto Bucket/ShovelHolder"); host.Run("action Action"); host.Run("frames 90"); host.Run("action Item2");
             host.Run("goto MobileGenerator/OnOffSwitch"); host.Run("action Action");
@@ -531,13 +506,10 @@ namespace Tests
             host.Run("goto Bucket"); host.Run("action Action"); host.Run("goto WaveTable/BucketHolder"); host.Run("action Action"); host.Run("frames 150");
             host.Run("goto WaterPump"); host.Run("goto WaveTable/WaveTableSwitch"); host.Run("hold Action"); host.Run("release Action"); host.Run("wait 5");
             host.Run("hold Action"); host.Run("release Action"); // switched off
-            host.Run("goto ClaimBed");
-            host.Run("action Action");
             host.Run("wait 10"); // the table's last gold settles
             float collected = Finance.Instance.CollectedGold[claim], gold = GameStateManager.Instance.Gold;
             Assert.True(collected > 0f);
-            host.Run("click ClaimSleep/Body/SleepTillMorning");
-            host.Run("wait 5");
+            foreach (var c in new[] { "goto Town", "frames 120", "goto TownBed", "action Action", "frames 40", "click SleepTillMorning", "wait 5" }) host.Run(c);
             Assert.Equal(gold - collected * 0.05f, GameStateManager.Instance.Gold, 4);
             Assert.Empty(Finance.Instance.CollectedGold);
             Assert.Contains("Rent paid in gold", host.Run("show TogglablePanel/Body Text.text"));
