@@ -151,7 +151,7 @@ namespace Tests
             host.Run("click Worker/AreasContent/ALLOTMENT I");
             Assert.Contains("= \"ALLOTMENT I\"", host.Run("show Worker/WorkerCurrentClaim Text.text"));
             host.Run("click Worker/ObjectsContent/Tracked excavator"); // the claim's excavator
-            Assert.Contains("= \"Tracked excavator\"", host.Run("show Worker/WorkerCurrentObject Text.text"));
+            Assert.Contains("= \"Koparka\"", host.Run("show Worker/WorkerCurrentObject Text.text"));
             host.Run("click WorkerEdit/Body/Back");
             host.Run("frames 40");
             GameStateManager.Instance.Cash = 0f; // unpaid, the worker leaves
