@@ -147,7 +147,7 @@ namespace GoldDigger
                 holder.OnDetach += CheckIsPickable;
                 if (holder.Type == Holder.HolderType.Bucket)
                 {
-                    holder.OnAttach += () => Singleton<MissionManager>.Instance.OnGameplayEvent(GameplayEvent.BuckedConnectedToWashplant);
+                    holder.OnAttach += () => { Bucket1 = holder.ObjectInHolder.GetComponent<Bucket>(); Singleton<MissionManager>.Instance.OnGameplayEvent(GameplayEvent.BuckedConnectedToWashplant); };
                     holder.OnDetach += () => Singleton<MissionManager>.Instance.OnGameplayEvent(GameplayEvent.BuckedDisconnectedFromWashplant);
                 }
             }
