@@ -12,7 +12,7 @@ namespace Host
             Resources.Register("Prefabs/VolumeDirt", VolumeDirtPrefab());
             ClaimTerrain("Terrain_Allotment_01", new Vector3(5f, -10f, -32f), true);
             var generator = MobileGenerator(new Vector3(-6f, 0.5f, 6f));
-            RopeSocket(generator.gameObject, new Vector3(0.7f, -0.5f, 0f), Holder.HolderType.RopePowerFat); // the demo mission lays its cable to the mobile wash plant
+            RopeSocket(generator.gameObject, new Vector3(1.2f, -0.5f, 0f), Holder.HolderType.RopePowerFat); // the demo mission lays its cable to the mobile wash plant
             var sep = Separator(new Vector3(-6f, 0.5f, 10f), generator);
             sep.Bucket1 = BucketObj("SeparatorBucket1", new Vector3(-5f, 0.3f, 9f));
             sep.Bucket2 = BucketObj("SeparatorBucket2", new Vector3(-5f, 0.3f, 11f));
