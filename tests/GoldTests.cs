@@ -86,6 +86,11 @@ namespace Tests
             host.Run("goto Bucket"); host.Run("action Action"); host.Run("goto River"); host.Run("action Action"); host.Run("frames 90");
             Assert.True(Num(host.Run("show Bucket Bucket.WaterVolume")) > 14f);
             host.Run("goto MagnetiteSeparator/BucketHolder"); host.Run("action Action"); host.Run("frames 150");
+            foreach (var n in new[] { "1", "2" })   // the buckets it fills, into its places at its ends
+            {
+                host.Run("goto SeparatorBucket" + n); host.Run("action Action"); host.Run("frames 10");
+                host.Run("look MagnetiteSeparator/Magnetite_Separator/Bucket_" + n); host.Run("frames 5"); host.Run("action Action"); host.Run("frames 30");
+            }
             Assert.True(Num(host.Run("show MagnetiteSeparator MagnetiteSeparator.GoldInside")) > 0f && Num(host.Run("show MagnetiteSeparator MagnetiteSeparator.CurrentWater")) > 14f);
             host.Run("goto MobileGenerator"); host.Run("goto MagnetiteSeparator/SeparatorSwitch"); host.Run("hold Action"); host.Run("release Action"); host.Run("frames 60");
             Assert.Contains("True", host.Run("show MagnetiteSeparator MagnetiteSeparator.SwitchEnabled"));

@@ -13,9 +13,15 @@ namespace Host
             ClaimTerrain("Terrain_Allotment_01", new Vector3(5f, -10f, -32f), true);
             var generator = MobileGenerator(new Vector3(-6f, 0.5f, 6f));
             RopeSocket(generator.gameObject, new Vector3(1.2f, -0.5f, 0f), Holder.HolderType.RopePowerFat); // the demo mission lays its cable to the mobile wash plant
+            RopeSocket(generator.gameObject, new Vector3(0f, -0.5f, 1.2f), Holder.HolderType.RopePowerThin).name = "SmallFemaleSocket"; // and its thin cable to the separator
             var sep = Separator(new Vector3(-6f, 0.5f, 10f), generator);
-            sep.Bucket1 = BucketObj("SeparatorBucket1", new Vector3(-5f, 0.3f, 9f));
-            sep.Bucket2 = BucketObj("SeparatorBucket2", new Vector3(-5f, 0.3f, 11f));
+            RopeSocket(sep.gameObject, new Vector3(-0.9f, -0.5f, -0.7f), Holder.HolderType.RopePowerThin).name = "SmallFemaleSocket";
+            RopeSocket(sep.gameObject, new Vector3(-0.9f, -0.5f, 0.7f), Holder.HolderType.WaterRopeThin).name = "WaterSmallSocket";
+            var places = Obj("Magnetite_Separator", sep.transform).transform; // the buckets it fills stand in its places, at its side
+            HolderPart<BlockHolder>("Bucket_1", places, Holder.HolderType.Bucket, new Vector3(1.3f, -0.2f, -0.6f));
+            HolderPart<BlockHolder>("Bucket_2", places, Holder.HolderType.Bucket, new Vector3(1.3f, -0.2f, 0.6f));
+            BucketObj("SeparatorBucket1", new Vector3(-2.2f, 0.3f, 9.4f));
+            BucketObj("SeparatorBucket2", new Vector3(-2.2f, 0.3f, 10.6f));
             BucketObj("Bucket", new Vector3(-8.5f, 1.1f, 10f));
             var river = Box("River", new Vector3(-8.5f, 1.1f, 8.2f), new Vector3(1f, 4f, 1f), "Default");
             river.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Standard"));
@@ -23,6 +29,10 @@ namespace Host
             river.AddComponent<BucketRiverHolder>().Type = Holder.HolderType.Bucket;
             Box("BucketStand", new Vector3(-8.5f, 0.4f, 10f), new Vector3(0.8f, 0.8f, 0.8f), "Default"); // at arm's reach of `goto`
             var pump = WaterPump(new Vector3(-12f, 0.5f, 6f));
+            var inlet = RopeSocket(pump.gameObject, new Vector3(0.9f, -0.5f, 0f), Holder.HolderType.WaterRopeFat); // the big hose's inlet
+            inlet.name = "WaterBigSocketIn"; inlet.In = true;
+            RopeSocket(pump.gameObject, new Vector3(-0.9f, -0.5f, 0f), Holder.HolderType.WaterRopeThin).name = "WaterSmallSocket"; // outlets: the wash plant's hose,
+            RopeSocket(pump.gameObject, new Vector3(-0.9f, -0.5f, 1.2f), Holder.HolderType.WaterRopeThin).name = "WaterSmallSocket2"; // the separator's
             WaveTableObj(new Vector3(-10.5f, 0.5f, 10f), generator, pump);
             MagnetiteTrailerObj(new Vector3(-8.5f, 0.6f, 12.5f));
             var plant = Obj("BigWashplant").AddComponent<BigWashplant>();
@@ -160,7 +170,9 @@ namespace Host
             pump.WaterIndicator = MIndicator(Obj("WaterIndicator", go.transform)); pump.FuelIndicator = MIndicator(Obj("FuelIndicator", go.transform));
             pump._ropeWaterIn = hose.AddComponent<RopeConnectable>();
             for (int i = 0; i < 2; i++) pump.ShifterList.Add(new ToggleShifter());
-            UsePart("PumpSwitch", go.transform, go, "EnabledSwitch", "EnabledSwitchRelase").transform.localPosition = new Vector3(0f, 0.6f, -0.6f);
+            go.transform.rotation = Quaternion.Euler(-90f, 0f, 0f); // the pump model's forward points up (WaterStationController.CheckCanOperate)
+            var sw = UsePart("PumpSwitch", go.transform, go, "EnabledSwitch", "EnabledSwitchRelase").transform;
+            sw.rotation = Quaternion.identity; sw.position = pos + new Vector3(0f, 0.1f, -0.6f);
             return pump;
         }
 
@@ -219,6 +231,8 @@ namespace Host
             go.AddComponent<Rigidbody>().isKinematic = true;
             var box = go.AddComponent<BoxCollider>();
             box.isTrigger = true; box.center = Vector3.up; box.size = new Vector3(0.5f, 2.6f, 0.5f); // reaches the eye line `goto` leaves
+            var bottom = go.AddComponent<BoxCollider>(); // it lies on what it is dropped on
+            bottom.center = new Vector3(0f, 0.3f, 0f); bottom.size = new Vector3(0.5f, 0.6f, 0.5f);
             var b = go.AddComponent<Bucket>();
             b.Type = Holder.HolderType.Bucket;
             b.WaterPoints = new System.Collections.Generic.List<Transform>(); b.MossAnimPoints = new System.Collections.Generic.List<Transform>();

@@ -20,9 +20,6 @@ namespace Host
             CableDrum("PowerCable", new Vector3(-28.3f, 0f, -16f), Holder.HolderType.RopePowerThin);
             var pump = WaterPump(new Vector3(-24f, 0.5f, -16f)); // its suction hose lies in its creek
             pump.name = "RopePump"; pump._ropeWaterIn.name = "RopePumpHoseIn";
-            pump.transform.rotation = Quaternion.Euler(-90f, 0f, 0f); // the pump model's forward points up (WaterStationController.CheckCanOperate)
-            var sw = pump.transform.Find("PumpSwitch");
-            sw.rotation = Quaternion.identity; sw.position = pump.transform.position + new Vector3(0f, 0.1f, -0.6f);
             RopeSocket(pump.gameObject, new Vector3(0.7f, -0.5f, 0f), Holder.HolderType.WaterRopeThin);
             var sep = Separator(new Vector3(-24f, 0.5f, -4f), gen);
             sep.name = "RopeSeparator";
@@ -39,9 +36,9 @@ namespace Host
             return socket;
         }
 
-        // A rope on its drum (RopeType2): the drum put into a socket plugs the start end; the player carries the other end and the
+        // A rope on its drum (RopeType2, or `kind`): the drum put into a socket plugs the start end; the player carries the other end and the
         // spawner lays the rope behind him (drop cubes); the end put into another socket ends the rope.
-        static RopeType2 CableDrum(string name, Vector3 pos, Holder.HolderType type)
+        static RopeType2 CableDrum(string name, Vector3 pos, Holder.HolderType type, System.Type kind = null)
         {
             var go = Obj(name);
             go.transform.position = pos;
@@ -59,14 +56,14 @@ namespace Host
             var spawner = go.AddComponent<PlayerRopeSpawner>();
             spawner.RopePointsParent = Obj("RopePoints", go.transform);
             spawner.Rope = Obj("Rope", go.transform).AddComponent<RopeLine>();
-            spawner.BoxPrefab = cube;
+            spawner.BoxPrefab = cube; spawner.MaxObjects = 40; // drop cubes about a metre apart: some 40 m of rope
             var drumGo = Box("Drum", pos, new Vector3(0.5f, 2.6f, 0.5f), "Pickable");
             drumGo.GetComponent<BoxCollider>().center = Vector3.up;
             drumGo.transform.SetParent(go.transform, true);
             drumGo.AddComponent<Rigidbody>().isKinematic = true;
             drumGo.AddComponent<OutlineData>();
             var drum = drumGo.AddComponent<RopeTrommel>();
-            var rope = go.AddComponent<RopeType2>();
+            var rope = (RopeType2)go.AddComponent(kind ?? typeof(RopeType2));
             rope.ropeType = type; rope.StartPlug = plug; rope.PlayerRopeSpawner = spawner; rope.RopeTrommel = drum;
             drum.RopeParentType2 = rope;
             return rope;

@@ -29,6 +29,7 @@ namespace Host
             Obj("Marker", HolderPart<Holder>("Bucket_1", go.transform, Holder.HolderType.Bucket, new Vector3(-2.5f, -0.2f, -2f)).transform); // the place of the bucket it fills, empty
             var plant = go.AddComponent<MobileWashplant>();
             RopeSocket(go, new Vector3(-1.5f, -0.3f, 2f), Holder.HolderType.RopePowerFat).name = "BigFemaleSocket"; // a generator's cable plugs in here
+            RopeSocket(go, new Vector3(2.6f, -0.3f, -1f), Holder.HolderType.WaterRopeThin).name = "WaterSmallSocket"; // a pump's hose, here
             go.AddComponent<PowerType>().MyPowerType = RopeConnectable.RopeConnectedTo.MobileWashplant;
             plant._PowerConsumer = power; plant._WaterConsumer = go.GetComponent<WaterConsumer>();
             var dirt = Obj("DirtPlane", go.transform);

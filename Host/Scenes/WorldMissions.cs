@@ -34,18 +34,27 @@ namespace Host
             var claim = GameObject.Find("ALLOTMENT I Gameplay").transform;
             var m = go.AddComponent<MissionDemo>();
             T Mark<T>(string name) where T : Component { var o = Obj(name, marks); o.AddComponent<SphereCollider>().radius = 2f; return o.AddComponent<T>(); }
-            GameObject Rope(string name, float x, Holder.HolderType type) { var r = CableDrum(name, new Vector3(x, 0f, 50f), type); r.transform.SetParent(claim, true); return r.gameObject; }
+            GameObject Rope(string name, float x, Holder.HolderType type, System.Type kind = null) { var r = CableDrum(name, new Vector3(x, 0f, 50f), type, kind); r.transform.SetParent(claim, true); return r.gameObject; }
             Hook_Rope Hook(string name, float x) { var h = Obj(name, claim).AddComponent<Hook_Rope>(); h.FixedObject = Box(name + "Fixed", new Vector3(x, 0.3f, 53f), Vector3.one * 0.5f, "Pickable"); h.FixedObject.transform.SetParent(h.transform, true); return h; }
             var tank = Box("QuestFuelTank", new Vector3(20f, 1f, 56f), new Vector3(2f, 2f, 4f), "Pickable");
             tank.transform.SetParent(claim, true);
             tank.AddComponent<Rigidbody>();
             m.FuelTank = tank.AddComponent<FuelTankQuest>();
-            m.PowerRopeFat = Rope("PowerRopeFat", 24f, Holder.HolderType.RopePowerFat); m.WaterRopeFat = Rope("WaterRopeFat", 26f, Holder.HolderType.WaterRopeFat);
+            m.PowerRopeFat = Rope("PowerRopeFat", 24f, Holder.HolderType.RopePowerFat); m.WaterRopeFat = Rope("WaterRopeFat", 26f, Holder.HolderType.WaterRopeFat, typeof(WaterBigRopeType2));
+            // the big hose's filter place on its drum (RopeTrommel moves it to the hose's end, into the plug's own WaterFilterPlace)
+            Obj("WaterFilterPlace", m.WaterRopeFat.GetComponent<RopeType2>().StartPlug.transform);
+            var filterPlace = HolderPart<RepairHolder>("FilterHolder", Obj("WaterFilterPlace", m.WaterRopeFat.transform.Find("Drum")).transform, Holder.HolderType.WaterPumpWaterFilter, Vector3.zero);
+            filterPlace.gameObject.AddComponent<MeshRenderer>();
+            var fitted = Obj("Filter", filterPlace.transform); // the filter as it sits there, shown once one is put in
+            fitted.AddComponent<BoxCollider>();
+            (filterPlace.ObjectInHolder = fitted.AddComponent<RepairHoldable>()).Type = Holder.HolderType.WaterPumpWaterFilter;
+            fitted.SetActive(false);
             m.WaterRopeThin2 = Rope("WaterRopeThin2", 28f, Holder.HolderType.WaterRopeThin);
             m.SteelRope1 = Hook("SteelRope1", 15f); m.SteelRope2 = Hook("SteelRope2", 16f); m.SteelRope3 = Hook("SteelRope3", 17f); m.SteelRope4 = Hook("SteelRope4", 18f);
             m.MyWaterFilter = Box("WaterFilter", new Vector3(30f, 0.3f, 50f), Vector3.one * 0.4f, "Pickable");
             m.MyWaterFilter.transform.SetParent(claim, true);
             m.MyWaterFilter.AddComponent<Rigidbody>().isKinematic = true;
+            m.MyWaterFilter.AddComponent<WaterFilter>().Type = Holder.HolderType.WaterPumpWaterFilter;
             m.BLACKSMITH_PROPS = Box("BLACKSMITH_PROPS", new Vector3(-8f, 0.5f, 595f), Vector3.one, "Default");
             m.BLACKSMITH_PROPS.transform.SetParent(GameObject.Find("Town Gameplay").transform, true);
             m.Town = Mark<Marker>("Town"); m.Smith = Mark<Marker>("Smith"); m.TentRiverMarker = Mark<Marker>("TentRiverMarker");

@@ -82,7 +82,16 @@ namespace GoldDigger
             {
                 holder.OnAttach += CheckIsPickable;
                 holder.OnDetach += CheckIsPickable;
+                holder.OnAttach += () => TakeBucket(holder);
+                holder.OnDetach += () => TakeBucket(holder);
             }
+        }
+
+        private void TakeBucket(Holder holder)
+        {
+            Bucket bucket = holder.ObjectInHolder ? holder.ObjectInHolder.GetComponent<Bucket>() : null;
+            if (holder.name == "Bucket_1") Bucket1 = bucket;
+            else if (holder.name == "Bucket_2") Bucket2 = bucket;
         }
 
         private void CheckGrounded(bool canOp)
