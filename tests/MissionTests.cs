@@ -106,6 +106,84 @@ namespace Tests
             Assert.Contains("= 61", Stage(host));
         }
 
+        // walks (`axis Vertical`, aiming on the way) up to `stop` m from the object at `path`, and aims at it
+        static void WalkTo(GameHost host, string path, float stop = 1.4f)
+        {
+            for (int i = 0; i < 4; i++)
+            {
+                host.Run("look " + path);
+                Vector3 from = Position(host, "Player"), to = Position(host, path);
+                float d = Vector3.Distance(new Vector3(from.x, 0f, from.z), new Vector3(to.x, 0f, to.z));
+                if (d <= stop + 0.3f) break;
+                Run(host, "axis Vertical 1", "wait " + ((d - stop) / 3.2f).ToString(System.Globalization.CultureInfo.InvariantCulture), "axis Vertical 0", "frames 10");
+            }
+            Run(host, "look " + path, "frames 5");
+        }
+        static Vector3 Position(GameHost host, string path)
+        {
+            var v = System.Text.RegularExpressions.Regex.Match(host.Run("show " + path + " Transform.position"), @"\(([-\d.]+), ([-\d.]+), ([-\d.]+)\)").Groups;
+            float F(int i) { return float.Parse(v[i].Value, System.Globalization.CultureInfo.InvariantCulture); }
+            return new Vector3(F(1), F(2), F(3));
+        }
+        [Fact] // J44 stages 58-61, the water station: the filter fitted in the big hose's filter place (WaterFilterIn), the hose's drum into the pump's
+        // inlet (WaterRopeIn), its end into the creek (RopeInWater), a hose from the pump's outlet into the mobile wash plant (WaterStationConnectedToWahPlant)
+        public void BigHoseWithItsFilterAndAHoseToTheWashPlantPassTheWaterObjectives()
+        {
+            var host = World();
+            Jump(host, 57);
+            Run(host, "goto WaterFilter", "look WaterFilter", "frames 30", "action Action", "frames 60");
+            Assert.Contains("= 58", Stage(host));
+            WalkTo(host, "WaterRopeFat/Drum/WaterFilterPlace/FilterHolder");
+            Run(host, "action Action", "frames 30");
+            Assert.Contains("= 59", Stage(host));
+            Run(host, "goto WaterRopeFat/Drum", "action Action", "frames 10");
+            WalkTo(host, "WaterPump/WaterBigSocketIn");
+            Run(host, "action Action", "frames 60");
+            Assert.Contains("= 60", Stage(host));
+            Assert.Contains("Filter: active", host.Run("show WaterRopeFat/EndPlug/WaterFilterPlace/FilterHolder/Filter"));   // the filter on the hose's end
+            Run(host, "look PumpHoseIn", "axis Vertical 1", "frames 110", "axis Vertical 0", "action Action", "frames 60");
+            Assert.Contains("= 61", Stage(host));
+            Run(host, "goto WaterHose/Drum", "action Action", "frames 10");
+            WalkTo(host, "WaterPump/WaterSmallSocket");
+            Run(host, "action Action", "frames 60");
+            WalkTo(host, "MobileWashplant/WaterSmallSocket");
+            Run(host, "action Action", "frames 30");
+            Assert.Contains("= 62", Stage(host));
+        }
+        [Fact] // J44 stages 87-90 and 108, the magnetite separator: a thin cable from the generator and a hose from the pump into its sockets
+        // (GeneratorConnectedToMagnetiteSeparator, WaterStationConnectedToMagnetiteSeparator), its buckets into its places (Bucket1/2InMagnetiteSeparator);
+        // bucket 2 taken out is no longer the one it fills, put back it passes 108; a bucket dropped on the pickup's bed lies there
+        public void CableHoseAndBucketsIntoTheSeparatorPassItsObjectives()
+        {
+            var host = World();
+            Jump(host, 87);
+            Run(host, "goto PowerCable/Drum", "action Action", "frames 10");
+            WalkTo(host, "MobileGenerator/SmallFemaleSocket");
+            Run(host, "action Action", "frames 60");
+            WalkTo(host, "MagnetiteSeparator/SmallFemaleSocket");
+            Run(host, "action Action", "frames 30");
+            Assert.Contains("= 88", Stage(host));
+            Run(host, "goto WaterRopeThin2/Drum", "action Action", "frames 10");
+            WalkTo(host, "WaterPump/WaterSmallSocket2");
+            Run(host, "action Action", "frames 60");
+            WalkTo(host, "MagnetiteSeparator/WaterSmallSocket");
+            Run(host, "action Action", "frames 30");
+            Assert.Contains("= 89", Stage(host));
+            Run(host, "goto SeparatorBucket1", "action Action", "frames 10", "look MagnetiteSeparator/Magnetite_Separator/Bucket_1", "frames 5", "action Action", "frames 30");
+            Assert.Contains("= 90", Stage(host));
+            Run(host, "goto SeparatorBucket2", "action Action", "frames 10", "look MagnetiteSeparator/Magnetite_Separator/Bucket_2", "frames 5", "action Action", "frames 30");
+            Assert.Contains("= 91", Stage(host));
+            Jump(host, 108);
+            Run(host, "look SeparatorBucket2", "frames 5", "action Action", "frames 30");
+            Assert.Contains("null", host.Run("show MagnetiteSeparator MagnetiteSeparator.Bucket2"));
+            Assert.Contains("= 108", Stage(host));
+            Run(host, "look MagnetiteSeparator/Magnetite_Separator/Bucket_2", "frames 5", "action Action", "frames 40");
+            Assert.Contains("= 109", Stage(host));
+            Run(host, "look SeparatorBucket2", "frames 5", "action Action", "frames 10");
+            WalkTo(host, "Pickup/TransportBed", 1f);
+            Run(host, "action Action", "frames 120");
+            Assert.True(Vector3.Distance(Position(host, "SeparatorBucket2"), Position(host, "Pickup/TransportBed")) < 1f);   // on the bed, not on the ground
+        }
         [Fact] // J44 stages 42 "Put the bucket under the wash plant" and 92 "Take the full bucket from the wash plant": the bucket into and out of
         // the mobile wash plant's bucket place (BuckedConnectedToWashplant, BuckedDisconnectedFromWashplant)
         public void BucketPutUnderAndTakenFromTheWashPlantPassesItsObjectives()

@@ -284,7 +284,7 @@ namespace Host
             return gen;
         }
 
-        // J41: the magnetite separator with its two buckets in place, a power cable to the generator laid.
+        // J41: the magnetite separator, a power cable to the generator laid.
         static MagnetiteSeparator Separator(Vector3 pos, PowerStationController generator)
         {
             var go = Box("MagnetiteSeparator", pos, new Vector3(1f, 1f, 2f), "Default");
