@@ -119,6 +119,15 @@ namespace Tests
             }
             Run(host, "look " + path, "frames 5");
         }
+        // a rope's drum carried into the socket `from`, its end carried into `to`
+        static void LayRope(GameHost host, string drum, string from, string to)
+        {
+            Run(host, "goto " + drum + "/Drum", "action Action", "frames 10");
+            WalkTo(host, from);
+            Run(host, "action Action", "frames 60");
+            WalkTo(host, to);
+            Run(host, "action Action", "frames 30");
+        }
         static Vector3 Position(GameHost host, string path)
         {
             var v = System.Text.RegularExpressions.Regex.Match(host.Run("show " + path + " Transform.position"), @"\(([-\d.]+), ([-\d.]+), ([-\d.]+)\)").Groups;
@@ -143,11 +152,7 @@ namespace Tests
             Assert.Contains("Filter: active", host.Run("show WaterRopeFat/EndPlug/WaterFilterPlace/FilterHolder/Filter"));   // the filter on the hose's end
             Run(host, "look PumpHoseIn", "axis Vertical 1", "frames 110", "axis Vertical 0", "action Action", "frames 60");
             Assert.Contains("= 61", Stage(host));
-            Run(host, "goto WaterHose/Drum", "action Action", "frames 10");
-            WalkTo(host, "WaterPump/WaterSmallSocket");
-            Run(host, "action Action", "frames 60");
-            WalkTo(host, "MobileWashplant/WaterSmallSocket");
-            Run(host, "action Action", "frames 30");
+            LayRope(host, "WaterHose", "WaterPump/WaterSmallSocket", "MobileWashplant/WaterSmallSocket");
             Assert.Contains("= 62", Stage(host));
         }
         [Fact] // J44 stages 87-90 and 108, the magnetite separator: a thin cable from the generator and a hose from the pump into its sockets
@@ -157,17 +162,9 @@ namespace Tests
         {
             var host = World();
             Jump(host, 87);
-            Run(host, "goto PowerCable/Drum", "action Action", "frames 10");
-            WalkTo(host, "MobileGenerator/SmallFemaleSocket");
-            Run(host, "action Action", "frames 60");
-            WalkTo(host, "MagnetiteSeparator/SmallFemaleSocket");
-            Run(host, "action Action", "frames 30");
+            LayRope(host, "PowerCable", "MobileGenerator/SmallFemaleSocket", "MagnetiteSeparator/SmallFemaleSocket");
             Assert.Contains("= 88", Stage(host));
-            Run(host, "goto WaterRopeThin2/Drum", "action Action", "frames 10");
-            WalkTo(host, "WaterPump/WaterSmallSocket2");
-            Run(host, "action Action", "frames 60");
-            WalkTo(host, "MagnetiteSeparator/WaterSmallSocket");
-            Run(host, "action Action", "frames 30");
+            LayRope(host, "WaterRopeThin2", "WaterPump/WaterSmallSocket2", "MagnetiteSeparator/WaterSmallSocket");
             Assert.Contains("= 89", Stage(host));
             Run(host, "goto SeparatorBucket1", "action Action", "frames 10", "look MagnetiteSeparator/Magnetite_Separator/Bucket_1", "frames 5", "action Action", "frames 30");
             Assert.Contains("= 90", Stage(host));
