@@ -8,9 +8,10 @@ namespace Tests
     public class MachineTests
     {
         // The world; its area streamer loads the claim additively (loaded by hand if no streamer does).
-        static GameHost Claim()
+        static GameHost Claim(bool demo = true)
         {
             var host = new GameHost(TestData.NewFolder());
+            MissionDemo.ShouldRunDemo = demo;   // false: the menu's free mode
             host.Start("Build_Stream_Main");
             // a returning player who ticked "don't show again" on the DigTube welcome window
             GoldDigger.GameStateManager.Instance.ToggleWindows.Add((int)GoldDigger.TogglablePanel.WindowType.DigTube);
@@ -271,10 +272,10 @@ namespace Tests
             Assert.DoesNotContain("FixedJoint", host.Run("show Crate"));
         }
 
-        [Fact] // J29: the wheel loader drives in gear 1, steers on its articulation and raises its arm
+        [Fact] // J29: the wheel loader drives in gear 1, steers on its articulation and raises its arm (in free mode: the demo wears its fuel filter)
         public void LoaderDrivesSteersAndRaisesItsArm()
         {
-            var host = Claim();
+            var host = Claim(false);
             host.Run("goto Loader/Door");
             host.Run("action Action");
             host.Run("frames 70");

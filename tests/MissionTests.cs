@@ -181,6 +181,25 @@ namespace Tests
             Run(host, "action Action", "frames 120");
             Assert.True(Vector3.Distance(Position(host, "SeparatorBucket2"), Position(host, "Pickup/TransportBed")) < 1f);   // on the bed, not on the ground
         }
+        [Fact] // J44 stages 130-134, the loader's fuel filter: its battery door opened (BatteryDoorOpen), the worn filter taken out of its holder
+        // (LoaderFuelDetached), the spare picked (pick objective on MissionDemo.FuelFilter), fitted (LoaderFuelFilterRepair), the door shut (BatteryDoorClosed)
+        public void LoaderFilterChangedBehindTheBatteryDoorPassesTheFilterObjectives()
+        {
+            var host = World();
+            Jump(host, 130);
+            Run(host, "goto Loader/BatteryDoor", "action Action", "frames 10");
+            Assert.Contains("= 131", Stage(host));
+            Run(host, "goto Loader/FuelFilter", "look Loader/FuelFilter", "frames 5", "action Action", "frames 30");
+            Assert.Contains("= 132", Stage(host));
+            Run(host, "goto NewFuelFilter", "look NewFuelFilter", "frames 5", "action Action", "wait 1.5");   // the old filter dropped by the goto
+            Assert.Contains("= 133", Stage(host));
+            WalkTo(host, "Loader/FuelFilterHolder");
+            Run(host, "action Action", "frames 30");
+            Assert.Contains("= 134", Stage(host));
+            Assert.Contains("= 36000", host.Run("show Loader/FuelFilter CheckAndRepair.CurrLifetime"));   // the new filter in place
+            Run(host, "goto Loader/BatteryDoor", "action Action", "frames 10");
+            Assert.Contains("= 135", Stage(host));
+        }
         [Fact] // J44 stages 42 "Put the bucket under the wash plant" and 92 "Take the full bucket from the wash plant": the bucket into and out of
         // the mobile wash plant's bucket place (BuckedConnectedToWashplant, BuckedDisconnectedFromWashplant)
         public void BucketPutUnderAndTakenFromTheWashPlantPassesItsObjectives()

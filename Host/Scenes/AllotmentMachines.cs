@@ -316,6 +316,36 @@ namespace Host
             Sellable(trailer, "UI_MACHINE_TRAILER", 1500);
             trailer.AddComponent<Trailer>().Anchor = new Vector3(0f, 1.39f, 2.6f); // the drawbar's tip, at the pickup's hitch height (Trailer pulls it to 1.39 m over the pickup's origin)
             MHitch(trailer, 2.6f);
+
+            // The loader's battery door (OpenableObject3: BatteryDoorOpen / BatteryDoorClosed) and, beside it, its fuel filter fitted in its
+            // holder: Action takes it out (RepairHoldable.Detach: the holder hands the player a filter of HoldablePrefab), a filter put into
+            // the empty holder is fitted. Not in a repair group (NoRepairGroup): taking it out raises LoaderFuelDetached. A spare lies by it.
+            var batteryDoor = UsePart("BatteryDoor", loader.transform, null, "Action");
+            batteryDoor.Label = PromptLabel.Open;
+            batteryDoor.transform.localPosition = new Vector3(1.1f, -0.6f, 1f);
+            batteryDoor.gameObject.AddComponent<OpenableObject3>().Shifter = new ToggleShifter();
+            var filterHolder = HolderPart<RepairHolder>("FuelFilterHolder", loader.transform, Holder.HolderType.FuelFilter, new Vector3(1.1f, -0.6f, -0.5f));
+            filterHolder.gameObject.layer = 0; // as RepairHolder.AttachObject leaves it with the filter in
+            filterHolder.gameObject.AddComponent<MeshRenderer>().enabled = false;
+            filterHolder.DeactivateTrigger = false; // its one collider is the one the player aims at
+            var fitted = loader.transform.Find("FuelFilter").gameObject;
+            fitted.layer = LayerMask.NameToLayer("Usable");
+            fitted.transform.localPosition = filterHolder.transform.localPosition;
+            MTall(fitted, 0.4f, 0.4f);
+            fitted.AddComponent<UseAction>().UseFunctionName = "Detach";
+            fitted.GetComponent<CheckAndRepair>().MyRepairType = CheckAndRepair.RepairType.LoaderFuelFilter;
+            fitted.GetComponent<CheckAndRepair>().NoRepairGroup = true;
+            var fittedHoldable = fitted.AddComponent<RepairHoldable>();
+            fittedHoldable.Type = Holder.HolderType.FuelFilter;
+            filterHolder.ObjectInHolder = fittedHoldable; fittedHoldable.MyHolder = filterHolder;
+            var looseFilter = filterHolder.HoldablePrefab = UnityEngine.Engine.CreatePrefab("FuelFilter");
+            looseFilter.layer = LayerMask.NameToLayer("Pickable");
+            looseFilter.AddComponent<Rigidbody>();
+            looseFilter.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
+            looseFilter.AddComponent<MeshRenderer>().material = new Material(Shader.Find("Standard"));
+            looseFilter.AddComponent<CheckAndRepair>();
+            looseFilter.AddComponent<RepairHoldable>().Type = Holder.HolderType.FuelFilter;
+            Object.Instantiate(looseFilter, new Vector3(53f, 0.2f, 43f), Quaternion.identity).name = "NewFuelFilter";
         }
 
         // A trailer's hook (its trigger meets the pickup's hook) at z, and the Usable drawbar beside it that hitches and unhitches.

@@ -89,7 +89,7 @@ namespace Host
                 m.MyGoldPan = Real("GoldPan").GetComponent<GoldPan>();
                 m.MyPanningSystem = Real("PanningSystem").GetComponent<PanningSystem>();
                 m.MyLoader = Real("Loader").GetComponent<Ladowarka>();
-                m.FuelFilter = m.MyLoader.transform.Find("FuelFilter").GetComponent<CheckAndRepair>();
+                m.FuelFilter = Real("NewFuelFilter").GetComponent<CheckAndRepair>(); // the spare: the one to pick and fit
                 m.BucketWithGold = Real("PanBucket").GetComponent<Bucket>();
                 m.PowerRopeThin = Real("PowerCable"); m.WaterRopeThin1 = Real("WaterHose");
                 m.PowerGenerator = Real("MobileGenerator"); m.WaterStation = Real("WaterPump");
