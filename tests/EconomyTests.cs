@@ -433,6 +433,8 @@ namespace Tests
             Assert.Equal(liters, GameHost.FindPath("JerryCan").GetComponent<FuelStationController>().CurrentCapacity, 3);
             Assert.Equal(10000f - cost, Cash);
             Assert.Contains("= FuelNozzle", host.Run("show Player GravityGun.PickedObject"));
+            foreach (var c in new[] { "look FuleRope/NozzleHolder", "frames 5", "action Action", "frames 30" }) host.Run(c);
+            Assert.Contains("FixedNozzle: active", host.Run("show FuleRope/FixedNozzle"));   // hung back on its pump
         }
 
         // A pickup bought in the machine shop: card on looking, buy window, register; delivered to the machine store's depot.

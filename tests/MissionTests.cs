@@ -181,6 +181,32 @@ namespace Tests
             Run(host, "action Action", "frames 120");
             Assert.True(Vector3.Distance(Position(host, "SeparatorBucket2"), Position(host, "Pickup/TransportBed")) < 1f);   // on the bed, not on the ground
         }
+        [Fact] // J44 stages 124-128, the loader filled from the fuel tank carried onto FuelTankPlace (121): the tank's nozzle taken (FuelPistolPicked),
+        // into the loader's filler (FuelPistolInHolder), the loader filled (FillUpLoader), the nozzle out (FuelPistolDetached), hung back on the tank
+        // (FuelPistolAttachedToFuelTank)
+        public void TankNozzleFillsTheLoaderAndHangsBackPassTheFillObjectives()
+        {
+            var host = World();
+            Jump(host, 121);
+            Run(host, "goto QuestFuelTank", "look QuestFuelTank", "frames 5", "action Action", "frames 10",
+                "hold Run", "look FuelTankPlace", "axis Vertical 1", "wait 4.2", "axis Vertical 0", "release Run");   // most of the 27 m run
+            WalkTo(host, "FuelTankPlace", 1f);
+            Run(host, "action Action", "frames 60");
+            Assert.Contains("= 122", Stage(host));
+            Jump(host, 124);
+            Run(host, "goto Loader/FuelFiller", "goto FuleRope (1)/FixedNozzle", "look FuleRope (1)/FixedNozzle", "frames 5", "action Action", "frames 10");   // from the loader's side
+            Assert.Contains("= 125", Stage(host));
+            WalkTo(host, "Loader/FuelFiller");
+            Run(host, "action Action", "frames 10");
+            Assert.Contains("= 126", Stage(host));
+            Run(host, "wait 22");   // 63 l at the nozzle's 3 l/s
+            Assert.Contains("= 127", Stage(host));
+            Run(host, "look TankNozzle", "frames 5", "action Action", "frames 10");
+            Assert.Contains("= 128", Stage(host));
+            WalkTo(host, "FuleRope (1)/NozzleHolder");
+            Run(host, "action Action", "frames 10");
+            Assert.Contains("= 129", Stage(host));
+        }
         [Fact] // J44 stages 42 "Put the bucket under the wash plant" and 92 "Take the full bucket from the wash plant": the bucket into and out of
         // the mobile wash plant's bucket place (BuckedConnectedToWashplant, BuckedDisconnectedFromWashplant)
         public void BucketPutUnderAndTakenFromTheWashPlantPassesItsObjectives()

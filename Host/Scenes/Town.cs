@@ -218,16 +218,8 @@ namespace Host
             var pumpGui = Window<FuelStationGUI>("FuelPump", townCanvas);
             EcoFill(pumpGui, pumpGui.transform.GetChild(0));
             EcoButton("FillUp", pumpGui.transform.GetChild(0), pumpGui.Submit);
-            var pump = Obj("PumpHolder");
-            pump.transform.position = new Vector3(20f, 1.5f, 593f);
-            FuelHolderAt(pump, typeof(Holder));
-            var nozzle = PickableBox("FuelNozzle", new Vector3(20f, 1.5f, 595f), 0.2f);
-            var pistol = nozzle.AddComponent<FuelPistolHoldable>();
-            pistol.Type = Holder.HolderType.FuelPistol; pistol.ShowGUI = true; pistol.MyGUI = pumpGui;
-            nozzle.AddComponent<FuelStationController>();
-            var rope = (pistol.MyFuelRope = pump.AddComponent<Fuel_Rope>());
-            rope.Pistol = pistol; rope.PistolHolder = pump.GetComponent<Holder>();
-            rope.FixedObject = Obj("FixedNozzle", pump.transform); rope.PhysicObject = Obj("HoseNozzle", pump.transform);
+            var pistol = FuelRope("FuleRope", "FuelNozzle", null, new Vector3(20f, 0f, 595f), 12f); // the hose reaches a machine in the lane by the pump
+            pistol.ShowGUI = true; pistol.MyGUI = pumpGui;
             var can = PickableBox("JerryCan", new Vector3(22f, 0.5f, 595f), 0.4f);
             can.AddComponent<FuelPistolHoldable>().Type = Holder.HolderType.JerryCan; // poured into a machine's filler at its TankingSpeed
             var canTank = can.AddComponent<FuelStationController>();
@@ -283,6 +275,27 @@ namespace Host
             go.AddComponent<OutlineData>().OutlinedMesh = Obj("Mesh", go.transform);
             go.GetComponent<OutlineData>().OutlinedMesh.AddComponent<MeshFilter>();
             return holder;
+        }
+
+        // A pump's or tank's hose (Fuel_Rope) and its nozzle (its own fuel source), hung on it: the hung nozzle (FixedObject, used to take it),
+        // the holder it is hung back in, and the hose out with the nozzle (PhysicObject), shown while it is out. The hose's joint at its root
+        // (MyConfigurableJ) lets the nozzle into holders up to `hose` m away.
+        static FuelPistolHoldable FuelRope(string name, string nozzle, Transform parent, Vector3 at, float hose)
+        {
+            var rope = Obj(name, parent).AddComponent<Fuel_Rope>();
+            rope.transform.position = at;
+            rope.FixedObject = UsePart("FixedNozzle", rope.transform, rope.gameObject, "TakeFuelPistol").gameObject;
+            rope.PistolHolder = FuelHolderAt(Obj("NozzleHolder", rope.transform), typeof(Holder));
+            rope.PistolHolder.transform.localPosition = Vector3.up * 1.2f;
+            rope.PhysicObject = Obj("Hose", rope.transform);
+            var joint = rope.PhysicObject.AddComponent<ConfigurableJoint>();
+            joint.linearLimit = new SoftJointLimit { limit = hose };
+            var pistol = PickableBox(nozzle, rope.PistolHolder.transform.position, 0.2f).AddComponent<FuelPistolHoldable>();
+            pistol.transform.SetParent(rope.PhysicObject.transform, true);
+            pistol.Type = Holder.HolderType.FuelPistol; pistol.MyFuelRope = rope; pistol.MyConfigurableJ = joint; rope.Pistol = pistol;
+            pistol.gameObject.AddComponent<FuelStationController>();
+            rope.PhysicObject.SetActive(false); // the holder stays awake: one waking in play (Holder.Start) would clear the holders lit for the nozzle taken
+            return pistol;
         }
 
         // The row prefab of a laptop list.

@@ -72,6 +72,9 @@ namespace Host
             m.FactoryMarker.transform.position = new Vector3(0f, 0f, 300f); m.WarehouseMarker.transform.position = new Vector3(22f, 0f, 52f);
             m.NearFuelTank.transform.position = tank.transform.position + new Vector3(0f, -1f, -6f);
             m.FuelTankPlace.ItemToPutHere = tank;
+            // the tank's hose and nozzle (marker 58) on its side toward the loader once on FuelTankPlace, the hose long enough for the loader's filler
+            FuelRope("FuleRope (1)", "TankNozzle", tank.transform, tank.transform.position + new Vector3(1.1f, -1f, 0f), 8f);
+            tank.AddComponent<OutlineData>().Rotatable = false; // carried upright, its hose's side kept toward the loader
             System.Action<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode> wake = null;
             wake = (sc, mode) =>
             {
