@@ -181,6 +181,36 @@ namespace Tests
             Run(host, "action Action", "frames 120");
             Assert.True(Vector3.Distance(Position(host, "SeparatorBucket2"), Position(host, "Pickup/TransportBed")) < 1f);   // on the bed, not on the ground
         }
+        [Fact] // J44 stages 113-118 and 122, the fuel tank's steel ropes: the excavator driven up beside the tank, each rope's coil picked up (113), hooked to a
+        // hook on the shovel (ShovelRopeAttached), which lays the rope with its other end in hand, that end onto a hook of the tank (FuelTankConnected1..4);
+        // from 122 the ropes' ends taken off the shovel (RopesDisconnected)
+        public void SteelRopesFromTheShovelToTheTankPassTheFuelTankObjectives()
+        {
+            var host = World();
+            Jump(host, 113);
+            Run(host, "goto Koparka/Door", "action Action", "frames 70", "action Engine", "frames 60", "action Handbrake", "hold Vertical", "frames 740", "release Vertical",
+                "frames 90", "action Handbrake", "frames 30", "action Action", "frames 90");
+            const string shovel = "Koparka/Swing/Boom/Stick/Bucket/ShovelBox/Hooks/", tank = "QuestFuelTank/Hooks/";
+            var ropes = new[] { ("Hook_1 (1)", "Hook_2", ""), ("Hook_1", "Hook_1", ""), ("Hook_2 (1)", "Hook_2 (1)", ""), ("Hook_2", "Hook_1 (1)", "NearFuelTank") };
+            for (int i = 0; i < 4; i++)
+            {
+                var (onShovel, onTank, by) = ropes[i];
+                var coil = "SteelRope" + (i + 1) + "/SteelRope" + (i + 1) + "Fixed";
+                Run(host, "goto " + coil, "look " + coil, "frames 5", "action Action", "frames 10");
+                WalkTo(host, shovel + onShovel + "/Holder");
+                Run(host, "action Action", "frames 30");
+                if (i == 0) Assert.Contains("= 115", Stage(host));   // picked (113), hooked to the shovel (114)
+                if (by != "") WalkTo(host, by);
+                WalkTo(host, tank + onTank + "/Holder");
+                Run(host, "action Action", "frames 30");
+                Assert.Contains("= " + (116 + i), Stage(host));
+            }
+            Jump(host, 122);
+            for (int i = 1; i <= 4; i++)   // each end taken off its hook and dropped by the tank
+                Run(host, "goto SteelRope" + i + "/PhysicObject/Hook_Up", "look SteelRope" + i + "/PhysicObject/Hook_Up", "frames 5", "action Action", "frames 10", "look QuestFuelTank", "frames 5", "action Action", "frames 10");
+            Run(host, "frames 30");
+            Assert.Contains("= 124", Stage(host));   // 123 is a message only
+        }
         [Fact] // J44 stages 42 "Put the bucket under the wash plant" and 92 "Take the full bucket from the wash plant": the bucket into and out of
         // the mobile wash plant's bucket place (BuckedConnectedToWashplant, BuckedDisconnectedFromWashplant)
         public void BucketPutUnderAndTakenFromTheWashPlantPassesItsObjectives()

@@ -71,6 +71,7 @@ namespace Host
             shovelBox.transform.localPosition = new Vector3(0f, -1.5f, 0f);
             koparka.Digging.ShovelBoxCollider = MTrigger(shovelBox, 0.8f).GetComponent<BoxCollider>();
             shovelBox.AddComponent<ContactForwarder>();
+            RopeHooks(shovelBox.transform, 0.5f, 0.3f, 0.5f);
             koparka.Digging._maxShovelVolume = 2f;
             var bDirt = Obj("BucketDirt", link); // the dirt in the bucket: it slides to the lip and spills when the bucket tips (ShovelDirt)
             var pBack = Obj("Point_Back", bDirt.transform);
@@ -485,6 +486,19 @@ namespace Host
             var t = Obj(name, parent).transform;
             t.localPosition = local;
             return t;
+        }
+
+        // The four places a steel rope hooks onto (the excavator's shovel, the mission's fuel tank): "Hooks/Hook_N" at the corners, each with
+        // its ShovelRopeHolder one level under it (FuelTankQuest.Start finds the shovel's so), the hook anchored on the holder.
+        static void RopeHooks(Transform parent, float x, float y, float z)
+        {
+            var hooks = Obj("Hooks", parent).transform;
+            foreach (var (n, sx, sz) in new[] { ("Hook_1", -1f, 1f), ("Hook_2", 1f, 1f), ("Hook_2 (1)", 1f, -1f), ("Hook_1 (1)", -1f, -1f) })
+            {
+                var hook = MPoint(n, hooks, new Vector3(sx * x, y, sz * z));
+                var holder = HolderPart<ShovelRopeHolder>("Holder", hook, Holder.HolderType.ShovelRope, Vector3.zero);
+                holder.MyAnchor = holder.transform;
+            }
         }
 
         static GameObject MTrigger(GameObject go, float size)

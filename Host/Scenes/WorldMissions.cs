@@ -35,10 +35,29 @@ namespace Host
             var m = go.AddComponent<MissionDemo>();
             T Mark<T>(string name) where T : Component { var o = Obj(name, marks); o.AddComponent<SphereCollider>().radius = 2f; return o.AddComponent<T>(); }
             GameObject Rope(string name, float x, Holder.HolderType type, System.Type kind = null) { var r = CableDrum(name, new Vector3(x, 0f, 50f), type, kind); r.transform.SetParent(claim, true); return r.gameObject; }
-            Hook_Rope Hook(string name, float x) { var h = Obj(name, claim).AddComponent<Hook_Rope>(); h.FixedObject = Box(name + "Fixed", new Vector3(x, 0.3f, 53f), Vector3.one * 0.5f, "Pickable"); h.FixedObject.transform.SetParent(h.transform, true); return h; }
+            // a steel rope: coiled (FixedObject, picked up; hooked to a ShovelRopeHolder it lays the rope, PhysicObject, between its two ends:
+            // Hook_Up in that holder, Hook_Down in the hand); each end's joint to the other has the rope's length for its limit, which
+            // ShovelRopeHolder.CanAttach measures by (left free: the stand-in engine would hold a Limited joint's end fast)
+            Hook_Rope Hook(string name, float z)
+            {
+                var go = Obj(name, claim); go.SetActive(false);
+                var h = go.AddComponent<Hook_Rope>();
+                h.FixedObject = Box(name + "Fixed", new Vector3(23.5f, 0.3f, z), Vector3.one * 0.5f, "Pickable"); h.FixedObject.transform.SetParent(h.transform, true);
+                h.FixedObject.AddComponent<Rigidbody>();
+                (h.FixedHoldable = h.FixedObject.AddComponent<CleanHoldable>()).Type = Holder.HolderType.ShovelRope;
+                h.PhysicObject = Obj("PhysicObject", h.transform); h.PhysicObject.SetActive(false);
+                ShovelRopeHoldable End(string n) { var e = Box(n, new Vector3(23.5f, 0.3f, z), Vector3.one * 0.3f, "Pickable"); e.transform.SetParent(h.PhysicObject.transform, true); e.AddComponent<Rigidbody>(); var r = e.AddComponent<ShovelRopeHoldable>(); r.Type = Holder.HolderType.ShovelRope; return r; }
+                h.Hook_Down = End("Hook_Down"); h.Hook_Up = End("Hook_Up");
+                foreach (var (a, b) in new[] { (h.Hook_Down, h.Hook_Up), (h.Hook_Up, h.Hook_Down) })
+                { var j = a.gameObject.AddComponent<ConfigurableJoint>(); j.connectedBody = b.GetComponent<Rigidbody>(); j.linearLimit = new SoftJointLimit { limit = 10f }; }
+                go.SetActive(true);
+                return h;
+            }
             var tank = Box("QuestFuelTank", new Vector3(20f, 1f, 56f), new Vector3(2f, 2f, 4f), "Pickable");
             tank.transform.SetParent(claim, true);
             tank.AddComponent<Rigidbody>();
+            RopeHooks(tank.transform, 0.8f, 1.2f, 2.2f); // above its ends' corners
+            tank.SetActive(false); // asleep until the mission wakes: its Start then finds the excavator's shovel hooks (MissionDemo.Awake sets MyExcavator)
             m.FuelTank = tank.AddComponent<FuelTankQuest>();
             m.PowerRopeFat = Rope("PowerRopeFat", 24f, Holder.HolderType.RopePowerFat); m.WaterRopeFat = Rope("WaterRopeFat", 26f, Holder.HolderType.WaterRopeFat, typeof(WaterBigRopeType2));
             // the big hose's filter place on its drum (RopeTrommel moves it to the hose's end, into the plug's own WaterFilterPlace)
@@ -50,7 +69,7 @@ namespace Host
             (filterPlace.ObjectInHolder = fitted.AddComponent<RepairHoldable>()).Type = Holder.HolderType.WaterPumpWaterFilter;
             fitted.SetActive(false);
             m.WaterRopeThin2 = Rope("WaterRopeThin2", 28f, Holder.HolderType.WaterRopeThin);
-            m.SteelRope1 = Hook("SteelRope1", 15f); m.SteelRope2 = Hook("SteelRope2", 16f); m.SteelRope3 = Hook("SteelRope3", 17f); m.SteelRope4 = Hook("SteelRope4", 18f);
+            m.SteelRope1 = Hook("SteelRope1", 53f); m.SteelRope2 = Hook("SteelRope2", 54f); m.SteelRope3 = Hook("SteelRope3", 55f); m.SteelRope4 = Hook("SteelRope4", 56f); // by the tank, on the side the excavator comes up
             m.MyWaterFilter = Box("WaterFilter", new Vector3(30f, 0.3f, 50f), Vector3.one * 0.4f, "Pickable");
             m.MyWaterFilter.transform.SetParent(claim, true);
             m.MyWaterFilter.AddComponent<Rigidbody>().isKinematic = true;
@@ -109,7 +128,7 @@ namespace Host
                 At(m.MobileGeneratorPlace, m.MyMobileWashplant.gameObject, new Vector3(-3f, 0f, 8f));
                 At(m.MagnetiteSeparatorPlace, m.MyMobileWashplant.gameObject, new Vector3(3f, 0f, 8f));
                 At(m.FuelTankPlace, m.MyLoader.gameObject, new Vector3(-5f, 0f, 0f));
-                marks.gameObject.SetActive(true); go.SetActive(true); manager.SetActive(true);
+                marks.gameObject.SetActive(true); go.SetActive(true); manager.SetActive(true); tank.SetActive(true);
             };
             UnityEngine.SceneManagement.SceneManager.sceneLoaded += wake;
         }
