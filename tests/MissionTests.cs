@@ -181,6 +181,24 @@ namespace Tests
             Run(host, "action Action", "frames 120");
             Assert.True(Vector3.Distance(Position(host, "SeparatorBucket2"), Position(host, "Pickup/TransportBed")) < 1f);   // on the bed, not on the ground
         }
+        [Fact] // J44 stages 139 "Fill the loader's bucket" and 140 "Fill the mobile wash plant": in the loader, a left turn towards the claim, the arm
+        // lowered while driving fills the bucket in its ground (LoaderShovelFull); raised, a right turn west to the wash plant, the bucket tipped over its
+        // hopper: the plant's fill grows by the load's dirt (MobileWashplantFilled wants 40 % of MaxFill 15, four such loads as played from Host)
+        public void LoaderFillsItsBucketAndTipsItIntoTheWashPlant()
+        {
+            var host = World();
+            Jump(host, 139);
+            Run(host, "goto Loader/Door", "action Action", "frames 70", "action Engine", "frames 60", "action Handbrake", "hold Vertical", "frames 150",
+                "axis Horizontal -1", "frames 44", "axis Horizontal 0", "frames 79", "axis Horizontal 1", "frames 44", "axis Horizontal 0", "wait 6.5",
+                "axis Machine Axis 1 -1", "frames 44", "axis Machine Axis 1 0", "frames 30");
+            Assert.Contains("= 140", Stage(host));
+            Run(host, "axis Machine Axis 1 1", "axis Horizontal 1", "frames 41", "axis Horizontal 0", "axis Horizontal -1", "frames 41", "axis Horizontal 0",
+                "axis Machine Axis 1 0", "wait 7.9", "release Vertical", "axis Vertical -1", "frames 25", "axis Vertical 0", "frames 30");
+            Assert.Contains("= 2", host.Run("show Loader Ladowarka.Digging._currShovelTotalVolume"));
+            Run(host, "axis Machine Axis 2 1", "wait 4.5", "axis Machine Axis 2 0", "frames 60");
+            Assert.InRange(GoldTests.Num(host.Run("show MobileWashplant MobileWashplant.CurrentFill")), 1f, 2f);
+            Assert.Contains("= 140", Stage(host));
+        }
         [Fact] // J44 stages 42 "Put the bucket under the wash plant" and 92 "Take the full bucket from the wash plant": the bucket into and out of
         // the mobile wash plant's bucket place (BuckedConnectedToWashplant, BuckedDisconnectedFromWashplant)
         public void BucketPutUnderAndTakenFromTheWashPlantPassesItsObjectives()

@@ -63,29 +63,8 @@ namespace Host
             }
             koparka.ControledJoints.Arms = arms.ToArray();
             koparka.ControledJoints.Enabled = koparka.Digging.Enabled = true;
-            var blades = Obj("Blades", link);
-            blades.transform.localPosition = new Vector3(0f, -2f, 0.5f);
-            koparka.Digging.BladesBoxCollider = MTrigger(blades, 0.5f).GetComponent<BoxCollider>();
-            blades.AddComponent<ContactForwarder>();
-            var shovelBox = Obj("ShovelBox", link);
-            shovelBox.transform.localPosition = new Vector3(0f, -1.5f, 0f);
-            koparka.Digging.ShovelBoxCollider = MTrigger(shovelBox, 0.8f).GetComponent<BoxCollider>();
-            shovelBox.AddComponent<ContactForwarder>();
+            MShovel(koparka.Digging, link, new Vector3(0f, -1.5f, 0f));
             koparka.Digging._maxShovelVolume = 2f;
-            var bDirt = Obj("BucketDirt", link); // the dirt in the bucket: it slides to the lip and spills when the bucket tips (ShovelDirt)
-            var pBack = Obj("Point_Back", bDirt.transform);
-            Obj("Point_Front", pBack.transform); Obj("Rocks", pBack.transform);
-            Obj("DirtMesh", bDirt.transform).AddComponent<SkinnedMeshRenderer>();
-            var shovelDirt = bDirt.AddComponent<ShovelDirt>();
-            shovelDirt.NumberOfRocks = 0;
-            shovelDirt.RockPrefab = UnityEngine.Engine.CreatePrefab("BucketRock");
-            shovelDirt.RockPrefab.AddComponent<MeshFilter>().sharedMesh = new Mesh();
-            var sMesh = Obj("ShovelMesh", link);
-            sMesh.transform.localPosition = new Vector3(0f, -1.5f, 0f);
-            (shovelDirt.ShovelMeshCollider = sMesh.AddComponent<MeshCollider>()).enabled = false;
-            foreach (var (n, x, z) in new[] { ("Front1", 0.4f, 0.8f), ("Front2", -0.4f, 0.8f), ("End1", 0.4f, 0f), ("End2", -0.4f, 0f) })
-                typeof(ShovelDirt).GetField(n).SetValue(shovelDirt, MPoint(n, link, new Vector3(x, n[0] == 'F' ? -1.4f : -1.5f, z)));
-            koparka.Digging.Dirt = shovelDirt;
             koparka.LeftJoystick = Obj("LeftJoystick", koparka.transform).transform;
             koparka.RightJoystick = Obj("RightJoystick", koparka.transform).transform;
             koparka.LeftPedal = Obj("LeftPedal", koparka.transform).transform;
@@ -265,6 +244,16 @@ namespace Host
             loader.ControledJoints.Arms = new[] { new Backhoe { Arm = lArm, Axis = "Machine Axis 1", AngularSpeed = 20f }, new Backhoe { Arm = lBucket, Axis = "Machine Axis 2", AngularSpeed = 20f } };
             loader.ControledJoints.Enabled = true;
 
+            // the loader's bucket digs as the excavator's (DigOnlyWhenAccelerating: it fills as the loader drives on with it in the ground): the arm, hinged
+            // at the cab's front, rises on Machine Axis 1 up; at rest the blades are ~0.4 m over the ground; Machine Axis 2 tips the bucket to 90° (its load spills past ~50°)
+            lArm.transform.localPosition = new Vector3(0f, 0.8f, 1f);
+            lArm.GetComponent<AnimatedJoint>().RotateAxis = Vector3.left;
+            lBucket.transform.localPosition = new Vector3(0f, -0.5f, 2.4f);
+            lBucket.GetComponent<AnimatedJoint>().Max = 90f;
+            loader.Digging.Enabled = true;
+            MShovel(loader.Digging, lBucket.transform, Vector3.zero);
+            loader.Digging._maxShovelVolume = 2f;
+
             var bed = Obj("TransportBed", pickup.transform);
             bed.transform.localPosition = new Vector3(0f, 0.6f, -1.2f);
             MTrigger(bed, 1.2f).AddComponent<TransportBed>();
@@ -316,6 +305,34 @@ namespace Host
             Sellable(trailer, "UI_MACHINE_TRAILER", 1500);
             trailer.AddComponent<Trailer>().Anchor = new Vector3(0f, 1.39f, 2.6f); // the drawbar's tip, at the pickup's hitch height (Trailer pulls it to 1.39 m over the pickup's origin)
             MHitch(trailer, 2.6f);
+        }
+
+        // A digging bucket (DiggingController): blades and shovel box (triggers whose contacts it reads), and the dirt in it with the points
+        // it slides between to the lip and spills when the bucket tips (ShovelDirt); `at` is the shovel box's centre on the bucket.
+        static void MShovel(DiggingController digging, Transform link, Vector3 at)
+        {
+            var blades = Obj("Blades", link);
+            blades.transform.localPosition = at + new Vector3(0f, -0.5f, 0.5f);
+            digging.BladesBoxCollider = MTrigger(blades, 0.5f).GetComponent<BoxCollider>();
+            blades.AddComponent<ContactForwarder>();
+            var shovelBox = Obj("ShovelBox", link);
+            shovelBox.transform.localPosition = at;
+            digging.ShovelBoxCollider = MTrigger(shovelBox, 0.8f).GetComponent<BoxCollider>();
+            shovelBox.AddComponent<ContactForwarder>();
+            var bDirt = Obj("BucketDirt", link);
+            var pBack = Obj("Point_Back", bDirt.transform);
+            Obj("Point_Front", pBack.transform); Obj("Rocks", pBack.transform);
+            Obj("DirtMesh", bDirt.transform).AddComponent<SkinnedMeshRenderer>();
+            var shovelDirt = bDirt.AddComponent<ShovelDirt>();
+            shovelDirt.NumberOfRocks = 0;
+            shovelDirt.RockPrefab = UnityEngine.Engine.CreatePrefab("BucketRock");
+            shovelDirt.RockPrefab.AddComponent<MeshFilter>().sharedMesh = new Mesh();
+            var sMesh = Obj("ShovelMesh", link);
+            sMesh.transform.localPosition = at;
+            (shovelDirt.ShovelMeshCollider = sMesh.AddComponent<MeshCollider>()).enabled = false;
+            foreach (var (n, x, z) in new[] { ("Front1", 0.4f, 0.8f), ("Front2", -0.4f, 0.8f), ("End1", 0.4f, 0f), ("End2", -0.4f, 0f) })
+                typeof(ShovelDirt).GetField(n).SetValue(shovelDirt, MPoint(n, link, at + new Vector3(x, n[0] == 'F' ? 0.1f : 0f, z)));
+            digging.Dirt = shovelDirt;
         }
 
         // A trailer's hook (its trigger meets the pickup's hook) at z, and the Usable drawbar beside it that hitches and unhitches.
