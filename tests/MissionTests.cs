@@ -181,9 +181,9 @@ namespace Tests
             Run(host, "action Action", "frames 120");
             Assert.True(Vector3.Distance(Position(host, "SeparatorBucket2"), Position(host, "Pickup/TransportBed")) < 1f);   // on the bed, not on the ground
         }
-        [Fact] // J44 stages 130-134, the loader's fuel filter: its battery door opened (BatteryDoorOpen), the worn filter taken out of its holder
+        [Fact] // J44 stages 130-134 and 139-140, the loader's fuel filter: its battery door opened (BatteryDoorOpen), the worn filter taken out of its holder
         // (LoaderFuelDetached), the spare picked (pick objective on MissionDemo.FuelFilter), fitted (LoaderFuelFilterRepair), the door shut (BatteryDoorClosed)
-        public void LoaderFilterChangedBehindTheBatteryDoorPassesTheFilterObjectives()
+        public void LoaderFilterChangedBehindTheBatteryDoorThenItsBucketFilledAndTippedIntoTheWashPlant()
         {
             var host = World();
             Jump(host, 130);
@@ -199,6 +199,21 @@ namespace Tests
             Assert.Contains("= 36000", host.Run("show Loader/FuelFilter CheckAndRepair.CurrLifetime"));   // the new filter in place
             Run(host, "goto Loader/BatteryDoor", "action Action", "frames 10");
             Assert.Contains("= 135", Stage(host));
+            // 139 "Fill the loader's bucket", 140 "Fill the mobile wash plant": in the loader, a left turn towards the claim, the arm lowered while driving
+            // fills the bucket in its ground (LoaderShovelFull); raised, a right turn west to the wash plant, the bucket tipped over its hopper: the plant's
+            // fill grows by the load's dirt (MobileWashplantFilled wants 40 % of MaxFill 15, four such loads as played from Host)
+            Run(host, "wait 2");   // 135 shows its message, then goes on to 136
+            Jump(host, 139);
+            Run(host, "goto Loader/Door", "action Action", "frames 70", "action Engine", "frames 60", "action Handbrake", "hold Vertical", "frames 150",
+                "axis Horizontal -1", "frames 44", "axis Horizontal 0", "frames 79", "axis Horizontal 1", "frames 44", "axis Horizontal 0", "wait 6.5",
+                "axis Machine Axis 1 -1", "frames 44", "axis Machine Axis 1 0", "frames 30");
+            Assert.Contains("= 140", Stage(host));
+            Run(host, "axis Machine Axis 1 1", "axis Horizontal 1", "frames 41", "axis Horizontal 0", "axis Horizontal -1", "frames 41", "axis Horizontal 0",
+                "axis Machine Axis 1 0", "wait 7.9", "release Vertical", "axis Vertical -1", "frames 25", "axis Vertical 0", "frames 30");
+            Assert.Contains("= 2", host.Run("show Loader Ladowarka.Digging._currShovelTotalVolume"));
+            Run(host, "axis Machine Axis 2 1", "wait 4.5", "axis Machine Axis 2 0", "frames 60");
+            Assert.InRange(GoldTests.Num(host.Run("show MobileWashplant MobileWashplant.CurrentFill")), 1f, 2f);
+            Assert.Contains("= 140", Stage(host));
         }
         [Fact] // J44 stages 124-128, the loader filled from the fuel tank carried onto FuelTankPlace (121): the tank's nozzle taken (FuelPistolPicked),
         // into the loader's filler (FuelPistolInHolder), the loader filled (FillUpLoader), the nozzle out (FuelPistolDetached), hung back on the tank
