@@ -99,6 +99,7 @@ namespace GoldDigger
 
                 cg.onStateChanged = CullingEvent;
                 cg.SetBoundingSpheres(boundingSpheres);
+                cg.SetBoundingSphereCount(boundingSpheres.Length);
                 cg.targetCamera = Camera.main;
                 cg.SetDistanceReferencePoint(Camera.main.transform);
             }
@@ -113,6 +114,7 @@ namespace GoldDigger
                 int j = i;
                 CullingGroupsPrefabs[i].onStateChanged = (sphere) => CullingEventMesh(sphere, j);
                 CullingGroupsPrefabs[i].SetBoundingSpheres(boundingSpheresPrefabs[i].ToArray());
+                CullingGroupsPrefabs[i].SetBoundingSphereCount(boundingSpheresPrefabs[i].Count);
                 CullingGroupsPrefabs[i].targetCamera = Camera.main;
                 CullingGroupsPrefabs[i].SetDistanceReferencePoint(Camera.main.transform);
             }
@@ -207,7 +209,7 @@ namespace GoldDigger
         {
             if (cg == null) return;
             cg.enabled = isEnable;
-            _shadowcg.enabled = isEnable;
+            if (_shadowcg != null) _shadowcg.enabled = isEnable;
             foreach (CullingGroup group in CullingGroupsPrefabs)
             {
                 group.enabled = isEnable;
@@ -267,6 +269,7 @@ namespace GoldDigger
 
                 _shadowcg.onStateChanged = CullingEventShadow;
                 _shadowcg.SetBoundingSpheres(boundingSphereShadow);
+                _shadowcg.SetBoundingSphereCount(boundingSphereShadow.Length);
                 _shadowcg.targetCamera = Camera.main;
                 _shadowcg.SetDistanceReferencePoint(Camera.main.transform);
             }
@@ -284,6 +287,7 @@ namespace GoldDigger
                 int tmpj = j;
                 _cullingGroupsPrefabsShadow[j].onStateChanged = (sphere) => CullingEventMeshShadow(sphere, tmpj);
                 _cullingGroupsPrefabsShadow[j].SetBoundingSpheres(_boundingSpherePrefabShadow[j]);
+                _cullingGroupsPrefabsShadow[j].SetBoundingSphereCount(_boundingSpherePrefabShadow[j].Length);
                 _cullingGroupsPrefabsShadow[j].targetCamera = Camera.main;
                 _cullingGroupsPrefabsShadow[j].SetDistanceReferencePoint(Camera.main.transform);
 
@@ -294,7 +298,7 @@ namespace GoldDigger
 
         private void CullingEvent(CullingGroupEvent sphere)
         {
-            _isVisible[sphere.index] = sphere.isVisible;
+            _isVisible[sphere.index] = sphere.isVisible && sphere.currentDistance == 0;
             SetRenderer(sphere.index);
         }
 
@@ -327,7 +331,7 @@ namespace GoldDigger
 
         private void CullingEventMesh(CullingGroupEvent sphere, int arrayIndex)
         {
-            _isVisiblePref[arrayIndex][sphere.index] = sphere.isVisible;
+            _isVisiblePref[arrayIndex][sphere.index] = sphere.isVisible && sphere.currentDistance == 0;
             SetRendererPrefab(arrayIndex, sphere.index);
         }
 
