@@ -20,6 +20,7 @@ public class AnimArmLink : MonoBehaviour
 	private AnimPiston2 _animPiston;
 	
 	private void Start () {
+	    _animPiston = new AnimPiston2();
 	}
 	
 	private void Update () {
