@@ -65,7 +65,7 @@ public class BuyItemCarGUI : BuyItemGUI
 		{
 			Minus.interactable = true;
 		}
-		Buy.interactable = count > 0;
+		Buy.interactable = count > 0 && !(bool)MyDepot.FindObject(MySell);
 		TotalCost.text = (count * MySell.MyDescriptor.Price).ToString() + "<size=\"40\">$</size>";
 		if ((bool)Count)
 		{
