@@ -84,6 +84,8 @@ namespace GoldDigger
 
         protected override void Update()
         {
+            base.Update();
+
             if (Power.HavePower && !EngineSoundPlayed)
             {
                 EngineSound.SetParameter("Release", 0);
