@@ -18,7 +18,7 @@ namespace GoldDigger
         {
             if (CurrentFill + dirtCount > MaxFill && CurrentFill < MaxFill)
             {
-                var reverse = (CurrentFill + dirtCount - MaxFill) / dirtCount;
+                var reverse = (MaxFill - CurrentFill) / dirtCount;
                 CurrentFill = MaxFill;
                 GoldCount += goldCount * reverse;
                 
