@@ -142,7 +142,7 @@ namespace GoldDigger
             }
             else
             {
-                SaleText.text = string.Format("{0:0.00}", GoldToSale * Singleton<Finance>.Instance.GetGoldPrice() * OrePrice * GameStateManager.gram2oz) + "<size=\"60\">$</size>";
+                SaleText.text = string.Format("{0:0.00}", GoldToSale * Singleton<Finance>.Instance.GetGoldPrice() * OrePrice) + "<size=\"60\">$</size>";
                 MarketPriceText.text = string.Format("{0:0.00}", (Singleton<Finance>.Instance.GetGoldPrice() * GameStateManager.gram2oz)) + "<size=\"60\">$</size>";
                 GoldToSellText.text = string.Format("{0:000.0}", GoldToSale / GameStateManager.gram2oz);
                 Oz.text = new LocalizationKey("BLACKSMITH_INFO_PRICE_PER_G").GetLocalized();
