@@ -45,7 +45,7 @@ public class RenderToArrayTexture : MonoBehaviour
         if (renderTexture == null)
         {
             renderTexture = new RenderTexture(1024, 1024, 0, RenderTextureFormat.ARGBHalf, RenderTextureReadWrite.Linear);
-            if (MyTextures != null && MyTextures.Length > 0)
+            if (MyTextures != null && MyTextures.Length > 0 && MyTextures[0] != null)
             {
                 renderTexture.name = "Runtime_"+Path.GetFileName(shad.name)+"_" + this.gameObject.scene.name + "_" + MyTextures[0].name;
             }
@@ -71,7 +71,7 @@ public class RenderToArrayTexture : MonoBehaviour
     {
 #if UNITY_EDITOR
 
-        if (!Application.isPlaying)
+        if (!Application.isPlaying && MyTextures[0] != null)
         {
             renderTexture = AssetDatabase.LoadAssetAtPath<RenderTexture>(RenderTexturesPath + "/" + Path.GetFileName(shad.name) + "_" +this.gameObject.scene.name +"_"+ MyTextures[0].name+".renderTexture");
         }
@@ -84,7 +84,7 @@ public class RenderToArrayTexture : MonoBehaviour
 #if UNITY_EDITOR
         if (!Application.isPlaying)
         {
-            if (renderTexture.name.Contains("Runtime_"))
+            if (renderTexture.name.Contains("Runtime_") && MyTextures[0] != null)
             {
                 renderTexture.name = Path.GetFileName(shad.name) + "_" + this.gameObject.scene.name + "_" + MyTextures[0].name;
             }
