@@ -33,7 +33,7 @@ public class RenderToTextureCombine : MonoBehaviour
         if (renderTexture == null)
         {
             renderTexture = new RenderTexture(1024, 1024, 0, RenderTextureFormat.ARGBHalf, RenderTextureReadWrite.Linear);
-            if (MyMaterials != null && MyMaterials.Length > 0)
+            if (MyMaterials != null && MyMaterials.Length > 0 && MyMaterials[0] != null)
             {
                 renderTexture.name = Path.GetFileName(shad.name) + "_" + this.gameObject.scene.name + "_" + MyMaterials[0].name;
             }
@@ -59,7 +59,7 @@ public class RenderToTextureCombine : MonoBehaviour
 
         if (!Application.isPlaying)
         {
-            renderTexture = AssetDatabase.LoadAssetAtPath<RenderTexture>(RenderTexturesPath + "/" + Path.GetFileName(shad.name) + "_" + this.gameObject.scene.name +"_"+ MyMaterials[0].name + ".renderTexture");
+            renderTexture = AssetDatabase.LoadAssetAtPath<RenderTexture>(RenderTexturesPath + "/" + Path.GetFileName(shad.name) + "_" + this.gameObject.scene.name + (MyMaterials != null && MyMaterials.Length > 0 ? "_" + MyMaterials[0].name : "") + ".renderTexture");
         }
 #endif
 
