@@ -58,6 +58,7 @@ namespace GoldDigger
 			{
 				ImageChange = GetComponent<Image>();
 			}
+			bool wasInteractable = GetComponent<Button>() == null || GetComponent<Button>().interactable;
 			SetNormal();
 			if (TextChange != null)
 			{
@@ -68,7 +69,7 @@ namespace GoldDigger
 			{
 				BackGroundImageColorOld = BackGroundImage.color;
 			}
-			if (GetComponent<Button>() != null && !GetComponent<Button>().interactable)
+			if (!wasInteractable)
 			{
 				SetDisabled();
 			}
