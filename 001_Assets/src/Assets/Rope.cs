@@ -56,9 +56,9 @@ namespace GoldDigger {
 					startRope.WaterOut.enableEmission = true;
 
 					if (endRope.MyHolder.GetComponent<RopeHolder>().RopeObjectConnectedLogic.GetComponent<WaterStationController>().HaveFilterIn) {
-						endRope.WaterOut.startColor = Color.cyan;
+						startRope.WaterOut.startColor = Color.cyan;
 					} else {
-						endRope.WaterOut.startColor = new Color(139 / 255f, 69 / 255f, 19 / 255f);
+						startRope.WaterOut.startColor = new Color(139 / 255f, 69 / 255f, 19 / 255f);
 					}
 				} else {
 					startRope.WaterOut.enableEmission = false;
