@@ -611,7 +611,7 @@ public class DiggingController : Controller
 			if (num > 0)
 			{
 				float num2 = (float)num / (float)_myCheckAndRepair.Length;
-				if (num2 < UnityEngine.Random.value)
+				if (num2 > UnityEngine.Random.value)
 				{
 					_dontdig |= flag;
 					_dontpush |= flag;
