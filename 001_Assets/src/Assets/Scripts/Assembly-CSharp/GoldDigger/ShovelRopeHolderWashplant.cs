@@ -38,7 +38,7 @@ namespace GoldDigger
         IEnumerator DisableKinematic()
         {
             yield return new WaitForSeconds(1f);
-            if (ObjectHoldable)
+            if (ObjectHoldable && ObjectHoldable.HaveRopeAtached())
             {
                 ObjectHoldable.MyRigidbody.isKinematic = false;
                 foreach (var holder in ObjectHoldable.MyWaterElectricHolders)
