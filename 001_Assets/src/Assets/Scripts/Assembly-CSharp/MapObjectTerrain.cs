@@ -117,8 +117,8 @@ public class MapObjectTerrain : MonoBehaviour, IPointerEnterHandler, IPointerExi
 				for (int y = 0; y < this._goldres; y++)
 				{
 					float[] goldPitch = this.MyTerrain.CheckGold(this._goldres - x - 1, this._goldres - y - 1);
-					float count = (float)goldPitch.Count<float>((float d) => d > 0f);
-					float goldGradeAvg = goldPitch.Sum() / count;
+					float count = goldPitch == null ? 0f : (float)goldPitch.Count<float>((float d) => d > 0f);
+					float goldGradeAvg = count > 0f ? goldPitch.Sum() / count : 0f;
 					if (count < (float)this.DepthFactor)
 					{
 						goldGradeAvg = goldGradeAvg * count / (float)this.DepthFactor;
