@@ -155,7 +155,8 @@ namespace GoldDigger
         {
             progress = 0f;
             joint = gameObject.AddComponent<ConfigurableJoint>();
-            joint.connectedBody = _Hook.PickupCanConnect.GetComponent<Rigidbody>();
+            Rigidbody pickupBody = _Hook.PickupCanConnect.GetComponent<Rigidbody>();
+            joint.connectedBody = pickupBody;
             joint.xMotion = ConfigurableJointMotion.Locked;
             joint.yMotion = ConfigurableJointMotion.Locked;
             joint.zMotion = ConfigurableJointMotion.Locked;
@@ -180,7 +181,7 @@ namespace GoldDigger
             joint.enableCollision = false;
 
             GetComponent<Rigidbody>().drag = 50;
-            _Hook.PickupCanConnect.GetComponent<Rigidbody>().isKinematic = true;
+            pickupBody.isKinematic = true;
 
             if (ConnectEmitter)
             {
@@ -190,13 +191,17 @@ namespace GoldDigger
             do
             {
                 yield return new WaitForFixedUpdate();
+                if (!joint)
+                    break;
                 joint.connectedAnchor = Vector3.Lerp(startAnchor, endAnchor, progress);
                 progress += Time.fixedDeltaTime;
             } while (progress < 1f);
 
-            _Hook.PickupCanConnect.GetComponent<Rigidbody>().isKinematic = false;
+            pickupBody.isKinematic = false;
             GetComponent<Rigidbody>().drag = 0;
 
+            if (!joint)
+                yield break;
             joint.enableCollision = true;
             foreach (var shifter in LeverShifters)
             {
