@@ -185,14 +185,15 @@
             }
         }
 
-        if (isEngineStarted)
+        foreach (var l in StopLights)
         {
-            if (MyMachineController.IsBreaking && hasPower)
+            if (isEngineStarted && MyMachineController.IsBreaking && hasPower)
             {
-                foreach (var l in StopLights)
-                {
-                    l.Enable(MyMachineController.Battery.Voltage);
-                }
+                l.Enable(MyMachineController.Battery.Voltage);
+            }
+            else
+            {
+                l.Disable();
             }
         }
 
