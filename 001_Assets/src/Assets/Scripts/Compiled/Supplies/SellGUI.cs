@@ -146,12 +146,12 @@ public class SellGUI : ShopGUI
 
 	public void RefreshPrice() {
 		if (ItemsInCart) {
-			ItemsInCart.text = GetObjectsToSell().Count.ToString();
+			ItemsInCart.text = ObjectsToBuy.Count.ToString();
 		}
 		if (TotalCost) {
 			TotalCost.text = GetItemsPriceInCart().ToString();
 		}
-		if (GetObjectsToSell().Count == 0) {
+		if (ObjectsToBuy.Count == 0) {
 			SellButton.GetComponent<BoldTextButton>().SetDisabled();
 		}
 		else {
