@@ -170,7 +170,7 @@ namespace GoldDigger
                 isSoundPlayed = true;
             }
 
-            else if(!IsEnabled && MyFuel.HaveFuel && isSoundPlayed)
+            else if((!IsEnabled || !MyFuel.HaveFuel) && isSoundPlayed)
             {
                 EngineSound.SetParameter("Release", 1f);
                 BeltSound.SetParameter("Release", 1f);
