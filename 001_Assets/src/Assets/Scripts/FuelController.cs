@@ -130,7 +130,7 @@ public class FuelController : Controller, SaveSystem.ISerializableComponent
         _isfueling = false;
         if (_isFuelAttached && !_isFull)
         {
-            if (!OtherFuelStationController.GetComponent<FuelPistolHoldable>() || !OtherFuelStationController.GetComponent<FuelPistolHoldable>().ShowGUI || OtherFuelStationController.GetComponent<FuelPistolHoldable>() == null)
+            if (OtherFuelStationController.GetComponent<FuelPistolHoldable>() && !OtherFuelStationController.GetComponent<FuelPistolHoldable>().ShowGUI)
             {
                 float tanking = OtherFuelStationController.GetComponent<FuelPistolHoldable>().TankingSpeed;
                 if (TankPct < 1f && OtherFuelStationController.GetCurrentCapacity > tanking * Time.deltaTime)
