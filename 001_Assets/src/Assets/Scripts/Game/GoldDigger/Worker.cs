@@ -73,7 +73,7 @@ namespace GoldDigger
 						Background = UnityEngine.Random.Range(0, WorkerSet.Background.Count);
 					}
 					Count++;
-				} while (ExistTheSame(Example) == false && Count < LoopCount);
+				} while (ExistTheSame(this) && Count < LoopCount);
 			}
 
 		}
