@@ -61,14 +61,14 @@ namespace GoldDigger
                 Singleton<MissionManager>.Instance.OnGameplayEvent(GameplayEvent.GeneratorConnectedToMagnetiteSeparator);
             }
 
-            PowerIndicator.SetState(Indicator.State.White);
+            if (PowerIndicator) PowerIndicator.SetState(Indicator.State.White);
             this.Producent = Producent;
             Producent.AddNewPowerConsumer(this);
         }
 
         public virtual void DisconnectWithPowerStation()
         {
-            PowerIndicator.SetState(Indicator.State.Gray);
+            if (PowerIndicator) PowerIndicator.SetState(Indicator.State.Gray);
             Producent.RemovePowerConsumer(this);
             Producent = null;
         }
