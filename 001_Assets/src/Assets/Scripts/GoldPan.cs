@@ -266,9 +266,9 @@ namespace GoldDigger
             UpdateFillCount();
             if ((_GroundVolume + Volume) > PanMaxFill && (_GroundVolume < PanMaxFill))
             {
-                float count = (_GroundVolume + Volume - PanMaxFill) / Volume;
-                if ((_GroundVolume + Volume - PanMaxFill) <= PanMaxFill)
-                    FillPan(_GroundVolume + Volume - PanMaxFill, GoldVolume * count);
+                float count = (PanMaxFill - _GroundVolume) / Volume;
+                if ((PanMaxFill - _GroundVolume) <= PanMaxFill)
+                    FillPan(PanMaxFill - _GroundVolume, GoldVolume * count);
                 Singleton<HUD>.Instance.ShowHint("PLACE_TO_FILL_IS_FULL", 4f, string.Empty);
             }
             else if (_GroundVolume < PanMaxFill)
