@@ -159,6 +159,7 @@ public class GoldTerrainDigger : TerrainDeformer
         }
         _hasGeologicalData = HasGeologicalColliders();
         SetDefaultGoldMap();
+        _smoothGoldRangeInVoxel = (int)(SmoothGoldRange  * _goldDataScale.x);
         SetDefaultGold();
         _meshes = new List<Mesh>();
         _refreshGoldMesh = true;
@@ -899,7 +900,7 @@ public class GoldTerrainDigger : TerrainDeformer
                     continue;
                 var cterrainHeight = myRectTerrain.Center.y - UnityEngine.Random.Range(-addDepth, addDepth);
                 var newdepth = myRectTerrain.Center.y - addDepth * 1.5f;
-                UpdateSoftDirt(_softDirt, _heights, i, j, newdepth);
+                UpdateSoftDirt(_softDirt, _heights, i, j, _tAreaX, _tAreaZ, newdepth);
                 res += UpdateMaps(_heights, i, j, cterrainHeight, ref _heightsChanged, canGoUp, res);
             }
         }
@@ -1008,7 +1009,7 @@ public class GoldTerrainDigger : TerrainDeformer
         {
             for (int j = 0; j < myRectA.Sizey; j++)
             {
-                if (!myRectTerrain.ContainsPoint(i + myRectA.Minx, j + myRectA.Miny))
+                if (!myRectA.ContainsPoint(i + myRectA.Minx, j + myRectA.Miny))
                     continue;
                 if ((alphas[j, i, SoftDirtLayer] != 1))
                 {
@@ -1395,6 +1396,8 @@ public class GoldTerrainDigger : TerrainDeformer
             bites = underColiders.Select(d => d.GetComponent<CantDigUnderMachine>());
             foreach (var item in bites)
             {
+                if (item == null)
+                    continue;
                 if (!item.HasPreciseTerrainCuts)
                     return;
                 if (item.MyRect == null)
