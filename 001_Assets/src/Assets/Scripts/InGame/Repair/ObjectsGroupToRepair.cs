@@ -63,6 +63,8 @@ public class ObjectsGroupToRepair : MonoBehaviour, IRepairParent
             _myMachine.SetReapair(true);
         }
 
+        SetupCamera();
+
         foreach (GameObject go in ObjectsToCheckAndRepair)
         {
             go.layer = LayerMask.NameToLayer("Usable");
