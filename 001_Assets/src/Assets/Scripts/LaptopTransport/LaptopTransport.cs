@@ -183,7 +183,7 @@ namespace GoldDigger
                                 _h.ObjectInHolder.Detach();
                             }
                         }
-                        Singleton<GameStateManager>.Instance.Cash -= CurrentSelected.GetComponent<SellableObject>().TransportCost * 0.5f - CurrentSelected.GetComponent<SellableObject>().TransportCost;
+                        Singleton<GameStateManager>.Instance.Cash -= CurrentSelected.GetComponent<SellableObject>().TransportCost * 0.5f;
                     }
                 }
                 Singleton<GameStateManager>.Instance.Cash -= CurrentSelected.GetComponent<SellableObject>().TransportCost;
