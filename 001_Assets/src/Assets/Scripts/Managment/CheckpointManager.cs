@@ -143,7 +143,7 @@ public class CheckpointManager : CheckPointManagerBase
 
 	public void Autosave(bool force = false)
 	{
-		if (force || (Singleton<GameStateManager>.IsInstanced() && Singleton<GameStateManager>.Instance.GameTime > toNextSave && CheckCanSave() && !PauseManager.IsPaused() && Singleton<InputManager>.IsInstanced() && Singleton<InputManager>.Instance.TimeSinceLastInputUsage > 5f))
+		if (force || (UseAutosave && Singleton<GameStateManager>.IsInstanced() && Singleton<GameStateManager>.Instance.GameTime > toNextSave && CheckCanSave() && !PauseManager.IsPaused() && Singleton<InputManager>.IsInstanced() && Singleton<InputManager>.Instance.TimeSinceLastInputUsage > 5f))
 		{
 			toNextSave = Singleton<GameStateManager>.Instance.GameTime + AutosaveEvery;
 			SaveManager.SetCurrentSlot("AutoSave");
