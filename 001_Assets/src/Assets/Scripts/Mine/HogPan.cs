@@ -84,6 +84,7 @@ namespace GoldDigger
         public virtual void DetachSluice()
         {
             MinerMoss.Clear();
+            MinerMoss.AddRange(GetComponentsInParent<MinersMoss>(true));
             MudBox.gameObject.SetActive(Sluice1.ObjectInHolder != null);
             MudBox2.gameObject.SetActive(Sluice1.ObjectInHolder != null);
             if (Sluice1Object && Sluice1.ObjectInHolder == null)
