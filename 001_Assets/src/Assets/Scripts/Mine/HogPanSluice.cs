@@ -84,6 +84,10 @@ namespace GoldDigger
                 else
                 {
                     Water.enabled = false;
+                    foreach (var p in WaterParticles)
+                    {
+                        p.enableEmission = false;
+                    }
                     if (SoundIsPlaying && WaterSound)
                     {
                         WaterSound.SetParameter("Release", 1f);
