@@ -262,15 +262,15 @@ namespace GoldDigger
 
     int GetSetttingBasedOnHardware()
     {
-            if (SystemInfo.systemMemorySize > 15.9f && SystemInfo.processorCount >= 8 && SystemInfo.graphicsMemorySize > 1.8)
+            if (SystemInfo.systemMemorySize / 1024f > 15.9f && SystemInfo.processorCount >= 8 && SystemInfo.graphicsMemorySize / 1024f > 1.8)
             {
                 return 3;
             }
-            else if (SystemInfo.systemMemorySize > 7.9f && SystemInfo.processorCount >= 4 && SystemInfo.graphicsMemorySize > 0.9)
+            else if (SystemInfo.systemMemorySize / 1024f > 7.9f && SystemInfo.processorCount >= 4 && SystemInfo.graphicsMemorySize / 1024f > 0.9)
             {
                 return 2;
             }
-            else if (SystemInfo.systemMemorySize > 3.9f && SystemInfo.processorCount >= 2 && SystemInfo.graphicsMemorySize > 0.5)
+            else if (SystemInfo.systemMemorySize / 1024f > 3.9f && SystemInfo.processorCount >= 2 && SystemInfo.graphicsMemorySize / 1024f > 0.5)
             {
                 return 1;
             }
