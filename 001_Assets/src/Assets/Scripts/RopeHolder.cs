@@ -36,6 +36,10 @@ namespace GoldDigger
                     holdable.Attach(gameObject);
                     base.AttachObject(obj);
                 }
+                else
+                {
+                    return;
+                }
             }
             Shifter.Speed = 200f;
             if (Shifter.ShifterTransform != null)
