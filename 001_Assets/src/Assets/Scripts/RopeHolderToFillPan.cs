@@ -11,7 +11,10 @@ namespace GoldDigger
 
         public override void AttachObject(GameObject obj)
         {
+            bool wasEmpty = ObjectInHolder == null;
             base.AttachObject(obj);
+            if (!wasEmpty || ObjectInHolder == null)
+                return;
 
             _WasKinematic = RopeObjectConnectedLogic.GetComponent<Rigidbody>().isKinematic;
             RopeObjectConnectedLogic.GetComponent<Rigidbody>().isKinematic = true;
