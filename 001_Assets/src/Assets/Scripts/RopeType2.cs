@@ -45,8 +45,8 @@ namespace GoldDigger
             if (PlayerRopeSpawner.IsDynamic)
             {
                 (PlayerRopeSpawner as PlayerRopeSpawnerDynamic).RopeDynamic.ropeWidth = RopeSize;
-                StartPlug.GetComponent<Collider>().isTrigger = false;
-                EndPlug.GetComponent<Collider>().isTrigger = false;
+                startItem.GetComponent<Collider>().isTrigger = false;
+                endItem.GetComponent<Collider>().isTrigger = false;
             }
             else
             {
