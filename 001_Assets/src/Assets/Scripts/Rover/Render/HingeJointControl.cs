@@ -204,7 +204,7 @@ public class HingeJointControl : MonoBehaviour
             }
             this._sign = Mathf.Sign(speed);
             float single = this.ApplyExternalTorue();
-            if (single > 0f)
+            if (single >= 0f)
             {
                 speed = speed * single;
             }
