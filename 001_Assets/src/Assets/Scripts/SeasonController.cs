@@ -172,6 +172,11 @@ namespace GoldDigger
             }
             else
             {
+                List<GradientColorKey> c3 = new List<GradientColorKey>();
+                foreach (GradientColorKey k in (c1.Count >= c2.Count ? c1 : c2))
+                    c3.Add(new GradientColorKey(Color.Lerp(g1.Evaluate(k.time), g2.Evaluate(k.time), blendFactor), k.time));
+                dst.colorKeys = c3.ToArray();
+
                 for (int i = 0; i < a2.Count; i++)
                     a2[i] = new GradientAlphaKey(blendFactor, a2[i].time);
 
