@@ -27,7 +27,7 @@ public class TimeTrialLimit
 	{
 		Minutes = Mathf.FloorToInt(timeInSeconds / 60);
 		Seconds = Mathf.FloorToInt(timeInSeconds) % 60;
-		Milisec = Mathf.FloorToInt((timeInSeconds - (int)timeInSeconds) * 10);
+		Milisec = Mathf.FloorToInt((timeInSeconds - (int)timeInSeconds) * 100);
 		Limit   = (Minutes < 10 ? "0" : string.Empty) + Minutes + ":" +
 				  (Seconds < 10 ? "0" : string.Empty) + Seconds + "." +
 				  ( Milisec < 10 ? "0" : string.Empty) + Milisec;
