@@ -145,8 +145,8 @@ public class LaptopManager : MonoBehaviour
             Singleton<Player>.Instance.gameObject.SetActive(true);
         }
 		
-        GetComponentInChildren<LaptopManager>().GetComponent<CanvasGroup>().interactable = false;
-        GetComponentInChildren<LaptopManager>().GetComponent<CanvasGroup>().blocksRaycasts = false;
+        GetComponentInChildren<LaptopManager>(true).GetComponent<CanvasGroup>().interactable = false;
+        GetComponentInChildren<LaptopManager>(true).GetComponent<CanvasGroup>().blocksRaycasts = false;
         Rewired.ReInput.players.Players[0].controllers.maps.SetMapsEnabled(false, "UI");
 	}
 }
