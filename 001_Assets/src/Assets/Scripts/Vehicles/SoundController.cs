@@ -151,7 +151,7 @@ namespace GoldDigger
 				this.EngineEventEmiter.SetParameter("Fuel", base.MyMachineController.Fuel.FuelMaxCapacity);
 				this.EngineEventEmiter.SetParameter("Load", base.MyMachineController.GetEngineLoad());
 			}
-			if (this.MyWheelsEmiters.Count > 0)
+			if (this.MyWheelsEmiters.Count > 0 || this.MyWheelsBrakeEmiters.Count > 0 || this.MyWheelsSuspensionEmiters.Count > 0)
 			{
 				float num = Mathf.Abs(base.MyMachineController.GetSpeed());
 				for (int i = 0; i < this.MyWheelsEmiters.Count; i++)
