@@ -27,7 +27,7 @@ public class CheckScene : MonoBehaviour
 			for (int i = 0; i < save.Length; i++)
 			{
 				var saveMe = save[i];
-				if (Manager.SpawnedPrefabs.FirstOrDefault(d => d.Prefab != null && d.Prefab.GetComponent<SaveMe>().SaveID == saveMe.SaveID) != null)
+				if (Manager.SpawnedPrefabs.FirstOrDefault(d => d.Prefab != null && d.Prefab.GetComponent<SaveMe>() != null && d.Prefab.GetComponent<SaveMe>().SaveID == saveMe.SaveID) != null)
 				{
 					SaveMeDynamic.Add(saveMe);
 				}
