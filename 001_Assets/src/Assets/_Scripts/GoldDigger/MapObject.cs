@@ -127,7 +127,7 @@ public class MapObject : MonoBehaviour,
     {
         if (MapRect == null)
         {
-            MapRect = GetComponentInParent<MapObject>().GetComponent<RectTransform>();
+            MapRect = _mapMenu != null ? _mapMenu.MapRect : transform.parent as RectTransform;
         }
         if (objectTransform != null)
         {
