@@ -82,6 +82,9 @@ namespace GoldDigger {
         public void BuyLot() {
             //Проверка сцены на наличие GameStateManager
             if (GameStateManager.IsInstanced()) {
+                if (LaptopGlobalManager.Instance.LotList[_selectedLot].IsOwner && !LaptopGlobalManager.Instance.LotList[_selectedLot].IsRented) {
+                    return;
+                }
                 if (GameStateManager.Instance.Cash >= LaptopGlobalManager.Instance.LotList[_selectedLot].Price) {
                     GameStateManager.Instance.Cash -= LaptopGlobalManager.Instance.LotList[_selectedLot].Price;
                     LaptopGlobalManager.Instance.LotList[_selectedLot].IsOwner = true;
