@@ -176,7 +176,7 @@ namespace GoldDigger
         {
             for (int i = 0; i < _CreatedObjects.Count; i++)
             {
-                if (_CreatedObjects[i]!=null)
+                if (_CreatedObjects[i]==null)
                 {
                     _CreatedObjects.RemoveAt(i);
                     i--;
