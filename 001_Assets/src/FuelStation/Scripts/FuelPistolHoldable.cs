@@ -33,6 +33,7 @@ namespace GoldDigger
                     {
                         HUD.Instance.ShowHint("TOO_FAR", 5, string.Empty);
                         holder.DetachObject();
+                        return;
                     }
                     else
                         base.Attach(obj);
