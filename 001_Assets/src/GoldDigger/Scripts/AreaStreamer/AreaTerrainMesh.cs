@@ -201,8 +201,8 @@ namespace GoldDigger
                 for (int j = 0; j < split; j++)
                 {
 
-                    int Meshw = hh / split;
-                    int Meshh = wh / split;
+                    int Meshw = (hh - 1) / split;
+                    int Meshh = (wh - 1) / split;
 
 
 
