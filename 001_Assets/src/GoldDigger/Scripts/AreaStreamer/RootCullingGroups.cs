@@ -35,6 +35,7 @@ public class RootCullingGroups : MonoBehaviour
         cg.SetBoundingDistances(new float[] { MaxTerrainDrawDistance });
         cg.onStateChanged = CullingEvent;
         cg.SetBoundingSpheres(Spheres);
+        cg.SetBoundingSphereCount(Spheres.Length);
         cg.targetCamera = Camera.main;
         cg.SetDistanceReferencePoint(Camera.main.transform);
 
@@ -49,7 +50,7 @@ public class RootCullingGroups : MonoBehaviour
         int i = sphere.index;
         if (Draws[i])
         {
-            Draws[i].enabled = sphere.isVisible;
+            Draws[i].enabled = sphere.isVisible && sphere.currentDistance == 0;
         }
 
     }
