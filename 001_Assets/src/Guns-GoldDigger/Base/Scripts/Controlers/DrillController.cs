@@ -155,19 +155,20 @@ namespace GoldDigger
 
             if (isPiston == false && axisValue > 0)
             {
-                if (DrillDownSoundEmiter.IsPlaying())
+                if (DrillDownSoundEmiter != null && DrillDownSoundEmiter.IsPlaying())
                 {
                     DrillDownSoundEmiter.Stop();
                 }
-                if (PistonSoundEmitter.IsPlaying())
+                if (PistonSoundEmitter != null && PistonSoundEmitter.IsPlaying())
                 {
                     PistonSoundEmitter.Stop();
                 }
 
                 float depth = 1.0f - GetNormalizedDrillGroundPos();
-                DrillUpSoundEmiter.SetParameter("depth", depth);
+                if (DrillUpSoundEmiter != null)
+                    DrillUpSoundEmiter.SetParameter("depth", depth);
 
-                if (!DrillUpSoundEmiter.IsPlaying())
+                if (DrillUpSoundEmiter != null && !DrillUpSoundEmiter.IsPlaying())
                 {
                     DrillUpSoundEmiter.SetParameter("Release", 0.0f);
                     DrillUpSoundEmiter.Play();
@@ -175,19 +176,20 @@ namespace GoldDigger
             }
             else if (isPiston == false && axisValue < 0)
             {
-                if (DrillUpSoundEmiter.IsPlaying())
+                if (DrillUpSoundEmiter != null && DrillUpSoundEmiter.IsPlaying())
                 {
                     DrillUpSoundEmiter.Stop();
                 }
-                if (PistonSoundEmitter.IsPlaying())
+                if (PistonSoundEmitter != null && PistonSoundEmitter.IsPlaying())
                 {
                     PistonSoundEmitter.Stop();
                 }
 
                 float depth = GetNormalizedDrillGroundPos();
-                DrillDownSoundEmiter.SetParameter("depth", depth);
+                if (DrillDownSoundEmiter != null)
+                    DrillDownSoundEmiter.SetParameter("depth", depth);
 
-                if (!DrillDownSoundEmiter.IsPlaying())
+                if (DrillDownSoundEmiter != null && !DrillDownSoundEmiter.IsPlaying())
                 {
                     DrillDownSoundEmiter.SetParameter("Release", 0.0f);
                     DrillDownSoundEmiter.Play();
@@ -195,18 +197,19 @@ namespace GoldDigger
             }
             else if (isPiston == true)
             {
-                if (DrillDownSoundEmiter.IsPlaying())
+                if (DrillDownSoundEmiter != null && DrillDownSoundEmiter.IsPlaying())
                 {
                     DrillDownSoundEmiter.Stop();
                 }
-                if (DrillUpSoundEmiter.IsPlaying())
+                if (DrillUpSoundEmiter != null && DrillUpSoundEmiter.IsPlaying())
                 {
                     DrillUpSoundEmiter.Stop();
                 }
 
-                PistonSoundEmitter.SetParameter("Speed", Mathf.Abs(axisValue));
+                if (PistonSoundEmitter != null)
+                    PistonSoundEmitter.SetParameter("Speed", Mathf.Abs(axisValue));
 
-                if (!PistonSoundEmitter.IsPlaying())
+                if (PistonSoundEmitter != null && !PistonSoundEmitter.IsPlaying())
                 {
                     PistonSoundEmitter.SetParameter("Release", 0.0f);
                     PistonSoundEmitter.Play();
@@ -222,16 +225,16 @@ namespace GoldDigger
                 return;
             }
 
-            if (DrillUpSoundEmiter.IsPlaying())
+            if (DrillUpSoundEmiter != null && DrillUpSoundEmiter.IsPlaying())
             {
                DrillUpSoundEmiter.SetParameter("Release", 1.0f);
 
             }
-            if (DrillDownSoundEmiter.IsPlaying())
+            if (DrillDownSoundEmiter != null && DrillDownSoundEmiter.IsPlaying())
             {
                 DrillDownSoundEmiter.SetParameter("Release", 1.0f);
             }
-            if (PistonSoundEmitter.IsPlaying())
+            if (PistonSoundEmitter != null && PistonSoundEmitter.IsPlaying())
             {
                 PistonSoundEmitter.SetParameter("Release", 1.0f);
             }
