@@ -25,6 +25,7 @@ public class DumpTruckDirt :  DirtBase {
 
     public FMODUnity.StudioEventEmitter Sound;
     public Coroutine SoundStopCorutine;
+    private Coroutine UnlockCorutine;
     public bool SoundRelease = true;
     public AnimatedJoint Bed;
 
@@ -145,7 +146,7 @@ public class DumpTruckDirt :  DirtBase {
     {
         if(collider.CompareTag("DynamicTerrain"))
         {
-            StopAllCoroutines();
+            StopUnlock();
             IsBlocked = true;
         }
     }
@@ -153,15 +154,24 @@ public class DumpTruckDirt :  DirtBase {
     {
         if (collider.CompareTag("DynamicTerrain"))
         {
-            StopAllCoroutines();
+            StopUnlock();
             if (gameObject.activeSelf)
             {
-                StartCoroutine(Unlock());
+                UnlockCorutine = StartCoroutine(Unlock());
             }
             else
             {
                 IsBlocked = false;
             }
+        }
+    }
+
+    private void StopUnlock()
+    {
+        if (UnlockCorutine != null)
+        {
+            StopCoroutine(UnlockCorutine);
+            UnlockCorutine = null;
         }
     }
 
