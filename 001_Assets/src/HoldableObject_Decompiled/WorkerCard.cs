@@ -50,6 +50,7 @@ namespace GoldDigger
 				if (w.IsNewWorker)
 				{
 					Warning.text = new LocalizationKey("WORKER_CARD_NEW_WORKER").GetLocalized();
+					((Component)Warning).gameObject.SetActive(true);
 					((Component)WarningImage).gameObject.SetActive(true);
 					((Graphic)Eyes).material = null;
 					((Graphic)Hair).material = null;
@@ -75,6 +76,7 @@ namespace GoldDigger
 			else if ((Object)w.UsedObject == (Object)null)
 			{
 				Warning.text = new LocalizationKey("WORKER_CARD_NOT_ASSIGN").GetLocalized();
+				((Component)Warning).gameObject.SetActive(true);
 				((Component)WarningImage).gameObject.SetActive(true);
 				((Graphic)Eyes).material = GrayscaleMaterial;
 				((Graphic)Hair).material = GrayscaleMaterial;
@@ -111,6 +113,7 @@ namespace GoldDigger
 			}
 			Eyes.sprite = sexImageSet.Eyes[w.ImageInfo.Eyes];
 			Hair.sprite = sexImageSet.Hair[w.ImageInfo.Hair];
+			((Behaviour)Hair).enabled = true;
 			Head.sprite = sexImageSet.Head[w.ImageInfo.Head];
 			if ((Object)Head.sprite != (Object)null)
 			{
@@ -123,6 +126,9 @@ namespace GoldDigger
 			Nose.sprite = sexImageSet.Nose[w.ImageInfo.Nose];
 			Mouth.sprite = sexImageSet.Mouth[w.ImageInfo.Mouth];
 			Clothes.sprite = sexImageSet.Clothes[w.ImageInfo.Clothes];
+			((Behaviour)Nose).enabled = true;
+			((Behaviour)Mouth).enabled = true;
+			((Behaviour)Clothes).enabled = true;
 			Background.sprite = sexImageSet.Background[w.ImageInfo.Background];
 		}
 
