@@ -50,8 +50,11 @@ namespace GoldDigger
                 return;
             }
 
-            PrevMenuObject.Show(true);
-            PrevMenuObject.OnSelect();
+            if (PrevMenuObject != null)
+            {
+                PrevMenuObject.Show(true);
+                PrevMenuObject.OnSelect();
+            }
         }
 
         public virtual void Hide()
