@@ -48,12 +48,12 @@ namespace GoldDigger
                         DigTubeSubtitle newEntry = new DigTubeSubtitle();
 
                         float sTime = 0f;
-                        if (float.TryParse(row[2].Replace(",", "."), out sTime))
+                        if (float.TryParse(row[2].Replace(",", "."), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out sTime))
                         {
                             newEntry.startTime = sTime;
                         }
 
-                        if (float.TryParse(row[3].Replace(",", "."), out sTime))
+                        if (float.TryParse(row[3].Replace(",", "."), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out sTime))
                         {
                             newEntry.endTime = sTime;
                         }
