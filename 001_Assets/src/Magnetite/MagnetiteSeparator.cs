@@ -297,6 +297,7 @@ namespace GoldDigger
                     Bucket1.FillBucket(CurrentMagnetite * perc, 0, Bucket.MaterialInBucketType.GroundWithMagnetite);
                 CurrentMud -= CurrentMud * perc;
                 CurrentMagnetite -= CurrentMagnetite * perc;
+                CurrentWater -= CurrentWater * perc;
             }
             _sendfillbucket = Bucket2 != null && Bucket2.FillPct > 0.4f;
             if (t)
