@@ -72,7 +72,7 @@ public class GarageMenuManager : Singleton<GarageMenuManager> {
         bool unlocked = MissionManager.GetNumOfCompletedMissions () >= MachineUnlockMission[CurrentMachineId];
 
         for (int i = 0; i < Values.Count; i++)
-            Values[i].text = unlocked ? MachineParameters[CurrentMachineId][i] : "???";
+            Values[i].text = unlocked && CurrentMachineId < MachineParameters.Count ? MachineParameters[CurrentMachineId][i] : "???";
 
         Machines.ForEach (p => p.SetActive (false));
         if (unlocked)
