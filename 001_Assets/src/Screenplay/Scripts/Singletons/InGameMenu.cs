@@ -28,7 +28,7 @@ public class InGameMenu {
 			Buttons[buttonsIndex].Select ();
 			Buttons[buttonsIndex].OnSelect (null);
 
-			if (Description != null)
+			if (Description != null && description != null)
 				Description.text = description.GetLocalizedAppend (descriptionAppend);
 
 		} else
