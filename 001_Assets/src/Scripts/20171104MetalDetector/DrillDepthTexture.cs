@@ -60,7 +60,7 @@ namespace GoldDigger
 
 			Color[] c = new Color[GeologicalDataResY];
 			//relevant for tolerance
-			float min = gold.Where(d => d > 0).Min() * 0.5f;
+			float min = gold.Where(d => d > 0).DefaultIfEmpty(0f).Min() * 0.5f;
 			for (int i = 0; i < GeologicalDataResY; i++)
 			{
 				c[i] = (mapIconColors[Mathf.Clamp(Mathf.RoundToInt(Mathf.InverseLerp(min, max, gold[i]) * colorIterator), 0, mapIconColors.Length - 1)]);
