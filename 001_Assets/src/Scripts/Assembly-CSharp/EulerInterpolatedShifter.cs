@@ -27,7 +27,7 @@ public class EulerInterpolatedShifter : InterpolatedShifter
 			Vector3 a = Vector3.Lerp(MinTransform, MaxTransform, pct);
 
 			if (delta > 0 && Speed > 0)
-				ShifterTransform.localRotation = Quaternion.Euler(Vector3.MoveTowards(ShifterTransform.localRotation.eulerAngles, a, Speed * delta));
+				ShifterTransform.localRotation = Quaternion.RotateTowards(ShifterTransform.localRotation, Quaternion.Euler(a), Speed * delta);
 			else
 				ShifterTransform.localRotation = Quaternion.Euler(a);
 		}
