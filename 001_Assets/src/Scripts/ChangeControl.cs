@@ -54,6 +54,7 @@ public class ChangeControl : MonoBehaviour
         if (ReInput.players.Players[0].controllers.joystickCount > 0)
             map[2] = Rewired.ReInput.players.Players[0].controllers.maps.GetMap(ControllerType.Joystick, InputManager.LastID, mapName, LayoutName);
 
+        WaitSome = 1;
         Listen = true;
 
     }
