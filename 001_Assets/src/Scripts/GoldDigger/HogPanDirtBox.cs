@@ -178,11 +178,14 @@ namespace GoldDigger
 
     public void AddToPlane(float volume, float gold)
     {
+      var fitVolume = Mathf.Max(0f, Mathf.Min(volume, PlaneVolumeMax - PlaneVolume));
       PlaneVolume += volume;
 
       if (PlaneVolume >= PlaneVolumeMax)
       {
         PlaneVolume = PlaneVolumeMax;
+        if (volume > 0f)
+          PlaneGold += gold * (fitVolume / volume);
         Singleton<HUD>.Instance.ShowHint("PLACE_TO_FILL_IS_FULL", 4f);
       }
       else
