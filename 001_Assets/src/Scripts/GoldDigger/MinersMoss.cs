@@ -41,6 +41,7 @@ namespace GoldDigger
     public override void Attach(GameObject obj)
     {
       Singleton<GravityGun>.Instance.DropObject(false);
+      var kinematicBeforeAttach = GetComponent<Rigidbody>() && GetComponent<Rigidbody>().isKinematic;
       if (GetComponent<Rigidbody>()) GetComponent<Rigidbody>().isKinematic = true;
       if (obj.GetComponentInParent<Bucket>() == null)
       {
@@ -50,7 +51,7 @@ namespace GoldDigger
       else
       {
         _Bucket = obj.GetComponentInParent<Bucket>();
-        WasKinematic = GetComponent<Rigidbody>().isKinematic;
+        WasKinematic = kinematicBeforeAttach;
         _PlayAnim = true;
         _CurrentAnimPoint = 0;
         _AnimPoints = obj.GetComponentInParent<Bucket>().MossAnimPoints;
