@@ -65,9 +65,9 @@ namespace GoldDigger
 
 		public void GenerateNewWorker()
 		{
-			TextAsset malesNames = (TextAsset)Resources.Load ("RandomNames\\male", typeof(TextAsset));
-			TextAsset femalesNames = (TextAsset)Resources.Load ("RandomNames\\female", typeof(TextAsset));
-			TextAsset lastNames = (TextAsset)Resources.Load ("RandomNames\\lastNames", typeof(TextAsset));
+			TextAsset malesNames = (TextAsset)Resources.Load ("RandomNames/male", typeof(TextAsset));
+			TextAsset femalesNames = (TextAsset)Resources.Load ("RandomNames/female", typeof(TextAsset));
+			TextAsset lastNames = (TextAsset)Resources.Load ("RandomNames/lastNames", typeof(TextAsset));
 
 			float menRandom = Random.Range (0f, 1f);
 			string firstName = string.Empty;
