@@ -64,7 +64,7 @@ namespace GoldDigger {
                 {
                     tb.GetComponent<OutlineData>().OutlineHolder();
                 }
-                else if (tb.GetComponent<OutlineData>().OutlinedMesh != null)
+                else if (tb.GetComponent<OutlineData>() != null && tb.GetComponent<OutlineData>().OutlinedMesh != null)
                 {
                     tb.GetComponent<OutlineData>().ClearOutlineHolder();
                 }
@@ -105,7 +105,7 @@ namespace GoldDigger {
                             item.MyTrigger.enabled = true;
                         }
                     }
-                    else if (item.GetComponent<OutlineData>().OutlinedMesh != null)
+                    else if (item.GetComponent<OutlineData>() != null && item.GetComponent<OutlineData>().OutlinedMesh != null)
                     {
                         item.GetComponent<OutlineData>().ClearOutlineHolder();
                         item.GetComponent<OutlineData>().ClearOutline();
