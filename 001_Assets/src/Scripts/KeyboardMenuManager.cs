@@ -463,7 +463,9 @@ public class KeyboardMenuManager : MenuObject
         }
         else
         {
-
+            _myCanvasGroup.interactable = true;
+            eventSystem.submitButton = "Submit";
+            eventSystem.cancelButton = "Cancel";
             OnKeyDiscard();
         }
     }
