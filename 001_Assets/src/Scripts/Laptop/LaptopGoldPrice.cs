@@ -63,7 +63,7 @@ namespace GoldDigger {
         }
 
         public void ZoomIn() {
-            endStartDiff -= 10f;
+            endStartDiff = Mathf.Max(endStartDiff - 10f, 1f);
             hourInGameEnd = hourInStart + endStartDiff;
             hourInGameEnd = Mathf.Clamp(hourInGameEnd, hourInStart + 1, GameStateManager.Instance.GameTime);
             hourInGameEnd = Mathf.RoundToInt(hourInGameEnd);
