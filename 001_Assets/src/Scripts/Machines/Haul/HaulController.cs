@@ -314,7 +314,9 @@ public class HaulController : WheelMachineController
     {
         base.OnTriggerExit(collider);
 
-        if (CargoTrigger.bounds.Intersects(collider.bounds))
+        Rigidbody exitBody = collider.GetComponent<Rigidbody>();
+
+        if (CargoTrigger.bounds.Intersects(collider.bounds) || (exitBody != null && Cargo.Contains(exitBody)))
         {
             Rigidbody body = collider.GetComponent<Rigidbody>();
 
