@@ -148,7 +148,7 @@ namespace GoldDigger
                 if (holder.Type == Holder.HolderType.Bucket)
                 {
                     holder.OnAttach += () => { Bucket1 = holder.ObjectInHolder.GetComponent<Bucket>(); Singleton<MissionManager>.Instance.OnGameplayEvent(GameplayEvent.BuckedConnectedToWashplant); };
-                    holder.OnDetach += () => Singleton<MissionManager>.Instance.OnGameplayEvent(GameplayEvent.BuckedDisconnectedFromWashplant);
+                    holder.OnDetach += () => { Bucket1 = null; Singleton<MissionManager>.Instance.OnGameplayEvent(GameplayEvent.BuckedDisconnectedFromWashplant); };
                 }
             }
             foreach (var holder in _MyRopeHolders)
@@ -226,11 +226,13 @@ namespace GoldDigger
             var water = _WaterConsumer.HaveWater || ForceWater;
             var power = _PowerConsumer.HavePower || ForcePower;
 
-            if (water != _WaterWorking || oldPowerWorking != power)
-                CheckQuest();
+            bool changed = water != _WaterWorking || oldPowerWorking != power;
 
             _WaterWorking = water;
             _EngineWorking = power;
+
+            if (changed)
+                CheckQuest();
 
             _fillingBucket = false;
             if (_WaterWorking &&
@@ -495,7 +497,7 @@ namespace GoldDigger
         {
             if (CurrentFill + dirtCount > MaxFill && CurrentFill < MaxFill)
             {
-                float delta = (CurrentFill + dirtCount - MaxFill) / dirtCount;
+                float delta = (MaxFill - CurrentFill) / dirtCount;
                 CurrentFill = MaxFill;
                 GoldCount += goldCount*delta;
                 MagnetiteFill += magnetiteC*delta;
