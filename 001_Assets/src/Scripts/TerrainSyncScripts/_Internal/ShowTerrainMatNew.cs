@@ -301,6 +301,11 @@ public class ShowTerrainMatNew : MonoBehaviour
 		{
 			if (PreparedTerrainMaterial)
 			{
+				if (PreparedMeshMaterial == null)
+				{
+					PreparedMeshMaterial = new Material(MeshShader);
+				}
+
 				PreparedMeshMaterial.shader = MeshShader;
 				PreparedMeshMaterial.CopyPropertiesFromMaterial(PreparedTerrainMaterial);
 			}
@@ -728,6 +733,10 @@ public class ShowTerrainMatNew : MonoBehaviour
 					if (CombinedMetallic[t] != null)
 					{
 						CombinedMetallic[t]._myMat.SetTexture("_MainTex" + n, tex);
+					}
+
+					if (CombinedSpecular[t] != null)
+					{
 						CombinedSpecular[t]._myMat.SetTexture("_MainTex" + n, tex);
 					}
 				}
@@ -858,7 +867,7 @@ public class ShowTerrainMatNew : MonoBehaviour
 
 		if (MyControls == null || MyControls.Length == 0)
 		{
-			MyControls = new Texture2D[myterrain.terrainData.alphamapLayers / 4];
+			MyControls = new Texture2D[Mathf.Min((myterrain.terrainData.alphamapLayers + 3) / 4, ControlNames.Length)];
 		}
 
 		for (int i = 0; i < MyControls.Length; i++)
