@@ -53,7 +53,7 @@ namespace GoldDigger
       if (AsyncLoading != null && Singleton<MenuManager>.IsInstanced() && Singleton<MenuManager>.Instance.MyMenuLoading && !Singleton<MenuManager>.Instance.MyMenuLoading.IsOpen)
         Singleton<MenuManager>.Instance.MyMenuLoading.Show(false);
 
-      if (LoadingScreen)
+      if (AsyncLoading != null && LoadingScreen)
         LoadingScreen.Show(false);
 
       if (AsyncLoading != null && AsyncLoading.isDone)
