@@ -121,7 +121,7 @@ namespace GoldDigger
             spring.spring = OpenForce;
             for (; ; )
             {
-                spring.targetPosition = Mathf.MoveTowards(spring.targetPosition, TargetPositionOpen, Time.deltaTime * TargetPositionOpen);
+                spring.targetPosition = Mathf.MoveTowards(spring.targetPosition, TargetPositionOpen, Time.deltaTime * Mathf.Abs(TargetPositionOpen));
                 HingeJoint.spring = spring;
                 if (spring.targetPosition == TargetPositionOpen)
                 {
@@ -137,7 +137,7 @@ namespace GoldDigger
             spring.spring = CloseForce;
             for (; ; )
             {
-                spring.targetPosition = Mathf.MoveTowards(spring.targetPosition, TargerPositionClosed, Time.deltaTime * TargetPositionOpen);
+                spring.targetPosition = Mathf.MoveTowards(spring.targetPosition, TargerPositionClosed, Time.deltaTime * Mathf.Abs(TargetPositionOpen));
                 HingeJoint.spring = spring;
                 if (spring.targetPosition == TargerPositionClosed)
                 {
