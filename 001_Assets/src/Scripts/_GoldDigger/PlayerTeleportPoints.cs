@@ -72,6 +72,10 @@ namespace GoldDigger
         {
             int id;
             Transform t = GetClosestPoint(Singleton<Player>.Instance.transform, out id);
+            if (id < 0)
+            {
+                return;
+            }
 
             if (!AreaStreamers[id].loaded)
             {
