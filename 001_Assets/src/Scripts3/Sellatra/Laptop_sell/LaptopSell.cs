@@ -125,7 +125,7 @@ namespace GoldDigger
 
 		public void SellItem()
 		{
-			if (_allSellable.Length == 0)
+			if (_allSellable.Length == 0 || _selectedSell < 0 || _selectedSell >= _allSellable.Length)
 			{
 				return;
 			}
@@ -134,6 +134,7 @@ namespace GoldDigger
 			{
 				Singleton<GameStateManager>.Instance.Cash += _allSellable[_selectedSell].MyDescriptor.Price;
 				Destroy(_allSellable[_selectedSell].gameObject);
+				_selectedSell = -1;
 				Singleton<HUD>.Instance.ShowHint("LAPTOP_TRANSACTION_GOOD", 5, string.Empty);
 				StartCoroutine(RecreateSellList());
 			}
