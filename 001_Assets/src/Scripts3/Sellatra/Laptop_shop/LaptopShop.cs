@@ -282,9 +282,10 @@ namespace GoldDigger
 
 		IEnumerator BuyMultipleItems(int itemCount, Transform spawningPoint)
 		{
+			ItemDescriptor item = _currentItem;
 			for (int i = 0; i < itemCount; i++)
 			{
-				GameObject newObject = Instantiate(_currentItem.ItemPrefab, spawningPoint.position, spawningPoint.rotation);
+				GameObject newObject = Instantiate(item.ItemPrefab, spawningPoint.position, spawningPoint.rotation);
 
 				if (SaveSystem.Singleton<DebugPlugin.ColliderCheatDraw>.Instance != null)
 					SaveSystem.Singleton<DebugPlugin.ColliderCheatDraw>.Instance.AddGameObject(newObject);
