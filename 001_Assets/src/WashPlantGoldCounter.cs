@@ -168,7 +168,7 @@ namespace GoldDigger
                 {
                     for (int i = 0; i < MinerMoss.Count; i++)
                     {
-                        if (MinerMoss[i].ObjectInHolder != null && MinerMoss[i].ObjectInHolder.gameObject.activeSelf && !MinerGrille[i].ObjectInHolder.gameObject.activeSelf)
+                        if (MinerMoss[i].ObjectInHolder != null && MinerMoss[i].ObjectInHolder.gameObject.activeSelf && (MinerGrille[i].ObjectInHolder == null || !MinerGrille[i].ObjectInHolder.gameObject.activeSelf))
                         {
                             MinersMoss minerMoss = MinerMoss[i].ObjectInHolder.GetComponent<MinersMoss>();
                             Singleton<HUD>.Instance.ShowHint("HINT_NO_MINERS_GRILLE_ON_MINERS_MOSS", string.Empty);
