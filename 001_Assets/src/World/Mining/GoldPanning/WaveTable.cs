@@ -328,10 +328,10 @@ namespace GoldDigger
         {
             if(GroundVolume + addVolume > MaxGroundVolume && GroundVolume < MaxGroundVolume)
             {
-                float delta = (GroundVolume + addVolume - MaxGroundVolume) / addVolume;
-                if(GroundVolume + addVolume - MaxGroundVolume <= MaxGroundVolume)
+                float delta = (MaxGroundVolume - GroundVolume) / addVolume;
+                if(MaxGroundVolume - GroundVolume <= MaxGroundVolume)
                 {
-                    Fill(GroundVolume + addVolume - MaxGroundVolume, addGold * delta); 
+                    Fill(MaxGroundVolume - GroundVolume, addGold * delta); 
                 }
 
                 HUD.Instance.ShowHint("PLACE_TO_FILL_IS_FULL", 4f, string.Empty);
