@@ -6,7 +6,7 @@ namespace GoldDigger {
     public class LaptopForge : LaptopWindow {
         [Header("Gold")]
         public Text GoldBarPriceText;
-        private int GoldBarOre = 0;
+        private int GoldBarOre = 20;
         public InputField GoldBarInput;
         public Slider GoldBarSlider;
         public Text GoldBarFor;
