@@ -18,10 +18,12 @@ namespace GoldDigger
         public Text ToggleText;
         public enum WindowType { DigTube, ShopItemsInOutDoor, ShopTransportMachine };
         WindowType MyType;
+        bool IsShown;
         public override void Awake()
         {
             base.Awake();
             MyGUI = GetComponentInChildren<ShopGUI>(true);
+            MyGUI.OnClosed += OnPanelClosed;
 
         }
         public void ShowTogglablePanelDelayed(string HeaderLoc, string BodyLoc, WindowType type, float delay = 1f)
@@ -41,6 +43,7 @@ namespace GoldDigger
             if (GameStateManager.Instance.GetTogglableWindowShow(type))
             {
                 MyType = type;
+                IsShown = true;
 
                 MyGUI.Show();
                 MyToggle.isOn = false;
@@ -58,6 +61,7 @@ namespace GoldDigger
         public void ShowTogglablePanelNoToggle(string HeaderStr, string BodyStr)
         {
             MyGUI.Show();
+            IsShown = true;
             MyToggle.isOn = false;
             MyToggle.gameObject.SetActive(false);
             Body.text = BodyStr;
@@ -77,6 +81,11 @@ namespace GoldDigger
             MyGUI.Back();
         }
 
+        private void OnPanelClosed()
+        {
+            IsShown = false;
+        }
+
         public void ShowDigTube()
         {
             MyGUI.OnClosed -= ShowDigTube;
@@ -86,6 +95,8 @@ namespace GoldDigger
 
         public void Update()
         {
+            if (!IsShown)
+                return;
             if(Input.GetKeyDown(KeyCode.Return))
             {
                 HideTogglablePanel();
@@ -94,7 +105,7 @@ namespace GoldDigger
             {
                 MyGUI.Back();
             }
-            if(Input.GetKeyDown(KeyCode.Space))
+            if(MyToggle.gameObject.activeSelf && Input.GetKeyDown(KeyCode.Space))
             {
                 MyToggle.isOn = !MyToggle.isOn;
             }
