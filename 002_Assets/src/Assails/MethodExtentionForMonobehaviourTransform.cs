@@ -195,6 +195,7 @@ public static class MethodExtensionForMonoBehaviourTransform
             {
                 _start.position = Vector3.Lerp(startPos, GetVector3(_end, local), fracJourney);
             }
+            if (fracJourney >= 1f) { yield break; }
             yield return null;
         }
     }
@@ -229,6 +230,7 @@ public static class MethodExtensionForMonoBehaviourTransform
             {
                 _start.position = Vector3.Lerp(startPos, _end, fracJourney);
             }
+            if (fracJourney >= 1f) { yield break; }
             yield return null;
         }
     }
