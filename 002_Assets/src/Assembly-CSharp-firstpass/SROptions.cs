@@ -1835,6 +1835,7 @@ public class SROptions
 		}
 		set
 		{
+			this._Weather = value;
 			if (this.EG == null)
 			{
 				this.EG = GameObject.Find("EG");
