@@ -69,6 +69,7 @@ namespace DalvoDor.EGSystem
         {
             destinationFolder = Application.dataPath + "/" + applicationFolderName;
             fullPath = destinationFolder + "/" + logFileName + fileType;
+            Directory.CreateDirectory(destinationFolder);
         }
 
         public static EGLogger Instance
