@@ -669,7 +669,7 @@ namespace DalvoDor.EGSystem
                     Debug.Log("EGCurvesModule -> Checking Curves ...");
 
                 }
-                if (cv.Equals(pCurve) == true)
+                if (System.Object.ReferenceEquals(cv, pCurve) == true)
                 {
                     if (Owner.Settings.DebugModules == true)
                     {
@@ -1140,7 +1140,7 @@ namespace DalvoDor.EGSystem
                 NewKeys[1] = new Keyframe(Owner.TimeModule.DawnTimeKeyFrame - .05F, 50, 0, 0);
                 NewKeys[2] = new Keyframe(Owner.TimeModule.DawnTimeKeyFrame, 50, 0, 0);
                 NewKeys[3] = new Keyframe(0.5F, 0.2F, 0, 0);
-                NewKeys[4] = new Keyframe(Owner.TimeModule.DuskTimeKeyFrame, 0.021F, 50, 0);
+                NewKeys[4] = new Keyframe(Owner.TimeModule.DuskTimeKeyFrame, 50, 0, 0);
                 NewKeys[5] = new Keyframe(Owner.TimeModule.DuskTimeKeyFrame + .1F, 50, 0, 0);
                 NewKeys[6] = new Keyframe(1, 70, 0, 0);
 
