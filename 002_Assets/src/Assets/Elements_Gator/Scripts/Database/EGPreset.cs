@@ -480,6 +480,7 @@ namespace DalvoDor.EGSystem
             ID = pID;
             Description = pDescription;
             isNew = pIsNew;
+            WriteProtected = isWriteProtected;
 
             //reset all:
             DayCycleInMinutes = 30;
