@@ -482,7 +482,7 @@ namespace DalvoDor.EGSystem
                 sunFlare.fadeSpeed = FlareFadeSpeed;
             }
 
-            if (_owner && _owner.Owner)
+            if (sunFlare != null && _owner && _owner.Owner)
             {
                 if (_owner.Owner.LoadedPreset.WeatherNow.Name != "Clear" && _owner.Owner.LoadedPreset.WeatherNow.Name != "PartlyCloudy")
                 {
