@@ -107,7 +107,7 @@ namespace TerrainUtils
                                 for (int l = 0; l < renderer.sharedMaterials.Length; l++)
                                 {
                                     var mat = renderer.sharedMaterials[l];
-                                    foreach (var v in mtx)
+                                    var v = mtx[k];
                                     {
                                         Graphics.DrawMeshInstanced(mesh, l, mat, v, v.Length, null, ShadowCastingMode.Off, true);
 
@@ -125,14 +125,15 @@ namespace TerrainUtils
             Vector3 camPos = Camera.main.transform.position;
             float distance = (camPos - pos).magnitude;
             if (distance > MaxDist) return null;
+            if (lODGroup == null) return null;
 
             var lods = lODGroup.GetLODs();
 
-            for (int i = 0; i < lods.Length - 1; i++)
+            for (int i = 0; i < Mathf.Min(lods.Length - 1, LodDist.Length); i++)
             {
                 if (distance < LodDist[i]) return lods[i].renderers[0];
             }
-            return lods[lods.Length - 2].renderers[0];
+            return lods[Mathf.Max(lods.Length - 2, 0)].renderers[0];
         }
 
         void CreateLodsParent()
@@ -205,8 +206,8 @@ namespace TerrainUtils
 
             foreach (TreeInstance instance in myTerrain.terrainData.treeInstances)
             {
-                int x = Mathf.FloorToInt(instance.position.x * DrawResolution);
-                int z = Mathf.FloorToInt(instance.position.z * DrawResolution);
+                int x = Mathf.Min(Mathf.FloorToInt(instance.position.x * DrawResolution), DrawResolution - 1);
+                int z = Mathf.Min(Mathf.FloorToInt(instance.position.z * DrawResolution), DrawResolution - 1);
 
                 SortedInstances[instance.prototypeIndex, x, z].Add(instance);
             }
