@@ -54,7 +54,10 @@ namespace DalvoDor.EGSystem
         {
             EGEvents.OnWexChanged += this.CheckWeather;
 
-            owner = GetComponentInParent<ElementsGator>();
+            if (GetComponentInParent<ElementsGator>() != null)
+            {
+                owner = GetComponentInParent<ElementsGator>();
+            }
 
 
             myTransform = transform;
@@ -185,7 +188,7 @@ namespace DalvoDor.EGSystem
             {
                 CheckTimer += 1.0f * Time.deltaTime;
 
-                if (CheckTimer > CheckTime)
+                if (CheckTimer > CheckTime && !(Type == EGEnumerations.GElementType.Fx && FxType == EGEnumerations.GElementFxType.FlyingObject))
                 {
                     CheckWeather();
                     CheckTimer = 0;
