@@ -926,7 +926,7 @@ public class AtmosGator : MonoBehaviour {
 	/// </summary>
 	void WeatherChangeDecision()
 	{
-		int changeChance = Random.Range(0, 11);
+		int changeChance = Random.Range(1, 11);
 		if(changeChance <= wexChangeProbabilty.GetHashCode()) 
 		{
 			StartWeatherChangeSequence();
