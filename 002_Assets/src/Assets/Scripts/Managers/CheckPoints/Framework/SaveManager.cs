@@ -342,6 +342,9 @@ namespace SaveSystem
         {
             string path = SaveDataPath;
 
+            if (!Directory.Exists(path))
+                return new List<SlotsData>();
+
             List<string> DirList = Directory.GetDirectories(path).ToList();
 
             for (int i = DirList.Count - 1; i >= 0; --i) 
