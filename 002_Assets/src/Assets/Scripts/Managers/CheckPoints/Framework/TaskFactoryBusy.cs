@@ -37,11 +37,18 @@ namespace SaveSystem
             t.Start();
             if(sender)
                 sender.StartCoroutine(CheckIfDone(t));
+            else
+            {
+                t.Join();
+                Ready = true;
+                if (OnSave != null)
+                    OnSave(SaveManager.ERRORS.OK);
+            }
         }
         
         IEnumerator CheckIfDone(Thread t)
         {
-            yield return new WaitWhile(() => t.ThreadState == ThreadState.Running);
+            yield return new WaitWhile(() => t.IsAlive);
             Ready = true;
             if (Debug.isDebugBuild)
                 Debug.Log("Thread end " + Time.realtimeSinceStartup);
