@@ -247,6 +247,8 @@ namespace SaveSystem
 			string[] path = Key.Split('.');
 			object owner = target;
 			MemberInfo member = null;
+			List<object> owners = new List<object>();
+			List<MemberInfo> members = new List<MemberInfo>();
 			for (int i = 0; i < path.Length && owner != null; i++)
 			{
 				if (i == path.Length - 1 && path[i] == "activeSelf")
@@ -265,6 +267,8 @@ namespace SaveSystem
 				}
 				if (i < path.Length - 1)
 				{
+					owners.Add(owner);
+					members.Add(member);
 					owner = GetMemberValue(member, owner);
 				}
 			}
@@ -294,6 +298,27 @@ namespace SaveSystem
 			if (member is FieldInfo)
 			{
 				FieldInfo field = (FieldInfo)member;
+				if (!field.IsInitOnly)
+				{
+					field.SetValue(owner, value);
+				}
+			}
+			else if (((PropertyInfo)member).GetSetMethod(true) != null)
+			{
+				((PropertyInfo)member).SetValue(owner, value, null);
+			}
+			for (int j = owners.Count - 1; j >= 0 && owner.GetType().IsValueType; j--)
+			{
+				SetMemberValue(members[j], owners[j], owner);
+				owner = owners[j];
+			}
+		}
+
+		private static void SetMemberValue(MemberInfo member, object owner, object value)
+		{
+			FieldInfo field = member as FieldInfo;
+			if (field != null)
+			{
 				if (!field.IsInitOnly)
 				{
 					field.SetValue(owner, value);
