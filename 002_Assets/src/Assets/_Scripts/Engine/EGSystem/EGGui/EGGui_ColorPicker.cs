@@ -67,7 +67,7 @@ namespace DalvoDor.EGSystem
 				Debug.Log("Relative PickPosition: aaa (X)" + aaa + " bbb(Y)" + bbb);
 			}
 
-			int xx = (int)aaa;
+			int xx = (int)(UIColorPalette.rectTransform.sizeDelta.x / 2 + aaa);
 
 			//To get the pixel 0,0 to be bottom left i have to offset
 			//image height - relative mouse pos y
