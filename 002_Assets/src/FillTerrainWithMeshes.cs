@@ -41,7 +41,7 @@ namespace TerrainUtils
         [HideInInspector]
         public Matrix4x4[] Matrices;
 
-        public List<List<Matrix4x4>> _matricesTmp;
+        public List<List<Matrix4x4>> _matricesTmp = new List<List<Matrix4x4>>();
 
         protected override void Awake()
         {
