@@ -1143,10 +1143,11 @@ public class EnvironmentGator : MonoBehaviour
 
     void GetDayInPercentage()
     {
+        float lastDayInPercentage = _dayInPercentage;
         _dayInPercentage = (_timeOfDay / _dayCycleInSeconds) * 100f;
         _dayInPercentage = Mathf.Round(_dayInPercentage);
 
-        if (_dayInPercentage == 0)
+        if (_dayInPercentage == 0 && lastDayInPercentage != 0)
         {
             EGEventsManager.Instance.TrigOnNewDay();
         }
@@ -2318,6 +2319,8 @@ public class EnvironmentGator : MonoBehaviour
                 SceneLoadManager accessSLM = FindObjectOfType<SceneLoadManager>();
                 _startAt = accessSLM.startAt;
                 SetCurrentSeason(accessSLM.season);
+                SetOrbitalParameters();
+                SetUpGeo();
                 SetCurrenWexParameters(accessSLM.currentWex, accessSLM.forecast, "dyn");
                 accessSLM = null;
             }
@@ -2713,15 +2716,19 @@ public class EnvironmentGator : MonoBehaviour
         {
             case "summer":
                 AccessAtmosGatorScript.CurrentSeason = AtmosGator.Seasons.Summer;
+                currentSeason = AtmosGator.Seasons.Summer;
                 break;
             case "winter":
                 AccessAtmosGatorScript.CurrentSeason = AtmosGator.Seasons.Winter;
+                currentSeason = AtmosGator.Seasons.Winter;
                 break;
             case "autumn":
                 AccessAtmosGatorScript.CurrentSeason = AtmosGator.Seasons.Autumn;
+                currentSeason = AtmosGator.Seasons.Autumn;
                 break;
             case "spring":
                 AccessAtmosGatorScript.CurrentSeason = AtmosGator.Seasons.Spring;
+                currentSeason = AtmosGator.Seasons.Spring;
                 break;
             default:
                 break;
