@@ -308,6 +308,7 @@ namespace DalvoDor.EGSystem
             {
                 //Setup query
                 m_currentBool = (bool)_selectedField.GetValue(m_owner.EGEngine.LoadedPreset);
+                m_currentBoolEdit = m_currentBool;
                 //Display Info
                 InputField.placeholder.GetComponent<Text>().text = m_currentBool.ToString();
             }
