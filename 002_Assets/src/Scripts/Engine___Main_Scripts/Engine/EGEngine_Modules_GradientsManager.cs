@@ -90,7 +90,7 @@ namespace DalvoDor.EGSystem
 		
 		private void Illumination()
 		{
-			if( RenderSettings.ambientMode != UnityEngine.Rendering.AmbientMode.Skybox && RenderSettings.ambientMode == UnityEngine.Rendering.AmbientMode.Trilight )
+			if( RenderSettings.ambientMode != UnityEngine.Rendering.AmbientMode.Skybox )
 			{
 				RenderSettings.ambientLight = MLoadedPreset.AmbientSkyColor.Evaluate( Owner.TimeModule.TimeRampModifierUniversal );	
 			}
