@@ -433,7 +433,7 @@ namespace TerrainUtils
         public Vector3 ConverCoordAlphasToWorld(Vector2 point)
         {
 
-            Vector3 v = new Vector3((point.x * _terrainData.size.x) * _terrainData.alphamapResolution, 0, (point.y / _terrainData.size.z) * _terrainData.alphamapResolution);
+            Vector3 v = new Vector3((point.x / _terrainData.alphamapResolution) * _terrainData.size.x, 0, (point.y / _terrainData.alphamapResolution) * _terrainData.size.z);
             return myTerrain.transform.TransformPoint(v);
         }
         public Vector2 ConverCoordTerrainToAlphas(Vector3 point)
