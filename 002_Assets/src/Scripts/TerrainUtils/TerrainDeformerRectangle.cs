@@ -268,9 +268,9 @@ namespace TerrainUtils
                 _dirY = (_b - _a) * dist;
                 return new BoxingRectangle(Center,
                     _a - _dirY - _dirX,
-                    _b + _dirX - _dirY,
+                    _b + _dirY - _dirX,
                     _c + _dirY + _dirX,
-                    _d + _dirY - _dirX);
+                    _d + _dirX - _dirY);
             }
 
             public void ComputeRectMask()
