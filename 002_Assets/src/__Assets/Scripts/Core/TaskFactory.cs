@@ -16,7 +16,7 @@ namespace SaveSystem
 				Debug.Log("Thread start " + Time.realtimeSinceStartup);
 			}
 			thread.Start();
-			yield return new WaitWhile(() => thread.ThreadState == ThreadState.Running);
+			yield return new WaitWhile(() => thread.IsAlive);
 			if (Debug.isDebugBuild)
 			{
 				Debug.Log("Thread end " + Time.realtimeSinceStartup);
@@ -32,7 +32,7 @@ namespace SaveSystem
 				Debug.Log("Thread start " + Time.realtimeSinceStartup);
 			}
 			thread.Start();
-            yield return new WaitWhile(() => thread.ThreadState == ThreadState.Running);
+            yield return new WaitWhile(() => thread.IsAlive);
 			if (Debug.isDebugBuild)
 			{
 				Debug.Log("Thread end " + Time.realtimeSinceStartup);
