@@ -247,10 +247,10 @@ public class EGClouds : MonoBehaviour {
         Alpha(accessAtmosGat.OvercastValue);
 		
 		if(AdjustAlphaToOne) { 
-			SetAlphaTo(1.0f, false);
+			SetAlphaTo(1.0f, CloudType == CloudTypes.PerlinDomeCloud);
 		}
 		if(AdjustAlphaToZero) {
-			SetAlphaTo(0.0f, false);
+			SetAlphaTo(0.0f, CloudType == CloudTypes.PerlinDomeCloud);
 		}
 
     }
@@ -603,6 +603,18 @@ public class EGClouds : MonoBehaviour {
 	            break;
 	        case Directions.W:
 	            direction = Vector3.left;
+	            break;
+	        case Directions.NE:
+	            direction = (Vector3.forward + Vector3.right).normalized;
+	            break;
+	        case Directions.SE:
+	            direction = (Vector3.back + Vector3.right).normalized;
+	            break;
+	        case Directions.SW:
+	            direction = (Vector3.back + Vector3.left).normalized;
+	            break;
+	        case Directions.NW:
+	            direction = (Vector3.forward + Vector3.left).normalized;
 	            break;
 	    }
 	
