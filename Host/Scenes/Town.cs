@@ -139,7 +139,7 @@ namespace Host
             var register = Window<CashRegisterGUI>("CashRegister", townCanvas);
             EcoFill(register, register.transform.GetChild(0));
             register.BuyButton.onClick.AddListener(register.Submit);
-            register.ContentTransform.gameObject.AddComponent<RectTransform>();
+            register.ContentTransform = register.ContentTransform.gameObject.AddComponent<RectTransform>();
             register.CollisionCheck.transform.position = new Vector3(0f, 1f, 620f);
             register.CollisionCheck.size = new Vector3(4f, 2f, 2f);
             var regItem = register.ItemPrefab = Engine.CreatePrefab("CartItem");
@@ -165,7 +165,7 @@ namespace Host
             sellGui.ItemPrefab = Engine.CreatePrefab("SellRow");
             EcoFill(sellGui.ItemPrefab.AddComponent<CashRegisterItem>(), null);
             EcoFill(sellGui, sellGui.transform.GetChild(0));
-            sellGui.ContentTransform.gameObject.AddComponent<RectTransform>();
+            sellGui.ContentTransform = sellGui.ContentTransform.gameObject.AddComponent<RectTransform>();
             sellGui.SellButton.onClick.AddListener(sellGui.Submit);
             var sellZone = Obj("SellZone");
             sellZone.transform.position = new Vector3(-10f, 1f, 620f);
@@ -180,7 +180,7 @@ namespace Host
             carRegister.ItemPrefab = Engine.CreatePrefab("MachineCartItem");
             EcoFill(carRegister.ItemPrefab.AddComponent<CashRegisterItem>(), null);
             EcoFill(carRegister, carRegister.transform.GetChild(0));
-            carRegister.ContentTransform.gameObject.AddComponent<RectTransform>();
+            carRegister.ContentTransform = carRegister.ContentTransform.gameObject.AddComponent<RectTransform>();
             carRegister.BuyButton.onClick.AddListener(carRegister.Submit);
             carRegister.MyDepot = machineStore;
             Usable("MachineDesk", new Vector3(20f, 1f, 30f)).AddComponent<ShopUseAction>().GameObjectReference = carRegister.gameObject;
