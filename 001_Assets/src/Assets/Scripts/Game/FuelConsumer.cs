@@ -27,9 +27,8 @@ namespace GoldDigger
         {
             if (_isFuelAttached && _isFuelFilling)
             {
-                if ((OtherFuelStation.GetComponent<FuelPistolHoldable>() &&
-                     !OtherFuelStation.GetComponent<FuelPistolHoldable>().ShowGUI) ||
-                    OtherFuelStation.GetComponent<FuelPistolHoldable>() == null)
+                if (OtherFuelStation.GetComponent<FuelPistolHoldable>() &&
+                    !OtherFuelStation.GetComponent<FuelPistolHoldable>().ShowGUI)
                 {
                     var tankingSpeed = OtherFuelStation.GetComponent<FuelPistolHoldable>().TankingSpeed;
 
