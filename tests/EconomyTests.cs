@@ -48,6 +48,7 @@ namespace Tests
             host.Run("click Exit");
             host.Run("frames 20");
             Assert.Contains("LaptopScreen: inactive", host.Run("show LaptopScreen"));
+            Assert.Contains("interactable = False", host.Run("show LaptopScreen CanvasGroup.interactable"));
             Assert.Contains("Player: active", host.Run("show Player"));
         }
 

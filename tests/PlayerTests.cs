@@ -49,6 +49,9 @@ namespace Tests
             host.Run("frames 40");
             Assert.Contains("True", host.Run("show Player RigidbodyFPSWalker.IsCrouching"));
             Assert.True(Val(host, "Main Camera Transform.localPosition.y") < 1f);
+            host.Run("key Space"); // the welcome window, closed, keeps its "don't show again" untouched
+            host.Run("key Return");
+            Assert.Empty(GoldDigger.GameStateManager.Instance.ToggleWindows);
         }
 
         [Fact]
