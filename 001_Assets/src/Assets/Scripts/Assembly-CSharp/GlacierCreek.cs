@@ -47,6 +47,8 @@ namespace GoldDigger
 
         protected override void Update()
         {
+            base.Update();
+
             if (Power.HavePower && !EngineSoundPlayed)
             {
                 EngineSound.SetParameter("Release", 0f);
