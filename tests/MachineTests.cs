@@ -112,6 +112,11 @@ namespace Tests
             host.Run("action Action");
             Assert.Contains("= False", host.Run("show Trailer/Hook TrailerHook.IsConnected"));
             Assert.Contains("= null", host.Run("show Pickup Pickup.ConnectedTrailer"));
+            host.Run("action Action"); // hitched again and let go while the drawbar is still being pulled in
+            host.Run("frames 10");
+            host.Run("action Action");
+            host.Run("frames 70");
+            Assert.Contains("= False", host.Run("show Pickup Rigidbody.isKinematic"));
         }
 
         [Fact] // J35: lights drain the battery; a worn-out fuel filter stops the engine
