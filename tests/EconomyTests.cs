@@ -479,7 +479,7 @@ namespace Tests
         {
             var host = Laptop();
             foreach (var c in new[] { "click BankButton", "frames 40", "click ParcelsTab", "click NextButton", "click Parcels/BuyButton", "click Bank/Body/Back", "frames 40" })
-                host.Run(c); // ALLOTMENT II bought (J20)
+                host.Run(c); // ALLOTMENT II bought
             host.Run("click ExchangeButton");
             host.Run("frames 40");
             host.Run("click TransportPage");
@@ -501,7 +501,7 @@ namespace Tests
             var host = new GameHost(TestData.NewFolder());
             host.Start("Build_Stream_Main");
             foreach (var c in new[] { "frames 120", "key Return", "frames 60", "click Back", "click Continue", "frames 30" }) host.Run(c);
-            var claim = Object.FindObjectOfType<GoldTerrainDigger>(); // the start claim, rented from the bank (J20)
+            var claim = Object.FindObjectOfType<GoldTerrainDigger>(); // the start claim, rented from the bank
             host.Run("action Item2"); host.Run("goto GeologicalLayer"); host.Run("hold ToolAction1"); host.Run("frames 70"); host.Run("release ToolAction1"); host.Run("frames 60");
             host.Run("goto Bucket/ShovelHolder"); host.Run("action Action"); host.Run("frames 90"); host.Run("action Item2");
             host.Run("goto MobileGenerator/OnOffSwitch"); host.Run("action Action");

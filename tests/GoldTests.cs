@@ -53,7 +53,7 @@ namespace Tests
             Assert.Contains("True", host.Run("show Terrain_Allotment_01 GoldTerrainDigger.ShowOwnerOnlyOnce"));
         }
     
-        [Fact] // J42
+        [Fact]
         public void GeneratorSwitchedOnPowersTheSeparatorAndBurnsFuel()
         {
             var host = Claim();
@@ -65,7 +65,7 @@ namespace Tests
             Assert.True(Num(host.Run("show MobileGenerator FuelStationController.CurrentCapacity")) < 20f);
         }
 
-        [Fact] // J37
+        [Fact]
         public void ShovelThrowsDugDirtIntoTheBucket()
         {
             var host = Claim();
@@ -76,7 +76,7 @@ namespace Tests
             Assert.True(Num(host.Run("show Bucket Bucket.MagnetiteVolume")) > 0f);
         }
     
-        [Fact] // J41 (and J37: bucket filled at the river, carried, poured)
+        [Fact] // the bucket filled at the river, carried, poured
         public void BucketOfDirtAndRiverWaterPouredIntoThePoweredSeparatorSplitsGoldAndMagnetite()
         {
             var host = Claim();
@@ -97,7 +97,7 @@ namespace Tests
             Assert.True(Num(host.Run("show SeparatorBucket2 Bucket.Gold")) > 0f && Num(host.Run("show SeparatorBucket1 Bucket.MagnetiteVolume")) > 0f);
         }
 
-        [Fact] // J42 water: the pump's hose lies in the creek; switched on, it feeds the wave table's water consumer
+        [Fact] // water: the pump's hose lies in the creek; switched on, it feeds the wave table's water consumer
         public void PumpSwitchedOnWithHoseInTheCreekWatersTheWaveTable()
         {
             var host = Claim();
@@ -107,7 +107,7 @@ namespace Tests
             Assert.Contains("True", host.Run("show WaveTable WaterConsumer.HaveWater"));
         }
 
-        [Fact] // J39: a bucket of dirt emptied into the powered, watered wave table; switched on, it washes the gold out to the player
+        [Fact] // a bucket of dirt emptied into the powered, watered wave table; switched on, it washes the gold out to the player
         public void WaveTableWashesTheBucketsGoldToThePlayer()
         {
             var host = Claim();
@@ -123,7 +123,7 @@ namespace Tests
             Assert.True(Num(host.Run("show Economy GameStateManager.Gold")) > gold);
         }
 
-        [Fact] // J41 sale: a bucket of dug dirt emptied into the magnetite trailer parked at the outlet; holding its valve sells the magnetite
+        [Fact] // sale: a bucket of dug dirt emptied into the magnetite trailer parked at the outlet; holding its valve sells the magnetite
         public void MagnetiteTrailerAtTheOutletSellsItsMagnetiteForCash()
         {
             var host = Claim();
@@ -137,7 +137,7 @@ namespace Tests
             Assert.True(Num(host.Run("show Economy GameStateManager.Cash")) > cash);
         }
 
-        [Fact] // J38: shovel loads thrown into the big wash plant's hopper come out as dirt and gold split between its two buckets
+        [Fact] // shovel loads thrown into the big wash plant's hopper come out as dirt and gold split between its two buckets
         public void BigWashplantSplitsThrownDirtAndGoldIntoItsBuckets()
         {
             var host = Claim();
@@ -149,7 +149,7 @@ namespace Tests
             Assert.Equal(gold, Num(host.Run("show WashplantBucket2 Bucket.Gold")));
         }
 
-        [Fact] // J43: dirt thrown into the conveyor hopper; with the generator on, the bucket elevator lifts it into the wash plant
+        [Fact] // dirt thrown into the conveyor hopper; with the generator on, the bucket elevator lifts it into the wash plant
         public void ConveyorAndBucketElevatorCarryThrownDirtIntoTheWashplant()
         {
             var host = Claim();
@@ -163,7 +163,7 @@ namespace Tests
             Assert.True(Num(host.Run("show WashplantBucket1 Bucket.Gold")) > 0f && Num(host.Run("show WashplantBucket2 Bucket.MudVolume")) > 0f);
         }
 
-        [Fact] // J39 hog pan: the dirt box put on the hog pan, a bucket of dirt and river water poured in; the sluice's miner's mosses catch the gold
+        [Fact] // hog pan: the dirt box put on the hog pan, a bucket of dirt and river water poured in; the sluice's miner's mosses catch the gold
         public void HogPanWashesABucketOfDirtAndWaterIntoItsMinersMosses()
         {
             var host = Claim();

@@ -33,7 +33,7 @@ namespace Tests
             return host;
         }
 
-        [Fact] // J28
+        [Fact]
         public void EnterCycleCamerasAndLeaveThePickup()
         {
             var host = InPickup();
@@ -51,7 +51,7 @@ namespace Tests
             Assert.Contains("Player: active", host.Run("show Player"));
         }
 
-        [Fact] // J29
+        [Fact]
         public void StartEngineDriveUseFuelAndSwitchLightsAndDiff()
         {
             var host = InPickup();
@@ -74,7 +74,7 @@ namespace Tests
             Assert.Contains("= Locked", host.Run("show Pickup VPVehicleController.differential.type"));
         }
 
-        [Fact] // J29: no battery, no start; a flipped machine goes back to its last good place
+        [Fact] // no battery, no start; a flipped machine goes back to its last good place
         public void NoBatteryNoStartAndFlipRespawns()
         {
             var host = InPickup();
@@ -88,7 +88,7 @@ namespace Tests
             Assert.True(pickup.up.y > 0.9f);
         }
 
-        [Fact] // J29: an empty tank, no start
+        [Fact] // an empty tank, no start
         public void EmptyTankNoStart()
         {
             var host = InPickup();
@@ -99,7 +99,7 @@ namespace Tests
             Assert.Contains("= False", host.Run("show Pickup Pickup.IsEngineStarted"));
         }
 
-        [Fact] // J34
+        [Fact]
         public void HitchAndUnhitchTheTrailer()
         {
             var host = Claim();
@@ -119,7 +119,7 @@ namespace Tests
             Assert.Contains("= False", host.Run("show Pickup Rigidbody.isKinematic"));
         }
 
-        [Fact] // J35: lights drain the battery; a worn-out fuel filter stops the engine
+        [Fact] // lights drain the battery; a worn-out fuel filter stops the engine
         public void PartsWearAndABrokenFilterStopsTheEngine()
         {
             var host = InPickup();
@@ -138,7 +138,7 @@ namespace Tests
             Assert.Contains("= False", host.Run("show Pickup Pickup.IsEngineStarted"));
         }
 
-        [Fact] // J30: the stick follows its joystick axis while the engine runs; Machine Mode swaps to the operator seat
+        [Fact] // the stick follows its joystick axis while the engine runs; Machine Mode swaps to the operator seat
         public void ExcavatorArmFollowsItsAxis()
         {
             var host = Claim();
@@ -157,7 +157,7 @@ namespace Tests
             Assert.Contains("= Operator", host.Run("show Koparka Koparka.MySteeringMode"));
         }
 
-        [Fact] // J30: the bucket, in the claim's ground, fills with dirt and gold while it moves and the boom works
+        [Fact] // the bucket, in the claim's ground, fills with dirt and gold while it moves and the boom works
         public void ExcavatorBucketDigsTheClaim()
         {
             var host = Claim();
@@ -178,7 +178,7 @@ namespace Tests
             Assert.Contains("Terrain_Allotment_01", host.Run("show Koparka Koparka.Digging._goldDigger"));
         }
 
-        [Fact] // J31: lower the piston and drill down to the bottom: a gold sample is recorded; the handbrake stays on till the drill is stowed
+        [Fact] // lower the piston and drill down to the bottom: a gold sample is recorded; the handbrake stays on till the drill is stowed
         public void DozerDrillsAGoldSample()
         {
             var host = Claim();
@@ -197,7 +197,7 @@ namespace Tests
             Assert.Contains("= True", host.Run("show Dozer Doozer_D6H_Drill.HandbrakeOn"));
         }
 
-        [Fact] // J30, J32: the excavator digs, swings over the parked truck and tips its bucket into the bed; the truck hauls it, turning on its articulation, and tips it out
+        [Fact] // the excavator digs, swings over the parked truck and tips its bucket into the bed; the truck hauls it, turning on its articulation, and tips it out
         public void ExcavatorLoadsTheDumpTruckWhichHaulsTurnsAndTips()
         {
             var host = Claim();
@@ -224,7 +224,7 @@ namespace Tests
             Assert.True(Object.FindObjectsOfType<VirtualVolumeDirt>().Length > before);
         }
 
-        [Fact] // J30, J33: the excavator digs, swings over the Frankenstein's hopper and tips its load in; the belt, switched on from the cabin, feeds it on in 0.05 loads
+        [Fact] // the excavator digs, swings over the Frankenstein's hopper and tips its load in; the belt, switched on from the cabin, feeds it on in 0.05 loads
         public void FrankensteinBeltFeedsDirtFromItsHopper()
         {
             var host = Claim();
@@ -246,7 +246,7 @@ namespace Tests
             Assert.True(belt.CurrentObjects.Count > 0);
         }
 
-        [Fact] // J33: the on/off lever runs the dredge's bucket chain; the buckets in the claim's ground dig dirt; the down lever lowers it
+        [Fact] // the on/off lever runs the dredge's bucket chain; the buckets in the claim's ground dig dirt; the down lever lowers it
         public void DredgeBucketChainDigs()
         {
             var host = Claim();
@@ -265,7 +265,7 @@ namespace Tests
             Assert.Contains("= 0", host.Run("show BucketChain DredgeBucket.TrackAngularSpeed"));
         }
 
-        [Fact] // J34: cargo on the transport bed is fixed to the pickup while someone drives, and let go on leaving
+        [Fact] // cargo on the transport bed is fixed to the pickup while someone drives, and let go on leaving
         public void TransportBedHoldsCargoWhileDriving()
         {
             var host = InPickup();
@@ -277,7 +277,7 @@ namespace Tests
             Assert.DoesNotContain("FixedJoint", host.Run("show Crate"));
         }
 
-        [Fact] // J29: the wheel loader drives in gear 1, steers on its articulation and raises its arm (in free mode: the demo wears its fuel filter)
+        [Fact] // the wheel loader drives in gear 1, steers on its articulation and raises its arm (in free mode: the demo wears its fuel filter)
         public void LoaderDrivesSteersAndRaisesItsArm()
         {
             var host = Claim(false);
@@ -298,7 +298,7 @@ namespace Tests
             Assert.Contains("= 1", host.Run("show Loader Ladowarka.Steer"));
         }
 
-        [Fact] // J30: the boom lowered while driving fills the bucket, raised lifts it out of the ground; tipped with its axis: the dirt slides out as a lump carrying gold
+        [Fact] // the boom lowered while driving fills the bucket, raised lifts it out of the ground; tipped with its axis: the dirt slides out as a lump carrying gold
         public void ExcavatorDumpsItsBucket()
         {
             var host = Claim();
@@ -321,7 +321,7 @@ namespace Tests
             Assert.True(digging._currShovelTotalVolume < 1f && lump.DirtVolume > 0f && lump.Gold > 0f);
         }
 
-        [Fact] // J31: the dozer's blade, driven into the claim, carries a heap of soil before it; none while it stands
+        [Fact] // the dozer's blade, driven into the claim, carries a heap of soil before it; none while it stands
         public void DozerBladePushesSoil()
         {
             var host = Claim();
@@ -334,7 +334,7 @@ namespace Tests
             Assert.InRange(GameObject.Find("BladeDozer").GetComponent<Doozer_D6H>().PushingDirt._currShovelVolume, 0.3f, 3f);
         }
 
-        [Fact] // J34: the car jack set under the pickup's holder is pumped up with Action and let down with ToolAction2, only with the wheel in place
+        [Fact] // the car jack set under the pickup's holder is pumped up with Action and let down with ToolAction2, only with the wheel in place
         public void CarJackLiftsThePickupAndLetsDownOnlyWithItsWheel()
         {
             var host = Claim();
@@ -358,7 +358,7 @@ namespace Tests
             Assert.Equal(0f, jack.InterpolateProgress);
         }
 
-        [Fact] // J34: the excavator's winch rope (Pick) hooks a boulder in reach of its bucket by its nearest anchor, and lets it go
+        [Fact] // the excavator's winch rope (Pick) hooks a boulder in reach of its bucket by its nearest anchor, and lets it go
         public void WinchRopeHooksABoulderAndLetsGo()
         {
             var host = Claim();

@@ -23,7 +23,7 @@ namespace Tests
 
         static string Stage(GameHost host) { return host.Run("show MissionDemo MissionDemo.Stage"); }
 
-        [Fact] // J44: the demo mission on the claim's own machines: enter the pickup and start it, walk to the claim and the water (markers),
+        [Fact] // the demo mission on the claim's own machines: enter the pickup and start it, walk to the claim and the water (markers),
         // pick up the panning bowl, pump water in, pick up the bucket of dirt and the pan, pan the gold out; then the mobile wash plant
         public void DemoMissionAdvancesOnPlayerEvents()
         {
@@ -89,14 +89,14 @@ namespace Tests
             Assert.Contains("= 2", host.Run("show PDA PDAManager.DiaryMessages.Count"));
         }
 
-        // J48: the debug panel's stage jump (SROptions.CurrentObjective) brings the demo to the objective under test
+        // the debug panel's stage jump (SROptions.CurrentObjective) brings the demo to the objective under test
         static void Jump(GameHost host, int stage)
         {
             Run(host, "option CurrentObjective " + stage, "frames 5");
             Assert.Contains("= " + stage, Stage(host));
         }
 
-        [Fact] // J44 stage 60 "Put the end of the hose in the water": a hose laid from the pump, its end dropped into the creek (RopeInWater)
+        [Fact] // stage 60 "Put the end of the hose in the water": a hose laid from the pump, its end dropped into the creek (RopeInWater)
         public void HoseEndDroppedInTheWaterPassesItsObjective()
         {
             var host = World();
@@ -134,7 +134,7 @@ namespace Tests
             float F(int i) { return float.Parse(v[i].Value, System.Globalization.CultureInfo.InvariantCulture); }
             return new Vector3(F(1), F(2), F(3));
         }
-        [Fact] // J44 stages 58-61, the water station: the filter fitted in the big hose's filter place (WaterFilterIn), the hose's drum into the pump's
+        [Fact] // stages 58-61, the water station: the filter fitted in the big hose's filter place (WaterFilterIn), the hose's drum into the pump's
         // inlet (WaterRopeIn), its end into the creek (RopeInWater), a hose from the pump's outlet into the mobile wash plant (WaterStationConnectedToWahPlant)
         public void BigHoseWithItsFilterAndAHoseToTheWashPlantPassTheWaterObjectives()
         {
@@ -155,7 +155,7 @@ namespace Tests
             LayRope(host, "WaterHose", "WaterPump/WaterSmallSocket", "MobileWashplant/WaterSmallSocket");
             Assert.Contains("= 62", Stage(host));
         }
-        [Fact] // J44 stages 87-90 and 108, the magnetite separator: a thin cable from the generator and a hose from the pump into its sockets
+        [Fact] // stages 87-90 and 108, the magnetite separator: a thin cable from the generator and a hose from the pump into its sockets
         // (GeneratorConnectedToMagnetiteSeparator, WaterStationConnectedToMagnetiteSeparator), its buckets into its places (Bucket1/2InMagnetiteSeparator);
         // bucket 2 taken out is no longer the one it fills, put back it passes 108; a bucket dropped on the pickup's bed lies there
         public void CableHoseAndBucketsIntoTheSeparatorPassItsObjectives()
@@ -181,7 +181,7 @@ namespace Tests
             Run(host, "action Action", "frames 120");
             Assert.True(Vector3.Distance(Position(host, "SeparatorBucket2"), Position(host, "Pickup/TransportBed")) < 1f);   // on the bed, not on the ground
         }
-        [Fact] // J44 stages 130-134 and 139-140, the loader's fuel filter: its battery door opened (BatteryDoorOpen), the worn filter taken out of its holder
+        [Fact] // stages 130-134 and 139-140, the loader's fuel filter: its battery door opened (BatteryDoorOpen), the worn filter taken out of its holder
         // (LoaderFuelDetached), the spare picked (pick objective on MissionDemo.FuelFilter), fitted (LoaderFuelFilterRepair), the door shut (BatteryDoorClosed)
         public void LoaderFilterChangedBehindTheBatteryDoorThenItsBucketFilledAndTippedIntoTheWashPlant()
         {
@@ -215,7 +215,7 @@ namespace Tests
             Assert.InRange(GoldTests.Num(host.Run("show MobileWashplant MobileWashplant.CurrentFill")), 1f, 2f);
             Assert.Contains("= 140", Stage(host));
         }
-        [Fact] // J44 stages 124-128, the loader filled from the fuel tank carried onto FuelTankPlace (121): the tank's nozzle taken (FuelPistolPicked),
+        [Fact] // stages 124-128, the loader filled from the fuel tank carried onto FuelTankPlace (121): the tank's nozzle taken (FuelPistolPicked),
         // into the loader's filler (FuelPistolInHolder), the loader filled (FillUpLoader), the nozzle out (FuelPistolDetached), hung back on the tank
         // (FuelPistolAttachedToFuelTank)
         public void TankNozzleFillsTheLoaderAndHangsBackPassTheFillObjectives()
@@ -241,7 +241,7 @@ namespace Tests
             Run(host, "action Action", "frames 10");
             Assert.Contains("= 129", Stage(host));
         }
-        [Fact] // J44 stages 113-118 and 122, the fuel tank's steel ropes: the excavator driven up beside the tank, each rope's coil picked up (113), hooked to a
+        [Fact] // stages 113-118 and 122, the fuel tank's steel ropes: the excavator driven up beside the tank, each rope's coil picked up (113), hooked to a
         // hook on the shovel (ShovelRopeAttached), which lays the rope with its other end in hand, that end onto a hook of the tank (FuelTankConnected1..4);
         // from 122 the ropes' ends taken off the shovel (RopesDisconnected)
         public void SteelRopesFromTheShovelToTheTankPassTheFuelTankObjectives()
@@ -271,7 +271,7 @@ namespace Tests
             Run(host, "frames 30");
             Assert.Contains("= 124", Stage(host));   // 123 is a message only
         }
-        [Fact] // J44 stages 42 "Put the bucket under the wash plant" and 92 "Take the full bucket from the wash plant": the bucket into and out of
+        [Fact] // stages 42 "Put the bucket under the wash plant" and 92 "Take the full bucket from the wash plant": the bucket into and out of
         // the mobile wash plant's bucket place (BuckedConnectedToWashplant, BuckedDisconnectedFromWashplant)
         public void BucketPutUnderAndTakenFromTheWashPlantPassesItsObjectives()
         {
@@ -284,7 +284,7 @@ namespace Tests
             Assert.Contains("= 93", Stage(host));
         }
 
-        [Fact] // J44 stages 150 "Knock at the blacksmith's door" and 151 "Sell your gold to the blacksmith": the smith's window opened (it
+        [Fact] // stages 150 "Knock at the blacksmith's door" and 151 "Sell your gold to the blacksmith": the smith's window opened (it
         // pauses the game: the next objective shows once it is closed), then a deal (KnockBlacksmith, Blacksmith); the ore from the debug panel
         public void KnockingAtTheSmithAndSellingHimGoldPassItsObjectives()
         {
@@ -298,7 +298,7 @@ namespace Tests
             Assert.Contains("= 152", Stage(host));
         }
 
-        [Fact] // J45: Steam is not running: the achievement of a deadly fall stores nothing
+        [Fact] // Steam is not running: the achievement of a deadly fall stores nothing
         public void DeathStoresNoAchievementWithoutSteam()
         {
             var host = World();
@@ -322,7 +322,7 @@ namespace Tests
             Assert.Contains("= 0", host.Run("show MissionLoadingManager/LoadingScreenGroup CanvasGroup.alpha"));
         }
 
-        [Fact] // J50: logos, Screenplay main menu, new game, mission select, play → the mission level loads and its mission runs
+        [Fact] // logos, Screenplay main menu, new game, mission select, play → the mission level loads and its mission runs
         public void NewGameLoadsTheFirstMissionLevel()
         {
             var host = new GameHost(TestData.NewFolder());

@@ -24,7 +24,7 @@ namespace Tests
             return host;
         }
 
-        [Fact] // J40: the washed gold lump picked with the snuffer bottle is added to the player's gold
+        [Fact] // the washed gold lump picked with the snuffer bottle is added to the player's gold
         public void PanningInTheWateredBowlWashesTheGoldAndTheSnufferBottlePicksItForThePlayer()
         {
             var host = FillAndShake(true);

@@ -25,7 +25,7 @@ namespace Tests
 
         static int Count(string text, string word) { return text.Split(word).Length - 1; }
 
-        [Fact] // J42: a cable laid by walking from the generator powers the work light; a hose laid from the pump waters the separator
+        [Fact] // a cable laid by walking from the generator powers the work light; a hose laid from the pump waters the separator
         public void CableAndHoseLaidByWalkingPowerTheWorkLightAndWaterTheSeparator()
         {
             var host = LayCable();
@@ -39,7 +39,7 @@ namespace Tests
             Assert.Contains("True", host.Run("show RopeSeparator WaterConsumer.HaveWater"));
         }
 
-        [Fact] // J42: pulling the plug out of the consumer's socket cuts its power
+        [Fact] // pulling the plug out of the consumer's socket cuts its power
         public void UnpluggingTheCableCutsThePower()
         {
             var host = LayCable();

@@ -14,7 +14,7 @@ namespace Tests
             host.Run("goto " + hopper); host.Run("hold ToolAction2"); host.Run("frames 30"); host.Run("release ToolAction2"); host.Run("frames 60"); host.Run("action Item2");
         }
 
-        [Fact] // J38: shovel loads in the hopper; with generator and pump running and the plant switched on, dirt and gold go to its bucket
+        [Fact] // shovel loads in the hopper; with generator and pump running and the plant switched on, dirt and gold go to its bucket
         public void MobileWashplantWashesThrownDirtIntoItsBucketOnceRunning()
         {
             var host = GoldTests.Claim();
@@ -38,7 +38,7 @@ namespace Tests
             host.Run("goto " + part); host.Run("action Action"); host.Run("goto " + part + "Holder"); host.Run("frames 10"); host.Run("action Action");
         }
 
-        [Fact] // J38: shaker, trommel, sluice box with miner's mosses and duplex jig mounted, powered and watered: thrown dirt's gold goes to mosses and jig buckets
+        [Fact] // shaker, trommel, sluice box with miner's mosses and duplex jig mounted, powered and watered: thrown dirt's gold goes to mosses and jig buckets
         public void AssembledWashplantWashesGoldIntoMinersMossAndJigBuckets()
         {
             var host = GoldTests.Claim();

@@ -47,7 +47,7 @@ namespace Host
             HogPanObj(new Vector3(-7.5f, 0.5f, 4.5f));
         }
 
-        // J39: the hog pan with its first sluice (two miner's mosses) mounted; its dirt box lies beside it, to be put on the mud box holder.
+        // the hog pan with its first sluice (two miner's mosses) mounted; its dirt box lies beside it, to be put on the mud box holder.
         static HogPan HogPanObj(Vector3 pos)
         {
             var go = Obj("HogPan");
@@ -98,7 +98,7 @@ namespace Host
             return h;
         }
 
-        // J43: a powered conveyor hopper catching thrown dirt, and a bucket elevator (as mounted together) lifting it to `throwOut`.
+        // a powered conveyor hopper catching thrown dirt, and a bucket elevator (as mounted together) lifting it to `throwOut`.
         static void ConveyorAndElevator(Vector3 pos, PowerStationController generator, Vector3 throwOut)
         {
             var go = Obj("ConveyorGround");
@@ -129,7 +129,7 @@ namespace Host
             }
         }
 
-        // J41: the magnetite trailer (bucket holder facing the bucket stand), parked at a magnetite outlet where its valve sells the load.
+        // the magnetite trailer (bucket holder facing the bucket stand), parked at a magnetite outlet where its valve sells the load.
         static MagnetiteTrailer MagnetiteTrailerObj(Vector3 pos)
         {
             var outlet = Box("MagnetiteOutlet", pos, Vector3.one, "Default");
@@ -153,7 +153,7 @@ namespace Host
             return t;
         }
 
-        // J42 water: a fuelled pump whose suction hose end (a rope end, as laid) lies in a creek.
+        // water: a fuelled pump whose suction hose end (a rope end, as laid) lies in a creek.
         static WaterStationController WaterPump(Vector3 pos)
         {
             var creek = Box("Creek", pos + new Vector3(0f, -0.5f, -3f), new Vector3(2f, 1f, 2f), "Water");
@@ -176,7 +176,7 @@ namespace Host
             return pump;
         }
 
-        // J39: the wave table, powered by the generator and fed by the pump; a bucket is emptied into it through its bucket holder.
+        // the wave table, powered by the generator and fed by the pump; a bucket is emptied into it through its bucket holder.
         static WaveTable WaveTableObj(Vector3 pos, PowerStationController generator, WaterStationController pump)
         {
             var go = Box("WaveTable", pos, new Vector3(1f, 1f, 2f), "Default");
@@ -222,7 +222,7 @@ namespace Host
             return bh;
         }
 
-        // J37: a bucket (trigger inside catches thrown dirt lumps; the shovel holder above it takes the shovel to throw in).
+        // a bucket (trigger inside catches thrown dirt lumps; the shovel holder above it takes the shovel to throw in).
         static Bucket BucketObj(string name, Vector3 pos)
         {
             var go = Obj(name);
@@ -269,7 +269,7 @@ namespace Host
             return a;
         }
 
-        // J42: the mobile generator (fuel tank, on/off switch).
+        // the mobile generator (fuel tank, on/off switch).
         static MobilePowerStationController MobileGenerator(Vector3 pos)
         {
             var go = Box("MobileGenerator", pos, Vector3.one, "Pickable");
@@ -284,7 +284,7 @@ namespace Host
             return gen;
         }
 
-        // J41: the magnetite separator, a power cable to the generator laid.
+        // the magnetite separator, a power cable to the generator laid.
         static MagnetiteSeparator Separator(Vector3 pos, PowerStationController generator)
         {
             var go = Box("MagnetiteSeparator", pos, new Vector3(1f, 1f, 2f), "Default");

@@ -132,7 +132,7 @@ namespace Host
             push.TerrainProbe = MPoint("TerrainProbe", bd.transform, new Vector3(0f, -0.6f, 4f));
             (push.BigBox = Obj("BigBox", blade.transform).AddComponent<BoxCollider>()).size = new Vector3(6f, 2f, 6f);
             push.BigBox.enabled = false;
-            push.DigScaleZ = 1f; // a scene value (the field's -1 default gives a negative depth, DATA.md §12)
+            push.DigScaleZ = 1f; // a scene value (the field's -1 default gives a negative depth)
 
             var fr = MBody<FrankensteinExcavator>("Frankenstein", c + new Vector3(-3.6f, 0f, -13f)); // its hopper under the excavator's swing
             fr.Part1 = Obj("Part1", fr.transform).transform;

@@ -1,4 +1,4 @@
-// Builder of ALLOTMENT I's panning part (helper "panning", J40): a bucket, the gold pan, the panning bowl (hose from the pump laid).
+// Builder of ALLOTMENT I's panning part (helper "panning"): a bucket, the gold pan, the panning bowl (hose from the pump laid).
 using GoldDigger;
 using UnityEngine;
 

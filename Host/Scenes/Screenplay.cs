@@ -59,7 +59,7 @@ namespace Host
             missions.PlayButton = SpButton(missions.transform, "Play", missions.Play);
 
             var trials = Menu("TimeTrialMenu").AddComponent<TimeTrialMenuManager>();
-            trials.Missions = new TimeTrialMissionMenu[0];   // TimeTrialData.Records holds no record (DATA.md §12)
+            trials.Missions = new TimeTrialMissionMenu[0];   // TimeTrialData.Records holds no record
             trials.BackButton = SpButton(trials.transform, "Back", trials.Back);
 
             var garage = Menu("GarageMenu").AddComponent<GarageMenuManager>();
