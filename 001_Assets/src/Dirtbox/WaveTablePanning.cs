@@ -26,7 +26,7 @@ namespace GoldDigger
             else
                 GoldCount = 0;
 
-            List<float> Keks = Utils.GiveMeNRandomNumbersWithSum(GoldCount, GoldVolume);
+            List<float> goldVolumes = Utils.GiveMeNRandomNumbersWithSum(GoldCount, GoldVolume);
 
             for (int i = 0; i < GoldCount; i++)
             {
@@ -38,7 +38,7 @@ namespace GoldDigger
                 tmp.transform.SetParent(transform);
                 PanningVolume Scr = tmp.GetComponent<PanningVolume>();
                 Scr.SetDirt(dirt);
-                Scr.GoldVolume = Keks[i];
+                Scr.GoldVolume = goldVolumes[i];
                 _CreatedObjects.Add(Scr);
             }
 
@@ -47,7 +47,7 @@ namespace GoldDigger
             else
                 GroundCount = 0;
 
-            List<float> Keks2 = Utils.GiveMeNRandomNumbersWithSum(GroundCount, GroundVolume);
+            List<float> groundVolumes = Utils.GiveMeNRandomNumbersWithSum(GroundCount, GroundVolume);
             for (int i = 0; i < GroundCount; i++)
             {
                 GameObject tmp = Instantiate(GroundPrefab, SpawnPoint.position + new Vector3(UnityEngine.Random.Range(-SpawnPositionDiff.x, SpawnPositionDiff.x),
@@ -56,7 +56,7 @@ namespace GoldDigger
                                                          Quaternion.identity);
                 tmp.transform.SetParent(transform);
                 PanningVolume Scr = tmp.GetComponent<PanningVolume>();
-                Scr.GroundVolume = Keks2[i];
+                Scr.GroundVolume = groundVolumes[i];
                 _CreatedObjects.Add(Scr);
             }
 

@@ -18,7 +18,7 @@ namespace TerrainUtils
         public LODGroup[,,][] _treeLodGroups;
         public Transform LodsParent;
 
-        BillboardRenderer myren;
+        BillboardRenderer billboardRenderer;
         MaterialPropertyBlock mpb;
         Mesh newMesh;
         protected override void Awake()
@@ -62,7 +62,7 @@ namespace TerrainUtils
 
         public void Test()
         {
-            var bb = myren.billboard;
+            var bb = billboardRenderer.billboard;
             var method = bb.GetType().GetMethod("MakeMaterialProperties", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 
             mpb = new MaterialPropertyBlock();

@@ -111,7 +111,7 @@ namespace GoldDigger
                     if (_CreatedObjects[i] == null) _CreatedObjects.RemoveAt(i);
                 }
 
-                float kineobj = 0;
+                float movingObjectCount = 0;
                 float angularspeedlocal = 0;
                 if (_MyWaterInPan.WaterIsEnabled)
                 {
@@ -178,16 +178,16 @@ namespace GoldDigger
                             else if (_CreatedObjects[i].MyRigidbody.isKinematic) continue;
                             else
                             {
-                                kineobj++;
+                                movingObjectCount++;
                                 angularspeedlocal += _CreatedObjects[i].MyRigidbody.angularVelocity.magnitude;
                             }
                         }
-                        if (kineobj > 0 && angularspeedlocal > 0)
+                        if (movingObjectCount > 0 && angularspeedlocal > 0)
                         {
-                            angularspeedlocal = Mathf.Min(angularspeedlocal / kineobj, AngularVelocitySoundScale);
+                            angularspeedlocal = Mathf.Min(angularspeedlocal / movingObjectCount, AngularVelocitySoundScale);
                             angularspeedlocal /= AngularVelocitySoundScale;
-                            kineobj = Mathf.Min(kineobj, DirtNumblerSoundScale);
-                            angularspeedlocal *= kineobj / DirtNumblerSoundScale;
+                            movingObjectCount = Mathf.Min(movingObjectCount, DirtNumblerSoundScale);
+                            angularspeedlocal *= movingObjectCount / DirtNumblerSoundScale;
                         }
                         AngularSpeed = angularspeedlocal;
                         if (angularspeedlocal > 0) canPlayMoving = true;

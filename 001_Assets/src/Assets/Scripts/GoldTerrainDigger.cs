@@ -124,8 +124,8 @@ public class GoldTerrainDigger : TerrainDeformer
         {
             float masksum;
             float invmasksum;
-            float[,] maslo = ComputeGaussMask(i, out masksum, out invmasksum);
-            _masks.Add(maslo);
+            float[,] gaussMask = ComputeGaussMask(i, out masksum, out invmasksum);
+            _masks.Add(gaussMask);
             _masksums.Add(masksum);
             _invmasksums.Add(invmasksum);
             _masksizelist.Add(i);
@@ -553,8 +553,8 @@ public class GoldTerrainDigger : TerrainDeformer
             }
         }
 
-        float dfg = voxelsToTake * _goldDataVolume;
-        float terrainShare = Mathf.Min(terrainVolume / dfg, 1);
+        float voxelsVolume = voxelsToTake * _goldDataVolume;
+        float terrainShare = Mathf.Min(terrainVolume / voxelsVolume, 1);
         float totalToTake = maksimumOfGold * terrainShare;
         float volumeToTake = totalToTake / voxelsToTake;
         for (int i = goldBox.Minx; i < goldBox.Sizex + goldBox.Minx; i++)
@@ -804,10 +804,10 @@ public class GoldTerrainDigger : TerrainDeformer
             return 0;
         }
         _terrainVolume4Heap = res;
-        Vector2 doroty = tmp.GetL();
-        float maxdor = Mathf.Max(doroty.x, doroty.y);
-        float mindor = Mathf.Min(doroty.x, doroty.y);
-        float volPerPixel = res / (maxdor + mindor * 2); 
+        Vector2 sideLengths = tmp.GetL();
+        float longSide = Mathf.Max(sideLengths.x, sideLengths.y);
+        float shortSide = Mathf.Min(sideLengths.x, sideLengths.y);
+        float volPerPixel = res / (longSide + shortSide * 2); 
         float ainv = 0;
         float abottom = myRectTerrain.Center.y + 10 / _terrainData.heightmapScale.y;
         float volAdded = 0;

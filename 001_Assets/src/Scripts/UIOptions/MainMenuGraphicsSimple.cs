@@ -23,10 +23,10 @@ namespace GoldDigger
             Resolution.Options.Clear();
             foreach (var reso in resos)
             {
-                string oo = reso.width + "x" + reso.height;
-                if (Resolution.Options.IndexOf(oo) == -1)
+                string resolutionText = reso.width + "x" + reso.height;
+                if (Resolution.Options.IndexOf(resolutionText) == -1)
                 {
-                    Resolution.Options.Add(oo);
+                    Resolution.Options.Add(resolutionText);
                 }
             }
         }

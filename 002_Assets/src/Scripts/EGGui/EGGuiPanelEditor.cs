@@ -62,7 +62,7 @@ namespace DalvoDor.EGSystem
             }
             else
             {
-                Ex("Owner not found!");
+                Log("Owner not found!");
             }
         }
 
@@ -921,7 +921,7 @@ namespace DalvoDor.EGSystem
             m_currentBoolEdit = !m_currentBoolEdit;
         }
 
-        private void Ex(string msg) { Debug.Log(msg); }
+        private void Log(string msg) { Debug.Log(msg); }
 
         private void OnDisable()
         {

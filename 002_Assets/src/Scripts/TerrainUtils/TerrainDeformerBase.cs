@@ -262,16 +262,16 @@ namespace TerrainUtils
                 return final;
             if (!ClampSectionValues(ref y, ref h, _alphamapHeight, out clampedY))
                 return final;
-            var mapheights = myTerrain.terrainData.GetAlphamaps(x, y, w, h);
-            var height = mapheights.GetLength(0);
-            var width = mapheights.GetLength(1);
+            var mapalphas = myTerrain.terrainData.GetAlphamaps(x, y, w, h);
+            var height = mapalphas.GetLength(0);
+            var width = mapalphas.GetLength(1);
             for (var j = 0; j < height; j++)
             {
                 for (var i = 0; i < width; i++)
                 {
                     for (var k = 0; k < _nAlphas; k++)
                     {
-                        final[j - clampedY, i - clampedX, k] = mapheights[j, i, k];
+                        final[j - clampedY, i - clampedX, k] = mapalphas[j, i, k];
                     }
                 }
             }
@@ -285,7 +285,7 @@ namespace TerrainUtils
                 return;
             if (!ClampSectionValues(ref y, ref h, _alphamapHeight, out clampedY))
                 return;
-            float[,,] final_heights = new float[h, w, _nAlphas];
+            float[,,] final_alphas = new float[h, w, _nAlphas];
 
 
             for (var j = 0; j < h; j++)
@@ -294,11 +294,11 @@ namespace TerrainUtils
                 {
                     for (var k = 0; k < _nAlphas; k++)
                     {
-                        final_heights[j, i, k] = alphas[j - clampedY, i - clampedX, k];
+                        final_alphas[j, i, k] = alphas[j - clampedY, i - clampedX, k];
                     }
                 }
             }
-            _terrainData.SetAlphamaps(x, y, final_heights);
+            _terrainData.SetAlphamaps(x, y, final_alphas);
 
         }
 
@@ -351,20 +351,20 @@ namespace TerrainUtils
 
         public virtual List<XmlKey> Serialize()
         {
-            List<XmlKey> df = new List<XmlKey>();
+            List<XmlKey> keys = new List<XmlKey>();
 
             if (_ShouldSaveHeights)
             {
                 float[,] Alltheheights = myTerrain.terrainData.GetHeights(0, 0, _heightmapWidth, _heightmapHeight);
-                df.Add(new XmlKey("Heights", SaveSystem.Utils.SerializeToBinaryString(Alltheheights)));
+                keys.Add(new XmlKey("Heights", SaveSystem.Utils.SerializeToBinaryString(Alltheheights)));
             }
             if(_ShouldSaveAlphas)
             {
                 float[,,] alltheAlphas = myTerrain.terrainData.GetAlphamaps(0, 0, _alphamapWidth, _alphamapHeight);
-                df.Add(new XmlKey("Alphas", SaveSystem.Utils.SerializeToBinaryString(alltheAlphas)));
+                keys.Add(new XmlKey("Alphas", SaveSystem.Utils.SerializeToBinaryString(alltheAlphas)));
             }
 
-            return df;
+            return keys;
         }
 
         public virtual void Deserialize(List<XmlKey> data)

@@ -203,13 +203,13 @@ namespace TerrainUtils
                 Vector2 pf;
                 pf.x = x;
                 pf.y = z;
-                var awtwfwf = (2.0f * pf - p1 - p3);
+                var doubledOffsetFromCenter = (2.0f * pf - p1 - p3);
 
 
-                return Vector2.Dot(p3_p4, awtwfwf - p3_p4) <= 0 &&
-                Vector2.Dot(p3_p4, awtwfwf + p3_p4) >= 0 &&
-                Vector2.Dot(p1_p4, awtwfwf - p1_p4) <= 0 &&
-                Vector2.Dot(p1_p4, awtwfwf + p1_p4) >= 0;
+                return Vector2.Dot(p3_p4, doubledOffsetFromCenter - p3_p4) <= 0 &&
+                Vector2.Dot(p3_p4, doubledOffsetFromCenter + p3_p4) >= 0 &&
+                Vector2.Dot(p1_p4, doubledOffsetFromCenter - p1_p4) <= 0 &&
+                Vector2.Dot(p1_p4, doubledOffsetFromCenter + p1_p4) >= 0;
             }
 
             public Vector3 GetCenter()

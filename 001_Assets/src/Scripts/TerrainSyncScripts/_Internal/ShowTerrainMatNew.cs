@@ -112,43 +112,43 @@ public class ShowTerrainMatNew : MonoBehaviour
 	{
 		System.Collections.Generic.List<GameObject> temp = new System.Collections.Generic.List<GameObject>();
 
-		foreach (RenderToTextureCombine camlung in CombinedHeightMap)
+		foreach (RenderToTextureCombine renderTarget in CombinedHeightMap)
 		{
-			if (camlung)
+			if (renderTarget)
 			{
-				temp.Add(camlung.gameObject);
+				temp.Add(renderTarget.gameObject);
 			}
 		}
 
-		foreach (RenderToTextureCombine camlung in CombinedMetallic)
+		foreach (RenderToTextureCombine renderTarget in CombinedMetallic)
 		{
-			if (camlung)
+			if (renderTarget)
 			{
-				temp.Add(camlung.gameObject);
+				temp.Add(renderTarget.gameObject);
 			}
 		}
 
-		foreach (RenderToTextureCombine camlung in CombinedSpecular)
+		foreach (RenderToTextureCombine renderTarget in CombinedSpecular)
 		{
-			if (camlung)
+			if (renderTarget)
 			{
-				temp.Add(camlung.gameObject);
+				temp.Add(renderTarget.gameObject);
 			}
 		}
 
-		foreach (RenderToArrayTexture camlung in CombinedAlbedoSpecular)
+		foreach (RenderToArrayTexture renderTarget in CombinedAlbedoSpecular)
 		{
-			if (camlung)
+			if (renderTarget)
 			{
-				temp.Add(camlung.gameObject);
+				temp.Add(renderTarget.gameObject);
 			}
 		}
 
-		foreach (RenderToArrayTexture camlung in CombinedNormals)
+		foreach (RenderToArrayTexture renderTarget in CombinedNormals)
 		{
-			if (camlung)
+			if (renderTarget)
 			{
-				temp.Add(camlung.gameObject);
+				temp.Add(renderTarget.gameObject);
 			}
 		}
 
@@ -157,43 +157,43 @@ public class ShowTerrainMatNew : MonoBehaviour
 
 	public void RemoveMe()
 	{
-		foreach (RenderToTextureCombine camlung in CombinedHeightMap)
+		foreach (RenderToTextureCombine renderTarget in CombinedHeightMap)
 		{
-			if (camlung)
+			if (renderTarget)
 			{
-				Destroy(camlung.gameObject);
+				Destroy(renderTarget.gameObject);
 			}
 		}
 
-		foreach (RenderToTextureCombine camlung in CombinedMetallic)
+		foreach (RenderToTextureCombine renderTarget in CombinedMetallic)
 		{
-			if (camlung)
+			if (renderTarget)
 			{
-				Destroy(camlung.gameObject);
+				Destroy(renderTarget.gameObject);
 			}
 		}
 
-		foreach (RenderToTextureCombine camlung in CombinedSpecular)
+		foreach (RenderToTextureCombine renderTarget in CombinedSpecular)
 		{
-			if (camlung)
+			if (renderTarget)
 			{
-				Destroy(camlung.gameObject);
+				Destroy(renderTarget.gameObject);
 			}
 		}
 
-		foreach (RenderToArrayTexture camlung in CombinedAlbedoSpecular)
+		foreach (RenderToArrayTexture renderTarget in CombinedAlbedoSpecular)
 		{
-			if (camlung)
+			if (renderTarget)
 			{
-				Destroy(camlung.gameObject);
+				Destroy(renderTarget.gameObject);
 			}
 		}
 
-		foreach (RenderToArrayTexture camlung in CombinedNormals)
+		foreach (RenderToArrayTexture renderTarget in CombinedNormals)
 		{
-			if (camlung)
+			if (renderTarget)
 			{
-				Destroy(camlung.gameObject);
+				Destroy(renderTarget.gameObject);
 			}
 		}
 

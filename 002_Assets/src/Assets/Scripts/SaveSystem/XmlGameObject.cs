@@ -218,18 +218,18 @@ namespace SaveSystem {
 			
 			SetComponentName(Components, components.Select(d=> d as Component).ToArray());
 			
-			ISerializableComponentToBase[]  wCompoccomponents = MyGameObject.GetComponentsInChildren<ISerializableComponentToBase>(true);
+			ISerializableComponentToBase[]  toBaseComponents = MyGameObject.GetComponentsInChildren<ISerializableComponentToBase>(true);
 			
-			BaseComponents = new XmlBase[wCompoccomponents.Length];
+			BaseComponents = new XmlBase[toBaseComponents.Length];
 			
-			for(int i= 0; i < wCompoccomponents.Length; ++i)
+			for(int i= 0; i < toBaseComponents.Length; ++i)
 			{
-				ISerializableComponentToBase component = wCompoccomponents[i];
+				ISerializableComponentToBase component = toBaseComponents[i];
 				BaseComponents[i] = component.SerializeToXmlBase();
 				
 			}
 			
-			SetComponentName(BaseComponents, wCompoccomponents.Select(d=> d as Component).ToArray());
+			SetComponentName(BaseComponents, toBaseComponents.Select(d=> d as Component).ToArray());
 		}
 		
 		private void SetComponentName(XmlBase[] xmlComponents, Component[] components)
@@ -328,8 +328,8 @@ namespace SaveSystem {
 				components = MyGameObject.GetComponentsInChildren<ISerializableComponent>(true);
 			}
 			
-			ISerializableComponentToBase[] compoccomponents = MyGameObject.GetComponentsInChildren<ISerializableComponentToBase>(true);
-			if(components.Length != Components.Count() || compoccomponents.Length != BaseComponents.Count())
+			ISerializableComponentToBase[] toBaseComponents = MyGameObject.GetComponentsInChildren<ISerializableComponentToBase>(true);
+			if(components.Length != Components.Count() || toBaseComponents.Length != BaseComponents.Count())
 			{
 				Debug.LogError("Incompatibile gameobjectdata: " + MyGameObject.name);
 			}
@@ -364,12 +364,12 @@ namespace SaveSystem {
 				}
 			}
 						
-			for(int i= 0; i < compoccomponents.Count() && i < BaseComponents.Length; ++i)
+			for(int i= 0; i < toBaseComponents.Count() && i < BaseComponents.Length; ++i)
 			{
 				try
 				{
 					XmlBase component = BaseComponents[i];
-					compoccomponents[i].DeserializeToBase(component);
+					toBaseComponents[i].DeserializeToBase(component);
 				}catch(Exception exc)
 				{
 					Debug.LogException(exc);

@@ -2225,14 +2225,14 @@ public class EnvironmentGator : MonoBehaviour
                 }
                 else if (FogType == FogTypes.Linear)
                 {
-                    float FogEndValue = 0f;
                     float FogStartValue = 0f;
+                    float FogEndValue = 0f;
                     float fogSmoothSpeedValue = 0f;
                     fogSmoothSpeedValue = fogSpeedModifier;
 
 
-                    FogEndValue = RenderSettings.fogStartDistance;
-                    FogStartValue = RenderSettings.fogEndDistance;
+                    FogStartValue = RenderSettings.fogStartDistance;
+                    FogEndValue = RenderSettings.fogEndDistance;
 
                     if (CheckForClearWeather())
                     {
@@ -2244,8 +2244,8 @@ public class EnvironmentGator : MonoBehaviour
                         FogLinEndValue = LFogEndOvc.Evaluate(fogGradientRampModifier);
                         FogLinStartValue = LFogStartOvc.Evaluate(fogGradientRampModifier);
                     }
-                    RenderSettings.fogEndDistance = Mathf.SmoothDamp(FogStartValue, FogLinEndValue, ref fogLinEndRefSpeed, fogSmoothSpeedValue);
-                    RenderSettings.fogStartDistance = Mathf.SmoothDamp(FogEndValue, FogLinStartValue, ref fogLinStartRefSpeed, fogSmoothSpeedValue);
+                    RenderSettings.fogEndDistance = Mathf.SmoothDamp(FogEndValue, FogLinEndValue, ref fogLinEndRefSpeed, fogSmoothSpeedValue);
+                    RenderSettings.fogStartDistance = Mathf.SmoothDamp(FogStartValue, FogLinStartValue, ref fogLinStartRefSpeed, fogSmoothSpeedValue);
                 }
             }
             else

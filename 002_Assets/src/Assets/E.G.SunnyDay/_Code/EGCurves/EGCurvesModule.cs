@@ -918,7 +918,7 @@ namespace DalvoDor.EGSystem
             if (fields != null)
             {
 
-                float lastvalue;
+                float firstKeyValue;
                 foreach (System.Reflection.FieldInfo fi in fields)
                 {
 
@@ -934,16 +934,16 @@ namespace DalvoDor.EGSystem
 
                                 Debug.Log("First Key value: " + crv.keys[p].value);
 
-                                lastvalue = crv.keys[p].value;
+                                firstKeyValue = crv.keys[p].value;
                                 if (crv.keys[p].time != 0)
                                 {
 
-                                    crv.MoveKey(p, new Keyframe(0, lastvalue, 0, 0));
+                                    crv.MoveKey(p, new Keyframe(0, firstKeyValue, 0, 0));
 
                                 }
 
                                 Debug.Log("Last Key value: " + crv.keys[crv.keys.Length - 1].value);
-                                crv.MoveKey(crv.keys.Length - 1, new Keyframe(1, lastvalue, 0, 0));
+                                crv.MoveKey(crv.keys.Length - 1, new Keyframe(1, firstKeyValue, 0, 0));
                                 Debug.Log("Last Key value after : " + crv.keys[crv.keys.Length - 1].value);
 
                             }

@@ -60,20 +60,20 @@ namespace DalvoDor.EGSystem
 
 			//convert to relative mouse pos for pixel ref of rectangle image.
 
-			float aaa = pickPosition.x - UIColorPalette.rectTransform.position.x;
-			float bbb = pickPosition.y - UIColorPalette.rectTransform.position.y;
+			float offsetX = pickPosition.x - UIColorPalette.rectTransform.position.x;
+			float offsetY = pickPosition.y - UIColorPalette.rectTransform.position.y;
 			if (debug)
 			{
-				Debug.Log("Relative PickPosition: aaa (X)" + aaa + " bbb(Y)" + bbb);
+				Debug.Log("Relative PickPosition: aaa (X)" + offsetX + " bbb(Y)" + offsetY);
 			}
 
-			int xx = (int)(UIColorPalette.rectTransform.sizeDelta.x / 2 + aaa);
+			int xx = (int)(UIColorPalette.rectTransform.sizeDelta.x / 2 + offsetX);
 
 			//To get the pixel 0,0 to be bottom left i have to offset
 			//image height - relative mouse pos y
-			int yy = (int)(UIColorPalette.rectTransform.sizeDelta.y - UIColorPalette.rectTransform.sizeDelta.y / 2 + bbb);
-			if (bbb < 0)
-				yy = (int)(UIColorPalette.rectTransform.sizeDelta.y / 2 + bbb);
+			int yy = (int)(UIColorPalette.rectTransform.sizeDelta.y - UIColorPalette.rectTransform.sizeDelta.y / 2 + offsetY);
+			if (offsetY < 0)
+				yy = (int)(UIColorPalette.rectTransform.sizeDelta.y / 2 + offsetY);
 
 			if (debug)
 			{
