@@ -135,9 +135,9 @@ public class MapObjectTerrain : MonoBehaviour, IPointerEnterHandler, IPointerExi
 			float smallMax = small.Max();
 			float smallMin = small.Min() * this.MinMul;
 			Color[] colors = (from d in goldGrades
-			select goldMapGrillColors[Mathf.Clamp(Mathf.RoundToInt(Mathf.InverseLerp(smallMin, smallMax, d) * (float)length), 0, (int)goldMapGrillColors.Length - 1)]).ToArray<Color>();
+			select goldMapGrillColors[Mathf.Clamp(Mathf.RoundToInt(Mathf.InverseLerp(smallMin, smallMax, d) * (float)length), 0, goldMapGrillColors.Length - 1)]).ToArray<Color>();
 			Color[] colorsLow = (from d in small
-			select goldMapGrillColors[Mathf.Clamp(Mathf.RoundToInt(Mathf.InverseLerp(smallMin, smallMax, d) * (float)length), 0, (int)goldMapGrillColors.Length - 1)]).ToArray<Color>();
+			select goldMapGrillColors[Mathf.Clamp(Mathf.RoundToInt(Mathf.InverseLerp(smallMin, smallMax, d) * (float)length), 0, goldMapGrillColors.Length - 1)]).ToArray<Color>();
 			foreach (GoldTerrainDigger.GoldDrillData goldDrillPoint in this.MyTerrain.GoldDrillPoints)
 			{
 				int xx = this._goldres - goldDrillPoint.Point.x - 1;

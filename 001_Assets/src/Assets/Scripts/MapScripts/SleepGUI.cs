@@ -41,7 +41,7 @@ namespace GoldDigger
 								Singleton<GameStateManager>.Instance.GameTime += timeTo - timeNow;
 						}
 						var _normalizedTime = Singleton<GameStateManager>.Instance.GameTime % 24;
-						SetHour((float)_normalizedTime);
+						SetHour(_normalizedTime);
 						((SaveSystem.Singleton<SaveSystem.CheckPointManagerBase>.Instance as CheckpointManager)).Autosave(true);
 						base.Submit();
 				}

@@ -39,7 +39,7 @@ public class ShovelDirt : DirtBase
 	public float FrontPointScale;
 
 	[SerializeField]
-	protected Vector3[] _endPoints = new Vector3[50];
+	protected Vector3[] _endPoints = new Vector3[PointsC];
 
 	public GameObject RockPrefab;
 
@@ -147,10 +147,10 @@ public class ShovelDirt : DirtBase
 		RaycastHit raycastHit = default(RaycastHit);
 		Transform parent = this.ShovelMeshCollider.transform.parent;
 		this.ShovelMeshCollider.transform.parent = null;
-		for (int i = 0; i < 50; i++)
+		for (int i = 0; i < PointsC; i++)
 		{
 			ray.origin = this.Front1.position;
-			Vector3 vector = Vector3.Lerp(position2, position, (float)i / 50f);
+			Vector3 vector = Vector3.Lerp(position2, position, (float)i / PointsC);
 			ray.direction = vector - this.Front1.position;
 			this.ShovelMeshCollider.Raycast(ray, out raycastHit, 10f);
 			this._endPoints[i] = this.ShovelMeshCollider.transform.InverseTransformPoint(raycastHit.point);

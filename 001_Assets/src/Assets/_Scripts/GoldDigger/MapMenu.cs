@@ -205,7 +205,7 @@ namespace GoldDigger
             {
                 DrillData[0].text = golddata.Id.ToString("D2");//Numer oprobkowania
                 DrillData[1].text = (golddata.Square).ToString("D3");//Kwadrat
-                int elapsedMinutes = Mathf.FloorToInt((float)(golddata.GameTime - GameStateManager.StartGameTime) * 60f);
+                int elapsedMinutes = Mathf.FloorToInt((golddata.GameTime - GameStateManager.StartGameTime) * 60f);
                 DrillData[2].text = string.Format("{0:0}:{1:00}", (elapsedMinutes / 60) % 24, elapsedMinutes % 60);
                 DrillData[3].text = Mathf.CeilToInt((golddata.GameTime - GameStateManager.StartGameTime) / 24f).ToString("D");
                 DrillData[4].text = GameStateManager.GetFormatedGold(gold.Sum() * mult);

@@ -157,7 +157,7 @@ public class HaulController : WheelMachineController
         float Ysum = 0;
         foreach(Transform RearWheel in RearWheels)
         {
-            Ysum += ((float)RearWheel.localPosition.y) - DefaultRearWheelsY;
+            Ysum += RearWheel.localPosition.y - DefaultRearWheelsY;
         }
         RearAxle.localPosition = DefaultPositionRearAxle + (Vector3.up * (Ysum / (float)RearWheels.Length));
     }

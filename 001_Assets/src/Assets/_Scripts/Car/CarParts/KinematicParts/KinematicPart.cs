@@ -68,7 +68,7 @@ public class KinematicPart {
 			if (UseLinearMotor)
 			{								               
 				float delta = (float)(Motor.ApplyForce(axisValue, Time.fixedDeltaTime, Speed));
-				moved = MoveMotorBy((float)(delta * speedPct));
+				moved = MoveMotorBy(delta * speedPct);
 				if (!moved) {
                     Motor.ResetInertia();
                 }

@@ -153,7 +153,7 @@ namespace DalvoDor.EGSystem
 
             if ( _inGameClockMinutes > 59.9999f )
             {
-                _inGameClockMinutes -= (float)MINUTE ;
+                _inGameClockMinutes -= MINUTE ;
                 _inGameClockHour++;
             }
 

@@ -10,13 +10,13 @@ public static class Nrand
 	{
 		float random = Random.value;
 
-		random = (2.0f * ((float)(random * c2 + Random.value * c2 + Random.value * c2)) - (3.0f * (c2 - 1.0f))) * c3;
+		random = (2.0f * (random * c2 + Random.value * c2 + Random.value * c2) - (3.0f * (c2 - 1.0f))) * c3;
 		return random;
 	}
 
 	public static float Convert(float random)
 	{
-		random = (2.0f * ((float)(random * c2 + random * c2 + random * c2)) - (3.0f * (c2 - 1.0f))) * c3;
+		random = (2.0f * (random * c2 + random * c2 + random * c2) - (3.0f * (c2 - 1.0f))) * c3;
 		return random;
 	}
 
