@@ -31,6 +31,7 @@ namespace Tests
         [Fact]
         public void ShovelDigsOwnedClaimIntoDirtGoldAndMagnetiteAndThrowsAHeap()
         {
+            Random.InitState(1);   // the dirt lumps' throw is random; one fixed sequence
             var host = Claim();
             Dig(host);
             float dirt = Num(host.Run("show Shovel(Clone) Shovel.CurrentVolume")), gold = Num(host.Run("show Shovel(Clone) Shovel.Gold"));
