@@ -10,6 +10,7 @@ namespace Tests
         // Dig, shovel into the bucket, pour it into the pan, walk to the pump (switch it on: its hose fills the bowl), put the pan in the bowl and shake it.
         static GameHost FillAndShake(bool water)
         {
+            Random.InitState(1);   // the thrown dirt and the washed lumps fall at random places; one fixed sequence
             var host = GoldTests.Claim();
             foreach (var c in new[] { "action Item2", "goto GeologicalLayer", "hold ToolAction1", "frames 70", "release ToolAction1", "frames 60",
                 "goto PanBucket/ShovelHolder", "action Action", "frames 90", "action Item2", "goto PanBucket", "action Action",
