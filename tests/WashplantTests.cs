@@ -20,7 +20,9 @@ namespace Tests
             var host = GoldTests.Claim();
             Fill(host);
             float fill = GoldTests.Num(host.Run("show MobileWashplant MobileWashplant.CurrentFill")), gold = GoldTests.Num(host.Run("show MobileWashplant MobileWashplant.GoldCount"));
-            Assert.True(fill > 0f && gold > 0f);
+            float magnetite = GoldTests.Num(host.Run("show MobileWashplant MobileWashplant.MagnetiteFill"));
+            Assert.True(fill > 0f && gold > 0f && magnetite > 0f);
+            host.Run("action QuickSave"); host.Run("wait 1");
             host.Run("goto MobileWashplant/Button_OnOff"); host.Run("action Action"); host.Run("wait 2");
             Assert.Contains("False", host.Run("show MobileWashplant MobileWashplant.OnOff.On")); // no power, no water: the switch falls back
             Assert.Equal(fill, GoldTests.Num(host.Run("show MobileWashplant MobileWashplant.CurrentFill")));
@@ -30,6 +32,8 @@ namespace Tests
             Assert.Equal(0f, GoldTests.Num(host.Run("show MobileWashplant MobileWashplant.CurrentFill")));
             Assert.Equal(gold, GoldTests.Num(host.Run("show MobileWashplantBucket Bucket.Gold")), 6);
             Assert.Equal(fill * 0.2f, GoldTests.Num(host.Run("show MobileWashplantBucket Bucket.MudVolume")), 6);
+            host.Run("action QuickLoad"); host.Run("wait 3"); // the quick save's load puts back the hopper's magnetite too
+            Assert.Equal(magnetite, GoldTests.Num(host.Run("show MobileWashplant MobileWashplant.MagnetiteFill")));
         }
 
         // Carries a part lying beside the wash plant frame into its holder (the holder snaps it in place) and lets go.

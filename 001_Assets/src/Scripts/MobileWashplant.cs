@@ -574,6 +574,7 @@ namespace GoldDigger
             var result = new List<XmlKey>();
             result.Add(new XmlKey("CurrentFill", CurrentFill));
             result.Add(new XmlKey("GoldCount", GoldCount));
+            result.Add(new XmlKey("MagnetiteFill", MagnetiteFill));
             result.Add(new XmlKey("OnOff", OnOff));
             result.Add(new XmlKey("CanOperate", _CanOperate));
             return result;
