@@ -55,7 +55,7 @@ namespace Tests
                 "frames 5", "action Action", "frames 60");
             Assert.Contains("= 13", Stage(host));
             for (int i = 0; i < 2; i++) Run(host, "axis UpDown 1", "frames 60", "axis UpDown -1", "frames 60");
-            for (int i = 0; i < 8; i++) Run(host, "axis Horizontal 1", "frames 20", "axis Horizontal -1", "frames 20");   // shake the dirt off the gold
+            for (int i = 0; i < 20; i++) Run(host, "axis Horizontal 1", "frames 20", "axis Horizontal -1", "frames 20");   // shake the dirt off the gold
             Run(host, "axis Horizontal 0", "axis UpDown 0", "action ChangeMode", "frames 10", "look GoldLump(Clone)", "action Action", "wait 3", "action ExitPanning", "wait 1");
             Assert.Contains("= 20", Stage(host));
             Assert.Contains("\"Back the pickup up to the mobile wash plant\"", host.Run("show HUD/ObjectiveText Text.text"));

@@ -20,7 +20,7 @@ namespace Tests
             if (water) { host.Run("hold Action"); host.Run("release Action"); }
             host.Run("goto GoldPan"); host.Run("action Action"); host.Run("goto PanningSystem/GoldPanHolder"); host.Run("action Action"); host.Run("frames 60");
             Assert.Contains("True", host.Run("show PanningSystem PanningSystem._IsPannning"));
-            for (int i = 0; i < 8; i++) { host.Run("axis Horizontal 1"); host.Run("frames 20"); host.Run("axis Horizontal -1"); host.Run("frames 20"); }
+            for (int i = 0; i < (water ? 20 : 8); i++) { host.Run("axis Horizontal 1"); host.Run("frames 20"); host.Run("axis Horizontal -1"); host.Run("frames 20"); }
             host.Run("axis Horizontal 0");
             return host;
         }
@@ -30,6 +30,7 @@ namespace Tests
         {
             var host = FillAndShake(true);
             Assert.Contains("True", host.Run("show GoldLump(Clone) PanningVolume.IsGold"));
+            Assert.Equal(1f, GoldTests.Num(host.Run("show GoldLump(Clone) PanningVolume._materialScale")));   // gold only once its dirt colour is washed off
             float gold = GoldTests.Num(host.Run("show Economy GameStateManager.Gold"));
             host.Run("action ChangeMode"); host.Run("frames 10"); host.Run("look GoldLump(Clone)"); host.Run("action Action"); host.Run("wait 3");
             Assert.True(GoldTests.Num(host.Run("show Economy GameStateManager.Gold")) > gold);

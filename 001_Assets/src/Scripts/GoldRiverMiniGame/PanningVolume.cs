@@ -149,14 +149,13 @@ namespace GoldDigger
                                 if (_materialScale == 1)
                                 {
                                     _myRenderer.material = _mySMaterial;
-
+                                    ChangeToGolden();
                                 }
                                 else
                                 {
                                     _myRenderer.material.Lerp(_dirtMaterial, _mySMaterial, _materialScale);
                                     _myRenderer.material.SetVector("_VTInfoBlock", _mySMaterial.GetVector("_VTInfoBlock"));
                                 }
-                                ChangeToGolden();
                             }
                         }
                     }
