@@ -97,7 +97,7 @@ namespace GoldDigger
         }
 
         // Use this for initialization
-        void Start()
+        protected virtual void Start()
         {
             if (GameplayObjects)
             {

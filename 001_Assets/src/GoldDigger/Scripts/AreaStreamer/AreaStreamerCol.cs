@@ -8,9 +8,9 @@ namespace GoldDigger
         public GameObject[] CollidersLoad;
         public GameObject[] CollidersUnload;
         // Use this for initialization
-        void Start()
+        protected override void Start()
         {
-
+            base.Start();
 
         }
 
