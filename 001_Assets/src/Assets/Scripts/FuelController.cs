@@ -152,15 +152,15 @@ public class FuelController : Controller, SaveSystem.ISerializableComponent
                     {
                         MissionManager.Instance.OnGameplayEvent(GameplayEvent.FillUpLoader, null, null);
                     }
+                    else if (MyMachineController.GetComponent<Koparka>())
+                    {
+                        MissionManager.Instance.OnGameplayEvent(GameplayEvent.FillUpExcavator, null, null);
+                    }
                 }
                 else
                 {
                     _isFull = true;
                     HUD.Instance.ShowHint("FUELTANK_EMPTY", 5, string.Empty);
-                    if (MyMachineController.GetComponent<Koparka>())
-                    {
-                        MissionManager.Instance.OnGameplayEvent(GameplayEvent.FillUpExcavator, null, null);
-                    }
                 }
             }
         }
