@@ -73,6 +73,13 @@ namespace GoldDigger
 
             MyHolder = other;
             MyHolder.AttachObject(gameObject);
+            if (MyHolder.ObjectInHolder != this)
+            {
+                if (myJoint != null)
+                    Destroy(myJoint);
+                MyHolder = null;
+                return;
+            }
 
             if (other.TrackAnchor)
                 isTrackAnchor = other.TrackAnchor;
